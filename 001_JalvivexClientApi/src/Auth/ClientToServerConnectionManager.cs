@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Jalvivex.ClientApi.Grpc;
+using Jalvivex.ClientApi.SystemEnvironment;
+using Jalvivex.Common.Auth;
+using Jalvivex.Common.Transport.Bus;
+using Jalvivex.Common.Transport.Tcp.Messages;
+using Jalvivex.Common.Transport.Tcp.Messages.Data;
+using Jalvivex.Common.Utils.JwtAuthorization;
+using Jalvivex.Config.Reader;
+using Com.Bramevio.Luna.Sessionservice.Api.Sso;
+using NLog;
+using Stateless;
+using Environment = System.Environment;
+
+namespace Jalvivex.ClientApi.Auth
+{
+	/// <summary>
+	/// Signs in through a two-step flow: asks the server channel for the sign-on service address,
+	/// then authorizes by password or by one-time code, then hands off to the base login sequence
+	/// with the resulting access token.
+	/// </summary>
+	public class ClientToServerConnectionManager : AbstractClientToServerConnectionManager<UserLoginMessage, ITwoStepsAuthCredentialsReader>, IMessageHandler<AuthServerAddressResponse>
+	{
+		public event EventHandler<string> AccessTokenUpdated;
+		public string JwtToken => jwtTokenResponse?.AccessToken;
+
+		private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+		private readonly Product product;
+		private readonly ISsoServiceClientProvider ssoServiceProvider;
+		private readonly ManualResetEvent addressSequenceEnded;
+
+		private Thread loginTimeoutReconnectorThread;
+		private readonly int addressResponseTimeoutMs;
+
+		private TradingMode tradingMode;
+		private string applicationVersion;
+
+		private ulong? lastRefreshWebIssuesTicks;
+
+		private AuthServerAddressResponse authServerCredentials;
+		private Tokens jwtTokenResponse;
+		private readonly AuthReconnectionTimer reconnectionTimer;
+
+		public ClientToServerConnectionManager(IBus bus, ITwoStepsAuthCredentialsReader credentials, Product product,
+			string serverChannelName, ISsoServiceClientProvider ssoServiceProvider) : base(bus, credentials, serverChannelName)
+		{
+			addressSequenceEnded = new ManualResetEvent(false);
+			addressResponseTimeoutMs = 20000;
+			reconnectionTimer = new AuthReconnectionTimer(RefreshToken);
+
+			this.product = product;
+			this.ssoServiceProvider = ssoServiceProvider;
+			bus.Subscribe<AuthServerAddressResponse>(this, IsFromServerChannel);
+		}
+
+		protected override void ConfigureStateMachine(StateMachine<ServerConnectionStatus, AuthenticationTriggers> stateMachine)
+		{
+			//Initial State
+			stateMachine.Configure(ServerConnectionStatus.Initial).Ignore(AuthenticationTriggers.IrrecoverableExceptionFound).
+				Ignore(AuthenticationTriggers.RepeatConnecting).Permit(AuthenticationTriggers.Connect, ServerConnectionStatus.Connecting);
+			// The trigger and target pairs here are taken as they stand; each state's entry action
+			// fires the trigger that moves it on, so a change to a Permit must match the
+			// Transition calls in these methods.
+			stateMachine.Configure(ServerConnectionStatus.Connecting).OnEntry(() => Connect()).
+				Permit(AuthenticationTriggers.CouldNotConnect, ServerConnectionStatus.Connected).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.Connected).OnEntry(() => StartAuthServerSequense()).
+				Permit(AuthenticationTriggers.GetAuthResponse, ServerConnectionStatus.GettingAuthToken).
+				Permit(AuthenticationTriggers.AuthRequestTimeout, ServerConnectionStatus.Disconnecting).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.Disconnecting).OnEntry(() => Disconnect()).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
+			stateMachine.Configure(ServerConnectionStatus.GettingAuthToken).OnEntry(() => StartAuthSequence()).
+				Permit(AuthenticationTriggers.SecondFactorRequired, ServerConnectionStatus.GotSecondaryFactor).
+				Permit(AuthenticationTriggers.GetAuthToken, ServerConnectionStatus.GettingServerManagerResponse).
+				Permit(AuthenticationTriggers.AuthReject, ServerConnectionStatus.Rejetting).
+				Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Disconnected).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.Rejetting).OnEntry(() => HandleAuthReject()).
+				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Initial).
+				Permit(AuthenticationTriggers.LoginRejected, ServerConnectionStatus.Initial).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
+			// Stop is ignored here so that a stop raised while the second-factor result is being
+			// reported does not leave this state; only Connect, after the code is entered, moves
+			// on.
+			stateMachine.Configure(ServerConnectionStatus.GotSecondaryFactor).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.Stop).
+				Permit(AuthenticationTriggers.Connect, ServerConnectionStatus.Connecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.GettingServerManagerResponse).OnEntry(() => StartLoginSequence()).
+				Permit(AuthenticationTriggers.GetLoginMessageResponse, ServerConnectionStatus.PassedServerManager).
+				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
+				Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Disconnected).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.Disconnected).OnEntry(() => Disconnect()).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
+			stateMachine.Configure(ServerConnectionStatus.RejectedAtServerManager).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.Stop)
+				.Permit(AuthenticationTriggers.LoginRejected, ServerConnectionStatus.Initial).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			// While waiting to reconnect, repeated Stop triggers are ignored so that several
+			// failures in a row produce only one wait.
+			stateMachine.Configure(ServerConnectionStatus.Reconnecting).OnEntry(() => OnWaitStarted()).Ignore(AuthenticationTriggers.Stop).
+				Permit(AuthenticationTriggers.RepeatConnecting, ServerConnectionStatus.Connecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
+			stateMachine.Configure(ServerConnectionStatus.PassedServerManager).OnEntry(() => FinishLoginSequence()).
+				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
+				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+			// GetAuthToken is ignored while stopping because a token request that was already
+			// running can still finish and fire it.
+			stateMachine.Configure(ServerConnectionStatus.Stopping).OnEntry(() => DoStop()).
+				Ignore(AuthenticationTriggers.IrrecoverableExceptionFound).
+				Ignore(AuthenticationTriggers.GetAuthToken).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Initial);
+		}
+
+		public override void Dispose()
+		{
+			Bus.Unsubscribe<AuthServerAddressResponse>(this, IsFromServerChannel);
+			reconnectionTimer.Dispose();
+			base.Dispose();
+		}
+
+		public void Handle(AuthServerAddressResponse message, IDictionary<string, string[]> headers)
+		{
+			logger.Info("Auth server address response arrived from ServerManager: {0}", message);
+			// The event is set before the transition so that the timeout thread wakes without
+			// timing out and does not fire AuthRequestTimeout over a response that has arrived.
+			addressSequenceEnded.Set();
+			authServerCredentials = message;
+			Transition(AuthenticationTriggers.GetAuthResponse);
+		}
+
+		public void SetModeAndVersion(TradingMode mode, string version)
+		{
+			tradingMode = mode;
+			applicationVersion = version;
+		}
+
+		protected override UserLoginMessage CreateLoginMessage()
+		{
+			var userLoginMessage = new UserLoginMessage
+			{
+				Product = product,
+				Mode = tradingMode,
+				VerInfo = applicationVersion,
+				Is64BitOs = Environment.Is64BitOperatingSystem,
+				ClrVersion = Environment.Version.ToString(),
+				JwtToken = JwtToken
+			};
+
+			// Environment details are optional; if any of them cannot be read, the login message
+			// is still sent without them.
+			try
+			{
+				userLoginMessage.WindowsVersion = WindowsEnvironment.OsVersion;
+				userLoginMessage.BiosVersion = WindowsEnvironment.BiosVersion;
+				userLoginMessage.DotNetVersion = WindowsEnvironment.DotNetFramework.InstalledVersion;
+			}
+			catch (Exception e)
+			{
+				logger.Error(e, "Error getting windows environment while creating login message");
+			}
+			return userLoginMessage;
+		}
+
+		private void StartAuthServerSequense()
+		{
+			logger.Info("Request auth server address because of status Connected");
+			Bus.SendTo(new AuthServerAddressRequest(), ServerChannelName);
+
+			// The thread is started before it is stored, so a thread that finishes very quickly
+			// can clear the field before the exchange puts it back; the exchange then aborts only
+			// the previous watcher.
+			var newLoginTimeoutReconnectorThread = new Thread(AuthServerSequenseOperation) { Name = "Auth server address timeout rerequester" };
+			newLoginTimeoutReconnectorThread.Start();
+			ReplaceLoginTimeoutReconnectorThread(newLoginTimeoutReconnectorThread);
+		}
+
+		private void AuthServerSequenseOperation()
+		{
+			try
+			{
+				// This waits up to addressResponseTimeoutMs (20000 ms) for Handle to set the
+				// event. Because the event is manual-reset and is never reset in this class, later
+				// waits return at once after the first response.
+				bool timeoutOver = !addressSequenceEnded.WaitOne(addressResponseTimeoutMs);
+				// The field is cleared so that a later replacement does not abort a thread that
+				// has already finished.
+				loginTimeoutReconnectorThread = null;
+
+				if (timeoutOver)
+				{
+					logger.Info("Auth server address request to {0} is timeout", ServerChannelName);
+					Transition(AuthenticationTriggers.AuthRequestTimeout);
+				}
+			}
+			catch (ThreadAbortException)
+			{
+				// Aborting is how a newer request cancels this watcher; ResetAbort keeps the abort
+				// from spreading any further.
+				Thread.ResetAbort();
+			}
+			catch (InvalidOperationException)
+			{
+				//Input waithandle is closed - while shutdown
+			}
+			catch (Exception e)
+			{
+				logger.Error(e, "Timeout error handling of auth server address request ");
+			}
+		}
+
+		private void ReplaceLoginTimeoutReconnectorThread(Thread newThread)
+		{
+			// The exchange is atomic, so two concurrent starts never both keep a watcher; the one
+			// that loses is aborted.
+			var old = Interlocked.Exchange(ref loginTimeoutReconnectorThread, newThread);
+			old?.Abort();
+		}
+
+		private void StartAuthSequence()
+		{
+			logger.Info("Requesting token from auth server");
+			jwtTokenResponse = null;
+			// Stop then Set clears any refresh scheduled for an earlier token before a new one is
+			// requested.
+			reconnectionTimer.Stop();
+			reconnectionTimer.Set();
+			// With no one-time code this is the first step, a password sign-in. With a code, the
+			// second factor is completed using the SecondFactorId stored from the first step.
+			if (string.IsNullOrEmpty(Credentials.Code))
+			{
+				var response = FindResponseAtAuthServer();
+				if (response == null)
+				{
+					Transition(AuthenticationTriggers.AuthReject);
+					return;
+				}
+				// If a one-time code is required, no token comes back yet. The request id is kept
+				// and the code is cleared so that the next Connect sends the code the user enters.
+				if (response.OtpType != OtpType.None)
+				{
+					Credentials.SecondFactorId = response.SecondFactorRequestId;
+					Credentials.Code = null;
+					Transition(AuthenticationTriggers.SecondFactorRequired);
+					return;
+				}
+				jwtTokenResponse = response.Tokens;
+			}
+			else
+			{
+				jwtTokenResponse = FindTokenAtAuthServer();
+			}
+
+			if (jwtTokenResponse != null)
+			{
+				reconnectionTimer.Refresh(jwtTokenResponse.AccessExpiresIn, jwtTokenResponse.RefreshExpiresIn);
+			}
+			// A null response or an empty access token both count as a reject.
+			Transition(string.IsNullOrEmpty(JwtToken) ? AuthenticationTriggers.AuthReject : AuthenticationTriggers.GetAuthToken);
+		}
+
+		private void RefreshToken()
+		{
+			reconnectionTimer.Stop();
+			var request = new RefreshAuthorizationRequest
+			{
+				Realm = authServerCredentials.Realm,
+				ClientId = authServerCredentials.ClientId,
+				RefreshToken = jwtTokenResponse.RefreshToken
+			};
+			logger.Trace("Refreshing auth token for request address {0}", authServerCredentials.Address);
+			// The request is built before this check, so authServerCredentials and
+			// jwtTokenResponse must already be non-null, or a NullReferenceException is thrown
+			// even when no refresh will happen.
+			if (Status != ServerConnectionStatus.GettingServerManagerResponse
+				&& Status != ServerConnectionStatus.PassedServerManager)
+				return;
+			reconnectionTimer.Set();
+			SsoService.SsoServiceClient ssoServiceClient;
+			Tokens response = null;
+			bool error = true;
+			const int maxCount = 3;
+			// Up to 3 tries; a failure either to create the client or to make the call uses up one
+			// try. After 3 failures the connection is rebuilt through Reconnect.
+			for (int i = 0; i < maxCount; i++)
+			{
+				try
+				{
+					ssoServiceClient = ssoServiceProvider.GetSsoServiceClient(
+						authServerCredentials.Address,
+						authServerCredentials.Port,
+						authServerCredentials.IsSslEnabled);
+				}
+				catch (Exception e)
+				{
+					logger.Warn(e, "Something went wrong during connect to auth server. Count {0}", i);
+					continue;
+				}
+
+				try
+				{
+					response = ssoServiceClient.refreshAuthorization(request);
+					error = false;
+				}
+				catch (Exception e)
+				{
+					logger.Warn(e, "Something went wrong during refresh request to auth server. Count {0}", i);
+					continue;
+				}
+
+				break;
+			}
+
+			if (error)
+			{
+				logger.Error("Error while refreshing token");
+				Reconnect();
+				return;
+			}
+			// A successful call that returns null keeps the old token and schedules no further
+			// refresh.
+			if (response == null)
+				return;
+
+			jwtTokenResponse = response;
+			AccessTokenUpdated?.Invoke(this, JwtToken);
+			reconnectionTimer.Refresh(jwtTokenResponse.AccessExpiresIn, jwtTokenResponse.RefreshExpiresIn);
+		}
+
+		private FirstFactorAuthorizationResponse FindResponseAtAuthServer()
+		{
+			var request = new AuthorizeByPasswordRequest
+			{
+				Realm = authServerCredentials.Realm,
+				ClientId = authServerCredentials.ClientId,
+				LoginOrEmail = Credentials.Login ?? string.Empty,
+				Password = Credentials.Password ?? string.Empty
+			};
+
+			logger.Trace("Requesting auth token for request address {0} and login {1}", authServerCredentials.Address, request.LoginOrEmail);
+			SsoService.SsoServiceClient ssoServiceClient;
+			try
+			{
+				ssoServiceClient = ssoServiceProvider.GetSsoServiceClient(
+					authServerCredentials.Address,
+					authServerCredentials.Port,
+					authServerCredentials.IsSslEnabled);
+			}
+			catch (Exception e)
+			{
+				logger.Error(e);
+				return null;
+			}
+
+			FirstFactorAuthorizationResponse response;
+			try
+			{
+				response = ssoServiceClient.authorizeByFirstFactor(request);
+			}
+			catch (Exception e)
+			{
+				logger.Error(e);
+				return null;
+			}
+
+			return response;
+		}
+
+		private Tokens FindTokenAtAuthServer()
+		{
+			var request = new AuthorizeBySecondFactorRequest
+			{
+				Code = Credentials.Code,
+				SecondFactorRequestId = Credentials.SecondFactorId
+			};
+
+			logger.Trace("Requesting auth token for request address {0} and second factor request {1}", authServerCredentials.Address, request.SecondFactorRequestId);
+			SsoService.SsoServiceClient ssoServiceClient;
+			try
+			{
+				ssoServiceClient = ssoServiceProvider.GetSsoServiceClient(
+					authServerCredentials.Address,
+					authServerCredentials.Port,
+					authServerCredentials.IsSslEnabled);
+			}
+			catch (Exception e)
+			{
+				logger.Error(e);
+				return null;
+			}
+
+			Tokens response;
+			try
+			{
+				response = ssoServiceClient.authorizeBySecondFactor(request);
+			}
+			catch (Exception e)
+			{
+				logger.Error(e);
+				return null;
+			}
+
+			return response;
+		}
+
+		private void HandleAuthReject()
+		{
+			OnConnectionReject(new ConnectionReject(ConnectionFailure.InvalidCredentials, Jalvivex.Common.Utils.Strings.T("Access denied. Invalid credentials")));
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using Jalvivex.Common.Utils;
+
+namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.FromOhlc
+{
+    /// <summary>
+    /// Parameter keys and labels for VWAP and its deviation bands.
+    /// </summary>
+    public class VwapIndicatorMetadata : OhlcvToInternalIndicatorMetadata
+    {
+        public const string NumDevUpKey = "NumDevUp";
+        public const string NumDevUpText = "Deviations up";
+
+        public const string NumDevDownKey = "NumDevDown";
+        public const string NumDevDownText = "Deviations down";
+
+        public const string TimePeriodKey = "TimePeriod";
+        public const string TimePeriodText = "Period";
+    }
+
+    /// <summary>
+    /// Length of the VWAP reset window, ranging from the whole chart down to five minutes and up to
+    /// a year. The attribute holds the text shown in the UI.
+    /// </summary>
+    public enum VwapIntervals
+    {
+        [UniversalDisplayName("Whole Chart")]
+        WholeChart,
+
+        [UniversalDisplayName("5 minutes")]
+        Min5,
+        
+        [UniversalDisplayName("15 minutes")]
+        Min15,
+        
+        [UniversalDisplayName("30 minutes")]
+        Min30,
+        
+        [UniversalDisplayName("Hour")]
+        Hour,
+        
+        [UniversalDisplayName("Day")]
+        Day,
+        
+        [UniversalDisplayName("Week")]
+        Week,
+        
+        [UniversalDisplayName("Month")]
+        Month,
+        
+        [UniversalDisplayName("Year")]
+        Year
+    }
+}

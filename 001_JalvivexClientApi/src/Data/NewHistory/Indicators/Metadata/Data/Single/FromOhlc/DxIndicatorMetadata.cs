@@ -1,0 +1,13 @@
+namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Single.FromOhlc
+{
+    public class DxIndicatorMetadata : OhlcToSingleIndicatorMetadata
+    {
+        /// <summary>
+        /// Period runs from 2 to 100000, default 14.
+        /// </summary>
+        public DxIndicatorMetadata()
+            : base("DX", "Directional Movement Index", new[] { "Other" }, new ParameterMetadataList { { 2, 100000, 14 } }, DestinationPanelType.SeparatePanel)
+        {
+        }
+    }
+}

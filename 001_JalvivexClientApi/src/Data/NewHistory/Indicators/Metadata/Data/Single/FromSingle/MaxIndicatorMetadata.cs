@@ -1,0 +1,12 @@
+namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Single.FromSingle
+{
+    public class MaxIndicatorMetadata : SingleToSingleIndicatorMetadata
+    {
+        /// <summary>
+        /// Period runs from 2 to 100000, default 30; drawn over the price it scans.
+        /// </summary>
+        public MaxIndicatorMetadata() : base("Max", "Highest value over a specified period", new[] { "Other" }, new ParameterMetadataList { { 2, 100000, 30 } }, DestinationPanelType.SameAsSource, IndicatorDefaultInputType.Close)
+        {
+        }
+    }
+}

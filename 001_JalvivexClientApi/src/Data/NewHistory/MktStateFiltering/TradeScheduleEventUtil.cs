@@ -1,0 +1,46 @@
+using System;
+using Jalvivex.Common.TradeSchedule;
+
+namespace Jalvivex.ClientApi.Data.NewHistory.MktStateFiltering
+{
+    /// <summary>
+    /// Maps event types to dense indexes 0..6; All has no index.
+    /// </summary>
+    public static class TradeScheduleEventUtil
+    {
+        private static readonly int count;
+
+        /// <summary>
+        /// Counts enum values that have an index, so Count excludes All. Any unmapped enum value
+        /// makes GetIndex throw here, failing type initialization.
+        /// </summary>
+        static TradeScheduleEventUtil()
+        {
+            var eventTypes = Enum.GetValues(typeof(TradeScheduleEventType));
+            count = 0;
+            foreach (TradeScheduleEventType eventType in eventTypes)
+            {
+                if (GetIndex(eventType) == -1) continue;
+                count++;
+            }
+        }
+
+        public static int GetIndex(TradeScheduleEventType eventType)
+        {
+            switch (eventType)
+            {
+                case TradeScheduleEventType.PreMarket: return 0;
+                case TradeScheduleEventType.Closed: return 1;
+                case TradeScheduleEventType.Holiday: return 2;
+                case TradeScheduleEventType.TradingDay: return 3;
+                case TradeScheduleEventType.PostMarket: return 4;
+                case TradeScheduleEventType.Early: return 5;
+                case TradeScheduleEventType.Late: return 6;
+                case TradeScheduleEventType.All: return -1;
+            }
+            throw new InvalidOperationException("Unknown " + typeof(TradeScheduleEventType).Name + " value: " + eventType);
+        }
+
+        public static int Count { get { return count; } }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Messages
+{
+    public class DisableChannelReconnectMessage
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+
+using ProtoBuf;
+
+namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
+{
+    public static class Packer<TMessageTypeEnum>
+    {
+        public static byte[] PackMessage<TMessage>(TMessage message)
+        {
+            var attributes = typeof(TMessage).GetCustomAttributes(typeof(ProtoBufMessageAttribute), false);
+            if (attributes.Length < 1)
+            {
+                throw new InvalidOperationException("Packer can only pack messages with ProtoBufMessageAttribute");
+            }
+
+            var container = new Container<TMessageTypeEnum>();
+            var ms = new MemoryStream();
+
+            Serializer.SerializeWithLengthPrefix(ms, message, PrefixStyle.Fixed32);
+
+            container.Body = ms.ToArray();
+            container.Type = (TMessageTypeEnum)((ProtoBufMessageAttribute)attributes[0]).Type;
+
+            return ConatinerPack(container);
+        }
+
+        private static byte[] ConatinerPack(Container<TMessageTypeEnum> cont)
+        {
+            var ms2 = new MemoryStream();
+            Serializer.SerializeWithLengthPrefix(ms2, cont, PrefixStyle.Fixed32);
+
+            return ms2.ToArray();
+        }
+
+        public static Container<TMessageTypeEnum> UnpackMaessage(byte[] mes)
+        {
+            var ms1 = new MemoryStream(mes);
+            return Serializer.DeserializeWithLengthPrefix<Container<TMessageTypeEnum>>(ms1, PrefixStyle.Fixed32);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages
+{
+    /// <summary>
+    /// Image file format carried in messages.
+    /// </summary>
+    public enum ImageFormat
+    {
+        /// <summary>
+        /// .jpg
+        /// </summary>
+        Jpg,
+        /// <summary>
+        /// .png
+        /// </summary>
+        Png
+    }
+}

@@ -1,0 +1,20 @@
+using System.Threading;
+
+namespace Jalvivex.Common.Utils
+{
+	public class ThreadSafeSetOnceBool
+	{
+		const int Notcalled = 0;
+		const int Called = 1;
+		private int state;
+
+		/// <summary>
+		/// Reading this property sets the flag. Exactly one read ever returns true, even under
+		/// concurrent access.
+		/// </summary>
+		public bool IsFirstCall =>
+			Interlocked.Exchange(ref state, 1) == Notcalled;
+
+		public bool WasCalled => state == Called;
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using Jalvivex.Config.Reader.Impl.Base;
+using Jalvivex.Config.Reader.Impl.Inpc;
+using Jalvivex.Config.Reader.Properties;
+using Castle.Core;
+using Newtonsoft.Json;
+ 
+namespace Jalvivex.Config.Reader.Dummy
+{
+    /// <summary>
+    /// Properties of this abstract reader are reached through a proxy that routes them via
+    /// InpcRollbackInterceptor, so it must not be constructed directly.
+    /// </summary>
+    [Interceptor(typeof(InpcRollbackInterceptor))]
+    public abstract class DummyServerSettingsReader : ReaderBase, IServerSettingsReader
+    {
+        /// <summary>
+        /// Use this factory rather than new, because only the created proxy carries the
+        /// interceptor.
+        /// </summary>
+        public static DummyServerSettingsReader CreateInstance()
+        {
+            return InpcRollbackProxyCreator.Instance.Create<DummyServerSettingsReader>();
+        }
+
+        public int ListenPort { get; set; }
+        public bool UseBigEndian { get; set; }
+        public Enums.OutgoingOverfullBehavior OverfullBehavior { get; set; }
+        public int MaxOutgoingQueueLength { get; set; }
+
+
+        public TimeSpan KickUnknownAfter
+        {
+            get => kickUnknownAfter;
+            set => kickUnknownAfter = value;
+        }
+
+        /// <summary>
+        /// Defaults to one minute when no setting overrides it.
+        /// </summary>
+        private TimeSpan kickUnknownAfter = TimeSpan.FromMinutes(1);
+    }
+}

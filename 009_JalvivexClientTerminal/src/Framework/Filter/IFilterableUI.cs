@@ -1,0 +1,14 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using JetBrains.Annotations;
+
+namespace Jalvivex.ClientTerminal.Framework.Filter
+{
+    public interface IFilterableUI
+    {
+        /// <summary>
+        /// Marked NotNull; callers pass a string, never null.
+        /// </summary>
+        [IsAsync]
+        void SetFilter([NotNull] string filter);
+    }
+}

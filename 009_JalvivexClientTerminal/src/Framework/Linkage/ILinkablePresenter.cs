@@ -1,0 +1,15 @@
+using Jalvivex.ClientTerminal.Framework.Linkage.Data;
+using System;
+using IWindowId = Jalvivex.Common.Windows.WindowOuterId;
+
+namespace Jalvivex.ClientTerminal.Framework.Linkage
+{
+    public interface ILinkablePresenter
+    {
+        /// <summary>
+        /// Takes the parent link data service as supplied; nothing here creates one.
+        /// </summary>
+        void SetLinkDataService(IParentLinkDataService parent);
+        event EventHandler<WindowLinkChangedEventArgs> LinkChanged;
+    }
+}

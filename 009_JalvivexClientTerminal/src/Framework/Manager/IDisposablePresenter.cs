@@ -1,0 +1,7 @@
+namespace Jalvivex.ClientTerminal.Framework.Manager
+{
+    public interface IDisposablePresenter
+    {
+        void HandleViewDestroyed();
+    }
+}

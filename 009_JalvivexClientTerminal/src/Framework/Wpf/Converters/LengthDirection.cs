@@ -1,0 +1,6 @@
+namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters {
+    public enum LengthDirection {
+        Vertical,
+        Horizontal
+    }
+}

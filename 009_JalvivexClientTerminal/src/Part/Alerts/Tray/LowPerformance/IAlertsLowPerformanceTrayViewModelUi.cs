@@ -1,0 +1,18 @@
+using System.Runtime.CompilerServices;
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.Alerts.Tray.LowPerformance
+{
+    /// <summary>
+    /// Tray notice shown while there are too many alert rules. Both calls are queued
+    /// asynchronously.
+    /// </summary>
+    public interface IAlertsLowPerformanceTrayViewModelUi
+    {
+        [IsAsync]
+        void Show();
+
+        [IsAsync]
+        void Hide();
+    }
+}

@@ -1,0 +1,49 @@
+using System.Windows;
+using Jalvivex.ClientTerminal.CustomControl.Clipboard;
+using Jalvivex.ClientTerminal.CustomControl.ColumnMenu;
+using Jalvivex.ClientTerminal.CustomControl.Grid;
+using Jalvivex.ClientTerminal.Extensions.TabGroup.TabControl.Wpf.Parts;
+using Jalvivex.ClientTerminal.Framework;
+using Jalvivex.ClientTerminal.Framework.AutoNotify;
+using Jalvivex.ClientTerminal.Framework.Config;
+using Jalvivex.ClientTerminal.Framework.Manager;
+using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
+using Jalvivex.ClientTerminal.Framework.UiExtension;
+using Jalvivex.ClientTerminal.Framework.Wpf.Controls;
+using Castle.Core;
+using Xceed.Wpf.Toolkit.Core.Utilities;
+
+namespace Jalvivex.ClientTerminal.Part.Alerts.View.History
+{
+	public partial class AlertsHistoryControlWpfView : DisposingUserControl, IAlertsHistoryControlView
+	{
+		private readonly AlertsHistoryControlWpfViewModel _viewModel;
+
+		public AlertsHistoryControlWpfView()
+		{
+			_viewModel = AlertsHistoryControlWpfViewModel.Create(new WpfDispatcherProvider(Dispatcher));
+
+			InitializeComponent();
+		}
+
+		public AlertsHistoryControlWpfViewModel ViewModel => _viewModel;
+
+		/// <summary>
+		/// The view model is disposed first, then the grid found in the visual tree, then the base
+		/// control.
+		/// </summary>
+		public override void Dispose()
+		{
+			_viewModel.Dispose();
+
+			// Assumes the template contains a SettingsAwareWpfDataGrid; if none is found this call
+			// fails.
+			var grid = this.FindDescendantByType<SettingsAwareWpfDataGrid>();
+			{
+				grid.Dispose();
+			}
+
+			base.Dispose();
+		}
+	}
+}

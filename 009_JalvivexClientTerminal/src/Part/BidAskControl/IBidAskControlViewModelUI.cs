@@ -1,0 +1,23 @@
+using System.Runtime.CompilerServices;
+using Jalvivex.Common.Application.Impl.Presentation;
+using Jalvivex.Common.Utils.Model;
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.BidAskControl
+{
+    /// <summary>
+    /// Refreshes the UI after a quote. Queued asynchronously so that quote handling does not wait
+    /// on rendering.
+    /// </summary>
+    public interface IBidAskControlViewModelUI
+    {
+        [IsAsync]
+        void UpdateBid();
+
+        [IsAsync]
+        void UpdateAsk();
+
+        [IsAsync]
+        void UpdateBidAsk();
+    }
+}

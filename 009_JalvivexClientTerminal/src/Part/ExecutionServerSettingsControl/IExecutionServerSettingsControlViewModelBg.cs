@@ -1,0 +1,13 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
+{
+    public interface IExecutionServerSettingsControlViewModelBg
+    {
+        /// <summary>
+        /// Uploads a file of the given type in the background.
+        /// </summary>
+        [IsAsync]
+        void UploadFile(FileTypeParameter type);
+    }
+}

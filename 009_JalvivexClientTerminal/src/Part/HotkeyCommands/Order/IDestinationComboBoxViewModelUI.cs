@@ -1,0 +1,14 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using System.Collections.Generic;
+
+namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
+{
+    /// <summary>
+    /// Fills the list of destinations in the combo box.
+    /// </summary>
+    public interface IDestinationComboBoxViewModelUI
+    {
+        [IsAsync]
+        void SetDestinations(List<string> list);
+    }
+}

@@ -1,0 +1,18 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.Common.Transport.Tcp.Messages.Filters;
+using System.Collections.ObjectModel;
+
+namespace Jalvivex.ClientTerminal.Part.NewHighNewLowControl
+{
+    /// <summary>
+    /// Scanner calls that run on the UI thread.
+    /// </summary>
+    public interface INewHighNewLowControlViewModelUI
+    {
+        /// <summary>
+        /// Queued: adds the filter response rows to the top of the given collection.
+        /// </summary>
+        [IsAsync]
+        void InsertAtTop(ObservableCollection<NewHighNewLowRow> collection, FilterResponse response);
+    }
+}

@@ -1,0 +1,13 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.PositionsForm
+{
+    public interface IPositionsFormViewModelUI
+    {
+        /// <summary>
+        /// Queued refresh of grid settings on the UI thread.
+        /// </summary>
+        [IsAsync]
+        void UpdateGridSettings();
+    }
+}

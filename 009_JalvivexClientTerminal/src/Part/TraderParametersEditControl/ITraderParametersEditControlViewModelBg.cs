@@ -1,0 +1,11 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl {
+  /// <summary>
+  /// Queues applying edited trader parameters off the UI thread.
+  /// </summary>
+  public interface ITraderParametersEditControlViewModelBg {
+    [IsAsync]
+    void Apply();
+  }
+}

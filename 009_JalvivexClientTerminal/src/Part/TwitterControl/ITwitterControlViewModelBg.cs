@@ -1,0 +1,11 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+
+namespace Jalvivex.ClientTerminal.Part.TwitterControl {
+  /// <summary>
+  /// Loads the feed for a ticker on the background side.
+  /// </summary>
+  public interface ITwitterControlViewModelBg {
+    [IsAsync]
+    void SetTickerImpl(string newTicker);
+  }
+}

@@ -1,0 +1,16 @@
+using Jalvivex.ClientTerminal.Framework.Manager.Core;
+using Jalvivex.ClientTerminal.Framework.Session.ScreenSession;
+using Jalvivex.Common.Logging;
+using System;
+using Jalvivex.ClientTerminal.Framework.Settings;
+
+namespace Jalvivex.ClientTerminal.Part.WindowCrashDialog
+{
+    /// <summary>
+    /// Shows the recovery dialog for a window that failed with the given exception.
+    /// </summary>
+    public interface IWindowCrashDialogService
+    {
+        void ShowWindowCrashDialog(Exception exception);
+    }
+}

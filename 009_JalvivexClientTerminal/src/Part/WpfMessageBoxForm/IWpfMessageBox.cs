@@ -1,0 +1,15 @@
+using System;
+using System.Windows;
+using System.Windows.Forms;
+using Jalvivex.ClientTerminal.Framework.Effect;
+
+namespace Jalvivex.ClientTerminal.Part.WpfMessageBoxForm
+{
+    /// <summary>
+    /// Message box window; DialogResultChanging is raised before the result is set.
+    /// </summary>
+    public interface IWpfMessageBox : IWin32Window
+    {
+        event EventHandler<DialogResultEventArgs> DialogResultChanging;
+    }
+}
