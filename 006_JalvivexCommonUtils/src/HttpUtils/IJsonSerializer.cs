@@ -1,0 +1,7 @@
+namespace Jalvivex.Common.Utils.HttpUtils
+{
+	public interface IJsonSerializer
+	{
+		string Serialize(object contentObject);
+	}
+}

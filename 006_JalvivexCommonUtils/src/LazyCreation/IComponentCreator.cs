@@ -1,0 +1,7 @@
+namespace Jalvivex.Common.Utils.LazyCreation
+{
+	public interface IComponentCreator<out TComponent>
+	{
+		TComponent Component { get; }
+	}
+}
