@@ -1,6 +1,6 @@
 using System;
 using Jalvivex.ClientTerminal.Part.Splash;
-using NetSparkle.Sparkle;
+using static NetSparkle.Sparkle;
 
 namespace Jalvivex.ClientTerminal.Framework.Updates {
     /// <summary>

@@ -11,7 +11,6 @@ using Jalvivex.Common.Interfaces;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 using Shtirlitz;
-using Shtirlitz.Extensions;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Control
 {

@@ -7,7 +7,6 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 	using System.Windows.Threading;
 	using Castle.Core;
 	using NLog;
-	using Shtirlitz.Extensions;
 	using Jalvivex.ClientApi;
 	using Jalvivex.ClientTerminal.CustomControl.Grid;
 	using Jalvivex.ClientTerminal.Framework;

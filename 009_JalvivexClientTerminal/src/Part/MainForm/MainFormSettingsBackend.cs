@@ -1,7 +1,3 @@
-using Shtirlitz.Controls;
-using Shtirlitz.Controls.Containers;
-using Shtirlitz.Data;
-using Shtirlitz.Utils.Colors;
 using Jalvivex.Common.Prs;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.ClientTerminal.Framework.Appearance;

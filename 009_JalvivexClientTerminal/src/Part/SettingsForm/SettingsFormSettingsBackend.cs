@@ -1,7 +1,6 @@
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Common.Extensions;
-using Anori.Shtirlitz;
 
 namespace Jalvivex.ClientTerminal.Part.SettingsForm
 {

@@ -1,7 +1,4 @@
 using System.Diagnostics;
-using NDesk.Options;
-using Shtirlitz.Extensions.Expressions;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using SciChart.Charting.Themes;
 using System.Linq.Expressions;
 using System.Windows;

@@ -5,7 +5,6 @@ using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Framework.Settings.Storage;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Utils;
-using NDesk.Options;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars
 {

@@ -3,7 +3,6 @@ using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Utils;
-using NDesk.Options;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
 {

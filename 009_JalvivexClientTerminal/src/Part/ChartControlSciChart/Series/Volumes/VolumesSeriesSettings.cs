@@ -3,7 +3,6 @@ using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
 using Jalvivex.Common.Filter;
-using Shtirlitz.Reflection;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
 {

@@ -10,7 +10,6 @@ using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Helpers;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.CollectionInfo;
 using Castle.Core;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColumnsCollectionEditor
 {

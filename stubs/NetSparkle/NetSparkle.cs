@@ -1,0 +1,136 @@
+// Stand-in for the NetSparkle updater library, which no registry serves: written from the calls in
+// this repository. It would download and install Windows packages; this stand-in never does: every
+// check reports that no update is available.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Reflection;
+using NetSparkle.Interfaces;
+
+namespace NetSparkle.Interfaces
+{
+    /// <summary>The update window.</summary>
+    public interface INetSparkleForm
+    {
+    }
+
+    /// <summary>The download progress window.</summary>
+    public interface INetSparkleDownloadProgress
+    {
+    }
+
+    public interface INetSparkleUIFactory
+    {
+        INetSparkleForm CreateSparkleForm(NetSparkleAppCastItem[] updates, Icon applicationIcon);
+        INetSparkleDownloadProgress CreateProgressWindow(NetSparkleAppCastItem item, Icon applicationIcon);
+        void ShowCannotDownloadAppcast(string appcastUrl);
+        void ShowVersionIsUpToDate();
+        void ShowVersionIsSkippedByUserRequest();
+    }
+}
+
+namespace NetSparkle
+{
+    /// <summary>One version offered by the update feed.</summary>
+    public class NetSparkleAppCastItem
+    {
+        public string Version { get; set; }
+    }
+
+    public class NetSparkleConfiguration
+    {
+        public string InstalledVersion { get; protected set; }
+        public string SkipThisVersion { get; private set; }
+
+        public void SetVersionToSkip(string version)
+        {
+            SkipThisVersion = version;
+        }
+    }
+
+    /// <summary>The installed version is that of the reference assembly (the entry assembly when none is named).</summary>
+    public class NetSparkleRegistryConfiguration : NetSparkleConfiguration
+    {
+        public NetSparkleRegistryConfiguration(string referenceAssembly)
+        {
+            Assembly assembly = referenceAssembly == null ? Assembly.GetEntryAssembly() : Assembly.Load(referenceAssembly);
+            InstalledVersion = (assembly?.GetName().Version ?? new Version(0, 0)).ToString();
+        }
+    }
+
+    /// <summary>Shows no windows of its own.</summary>
+    public class DefaultNetSparkleUIFactory : INetSparkleUIFactory
+    {
+        public virtual INetSparkleForm CreateSparkleForm(NetSparkleAppCastItem[] updates, Icon applicationIcon)
+        {
+            return null;
+        }
+
+        public virtual INetSparkleDownloadProgress CreateProgressWindow(NetSparkleAppCastItem item, Icon applicationIcon)
+        {
+            return null;
+        }
+
+        public virtual void ShowCannotDownloadAppcast(string appcastUrl)
+        {
+        }
+
+        public virtual void ShowVersionIsUpToDate()
+        {
+        }
+
+        public virtual void ShowVersionIsSkippedByUserRequest()
+        {
+        }
+    }
+
+    public class Sparkle : IDisposable
+    {
+        public enum UpdateStatus
+        {
+            UpdateAvailable,
+            UpdateNotAvailable,
+            UserSkipped,
+            CouldNotDetermine
+        }
+
+        private readonly INetSparkleUIFactory factory;
+
+        public Sparkle(string appcastUrl, Icon applicationIcon, string referenceAssembly, INetSparkleUIFactory factory)
+        {
+            this.factory = factory;
+            Configuration = new NetSparkleRegistryConfiguration(referenceAssembly);
+        }
+
+        public NetSparkleConfiguration Configuration { get; set; }
+
+        /// <summary>Raised before the application would exit to run an installer; the stand-in runs none.</summary>
+        public event CancelEventHandler AboutToExitForInstallerRun;
+
+        public NetSparkleConfiguration GetApplicationConfig()
+        {
+            return Configuration;
+        }
+
+        public UpdateStatus GetUpdateStatus(NetSparkleConfiguration config, out NetSparkleAppCastItem[] latestVersions)
+        {
+            latestVersions = new NetSparkleAppCastItem[0];
+            factory?.ShowVersionIsUpToDate();
+            return UpdateStatus.UpdateNotAvailable;
+        }
+
+        // No update is ever offered here, so there is nothing to show.
+        public void ShowUpdateNeededUI(NetSparkleAppCastItem[] updates, bool isUpdateAlreadyDownloaded)
+        {
+        }
+
+        protected virtual string GetInstallerCommand(string downloadFileName)
+        {
+            return "\"" + downloadFileName + "\"";
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

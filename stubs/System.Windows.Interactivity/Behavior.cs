@@ -1,0 +1,34 @@
+// Stand-in for the System.Windows.Interactivity library, which no registry serves: written from the
+// calls in this repository.
+namespace System.Windows.Interactivity
+{
+    /// <summary>Hooks into the element it is attached to; the subclass subscribes in OnAttached and unsubscribes in OnDetaching.</summary>
+    public abstract class Behavior<T> : DependencyObject where T : DependencyObject
+    {
+        protected T AssociatedObject { get; private set; }
+
+        public void Attach(DependencyObject dependencyObject)
+        {
+            if (AssociatedObject != null)
+                throw new InvalidOperationException(GetType().Name + " is already attached");
+            AssociatedObject = (T)dependencyObject;
+            OnAttached();
+        }
+
+        public void Detach()
+        {
+            if (AssociatedObject == null)
+                return;
+            OnDetaching();
+            AssociatedObject = null;
+        }
+
+        protected virtual void OnAttached()
+        {
+        }
+
+        protected virtual void OnDetaching()
+        {
+        }
+    }
+}
