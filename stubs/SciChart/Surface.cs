@@ -1,0 +1,109 @@
+// Stand-in for SciChart, which no registry serves: written from this repository's calls only.
+// The surface holds its axes, series, annotations and modifier canvas; drawing does nothing.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using SciChart.Charting.HistoryManagers;
+using SciChart.Charting.Visuals.Annotations;
+using SciChart.Charting.Visuals.Axes;
+using SciChart.Charting.Visuals.RenderableSeries;
+using SciChart.Data.Model;
+using SciChart.Drawing.Common;
+
+namespace SciChart.Charting
+{
+    public enum XyDirection { XDirection, YDirection, XYDirection }
+
+    public enum AutoRange { Once, Always }
+
+    public static class ThemeManager
+    {
+        public static readonly DependencyProperty ThemeProperty = DependencyProperty.RegisterAttached("Theme", typeof(string), typeof(ThemeManager),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+
+        public static void SetTheme(DependencyObject element, string value) => element.SetValue(ThemeProperty, value);
+        public static string GetTheme(DependencyObject element) => (string)element.GetValue(ThemeProperty);
+    }
+}
+
+namespace SciChart.Charting.HistoryManagers
+{
+    public sealed record AxisKey(IAxis Axis);
+
+    /// <summary>Remembers the latest visible range of each axis.</summary>
+    public class ZoomHistoryManager
+    {
+        private readonly Dictionary<AxisKey, IRange> latest = new Dictionary<AxisKey, IRange>();
+
+        public void SaveLatestRange(AxisKey key, IRange range) { lock (latest) latest[key] = range; }
+    }
+}
+
+namespace SciChart.Charting.Visuals
+{
+    public interface ISciChartSurface
+    {
+        AxisCollection XAxes { get; }
+        AxisCollection YAxes { get; }
+        ObservableCollection<IRenderableSeries> RenderableSeries { get; }
+        AnnotationCollection Annotations { get; set; }
+        ZoomHistoryManager ZoomHistoryManager { get; set; }
+        UIElement RootGrid { get; }
+        ChartModifierSurface ModifierSurface { get; }
+        IRenderSurface2D RenderSurface { get; }
+    }
+
+    /// <summary>Canvas over the chart on which modifiers place their overlays.</summary>
+    public class ChartModifierSurface : Canvas
+    {
+        public Rect GetBoundsRelativeTo(UIElement relativeTo) =>
+            new Rect(relativeTo == null ? new Point() : TranslatePoint(new Point(), relativeTo), RenderSize);
+    }
+
+    public class SciChartSurface : ContentControl, ISciChartSurface
+    {
+        public static readonly DependencyProperty AnnotationsProperty = Dp.Register<SciChartSurface, AnnotationCollection>(nameof(Annotations), null,
+            (d, e) =>
+            {
+                if (e.OldValue is AnnotationCollection old) old.ParentSurface = null;
+                if (e.NewValue is AnnotationCollection annotations) annotations.ParentSurface = (ISciChartSurface)d;
+            });
+
+        public SciChartSurface()
+        {
+            XAxes = new AxisCollection(this, true);
+            YAxes = new AxisCollection(this, false);
+            var renderSurface = new RenderSurface2D();
+            RenderSurface = renderSurface;
+            ModifierSurface = new ChartModifierSurface();
+            var grid = new Grid();
+            grid.Children.Add(renderSurface);
+            grid.Children.Add(ModifierSurface);
+            RootGrid = grid;
+            Content = grid;
+            Annotations = new AnnotationCollection();
+        }
+
+        /// <summary>Takes any key and checks nothing: the stand-in has no licensing.</summary>
+        public static void SetRuntimeLicenseKey(string key) { }
+
+        public AxisCollection XAxes { get; }
+        public AxisCollection YAxes { get; }
+        public ObservableCollection<IRenderableSeries> RenderableSeries { get; } = new ObservableCollection<IRenderableSeries>();
+        public ZoomHistoryManager ZoomHistoryManager { get; set; } = new ZoomHistoryManager();
+        public UIElement RootGrid { get; }
+        public ChartModifierSurface ModifierSurface { get; }
+        public IRenderSurface2D RenderSurface { get; }
+
+        public AnnotationCollection Annotations
+        {
+            get => (AnnotationCollection)GetValue(AnnotationsProperty);
+            set => SetValue(AnnotationsProperty, value);
+        }
+    }
+
+    /// <summary>Overview strip under the main chart.</summary>
+    public class SciChartOverview : Control { }
+}
