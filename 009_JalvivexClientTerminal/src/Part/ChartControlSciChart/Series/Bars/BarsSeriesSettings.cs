@@ -2,7 +2,6 @@ using System.Diagnostics;
 using NDesk.Options;
 using Shtirlitz.Extensions.Expressions;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using SciChart.Charting.Themes;
 using System.Linq.Expressions;
 using System.Windows;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;

@@ -84,7 +84,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy
             var modified = GetColumnWidth(points, renderPassData) * VolumeColumnWidthMultiplier;
             var zeroY = (int)GetYZeroCoord();
 
-            using (var penManager = new ColumnPenManager(renderContext, this.AntiAliasing, StrokeThickness, this.Opacity))
+            using (var penManager = new ColumnPenManager(renderContext, this.AntiAliasing, (float)StrokeThickness, this.Opacity))
             {
                 var fillBrush = penManager.GetBrush(Fill);
 

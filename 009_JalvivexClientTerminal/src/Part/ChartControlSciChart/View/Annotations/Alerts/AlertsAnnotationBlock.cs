@@ -16,7 +16,6 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.PriceLine;
 using Jalvivex.ClientTerminal.Part.Global.AlertResolver;
 using NLog;
-using SciChart.Charting.ViewportManagers;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

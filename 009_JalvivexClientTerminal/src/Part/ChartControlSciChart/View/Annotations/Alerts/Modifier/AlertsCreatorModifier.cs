@@ -14,7 +14,6 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Io.Mode
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Utils;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Viewport;
 using SciChart.Charting.ChartModifiers;
-using SciChart.Charting.EventManager;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Model.DataSeries.XyData;
@@ -22,9 +21,7 @@ using SciChart.Charting.Numerics.CoordinateCalculators;
 using SciChart.Charting.Visuals;
 using SciChart.Charting.Visuals.Annotations;
 using SciChart.Charting.Visuals.Axes;
-using SciChart.Charting.Visuals.Events;
 using SciChart.Charting.Visuals.RenderableSeries;
-using SciChart.Core.Framework;
 using SciChart.Core.Utility;
 using SciChart.Core.Utility.Mouse;
 using System;
