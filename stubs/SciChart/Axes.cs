@@ -279,7 +279,8 @@ namespace SciChart.Charting.Visuals.Axes
             return range == null ? null : new LinearCoordinateCalculator(range.Min, range.Max, AxisSize, IsHorizontalAxis == FlipCoordinates);
         }
 
-        protected double AxisSize => IsHorizontalAxis ? ActualWidth : ActualHeight;
+        /// <summary>Length of the plot area along the axis.</summary>
+        protected double AxisSize => IsHorizontalAxis ? RenderSurface?.ActualWidth ?? ActualWidth : RenderSurface?.ActualHeight ?? ActualHeight;
 
         /// <summary>At most this many major ticks are laid out.</summary>
         protected int GetMaxAutoTicks() => 10;
@@ -318,7 +319,7 @@ namespace SciChart.Charting.Visuals.Axes
         }
     }
 
-    /// <summary>Pens and lines for axis grid lines.</summary>
+    /// <summary>Pens for axis grid lines.</summary>
     public static class CustomAxisHelper
     {
         public static IPen2D GetStyledPen(IRenderContext2D renderContext, Line line, bool snapsToDevicePixels) =>
@@ -326,12 +327,7 @@ namespace SciChart.Charting.Visuals.Axes
                 ? renderContext.CreatePen(brush.Color, !snapsToDevicePixels, (float)line.StrokeThickness, line.Opacity, line.StrokeDashArray?.ToArray(), line.StrokeDashCap)
                 : null;
 
-        public static void DrawGridLine(IRenderSurface2D renderSurface, IRenderContext2D renderContext, IPen2D pen, XyDirection direction, float coord)
-        {
-            if (direction == XyDirection.XDirection)
-                renderContext.DrawLine(pen, new Point(coord, 0), new Point(coord, renderSurface.ActualHeight));
-            else
-                renderContext.DrawLine(pen, new Point(0, coord), new Point(renderSurface.ActualWidth, coord));
-        }
+        /// <summary>Draws nothing.</summary>
+        public static void DrawGridLine(IRenderSurface2D renderSurface, IRenderContext2D renderContext, IPen2D pen, XyDirection direction, float coord) { }
     }
 }

@@ -26,8 +26,6 @@ namespace SciChart.Drawing.Common
         IBrush2D CreateBrush(Color color, double opacity);
         IBrush2D CreateBrush(Brush brush, double opacity);
         void SetPrimitvesCachingEnabled(bool enabled);
-        void DrawLine(IPen2D pen, Point start, Point end);
-        void FillRectangle(IBrush2D brush, Point topLeft, Point bottomRight, double rotationAngle);
     }
 
     public interface IRenderSurface2D
@@ -219,27 +217,13 @@ namespace SciChart.Charting.Visuals.RenderableSeries
 
     public static class SeriesDrawingHelpersFactory
     {
-        public static ISeriesDrawingHelper GetSeriesDrawingHelper(IRenderContext2D renderContext, IRenderPassData renderPassData) => new DrawingHelper(renderContext);
+        public static ISeriesDrawingHelper GetSeriesDrawingHelper(IRenderContext2D renderContext, IRenderPassData renderPassData) => new DrawingHelper();
 
+        /// <summary>Draws nothing.</summary>
         private sealed class DrawingHelper : ISeriesDrawingHelper
         {
-            private readonly IRenderContext2D context;
-
-            public DrawingHelper(IRenderContext2D context) { this.context = context; }
-
-            public void DrawLine(Point start, Point end, IPen2D pen) => context.DrawLine(pen, start, end);
-
-            public void DrawBox(Point topLeft, Point bottomRight, IBrush2D fill, IPen2D stroke, double rotationAngle)
-            {
-                context.FillRectangle(fill, topLeft, bottomRight, rotationAngle);
-                if (stroke == null)
-                    return;
-                Point topRight = new Point(bottomRight.X, topLeft.Y), bottomLeft = new Point(topLeft.X, bottomRight.Y);
-                context.DrawLine(stroke, topLeft, topRight);
-                context.DrawLine(stroke, topRight, bottomRight);
-                context.DrawLine(stroke, bottomRight, bottomLeft);
-                context.DrawLine(stroke, bottomLeft, topLeft);
-            }
+            public void DrawLine(Point start, Point end, IPen2D pen) { }
+            public void DrawBox(Point topLeft, Point bottomRight, IBrush2D fill, IPen2D stroke, double rotationAngle) { }
         }
     }
 }

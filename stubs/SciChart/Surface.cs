@@ -48,8 +48,8 @@ namespace SciChart.Charting.Visuals
         AxisCollection XAxes { get; }
         AxisCollection YAxes { get; }
         ObservableCollection<IRenderableSeries> RenderableSeries { get; }
-        AnnotationCollection Annotations { get; set; }
-        ZoomHistoryManager ZoomHistoryManager { get; set; }
+        AnnotationCollection Annotations { get; }
+        ZoomHistoryManager ZoomHistoryManager { get; }
         UIElement RootGrid { get; }
         ChartModifierSurface ModifierSurface { get; }
         IRenderSurface2D RenderSurface { get; }
@@ -92,7 +92,7 @@ namespace SciChart.Charting.Visuals
         public AxisCollection XAxes { get; }
         public AxisCollection YAxes { get; }
         public ObservableCollection<IRenderableSeries> RenderableSeries { get; } = new ObservableCollection<IRenderableSeries>();
-        public ZoomHistoryManager ZoomHistoryManager { get; set; } = new ZoomHistoryManager();
+        public ZoomHistoryManager ZoomHistoryManager { get; } = new ZoomHistoryManager();
         public UIElement RootGrid { get; }
         public ChartModifierSurface ModifierSurface { get; }
         public IRenderSurface2D RenderSurface { get; }
