@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using SciChart.Charting.Themes;
 using System.Linq.Expressions;
 using System.Windows;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
