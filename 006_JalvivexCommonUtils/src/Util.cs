@@ -71,7 +71,7 @@ namespace Jalvivex.Common.Utils
 		/// If time will be from future, change the date to yesterday.
 		/// </summary>
 		/// <param name="ts">Time span (0-24 hours, 0-1 limit for precision)</param>
-		public static DateTime NormalizeTimeSpan(TimeSpan ts, DateTime now)
+		public static DateTime NormalizeTimeSpan(this TimeSpan ts, DateTime now)
 		{
 			var dt = now;
 

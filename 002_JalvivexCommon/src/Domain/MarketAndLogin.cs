@@ -75,11 +75,11 @@ namespace Jalvivex.Common.Domain
         }
 
         /// <summary>
-        /// True only for market Oanda with a null login; a null login under another market is not
+        /// True only for market Unknown with a null login; a null login under another market is not
         /// empty.
         /// </summary>
         public bool IsEmpty => Equals(Empty);
 
-        public static MarketAndLogin Empty = new MarketAndLogin(MajorMarkets.Oanda, null);
+        public static MarketAndLogin Empty = new MarketAndLogin(MajorMarkets.Unknown, null);
     }
 }

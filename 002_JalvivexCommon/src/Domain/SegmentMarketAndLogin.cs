@@ -94,13 +94,13 @@ namespace Jalvivex.Common.Domain
         public string Login => _marketAndLogin.Login;
 
         /// <summary>
-        /// True only for a Guid.Empty segment, market Oanda and a null login.
+        /// True only for a Guid.Empty segment, market Unknown and a null login.
         /// </summary>
         public bool IsEmpty => Equals(Empty);
 
         public MarketAndLogin MarketAndLogin => _marketAndLogin;
 
         private static readonly SegmentMarketAndLogin Empty =
-            new SegmentMarketAndLogin(Guid.Empty, MajorMarkets.Oanda, null);
+            new SegmentMarketAndLogin(Guid.Empty, MajorMarkets.Unknown, null);
     }
 }

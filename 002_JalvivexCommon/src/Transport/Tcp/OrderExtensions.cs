@@ -34,8 +34,8 @@ namespace Jalvivex.Common.Transport.Tcp
 
         public static bool IsLimit(this Messages.Data.IReadonlyOrder order)
         {
-            return order.OrderType == Messages.Data.OrderType.LOC ||
-                   order.OrderType == Messages.Data.OrderType.LOO ||
+            return order.OrderType == Messages.Data.OrderType.LimitOnClose ||
+                   order.OrderType == Messages.Data.OrderType.LimitOnOpen ||
                    order.OrderType == Messages.Data.OrderType.Limit ||
                    order.OrderType == Messages.Data.OrderType.StopLimit;
         }
@@ -56,7 +56,7 @@ namespace Jalvivex.Common.Transport.Tcp
         /// Filled (10). Statuses missing from the table, old or new, are always allowed, except
         /// that nothing may follow a terminal status.
         /// </summary>
-        public static bool IsStatusChangeAllowed(Messages.Data.OrderStatus oldStatus, Messages.Data.OrderStatus newStatus)
+        public static bool IsStatusChangeAllowed(this Messages.Data.OrderStatus oldStatus, Messages.Data.OrderStatus newStatus)
         {
             if (oldStatus == Messages.Data.OrderStatus.PartiallyFilled)
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Jalvivex.Config.Enums;
 using ProtoBuf;
-using Jalvivex.Common.Configuration;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;

@@ -1,5 +1,4 @@
 using Jalvivex.Common.Domain;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Interfaces;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;

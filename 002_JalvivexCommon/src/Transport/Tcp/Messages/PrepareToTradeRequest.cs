@@ -1,9 +1,7 @@
 using System;
 using Jalvivex.Common.Domain;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Interfaces;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;
-using Jalvivex.Common.Transport.Tcp.Messages.Data.Base.Interfaces;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;
 using Jalvivex.Common.Utils;
 using ProtoBuf;

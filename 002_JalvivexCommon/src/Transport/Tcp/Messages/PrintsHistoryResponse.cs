@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Interfaces;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;

@@ -1,4 +1,3 @@
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Interfaces;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;

@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Interfaces;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;
 using ProtoBuf;

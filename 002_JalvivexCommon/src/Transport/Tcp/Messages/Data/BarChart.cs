@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.Common.Percentile;
 using ProtoBuf;
 
 namespace Jalvivex.Common.Transport.Tcp.Messages.Data

@@ -14,7 +14,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         private static readonly char[] doesntUpdateCumulativeVolume = {'M', 'Q'};
 
         /// <summary>
-        /// This returns false only for a Nasdaq print whose trimmed condition contains O, P or Z.
+        /// This returns false only for a US market print whose trimmed condition contains O, P or Z.
         /// Every other market returns true. For example, the condition " P" gives false.
         /// </summary>
         public static bool DoesUpdateLastPriceSometimes(this IConditionContainer print, MajorMarkets market)
@@ -25,7 +25,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         }
 
         /// <summary>
-        /// This returns false only for a Nasdaq print whose condition contains M or Q. An empty
+        /// This returns false only for a US market print whose condition contains M or Q. An empty
         /// condition passes, because All on an empty string is true.
         /// </summary>
         public static bool DoesUpdateCumulativeVolume(this IConditionContainer print, MajorMarkets market)
@@ -36,13 +36,13 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         }
 
         /// <summary>
-        /// For any market other than Nasdaq, and for a null condition, the result is true without
+        /// For any market other than USMARKET, and for a null condition, the result is true without
         /// calling check. Callers turn that true into their own default.
         /// </summary>
         private static bool IsCheckSuccessful(IConditionContainer print, MajorMarkets market, Func<string, bool> check)
         {
             
-            if (market == MajorMarkets.Nasdaq)
+            if (market == MajorMarkets.USMARKET)
             {
                 if (print.Condition == null)
                 {

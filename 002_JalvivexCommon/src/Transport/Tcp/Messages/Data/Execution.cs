@@ -1,6 +1,5 @@
 using System;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf.Custom;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;
 using ProtoBuf;

@@ -1,5 +1,4 @@
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf.Custom;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;
 using Jalvivex.Config.Enums;
 using ProtoBuf;

@@ -4,7 +4,6 @@ using System.Linq;
 using Jalvivex.Common.MarketDateTime;
 using Jalvivex.Common.Time;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf;
-using Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf.Custom;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;
 using Jalvivex.Common.Transport.Tcp.Messages.Meta;
 using Jalvivex.Common.Utils;

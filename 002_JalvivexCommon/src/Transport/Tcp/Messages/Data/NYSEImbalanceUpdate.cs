@@ -44,13 +44,13 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
 			{
 				if (RegulatoryVolume > 0)
 				{
-					return Side.BUY;
+					return Side.Buy;
 				}
 				if (RegulatoryVolume < 0)
 				{
-					return Side.SELL;
+					return Side.Sell;
 				}
-				return Side.SHORT;
+				return Side.SellShort;
 			}
 		}
 

@@ -142,7 +142,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
 		{
 			get
 			{
-				if (Side != Side.BUY)
+				if (Side != Side.Buy)
 				{
 					return -1 * RemainingQty;
 				}

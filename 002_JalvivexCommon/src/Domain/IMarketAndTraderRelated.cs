@@ -1,0 +1,8 @@
+using Jalvivex.Common.Transport.Tcp.Messages;
+
+namespace Jalvivex.Common.Domain
+{
+	public interface IMarketAndTraderRelated : IMarketRelated, ITraderRelated
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Jalvivex.Common.Domain
+{
+	public interface ISegmentMarketAndTraderRelated : ISegmentRelated, IMarketAndTraderRelated
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using Jalvivex.Common.Domain;
+
+namespace Jalvivex.Common.Transport.Tcp.Messages.Data
+{
+	public interface IReadonlyExecution : ISymbolAndMarketRelated, ITraderRelated
+	{
+		string Id { get; }
+		Guid SegmentId { get; }
+		Side Side { get; }
+		OrderType OrderType { get; }
+		long ExecutedQty { get; }
+		double ExecutedPrice { get; }
+		DateTime ExecutionTime { get; }
+		Execution Clone();
+	}
+}

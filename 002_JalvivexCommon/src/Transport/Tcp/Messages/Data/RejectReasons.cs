@@ -1,0 +1,41 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Data
+{
+	public enum RejectReasons
+	{
+		Rejected,
+		InternalError,
+		RiskCheckFailure,
+		OrderValidationError,
+		InvalidOrderType,
+		InvalidQuantity,
+		InvalidSecurity,
+		InvalidDestination,
+		LimitOrderWithoutLimitPrice,
+		PriceNotPresent,
+		Level1QuoteUndefined,
+		MarketClosed,
+		PermissionDeniedForMarket,
+		SubscriberDoesNotSupportMarket,
+		SegmentIsNotSet,
+		NoConnectionToExecutionServer,
+		ExeServerMappingFailed,
+		OrderNotAllowedForTrader,
+		UserIsAutoBlocked,
+		OnlyClosingOrdersAllowed,
+		ReplaceOrdersNotAllowed,
+		OrderShareLimit,
+		PositionShareLimit,
+		MaxOpenPositions,
+		TooMuchReservedBp,
+		TooMuchReservedNightPower,
+		SubordinateTraderBuyingPowerExceeded,
+		SubordinateTraderNightBuyingPowerExceeded,
+		LocatesExceeded,
+		SymbolIsUnderCovering,
+		InstrumentHaveLowAverageDayVolume,
+		CommonAllocationOrderQtyMustBeMultipleOfTen,
+		NyseValidationError,
+		UptickRuleValidationError,
+		StopLossValidationError
+	}
+}

@@ -1,0 +1,8 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Data
+{
+	public enum RiskManagementStyle
+	{
+		Intraday,
+		Gross
+	}
+}

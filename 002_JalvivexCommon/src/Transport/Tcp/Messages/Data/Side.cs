@@ -1,0 +1,10 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Data
+{
+	public enum Side
+	{
+		Buy,
+		Sell,
+		SellShort,
+		SellExempt
+	}
+}

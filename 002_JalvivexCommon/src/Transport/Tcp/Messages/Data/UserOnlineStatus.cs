@@ -1,0 +1,6 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Data
+{
+	public enum UserOnlineStatus
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Filters
+{
+	public enum FilterEventType
+	{
+		NewHigh,
+		NewLow
+	}
+}

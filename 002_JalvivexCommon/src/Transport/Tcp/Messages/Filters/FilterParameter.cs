@@ -1,0 +1,11 @@
+namespace Jalvivex.Common.Transport.Tcp.Messages.Filters
+{
+	public enum FilterParameter
+	{
+		Price,
+		LOW,
+		TodayVolume,
+		TodayVolatility,
+		AverageVolume
+	}
+}
