@@ -28,7 +28,7 @@ namespace Jalvivex.ClientApi
         /// Default setup installs the client API for the given product, the core defaults and the
         /// terminal API installer, in that order.
         /// </summary>
-        public DefaultClient(Product product = Product.Standard)
+        public DefaultClient(Product product = Product.Terminal)
             : this(new IWindsorInstaller[] {new ClientApiInstaller(product), new DefaultInstaller(), new JalvivexApiInstaller("Jalvivex Terminal")}){
         }
 

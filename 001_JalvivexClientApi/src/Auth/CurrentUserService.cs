@@ -97,7 +97,7 @@ namespace Jalvivex.ClientApi.Auth
                 logger.Error("Attemp to get role for user not logged in");
                 return false;
             }
-            return user.Role == UserRole.Supermanager;
+            return user.Role == UserRole.SuperManager;
         }
 
 

@@ -198,7 +198,7 @@ namespace Jalvivex.ClientApi.Exec
 
             // NYSE accepts only limit orders here. NotDefined is rejected for every destination.
             if ((order.Destination == "NYSE" && order.OrderType != OrderType.Limit)
-                || order.OrderType == OrderType.NotDefined)
+                || order.OrderType == OrderType.Unknown)
             {
                 logger.Info("OrderSend error: Invalid OrderType {0} for the '{1}' Destination", order.OrderType,
                     order.Destination);

@@ -96,7 +96,7 @@ namespace Jalvivex.ClientApi.Users
 		private void SendAsyncRequest(string[] managedLogins, bool forcedInactiveParameters)
 		{
 			//native account ids are used in native mode only
-			if(tradingModeIdentity.TradingMode != TradingMode.Native)
+			if(tradingModeIdentity.TradingMode != TradingMode.RealMoney)
 				return;
 			
 			var request = new NativeAccountIdParametersDatabaseRequest(managedLogins, forcedInactiveParameters);
@@ -151,7 +151,7 @@ namespace Jalvivex.ClientApi.Users
 		private bool AddOrUpdateNativeAccountIdParameters(NativeAccountIdParameters parameters)
 		{
 			//native account ids are used in native mode only
-			if(tradingModeIdentity.TradingMode != TradingMode.Native)
+			if(tradingModeIdentity.TradingMode != TradingMode.RealMoney)
 				return false;
 			
 			// Entries with an Unknown market are dropped, because MarketAndLogin keys would
@@ -179,7 +179,7 @@ namespace Jalvivex.ClientApi.Users
 		private void HandleNativeAccountIdParametersInternal(NativeAccountIdParameters message)
 		{
 			if(AddOrUpdateNativeAccountIdParameters(message))
-				EventUtil.Raise(ParametersChanged, this, new ParametersChangedEventArgs<NativeAccountIdParameters>(message.Market.ToTradingMarket(TradingMode.Native), message.TraderId, message));
+				EventUtil.Raise(ParametersChanged, this, new ParametersChangedEventArgs<NativeAccountIdParameters>(message.Market.ToTradingMarket(TradingMode.RealMoney), message.TraderId, message));
 		}
 
 		public List<NativeAccountIdParameters> GetAllParameters(string traderName)
@@ -198,7 +198,7 @@ namespace Jalvivex.ClientApi.Users
 
 		public NativeAccountIdParameters FindParameters(string traderName, Config.Enums.MajorMarkets market)
 		{
-			return FindParameters(traderName, market.ToTradingMarket(TradingMode.Native).ToGuid());
+			return FindParameters(traderName, market.ToTradingMarket(TradingMode.RealMoney).ToGuid());
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Jalvivex.ClientApi.Users
 		/// <summary>
 		/// The button is only offered in demo mode; TopUpAccount itself does not check the mode.
 		/// </summary>
-		public bool ShowTopUpAccountButton => _tradingModeIdentity.TradingMode == TradingMode.Demo;
+		public bool ShowTopUpAccountButton => _tradingModeIdentity.TradingMode == TradingMode.Simulation;
 
 		public void TopUpAccount()
 		{

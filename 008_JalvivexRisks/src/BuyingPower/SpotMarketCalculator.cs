@@ -110,7 +110,7 @@ namespace Jalvivex.Risks.BuyingPower
 
             switch (order.OrderType)
             {
-                case OrderType.MidPoint:
+                case OrderType.PegMidPoint:
                 case OrderType.MidPrime:
                 case OrderType.Pegged:
                 case OrderType.StopLimit:

@@ -373,8 +373,8 @@ namespace Jalvivex.Risks.TraderState
         private static bool IsIncrease(IReadonlyPosition position, IReadonlyOrder order)
         {
             return position.Qnty == 0
-                    || position.Qnty > 0 && order.Side == Side.B
-                    || position.Qnty < 0 && order.Side != Side.B;
+                    || position.Qnty > 0 && order.Side == Side.Buy
+                    || position.Qnty < 0 && order.Side != Side.Buy;
         }
 
         /// <summary>
@@ -405,10 +405,10 @@ namespace Jalvivex.Risks.TraderState
             // The order being checked is excluded by id so that an update does not count it twice.
             var ordersQueue = currentPositionSide == PositionSide.Long
                 ? activeOrders
-                    .Where(ord => ord.IsActive && ord.Side != Side.B && ord.Id != order.Id)
+                    .Where(ord => ord.IsActive && ord.Side != Side.Buy && ord.Id != order.Id)
                     .ToList()
                 : activeOrders
-                    .Where(ord => ord.IsActive && ord.Side == Side.B && ord.Id != order.Id)
+                    .Where(ord => ord.IsActive && ord.Side == Side.Buy && ord.Id != order.Id)
                     .ToList();
             var ordersLeftToExecute = ordersQueue
                 .Select(ord => ord.RemainingQty)

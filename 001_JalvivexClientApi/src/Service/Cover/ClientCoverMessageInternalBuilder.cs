@@ -85,7 +85,7 @@ namespace Jalvivex.ClientApi.Service.Cover
                 TraderId = position.TraderId,
                 Symbol = position.Symbol,
                 SegmentId = position.SegmentId,
-                Side = position.PositionSide == PositionSide.Buy ? Side.Sell : Side.Buy,
+                Side = position.PositionSide == PositionSide.Long ? Side.Sell : Side.Buy,
                 Destination = customDestination ?? marketState.AutoFlatDestination,
                 DisplayQty = position.GetUnsignedQty(),
                 Qty = position.GetUnsignedQty(),

@@ -115,11 +115,11 @@ namespace Jalvivex.ClientApi.Service.Cover
 
             switch (position.PositionSide)
             {
-                case PositionSide.Buy:
-                case PositionSide.Sell:
+                case PositionSide.Long:
+                case PositionSide.Short:
                     break;
                 // A neutral position is already flat, so there is nothing to cover.
-                case PositionSide.Nuetral:
+                case PositionSide.Flat:
                     return null;
                 default:
                     Logger.Error("Position unsupported side: {0}", position);

@@ -53,18 +53,18 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
         private bool HasNoOtherSideOrders(Order res)
         {
             int count;
-            if (res.Side == Side.B)
+            if (res.Side == Side.Buy)
             {
                 // Status is read from the stored order instances, so a fill counts only once the
                 // stored order shows FILLED.
                 count = registeredOrders.Values
-                    .Where(ord => ord.Side != Side.B && ord.Symbol == res.Symbol && ord.Status == OrderStatus.FILLED)
+                    .Where(ord => ord.Side != Side.Buy && ord.Symbol == res.Symbol && ord.Status == OrderStatus.Filled)
                     .Count();
             }
             else
             {
                 count = registeredOrders.Values
-                    .Where(ord => ord.Side == Side.B && ord.Symbol == res.Symbol && ord.Status == OrderStatus.FILLED)
+                    .Where(ord => ord.Side == Side.Buy && ord.Symbol == res.Symbol && ord.Status == OrderStatus.Filled)
                     .Count();
             }
 

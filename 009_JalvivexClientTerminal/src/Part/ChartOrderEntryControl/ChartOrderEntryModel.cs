@@ -112,8 +112,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
             }
 
             // A position that is neither LONG nor SHORT clears both flags.
-            IsLongPosition  = position.PositionSide == PositionSide.LONG;
-            IsShortPosition = position.PositionSide == PositionSide.SHORT;
+            IsLongPosition  = position.PositionSide == PositionSide.Long;
+            IsShortPosition = position.PositionSide == PositionSide.Short;
         }
         // ReSharper enable
 
@@ -125,8 +125,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
             {
                 // Each call prices a one-unit order, so BuyPrice and SellPrice are per-unit values
                 // for the current Ticker.
-                buyPower = state.CalculateBuyingPower(new Order {DisplayQty = 1, Side = Side.BUY, Qty = 1, Symbol = Ticker});
-                sellPower = state.CalculateBuyingPower(new Order {DisplayQty = 1, Side = Side.SELL, Qty = 1, Symbol = Ticker});
+                buyPower = state.CalculateBuyingPower(new Order {DisplayQty = 1, Side = Side.Buy, Qty = 1, Symbol = Ticker});
+                sellPower = state.CalculateBuyingPower(new Order {DisplayQty = 1, Side = Side.Sell, Qty = 1, Symbol = Ticker});
             }
             catch (Level1QuoteUndefinedException)
             {

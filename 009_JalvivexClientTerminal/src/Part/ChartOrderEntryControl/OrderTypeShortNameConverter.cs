@@ -21,15 +21,15 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
 
                 switch (val)
                 {
-                    case OrderType.MARKET:
+                    case OrderType.Market:
                         // The short names go through Strings.T, so what is shown depends on the
                         // current translation.
                         return Strings.T("Mkt");
 
-                    case OrderType.LIMIT:
+                    case OrderType.Limit:
                         return Strings.T("Lmt");
 
-                    case OrderType.STOP:
+                    case OrderType.Stop:
                         return Strings.T("Stop");
 
                     default:

@@ -395,7 +395,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         {
             // A flat position has no unrealized area. A long position is valued at the best bid
             // and a short one at the best ask.
-            if (PositionSide == PositionSide.Flet)
+            if (PositionSide == PositionSide.Flat)
             {
                 SetUnrealizedBoundPriceLevel(null);
             }

@@ -109,7 +109,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 
 		private bool AdjustPricePlacementAccordingToPosition()
 		{
-			var hasPosition = model.PositionSide != PositionSide.NoPosition;
+			var hasPosition = model.PositionSide != PositionSide.Flat;
 			var change = prevHasPosition != hasPosition;
 			prevHasPosition = hasPosition;
 

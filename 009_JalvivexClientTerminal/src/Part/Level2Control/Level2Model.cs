@@ -170,7 +170,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
             if ((o.OrderType == OrderType.TPSL)
                 || (o.OrderType == OrderType.PegToMax)
                 || o.OrderType == OrderType.SingleTargetHitAndRun
-                || (o.OrderType == OrderType.Iceberg && o.Status == OrderStatus.REJECTED))
+                || (o.OrderType == OrderType.Iceberg && o.Status == OrderStatus.Rejected))
             {
                 price = 0;
             }
@@ -203,7 +203,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
         private static Level2RecordType CalculateLevel2RecordType(IReadonlyOrder o)
         {
             // A rejected stop is shown as a basic order so it takes part in level numbering.
-            if (o.IsStop() && o.Status != OrderStatus.REJECTED)
+            if (o.IsStop() && o.Status != OrderStatus.Rejected)
             {
                 return Level2RecordType.StopOrder;
             }

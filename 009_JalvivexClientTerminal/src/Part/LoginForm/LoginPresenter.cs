@@ -228,7 +228,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 			var authResult = this.service.Authorize(
 				this.model.UserName,
 				password,
-				this.model.IsSimulationMode ? TradingMode.Simulation : TradingMode.Real,
+				this.model.IsSimulationMode ? TradingMode.Simulation : TradingMode.RealMoney,
 				this.model.Code);
 	
 			if (authResult == AuthenticationResult.TwoStepsPassword)

@@ -206,7 +206,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
 				model.CurrentUser = GetCurrentUserString();
 
 				model.IsCurrentUserManager = currentUserService.IsManagerOrFailSync();
-				model.IsDemoSession = tradingModeIdentity.TradingMode == TradingMode.Demo;
+				model.IsDemoSession = tradingModeIdentity.TradingMode == TradingMode.Simulation;
 			}
 
 			// The execution tooltip is rebuilt on every status change as well as on server
@@ -219,7 +219,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
 			// Example: login "trader1" in demo mode gives "trader1 - SIMULATION"; with no login
 			// the translated "Unauthorized" is used.
 			return (currentUserService.FindLoginSync() ?? Strings.T("Unauthorized")) + " - " +
-				   (tradingModeIdentity.TradingMode == TradingMode.Demo ? "SIMULATION" : "REAL");
+				   (tradingModeIdentity.TradingMode == TradingMode.Simulation ? "SIMULATION" : "REAL");
 		}
 
 		protected override void ApplySettings(IMainFormSettingsFrontend oldSettings, IMainFormSettingsFrontend newSettings)

@@ -269,7 +269,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsControl
             rowsDictionary.TryGetValue(new UserIdSegmentIdAndSymbol(message.TraderId, message.SegmentId, message.Symbol), out row);
             // In open-only mode a flat position removes its row. In all-positions mode the row
             // stays and is updated with the flat values.
-            if (message.PositionSide == PositionSide.FlatPosition &&
+            if (message.PositionSide == PositionSide.Flat &&
                 positionsTableMode == PositionsTableMode.OpenPositions)
             {
                 if (row != null)

@@ -190,7 +190,7 @@ namespace Jalvivex.ClientTerminal.Part.ReplaceOrderControl
             {
                 case OrderType.Limit:
                 case OrderType.MarketAndLimitSession:
-                case OrderType.LimitAtOpen:
+                case OrderType.LimitOnOpen:
                     IsPriceEnabled = true;
                     IsStopPriceEnabled = false;
                     break;
@@ -198,7 +198,7 @@ namespace Jalvivex.ClientTerminal.Part.ReplaceOrderControl
                     IsPriceEnabled = false;
                     IsStopPriceEnabled = true;
                     break;
-                case OrderType.EnableTallon:
+                case OrderType.StopLimit:
                     IsPriceEnabled = true;
                     IsStopPriceEnabled = true;
                     break;

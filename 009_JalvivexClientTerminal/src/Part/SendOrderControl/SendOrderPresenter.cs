@@ -310,7 +310,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
 
             var stopOrder = executionService.CreateOrderRequest(model.LinkInfo.Ticker, tradingSegment);
             stopOrder.TriggerPrice = (double) stopLossPrice;
-            stopOrder.OrderType = OrderType.LoseOnUnfavorableRising;
+            stopOrder.OrderType = OrderType.StopLoss;
 
             var profitOrder = executionService.CreateOrderRequest(model.LinkInfo.Ticker, tradingSegment);
             profitOrder.Price = (double) takeProfitPrice;

@@ -111,7 +111,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
                 _role = value;
                 // IsStatements is null when the role is unknown, otherwise true only for
                 // BackOffice.
-                IsStatements = _role.HasValue ? Role == UserRole.BackOffice : (bool?)null;
+                IsStatements = _role.HasValue ? Role == UserRole.StatementsTrader : (bool?)null;
                 RaisePropertyChanged("Role");
                 RaisePropertyChanged("IsStatements");
             }

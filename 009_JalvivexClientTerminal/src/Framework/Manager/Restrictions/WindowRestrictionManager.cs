@@ -60,12 +60,12 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Restrictions
 			{
 				case RestrictionRules.IsTrader: return CheckUserRole(UserRole.Trader);
 				case RestrictionRules.IsStatementsTrader: return CheckUserRole(UserRole.StatementsTrader);
-				case RestrictionRules.IsManager: return CheckUserRole(UserRole.MasterAdmin) || CheckUserRole(UserRole.MasterAdminPractice);
+				case RestrictionRules.IsManager: return CheckUserRole(UserRole.Manager) || CheckUserRole(UserRole.SuperManager);
 				case RestrictionRules.IsChallenger: return CheckUserRole(UserRole.Challenger);
 				case RestrictionRules.IsCommonTerminal: return CheckProduct(Product.Terminal);
 				case RestrictionRules.IsDerbyTerminal: return CheckProduct(Product.TerminalDerby);
-				case RestrictionRules.IsReal: return CheckTradingMode(TradingMode.ForRealTrades);
-				case RestrictionRules.IsDemo: return CheckTradingMode(TradingMode.ForDemoTrades);
+				case RestrictionRules.IsReal: return CheckTradingMode(TradingMode.RealMoney);
+				case RestrictionRules.IsDemo: return CheckTradingMode(TradingMode.Simulation);
 				default: throw new InvalidOperationException("Unsupported " + typeof(RestrictionRules) + " " + rule);
 			}
 		}

@@ -28,7 +28,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
             // Both sides are passed in one call, so one keypress covers both kinds of sell.
             executionService.CancelActiveOrders(linkInfo.Ticker,
                     linkInfo.GetSegmentId(tradingModeIdentity.TradingMode),
-                    Side.Sell, Side.ShortSell);
+                    Side.Sell, Side.SellShort);
         }
 
         /// <summary>

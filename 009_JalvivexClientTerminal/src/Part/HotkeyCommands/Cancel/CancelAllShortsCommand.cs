@@ -25,11 +25,11 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
 
         public override void CancelOrders(IExecutionService executionService, LinkInfo linkInfo)
         {
-            // Only Side.ShortSell is passed; plain sells stay active, unlike the sells-and-shorts
+            // Only Side.SellShort is passed; plain sells stay active, unlike the sells-and-shorts
             // command.
             executionService.CancelActiveOrders(linkInfo.Ticker,
                 linkInfo.GetSegmentId(tradingModeIdentity.TradingMode),
-                Side.ShortSell);
+                Side.SellShort);
         }
 
         /// <summary>

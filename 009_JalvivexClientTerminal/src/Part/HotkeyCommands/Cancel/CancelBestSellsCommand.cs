@@ -30,7 +30,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
             executionService.CancelBestActiveOrders(
                 linkInfo.Ticker,
                 linkInfo.GetSegmentId(tradingModeIdentity.TradingMode),
-                Side.ShortSell, Side.Sell);
+                Side.SellShort, Side.Sell);
         }
 
         /// <summary>

@@ -382,7 +382,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 						orderParameters.Side = Side.Sell;
 						break;
 					case OrderCommandSide.Short:
-						orderParameters.Side = Side.Short;
+						orderParameters.Side = Side.SellShort;
 						break;
 					case OrderCommandSide.ClickedLevel:
 						// Clicking an ask level sells into the asks; OppositeLevel below does the

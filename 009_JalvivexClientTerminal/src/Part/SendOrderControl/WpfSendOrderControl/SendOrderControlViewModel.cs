@@ -363,7 +363,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 			{
 				case OrderType.Limit:
 				case OrderType.PegMidPoint:
-				case OrderType.Peg:
+				case OrderType.Pegged:
 					IsPriceEnabled = true;
 					IsStopPriceEnabled = false;
 					break;

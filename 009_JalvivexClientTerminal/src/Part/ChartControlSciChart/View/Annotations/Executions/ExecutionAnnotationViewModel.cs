@@ -43,7 +43,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Exe
                     annotation = new BuyMarkerAnnotation();
                     break;
                 case Side.Sell:
-                case Side.ShortSale:
+                case Side.SellShort:
                     annotation = new SellMarkerAnnotation();
                     break;
                 default:
