@@ -414,7 +414,7 @@ namespace Jalvivex.ClientApi.Auth
 
 		private void HandleAuthReject()
 		{
-			OnConnectionReject(new ConnectionReject(ConnectionFailure.InvalidCredentials, Jalvivex.Common.Utils.Strings.T("Access denied. Invalid credentials")));
+			OnConnectionReject(new ConnectionReject(ConnectionFailure.InvalidLogin, Jalvivex.Common.Utils.Strings.T("Access denied. Invalid credentials")));
 		}
 	}
 }

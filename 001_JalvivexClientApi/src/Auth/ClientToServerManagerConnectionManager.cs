@@ -136,7 +136,7 @@ namespace Jalvivex.ClientApi.Auth
 				return Status == ServerConnectionStatus.GotSecondaryFactor ? AuthenticationResult.SecondFactorRequired : AuthenticationResult.AccessGranted;
 			switch (reject.ConnectionFailure)
 			{
-				case ConnectionFailure.InvalidCredentials:
+				case ConnectionFailure.InvalidLogin:
 					return AuthenticationResult.AccessDenied;
 				case ConnectionFailure.ClientBlocked:
 					return AuthenticationResult.AccessDenied;

@@ -291,7 +291,7 @@ namespace Jalvivex.ClientApi.Auth
                 {
                     ResultDescription = Strings.T("Failed to find channel for {0} {1} {2}", message.TraderId, message.SegmentId, message.Market),
                     RequestId = message.RequestId,
-                    ResultType = RequestResultType.Error
+                    ResultType = RequestResultType.Failed
                 };
                 // channelName is null here because TryGetChannel failed.
                 SendFromChannel(channelName, response);

@@ -309,7 +309,7 @@ namespace Jalvivex.ClientApi.Data
             bus.SendTo(new ForceUpdateQuoteSnapShot
             {
                 Symbol = ticker,
-                DataType = DataTypes.Level1,
+                DataType = DataTypes.L1,
             }, ApplicationBusNames.DataServer);
             logger.Debug("Level 1 snapshot of {0} has been requested from DataServer", ticker);
         }
@@ -652,7 +652,7 @@ namespace Jalvivex.ClientApi.Data
                 }
                 // Runs under the set lock, so the count it checks cannot change before the ticker
                 // is added.
-                CheckLimits(DataTypes.Level1, ticker);
+                CheckLimits(DataTypes.L1, ticker);
                 level1Cache.Enable(ticker);
                 subscribedLevel1Tickers.Add(ticker);    
             }
@@ -661,7 +661,7 @@ namespace Jalvivex.ClientApi.Data
             {
                 Symbol = ticker,
                 Subscribe = true,
-                DataType = DataTypes.Level1,
+                DataType = DataTypes.L1,
             };
             // The response handle is registered before the request is sent. The returned task is
             // not awaited here; it only logs the outcome.
@@ -724,7 +724,7 @@ namespace Jalvivex.ClientApi.Data
                 {
                     Symbol = ticker,
                     Subscribe = false,
-                    DataType = DataTypes.Level1,
+                    DataType = DataTypes.L1,
                 };
                 PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
@@ -764,7 +764,7 @@ namespace Jalvivex.ClientApi.Data
                     logger.Debug("Level2 subscription for Ticker={0} already exists.", ticker);
                     return;
                 }
-                CheckLimits(DataTypes.Level2, ticker);
+                CheckLimits(DataTypes.L2, ticker);
                 level2Cache.Enable(ticker);
                 subscribedLevel2Tickers.Add(ticker);
             }
@@ -773,7 +773,7 @@ namespace Jalvivex.ClientApi.Data
             {
                 Symbol = ticker,
                 Subscribe = true,
-                DataType = Common.Transport.Tcp.Messages.Data.DataTypes.Level2,
+                DataType = Common.Transport.Tcp.Messages.Data.DataTypes.L2,
             };
             PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
@@ -807,7 +807,7 @@ namespace Jalvivex.ClientApi.Data
             {
                 Symbol = ticker,
                 Subscribe = false,
-                DataType = Common.Transport.Tcp.Messages.Data.DataTypes.Level2,
+                DataType = Common.Transport.Tcp.Messages.Data.DataTypes.L2,
             };
             PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
@@ -842,13 +842,13 @@ namespace Jalvivex.ClientApi.Data
             int limit, tickersCount;
             switch (type)
             {
-                case DataTypes.Level1:
+                case DataTypes.L1:
                     limit = dataParams.Level1Limit;
                     // Read without its own lock. The only callers already hold the lock on this
                     // set.
                     tickersCount = subscribedLevel1Tickers.Count;
                     break;
-                case DataTypes.Level2:
+                case DataTypes.L2:
                     limit = dataParams.Level2Limit;
                     tickersCount = subscribedLevel2Tickers.Count;
                     break;

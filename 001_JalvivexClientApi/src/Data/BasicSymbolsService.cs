@@ -132,7 +132,7 @@ namespace Jalvivex.ClientApi.Data
         {
             switch (message.ResultType)
             {
-                case RequestResultType.Success:
+                case RequestResultType.Succeded:
                     if (message.Snapshot == null)
                     {
                         // A successful response with no snapshot leaves the cached hash and lists

@@ -121,18 +121,18 @@ namespace Jalvivex.ClientApi.Exec
             if (!_easyToBorrowByServer.TryGetValue(executionServerName, out ImmutableEasyToBorrowListData etbForCurrentServer))
             {
                 Logger.Warn("Trying to check ETB on unknown or not ready ES {0}", executionServerName);
-                return BorrowState.Free;
+                return BorrowState.ETB;
             }
 
             // An empty list means there is no data. It is not read as every ticker being hard to
             // borrow.
             if (!etbForCurrentServer.EasyToBorrow.Any())
             {
-                return BorrowState.Free;
+                return BorrowState.ETB;
             }
 
             // Ticker matching uses the default HashSet comparer, so it is case-sensitive.
-            return etbForCurrentServer.EasyToBorrow.Contains(ticker) ? BorrowState.Free : BorrowState.HardToBorrow;
+            return etbForCurrentServer.EasyToBorrow.Contains(ticker) ? BorrowState.ETB : BorrowState.HTB;
         }
 
         private class ImmutableEasyToBorrowListData

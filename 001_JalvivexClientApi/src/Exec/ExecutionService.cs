@@ -102,7 +102,7 @@ namespace Jalvivex.ClientApi.Exec
             var segmentMarketAndLogin = new SegmentMarketAndLogin(orderRequest.SegmentId, orderRequest.Market, TraderId);
             // Either an undefined segment or an undefined market rejects the request as
             // MarketClosed before any other check.
-            if (segmentMarketAndLogin.SegmentId == TradingMarkets.NotDefined.ToGuid() || segmentMarketAndLogin.Market == MajorMarkets.NotDefined)
+            if (segmentMarketAndLogin.SegmentId == TradingMarkets.Unknown.ToGuid() || segmentMarketAndLogin.Market == MajorMarkets.NotDefined)
             {
                 _activityLog.AddLogRecord("OrderSend error: Unable to send orders to unknown market",
                     LogMessageType.Error);

@@ -373,7 +373,7 @@ namespace Jalvivex.ClientApi.Exec
             // the two roles do not share a space.
             OrderSpace os = _currentUserService.IsManagerOrFailSync() ? OrderSpace.Office : OrderSpace.Trader;
             _orderIdsGenerator = new OrderIdsGenerator(os);
-            _commonCoverMessagesBuilder = new CommonCoverMessagesBuilder(_orderIdsGenerator, _marketStateRegistry, _timeService, WhoCancel.RiskManagement);
+            _commonCoverMessagesBuilder = new CommonCoverMessagesBuilder(_orderIdsGenerator, _marketStateRegistry, _timeService, WhoCancel.System);
         }
 
         private event Action<string, IExecutionService> executionServiceAdded;

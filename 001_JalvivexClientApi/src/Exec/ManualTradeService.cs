@@ -45,7 +45,7 @@ namespace Jalvivex.ClientApi.Exec
             {
                 if (level1Quote == null)
                 {
-                    return Task.FromResult<IResponseMessage>(new StandardResponseMessage() { ResultDescription = Strings.T("Can't get Level1Quote from DataServer."), ResultType = RequestResultType.Error });
+                    return Task.FromResult<IResponseMessage>(new StandardResponseMessage() { ResultDescription = Strings.T("Can't get Level1Quote from DataServer."), ResultType = RequestResultType.Failed });
                 }
                 
                 // Example: price 2 with StepPrice 10 gives 20. Qty 1.5 with LotSize 100 gives 150
@@ -68,7 +68,7 @@ namespace Jalvivex.ClientApi.Exec
                 if (Math.Abs(Math.Round(manualTradeRequestDomain.Qty) - manualTradeRequestDomain.Qty) > double.Epsilon)
                 {
                     return Task.FromResult<IResponseMessage>(new StandardResponseMessage()
-                        {ResultDescription = Strings.T("Quantity must be integer."), ResultType = RequestResultType.Error});
+                        {ResultDescription = Strings.T("Quantity must be integer."), ResultType = RequestResultType.Failed});
                 }
 
                 manualTradeRequest.ExecutedQty = (long)Math.Round(manualTradeRequestDomain.Qty);

@@ -163,12 +163,12 @@ namespace Jalvivex.Risks.MarketState
             // restricted.
             if (!_borrowState.Any())
             {
-                return BorrowState.NotRestricted;
+                return BorrowState.ETB;
             }
             // Once any list is loaded, a symbol missing from it is restricted.
             if (!_borrowState.TryGetValue(symbol, out res))
             {
-                return BorrowState.Restricted;
+                return BorrowState.HTB;
             }
             return res;
         }

@@ -140,7 +140,7 @@ namespace Jalvivex.Risks.MarketState
             var etbListsByMarket = _etbListManager
                 .GetList()
                 .GroupBy(t => t.GetMarket())
-                .ToDictionary(g => g.Key, g => g.GroupBy(t => t).ToDictionary(ticker => ticker.Key, ticker => BorrowState.NotRestricted));
+                .ToDictionary(g => g.Key, g => g.GroupBy(t => t).ToDictionary(ticker => ticker.Key, ticker => BorrowState.ETB));
 
             foreach (var marketState in _states)
             {

@@ -112,7 +112,7 @@ namespace Jalvivex.ClientApi.Service.Cover
                 Id = order.Id,
                 Symbol = order.Symbol,
                 TraderId = order.TraderId,
-                Who = WhoCancel.Trader,
+                Who = WhoCancel.User,
                 SegmentId = order.SegmentId
             };
             return cancelOrder;

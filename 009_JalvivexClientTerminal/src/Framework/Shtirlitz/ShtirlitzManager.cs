@@ -118,7 +118,7 @@ namespace Jalvivex.ClientTerminal.Framework.Shtirlitz
             if (!BusPredicates.IsFrom(headers, "ServerManager")) {
                 bus.SendTo(new ShtirlitzReportResponse {
                     RequestId = message.RequestId,
-                    ResultType = RequestResultType.InternalError,
+                    ResultType = RequestResultType.Failed,
                     ResultDescription = new LocalizedString { Format = "Only server manager can request diagnostic snapshots." } },
                     headers["from"][0]);
                 return;
@@ -149,7 +149,7 @@ namespace Jalvivex.ClientTerminal.Framework.Shtirlitz
                             ? "Report generation failed with error"
                             : "Report generation was canceled"
                     },
-                    ResultType = RequestResultType.InternalError
+                    ResultType = RequestResultType.Failed
                 }, "ServerManager");
                 return;
             }

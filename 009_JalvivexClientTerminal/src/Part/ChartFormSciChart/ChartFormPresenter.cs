@@ -278,7 +278,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
         {
             // Only Level 1 errors for the ticker currently linked are shown; errors for other
             // tickers or data types are ignored here.
-            if (args.Ticker == this.LinkDataService.LinkInfo.Ticker && args.DataType == DataTypes.LEVEL1_QUOTE)
+            if (args.Ticker == this.LinkDataService.LinkInfo.Ticker && args.DataType == DataTypes.L1)
             {
                 this.tickerPanelPresenter.OverrideErrors(args.GetMessage(), ErrorLevel.Error);
             }

@@ -225,7 +225,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 
             // Hitting the Level 2 subscription limit switches the window to show Level 1 data
             // instead. Typing a new ticker clears this flag again.
-            if (args.DataType == DataTypes.Level2 && args is SubscriptionLimitReachedEventArgs)
+            if (args.DataType == DataTypes.L2 && args is SubscriptionLimitReachedEventArgs)
             {
                 view.ViewModel.ShowL1InsteadOfLevel2 = true;
             }

@@ -263,12 +263,12 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
             // Only these two failure reasons close the terminal; any other reason is ignored here.
             switch (userKickedEventArgs.ConnectionFailure)
             {
-                case global::Jalvivex.Common.Transport.Tcp.Messages.ConnectionFailure.ClosedBecauseLoggedInFromDifferentPlace:
+                case global::Jalvivex.Common.Transport.Tcp.Messages.ConnectionFailure.AlreadyLoggedIn:
                     // Closes without asking for confirmation, since the session is already ended
                     // on the server side.
                     this.View.ShowMessageAndCloseWithoutQuestions(Strings.T("Your session closed\nbecause you have logged in from another terminal"));
                     break;
-                case global::Jalvivex.Common.Transport.Tcp.Messages.ConnectionFailure.ClientObsolete:
+                case global::Jalvivex.Common.Transport.Tcp.Messages.ConnectionFailure.InvalidVersion:
                     this.View.ShowMessageAndCloseWithoutQuestions(Strings.T("A new version with important updates has been released.\nPlease update the terminal."));
                     break;
             }

@@ -46,19 +46,19 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             {
                 switch (print.Hit)
                 {
-                    case HitType.Undefined:
+                    case HitType.Unknown:
                         // An unknown hit place gets the plain default look even when the print
                         // makes a new high or low.
                         category = RecordCategory.Default; break;
-                    case HitType.BestBid:
+                    case HitType.AtBid:
                         category = RecordCategory.PrintNewLowAtBestBid; break;
-                    case HitType.BestAsk:
+                    case HitType.AtAsk:
                         category = RecordCategory.PrintNewLowAtBestAsk; break;
-                    case HitType.AboveBestAsk:
+                    case HitType.AboveAsk:
                         category = RecordCategory.PrintNewLowAboveBestAsk; break;
-                    case HitType.BelowBestBid:
+                    case HitType.BelowBid:
                         category = RecordCategory.PrintNewLowBelowBestBid; break;
-                    case HitType.InBetween:
+                    case HitType.Between:
                         category = RecordCategory.PrintNewLowInSpread; break;
                     default:
                         // A hit value not listed here throws rather than falling back to a default
@@ -70,17 +70,17 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             {
                 switch (print.Hit)
                 {
-                    case HitType.Undefined:
+                    case HitType.Unknown:
                         category = RecordCategory.Default; break;
-                    case HitType.BestBid:
+                    case HitType.AtBid:
                         category = RecordCategory.PrintNewHighAtBestBid; break;
-                    case HitType.BestAsk:
+                    case HitType.AtAsk:
                         category = RecordCategory.PrintNewHighAtBestAsk; break;
-                    case HitType.AboveBestAsk:
+                    case HitType.AboveAsk:
                         category = RecordCategory.PrintNewHighAboveBestAsk; break;
-                    case HitType.BelowBestBid:
+                    case HitType.BelowBid:
                         category = RecordCategory.PrintNewHighBelowBestBid; break;
-                    case HitType.InBetween:
+                    case HitType.Between:
                         category = RecordCategory.PrintNewHighInSpread; break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -100,17 +100,17 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
         {
             switch (print.Hit)
             {
-                case HitType.Undefined:
+                case HitType.Unknown:
                     return RecordCategory.Default;
-                case HitType.BestBid:
+                case HitType.AtBid:
                     return RecordCategory.PrintAtBestBid;
-                case HitType.BestAsk:
+                case HitType.AtAsk:
                     return RecordCategory.PrintAtBestAsk;
-                case HitType.AboveBestAsk:
+                case HitType.AboveAsk:
                     return RecordCategory.PrintAboveBestAsk;
-                case HitType.BelowBestBid:
+                case HitType.BelowBid:
                     return RecordCategory.PrintBelowBestBid;
-                case HitType.InBetween:
+                case HitType.Between:
                     return RecordCategory.PrintInSpread;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -245,7 +245,7 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
         {
             logger.Info("traderId={0} and market={1} update response: ({2}) {3}", this.loweredTraderId, this.market, result.ResultType,
                 result.ResultDescription);
-            if (result.ResultType == RequestResultType.Success)
+            if (result.ResultType == RequestResultType.Succeded)
             {
                 // exiting form
                 this.uiResolver.CloseWindow();

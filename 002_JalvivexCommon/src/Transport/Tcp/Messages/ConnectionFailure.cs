@@ -16,6 +16,10 @@ namespace Jalvivex.Common.Transport.Tcp.Messages
         /// <summary>
         /// Неправильная версия
         /// </summary>
-        InvalidVersion = 2
+        InvalidVersion = 2,
+        /// <summary>
+        /// Пользователь заблокирован
+        /// </summary>
+        ClientBlocked = 3
     }
 }

@@ -31,5 +31,9 @@ namespace Jalvivex.Common.Transport.Tcp.Messages
         /// </summary>
         [Obsolete("Use Failed instead + introduce specific field to the response if additional info is required")]
         WillNotRespond,
+        /// <summary>
+        /// Нет новых данных
+        /// </summary>
+        NoNewData,
     }
 }

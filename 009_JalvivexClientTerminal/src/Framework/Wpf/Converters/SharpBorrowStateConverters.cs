@@ -19,9 +19,9 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters
 
             if (state.HasValue) {
                 switch (state.Value) {
-                    case BorrowState.Easy:
+                    case BorrowState.ETB:
                         return Strings.T("ETB");
-                    case BorrowState.Hard:
+                    case BorrowState.HTB:
                         return Strings.T("HTB");
                 }
             }

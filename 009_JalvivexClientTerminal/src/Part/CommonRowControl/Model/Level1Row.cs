@@ -143,14 +143,14 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
             // cleared straight away and no user lookup is started.
             if (segmentId == MajorMarkets.UND)
             {
-                EtbHtb = BorrowState.Undefined;
+                EtbHtb = BorrowState.Unknown;
                 return;
             }
 
             var tradingMarket = SegmentIdExtensions.ToTradingMarket(segmentId, tradingModeIdentity.TradingMode);
             if (tradingMarket == TradingMarkets.Unknown)
             {
-                EtbHtb = BorrowState.Undefined;
+                EtbHtb = BorrowState.Unknown;
                 return;
             }
 
@@ -163,7 +163,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
                 // Ticker is read when the continuation runs, not when it was scheduled. If the
                 // symbol changes in between, the state is looked up for the newer ticker, and a
                 // slower earlier lookup can overwrite a later one.
-                EtbHtb = easyToBorrowService.FindBorrowState(Ticker, clientInfo.Login, tradingMarket.ToGuid()) ?? BorrowState.Undefined;
+                EtbHtb = easyToBorrowService.FindBorrowState(Ticker, clientInfo.Login, tradingMarket.ToGuid()) ?? BorrowState.Unknown;
             }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
         }
 

@@ -12,6 +12,8 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         /// <summary>
         /// Данные второго уровня
         /// </summary>
-        L2 = 1
+        L2 = 1,
+        Prints = 2,
+        Bars = 3
     };
 }

@@ -63,7 +63,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Controls.Money
         /// </summary>  
         public static readonly DependencyProperty CurrencyProperty =
             DependencyProperty.Register(nameof(Currency), typeof(Currencies), typeof(MoneyView),
-            new UIPropertyMetadata(Currencies.None));
+            new UIPropertyMetadata(Currencies.UNKNOWN));
 
         public Currencies Currency {
             get { return (Currencies)GetValue(CurrencyProperty); }

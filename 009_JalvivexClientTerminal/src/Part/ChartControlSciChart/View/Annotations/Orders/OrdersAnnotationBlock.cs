@@ -296,7 +296,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 			}
 			// Both sides count, together with a ConfirmedAvailable borrow state. A missing state
 			// yields false, so the replacement is sent without waiting.
-			return ((order.Side == Side.Buy) || (order.Side == Side.Sell)) && (state == BorrowState.ConfirmedAvailable);
+			return ((order.Side == Side.Buy) || (order.Side == Side.Sell)) && (state == BorrowState.ETB);
 		}
 		private void IsDraggingChanged(OrderAnnotationViewModel draggingViewModel) {
 			if (CurrentTraderExecutionService == null) {
