@@ -1,4 +1,3 @@
-using System;
 using Jalvivex.Common.Domain;
 
 namespace Jalvivex.Common.Transport.Tcp.Messages.Data
