@@ -85,7 +85,7 @@ namespace Jalvivex.ClientApi.Service.Cover
                 TraderId = position.TraderId,
                 Symbol = position.Symbol,
                 SegmentId = position.SegmentId,
-                Side = position.PositionSide == PositionSide.Buy ? Side.Sell : Side.Buy,
+                Side = position.PositionSide == PositionSide.Long ? Side.Sell : Side.Buy,
                 Destination = customDestination ?? marketState.AutoFlatDestination,
                 DisplayQty = position.GetUnsignedQty(),
                 Qty = position.GetUnsignedQty(),
@@ -112,7 +112,7 @@ namespace Jalvivex.ClientApi.Service.Cover
                 Id = order.Id,
                 Symbol = order.Symbol,
                 TraderId = order.TraderId,
-                Who = WhoCancel.Trader,
+                Who = WhoCancel.User,
                 SegmentId = order.SegmentId
             };
             return cancelOrder;
