@@ -91,7 +91,7 @@ namespace Jalvivex.Common.Utils
 			return members.Length > 0 ? members[0] : null;
 		}
 
-		public static string GetEnumValueDisplayName(Enum value, Func<MemberInfo, string> getPreferedAlternativeDisplayName = null)
+		public static string GetEnumValueDisplayName(this Enum value, Func<MemberInfo, string> getPreferedAlternativeDisplayName = null)
 		{
 			var memInfo = GetEnumMemberInfo(value);
 			if (memInfo == null)

@@ -8,7 +8,7 @@ namespace Jalvivex.Common.Utils
 		/// Checks the interfaces, the type itself, then each base class in turn. genericType must
 		/// be an open definition such as typeof(List&lt;&gt;).
 		/// </summary>
-		public static bool IsAssignableToGenericType(Type givenType, Type genericType)
+		public static bool IsAssignableToGenericType(this Type givenType, Type genericType)
 		{
 			foreach (var it in givenType.GetInterfaces())
 			{
@@ -71,7 +71,7 @@ namespace Jalvivex.Common.Utils
 		/// If time will be from future, change the date to yesterday.
 		/// </summary>
 		/// <param name="ts">Time span (0-24 hours, 0-1 limit for precision)</param>
-		public static DateTime NormalizeTimeSpan(TimeSpan ts, DateTime now)
+		public static DateTime NormalizeTimeSpan(this TimeSpan ts, DateTime now)
 		{
 			var dt = now;
 

@@ -226,6 +226,36 @@ namespace Jalvivex.Common.Auth
             }
         }
 
+        /// <summary>
+        /// The last reject the server sent since Start, or null.
+        /// </summary>
+        public ConnectionReject LastReject => _lastRejectMessage;
+
+        /// <summary>
+        /// Why the last attempt was rejected, or null when it was not.
+        /// </summary>
+        public LocalizedString FailDescription => FindFailDescription(_lastRejectMessage);
+
+        protected virtual LocalizedString FindFailDescription(ConnectionReject reject)
+        {
+            return reject == null ? null : Strings.T("Connection to {0} rejected: {1}", ServerChannelName, reject.ConnectionFailure);
+        }
+
+        /// <summary>
+        /// Points the server channel at another address, used from the next connect on. Like the
+        /// credentials it is locked while logged in; returns the reason when refused, else null.
+        /// </summary>
+        public LocalizedString SetConnectHostAndPort(string host, int port, bool useBigEndian = false)
+        {
+            if (Status == ServerConnectionStatus.LoggedIn)
+            {
+                return Strings.T("Can't change the address of {0} while logged in", ServerChannelName);
+            }
+
+            Send(new ChangeChannelParametersMessage(host, port, useBigEndian));
+            return null;
+        }
+
         public ServerConnectionStatus Status { get; private set; }
 
         public event EventHandler<StatusChangedEventArgs> StatusChanged;
@@ -461,6 +491,7 @@ namespace Jalvivex.Common.Auth
 
         public virtual void Start()
         {
+            _lastRejectMessage = null;
             Transition(AuthenticationTriggers.Start);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Jalvivex.Common.Properties;
+using Jalvivex.Common.Time;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Config.Enums;
 using NLog;
@@ -115,18 +116,18 @@ namespace Jalvivex.Common.MarketDateTime
         {
             switch (market)
             {
-                case MajorMarkets.Cme:
-                case MajorMarkets.Cbot:
-                case MajorMarkets.Nymex:
+                case MajorMarkets.USMARKET:
+                case MajorMarkets.USUSDT:
+                case MajorMarkets.USMID:
                     {
                         return eastern;
                     }
-                case MajorMarkets.MicexFORTS:
+                case MajorMarkets.VIRTUAL:
                     {
                         return russian;
                     }
-                case MajorMarkets.Ice:
-                case MajorMarkets.Lme:
+                case MajorMarkets.UTEX:
+                case MajorMarkets.UTEXUSDT:
                     {
                         return gmt;
                     }
@@ -147,6 +148,11 @@ namespace Jalvivex.Common.MarketDateTime
         {
             var timeZone = GetMarketTimeZoneInfo(market);
             return TryConvertUtcToTimeZone(utcDateTime, timeZone);
+        }
+
+        public static DateTime ConvertUtcToExchangeTime(DateTime utcDateTime, ExchangeTime exchangeTime)
+        {
+            return TryConvertUtcToTimeZone(utcDateTime, exchangeTime == ExchangeTime.Moscow ? russian : eastern);
         }
 
         public static DateTimeOffset ConvertUtcToMarketTime(DateTime utcDateTime, MajorMarkets market)
@@ -208,7 +214,7 @@ namespace Jalvivex.Common.MarketDateTime
 
         #region ConvertLocalMarketTimeToUtc
 
-        public static DateTime ConvertLocalMarketTimeToUtc(DateTime dateTime, MajorMarkets market)
+        public static DateTime ConvertLocalMarketTimeToUtc(this DateTime dateTime, MajorMarkets market)
         {
             var timeZone = GetMarketTimeZoneInfo(market);
             return ConvertLocalMarketTimeToUtc(dateTime, timeZone);

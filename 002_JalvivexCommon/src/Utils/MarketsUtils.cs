@@ -46,7 +46,7 @@ namespace Jalvivex.Common.Utils
         private static readonly HashSet<MajorMarkets> lotSizeConvertableMarkets = new HashSet<MajorMarkets> { MajorMarkets.UTEX, MajorMarkets.UTEXUSDT };
         public static IEnumerable<MajorMarkets> LotSizeConvertableMarkets => lotSizeConvertableMarkets;
 
-        public static bool IsLotSizeConvertable(MajorMarkets market)
+        public static bool IsLotSizeConvertable(this MajorMarkets market)
         {
             return lotSizeConvertableMarkets.Contains(market);
         }
@@ -106,7 +106,7 @@ namespace Jalvivex.Common.Utils
         /// Throws for any market not listed here, Unknown included, so every new market must be
         /// added before its currency is asked for.
         /// </summary>
-        public static Currencies GetCurrency(MajorMarkets market)
+        public static Currencies GetCurrency(this MajorMarkets market)
         {
             switch (market)
             {
@@ -115,9 +115,9 @@ namespace Jalvivex.Common.Utils
                     return Currencies.USD;
                 case MajorMarkets.UTEXUSDT:
                 case MajorMarkets.USUSDT:
-                case MajorMarkets.HITBTC:
+                case MajorMarkets.USMID:
                     return Currencies.USDT;
-                case MajorMarkets.RFXUTEX:
+                case MajorMarkets.VIRTUAL:
                     return Currencies.RUR;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(market));

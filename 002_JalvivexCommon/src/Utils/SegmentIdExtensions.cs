@@ -99,17 +99,17 @@ namespace Jalvivex.Common.Utils
                 case TradingMode.RealMoney:
                     switch (market)
                     {
-                        case MajorMarkets.Us:
+                        case MajorMarkets.USMARKET:
                             return TradingMarkets.RealUSMARKET;
-                        case MajorMarkets.Virtual:
+                        case MajorMarkets.VIRTUAL:
                             return TradingMarkets.RealVIRTUAL;
-                        case MajorMarkets.Utex:
+                        case MajorMarkets.UTEX:
                             return TradingMarkets.RealUTEX;
-                        case MajorMarkets.UtexUsdt:
+                        case MajorMarkets.UTEXUSDT:
                             return TradingMarkets.RealUTEXUSDT;
-                        case MajorMarkets.UsUsdt:
+                        case MajorMarkets.USUSDT:
                             return TradingMarkets.RealUSUSDT;
-                        case MajorMarkets.UsMid:
+                        case MajorMarkets.USMID:
                             return TradingMarkets.RealUSMID;
                     }
 
@@ -117,17 +117,17 @@ namespace Jalvivex.Common.Utils
                 case TradingMode.Simulation:
                     switch (market)
                     {
-                        case MajorMarkets.Us:
+                        case MajorMarkets.USMARKET:
                             return TradingMarkets.DemoUSMARKET;
-                        case MajorMarkets.Virtual:
+                        case MajorMarkets.VIRTUAL:
                             return TradingMarkets.DemoVIRTUAL;
-                        case MajorMarkets.Utex:
+                        case MajorMarkets.UTEX:
                             return TradingMarkets.DemoUTEX;
-                        case MajorMarkets.UtexUsdt:
+                        case MajorMarkets.UTEXUSDT:
                             return TradingMarkets.DemoUTEXUSDT;
-                        case MajorMarkets.UsUsdt:
+                        case MajorMarkets.USUSDT:
                             return TradingMarkets.DemoUSUSDT;
-                        case MajorMarkets.UsMid:
+                        case MajorMarkets.USMID:
                             return TradingMarkets.DemoUSMID;
                     }
 
@@ -148,22 +148,22 @@ namespace Jalvivex.Common.Utils
                     return MajorMarkets.Unknown;
                 case TradingMarkets.RealUSMARKET:
                 case TradingMarkets.DemoUSMARKET:
-                    return MajorMarkets.Us;
+                    return MajorMarkets.USMARKET;
                 case TradingMarkets.RealVIRTUAL:
                 case TradingMarkets.DemoVIRTUAL:
-                    return MajorMarkets.Virtual;
+                    return MajorMarkets.VIRTUAL;
                 case TradingMarkets.RealUTEX:
                 case TradingMarkets.DemoUTEX:
-                    return MajorMarkets.Utex;
+                    return MajorMarkets.UTEX;
                 case TradingMarkets.RealUTEXUSDT:
                 case TradingMarkets.DemoUTEXUSDT:
-                    return MajorMarkets.UtexUsdt;
+                    return MajorMarkets.UTEXUSDT;
                 case TradingMarkets.RealUSUSDT:
                 case TradingMarkets.DemoUSUSDT:
-                    return MajorMarkets.UsUsdt;
+                    return MajorMarkets.USUSDT;
                 case TradingMarkets.RealUSMID:
                 case TradingMarkets.DemoUSMID:
-                    return MajorMarkets.UsMid;
+                    return MajorMarkets.USMID;
                 default:
                     throw new ArgumentOutOfRangeException($"unexpected trading market {tradingMarket}");
             }

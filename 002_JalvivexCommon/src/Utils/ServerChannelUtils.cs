@@ -14,17 +14,17 @@ namespace Jalvivex.Common.Utils
         {
             switch (market)
             {
-                case MajorMarkets.Us:
+                case MajorMarkets.USMARKET:
                     return "UsConnector";
-                case MajorMarkets.Virtual:
+                case MajorMarkets.VIRTUAL:
                     return "VirtualConnector";
-                case MajorMarkets.Utex:
+                case MajorMarkets.UTEX:
                     return "UtexConnector";
-                case MajorMarkets.UtexUsdt:
+                case MajorMarkets.UTEXUSDT:
                     return "UtexUsdtConnector";
-                case MajorMarkets.UsUsdt:
+                case MajorMarkets.USUSDT:
                     return "UsUsdtConnectorChannel";
-                case MajorMarkets.UsMid:
+                case MajorMarkets.USMID:
                     return "UsMidConnectorChannel";
                 default:
                     return string.Empty;

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Jalvivex.Config.Locales;
 
 namespace Jalvivex.Common.Utils
 {

@@ -19,16 +19,9 @@ namespace Jalvivex.Common.Utils
         /// <summary>
         /// Markets treated as US-based by IsUsBasedMarket; membership is by exact enum value.
         /// </summary>
-        public static readonly IEnumerable<MajorMarkets> UsBasedMarkets = new[]
-                                             {
-                                                 MajorMarkets.US, MajorMarkets.DarkDealership, MajorMarkets.Crowd,
-                                                 MajorMarkets.Coinschedule, MajorMarkets.IcoCrypto,
-                                                 MajorMarkets.IcoCryptoETH, MajorMarkets.IcoCryptoEUR, MajorMarkets.IcoCryptoBTC, MajorMarkets.IcoCryptoUSD,
-                                                 MajorMarkets.PrivatePlacementMarket, MajorMarkets.PrivatePlacementQualifierMarket,
-                                                 MajorMarkets.US_COMMODITY, MajorMarkets.US_UVT, MajorMarkets.US_IEX
-                                             };
+        public static readonly IEnumerable<MajorMarkets> UsBasedMarkets = new[] { MajorMarkets.USMARKET };
 
-        public static bool IsUsBasedMarket(MajorMarkets majorMarkets)
+        public static bool IsUsBasedMarket(this MajorMarkets majorMarkets)
         {
             return UsBasedMarkets.Contains(majorMarkets);
         }
@@ -37,7 +30,7 @@ namespace Jalvivex.Common.Utils
         /// Returns 0 for null, empty, no separator or more than one separator; otherwise maps the
         /// suffix after '~' to a market, which may also give 0 for an unknown prefix.
         /// </summary>
-        public static MajorMarkets GetMarket(string fullSymbol)
+        public static MajorMarkets GetMarket(this string fullSymbol)
         {
             if (string.IsNullOrEmpty(fullSymbol))
                 return 0;
@@ -61,7 +54,7 @@ namespace Jalvivex.Common.Utils
         /// does one with more than one separator (after logging an error). Null or empty gives an
         /// empty string.
         /// </summary>
-        public static string GetInnerSymbol(string fullSymbol)
+        public static string GetInnerSymbol(this string fullSymbol)
         {
             if (string.IsNullOrEmpty(fullSymbol))
             {
@@ -125,9 +118,9 @@ namespace Jalvivex.Common.Utils
             switch (prefix.ToUpper())
             {
                 case "US":
-                    return MajorMarkets.US;
+                    return MajorMarkets.USMARKET;
                 case "VIRTUAL":
-                    return MajorMarkets.Fxcm; // hard-coded knowledge that virtual contracts are actually attached to simulated market fxcm.
+                    return MajorMarkets.VIRTUAL;
                 case "UTEX":
                     return MajorMarkets.UTEX;
                 case "UTEXUSDT":
@@ -150,9 +143,9 @@ namespace Jalvivex.Common.Utils
         {
             switch (markets)
             {
-                case MajorMarkets.US:
+                case MajorMarkets.USMARKET:
                     return "US";
-                case MajorMarkets.Fxcm:  //hard-coded knowledge that virtual contracts are actually attached to simulated market fxcm.
+                case MajorMarkets.VIRTUAL:
                     return "VIRTUAL";
                 case MajorMarkets.UTEX:
                     return "UTEX";
@@ -172,7 +165,7 @@ namespace Jalvivex.Common.Utils
 
         public static string GetRollingContractSuffix(DateTime time, MajorMarkets market)
         {
-            if (market == MajorMarkets.Fxcm)
+            if (market == MajorMarkets.VIRTUAL)
                 return GetRtsRollingContractSuffix(time);
 
             return "";
@@ -230,7 +223,7 @@ namespace Jalvivex.Common.Utils
 
         public static string MakeSymbolValidToUsMarket(string symbol)
         {
-            return BuildSymbol(MajorMarkets.US, LeaveOnlyTargetCurrencyWithoutPrefixes(symbol));
+            return BuildSymbol(MajorMarkets.USMARKET, LeaveOnlyTargetCurrencyWithoutPrefixes(symbol));
         }
 
 

@@ -61,7 +61,7 @@ namespace Jalvivex.Common.Transport.Bus
 			where TIn : class
 		{
 			// Any headers match here, so only the message type filters.
-			return WaitFor<TIn>(bus, h => true);
+			return WaitFor<TIn>(bus, (IDictionary<string, string[]> h) => true);
 		}
 
 		public static Task<TIn> WaitFor<TIn>(this IBus bus, Predicate<TIn> messageMatcher)

@@ -11,7 +11,7 @@ namespace Jalvivex.Common.Transport.Tcp
         /// Recognized only by message prefix. Each text must stay in step with what
         /// GenerateCantSendDataToClosedSocketException and the socket layer produce.
         /// </summary>
-        public static bool IsCantSendDataToClosedSocket(Exception e)
+        public static bool IsCantSendDataToClosedSocket(this Exception e)
         {
             return e is InvalidOperationException && (e.Message.StartsWith(CantSendDataToClosedSocketMessage) || e.Message.StartsWith(CantSendDataToClosedSocketMessage2));
         }

@@ -39,7 +39,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
         /// Maps a time to the start of its bar for the interval. Kind is not kept on the minute and
         /// hour cases, and seconds and milliseconds are dropped.
         /// </summary>
-        public static DateTime AlignPrintTime(DateTime time, ChartIntervals interval)
+        public static DateTime AlignPrintTime(this DateTime time, ChartIntervals interval)
         {
             switch (interval)
             {
@@ -70,7 +70,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
         /// <summary>
         /// A bar counts as empty when all four prices are within 1e-15 of zero. Volume is ignored.
         /// </summary>
-        public static bool IsZeroBar(BarChart bar)
+        public static bool IsZeroBar(this BarChart bar)
         {
             return Math.Abs(bar.Open) < BarEpsilon && Math.Abs(bar.High) < BarEpsilon && Math.Abs(bar.Low) < BarEpsilon &&
                    Math.Abs(bar.Close) < BarEpsilon;
@@ -86,7 +86,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
         /// Mutates each server bar in place by aligning its Time before the ignore filter sees it,
         /// so the filter and the caller both observe aligned times.
         /// </summary>
-        public static OhlcvDataPoint[] GetPoints(List<BarChart> serverBars, ChartIntervals interval,
+        public static OhlcvDataPoint[] GetPoints(this List<BarChart> serverBars, ChartIntervals interval,
                                                  Func<BarChart, bool> ignoreBar)
         {
             var bars = new List<OhlcvDataPoint>(serverBars.Count + 1);

@@ -74,9 +74,9 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
 
 		private void OnStateChangedNamed(INamedClientChannel channel, Interface.ChannelState state, Interface.ChannelState curState)
 		{
-			// Disconnected is sent on every transition into NotConnected, whatever the previous
+			// Disconnected is sent on every transition into Disconnected, whatever the previous
 			// state was.
-			if (curState == Interface.ChannelState.NotConnected)
+			if (curState == Interface.ChannelState.Disconnected)
 			{
 				var message = new DisconnectedMessage
 				{

@@ -8,6 +8,13 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
     public class DeserializationException : Exception
     {
         private readonly Type type;
+
+        public DeserializationException(Type type, Exception innerException)
+            : base("Unable to deserialize a message of type " + type, innerException)
+        {
+            this.type = type;
+        }
+
         public Type Type => type;
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalvivex.Config.Enums;
 using Jalvivex.Common.Domain;
 using Jalvivex.Common.Transport.Tcp.Messages;
-using Jalvivex.Common.Transport.Tcp.Messages.Control;
 
 namespace Jalvivex.Common.Transport.Bus.ChannelProxy
 {
@@ -29,9 +28,9 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
                 _cache.Add(channelName, byChannel);
             }
 
-            // Messages without a market share the None slot, and messages without a trader share
-            // the empty-string slot.
-            var market = (message as IMarketRelated)?.Market ?? MajorMarkets.None;
+            // Messages without a market share the Unknown slot, and messages without a trader
+            // share the empty-string slot.
+            var market = (message as IMarketRelated)?.Market ?? MajorMarkets.Unknown;
 
             Dictionary<string, IDictionary<string, string[]>> byMarket;
             if (!byChannel.TryGetValue(market, out byMarket))
