@@ -8,7 +8,7 @@ namespace Jalvivex.Common.Utils
 		/// Checks the interfaces, the type itself, then each base class in turn. genericType must
 		/// be an open definition such as typeof(List&lt;&gt;).
 		/// </summary>
-		public static bool IsAssignableToGenericType(Type givenType, Type genericType)
+		public static bool IsAssignableToGenericType(this Type givenType, Type genericType)
 		{
 			foreach (var it in givenType.GetInterfaces())
 			{
