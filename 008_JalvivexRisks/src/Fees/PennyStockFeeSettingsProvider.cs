@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Enums;
 using Newtonsoft.Json;
@@ -84,7 +85,7 @@ namespace Jalvivex.Risks.Fees
                     var statementsGetFeeUrl = new UriBuilder(_statementsUrl)
                     {
                         Path = "/api/pennyStockFee/settings",
-                        Query = $"market={MarketsUtils.ConvertToStatementsMarket(_market.ToTradingMarket(), nameof(Start))}",
+                        Query = $"market={MarketsUtils.ConvertToStatementsMarket(_market.ToTradingMarket(TradingMode.RealMoney), nameof(Start))}",
                     }.ToString();
 
                     while (!_cancellationTokenSource.IsCancellationRequested)

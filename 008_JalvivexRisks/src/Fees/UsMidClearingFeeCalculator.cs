@@ -7,7 +7,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidClearingFeeCalculator : ClearingFeeCalculator
     {
-        public UsMidClearingFeeCalculator() : base(MajorMarkets.MidUs)
+        public UsMidClearingFeeCalculator() : base(MajorMarkets.USMID)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidEcnFeesCalculator : EcnFeesCalculator
     {
-        public UsMidEcnFeesCalculator() : base(MajorMarkets.MidUs)
+        public UsMidEcnFeesCalculator() : base(MajorMarkets.USMID)
         {
         }
     }

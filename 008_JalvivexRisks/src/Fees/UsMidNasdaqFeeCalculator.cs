@@ -8,7 +8,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidNasdaqFeeCalculator : NasdaqFeeCalculator
     {
-        public UsMidNasdaqFeeCalculator(ISymbolsInfoProvider symbolsProvider) : base(symbolsProvider, MajorMarkets.MidUs)
+        public UsMidNasdaqFeeCalculator(ISymbolsInfoProvider symbolsProvider) : base(symbolsProvider, MajorMarkets.USMID)
         {
         }
     }

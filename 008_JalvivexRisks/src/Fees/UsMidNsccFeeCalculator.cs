@@ -7,7 +7,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidNsccFeeCalculator : NsccFeeCalculator
     {
-        public UsMidNsccFeeCalculator() : base(MajorMarkets.MidUs)
+        public UsMidNsccFeeCalculator() : base(MajorMarkets.USMID)
         {
         }
     }

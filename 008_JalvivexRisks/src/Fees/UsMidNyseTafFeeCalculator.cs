@@ -7,7 +7,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidNyseTafFeeCalculator : NyseTafFeeCalculator
     {
-        public UsMidNyseTafFeeCalculator() : base(MajorMarkets.MidUs)
+        public UsMidNyseTafFeeCalculator() : base(MajorMarkets.USMID)
         {
         }
     }

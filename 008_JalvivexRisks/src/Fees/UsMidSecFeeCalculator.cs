@@ -7,7 +7,7 @@ namespace Jalvivex.Risks.Fees
     /// </summary>
     public class UsMidSecFeeCalculator : SecFeeCalculator
     {
-        public UsMidSecFeeCalculator() : base(MajorMarkets.MidUs)
+        public UsMidSecFeeCalculator() : base(MajorMarkets.USMID)
         {
         }
     }

@@ -27,7 +27,7 @@ namespace Jalvivex.Risks.MarketState
 
         public bool IsAvailable => _marketState.IsAvailable;
         public bool IsOn
-            => _marketState.GetMarketState() == MarketTradingSessionState.OpenState
+            => _marketState.GetMarketState() == MarketTradingSessionState.MainSession
             && _marketState.IsAutoflatEnabled
             && _marketState.IsAvailable;
 

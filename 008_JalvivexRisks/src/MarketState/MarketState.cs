@@ -101,13 +101,13 @@ namespace Jalvivex.Risks.MarketState
 	    {
             switch (Market)
             {
-                case MajorMarkets.USEquities:
-                case MajorMarkets.IPL:
+                case MajorMarkets.USMARKET:
+                case MajorMarkets.USUSDT:
                     // Both markets share one static array, so writing into the returned array
                     // changes it for every such market.
                     return UsDestinations;
 
-                case MajorMarkets.NYSEAmericanOptions:
+                case MajorMarkets.USMID:
                     return new[] { "NYSE" };
 
                 default:

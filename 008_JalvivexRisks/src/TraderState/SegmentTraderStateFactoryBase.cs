@@ -53,15 +53,15 @@ namespace Jalvivex.Risks.TraderState
         {
             switch (market)
             {
-                case MajorMarkets.None:
+                case MajorMarkets.Unknown:
                     throw new ArgumentException($"Cannot create calculator for {market}");
-                case MajorMarkets.US:
+                case MajorMarkets.USMARKET:
                     return _shareVolumeCalculator;
-                case MajorMarkets.FOREX:
-                case MajorMarkets.JP:
-                case MajorMarkets.DE:
-                case MajorMarkets.IN:
-                case MajorMarkets.AU:
+                case MajorMarkets.VIRTUAL:
+                case MajorMarkets.UTEX:
+                case MajorMarkets.UTEXUSDT:
+                case MajorMarkets.USUSDT:
+                case MajorMarkets.USMID:
                     return _moneyVolumeCalculator;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -67,7 +67,7 @@ namespace Jalvivex.Risks.RiskManagement.Common
                 return new ValidationResult(RejectReasons.InvalidSecurity, null);
             }
 
-            if (order.Market == MajorMarkets.NonMajor)
+            if (order.Market == MajorMarkets.Unknown)
                 return new ValidationResult(RejectReasons.InvalidDestination, null);
 
             if (order.OrderType == OrderType.Market)

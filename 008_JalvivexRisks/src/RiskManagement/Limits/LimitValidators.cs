@@ -29,7 +29,7 @@ namespace Jalvivex.Risks.RiskManagement.Limits
             }
 
             var sessionState = context.CurrentTradingSessionState;
-            if (sessionState != MarketTradingSessionState.OpenState)
+            if (sessionState != MarketTradingSessionState.MainSession)
             {
                 // Outside the open session, used plus order buying power may equal NightBP but not
                 // exceed it.
@@ -210,7 +210,7 @@ namespace Jalvivex.Risks.RiskManagement.Limits
                     Strings.T("Level 1 quote undefined"));
             }
 
-            if (context.CurrentTradingSessionState != MarketTradingSessionState.OpenState)
+            if (context.CurrentTradingSessionState != MarketTradingSessionState.MainSession)
             {
                 if (usedBuyingPower + orderBuyingPower > context.SubordinateTraderParams.NightBP)
                 {

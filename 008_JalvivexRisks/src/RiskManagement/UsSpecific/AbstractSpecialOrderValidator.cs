@@ -45,7 +45,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
                 return null;
             }
 
-            logger.Trace("Reject - {0} {1} {2}", order.ToString(":"), order.RejectMessage, order.RejectReason);
+            logger.Trace("Reject - {0} {1} {2}", order.ToString(), order.RejectMessage, order.RejectReason);
             return new ValidationResult(RejectReasons.ReplaceOrdersNotAllowed,
                 Strings.T("Not permitted to place {0} order on this Symbol", new object[] {order.OrderType}));
         }

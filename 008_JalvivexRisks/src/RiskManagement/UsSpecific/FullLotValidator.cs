@@ -1,6 +1,7 @@
 using Jalvivex.Common;
 using Jalvivex.Common.Transport.Tcp;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
+using JetBrains.Annotations;
 using NLog;
 
 namespace Jalvivex.Risks.RiskManagement.UsSpecific

@@ -2,6 +2,7 @@ using Jalvivex.Common;
 using Jalvivex.Common.Transport.Tcp;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
+using JetBrains.Annotations;
 using NLog;
 
 namespace Jalvivex.Risks.RiskManagement.UsSpecific
@@ -20,11 +21,11 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
             if (context.LowAverageDayVolume)
             {
                 logger.Trace("Reject - {0} {1} {2}",
-                    order.ToString(":"),
+                    order.ToString(),
                     order.RejectMessage,
                     order.RejectReason);
                 return new ValidationResult(
-                    Common.Transport.Tcp.Messages.Data.RejectReasons.InstrumentHaveLowAverageDayVolume,
+                    Jalvivex.Common.Transport.Tcp.Messages.Data.RejectReasons.InstrumentHaveLowAverageDayVolume,
                     Strings.T("Low ADV on instrument {0}", new object[]
                     {
                         order.Symbol

@@ -19,7 +19,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
             if (order.Destination != "NYSE")
                 return null;
 
-            logger.Trace("Reject - {0} {1} {2}", order.ToString(":"), order.RejectMessage, order.RejectReason);
+            logger.Trace("Reject - {0} {1} {2}", order.ToString(), order.RejectMessage, order.RejectReason);
             return new ValidationResult(RejectReasons.NyseValidationError, Strings.T("NYSE is not permitted. Use NSDQDDOT\r\n(or NSDQ for NSDQ-listed stocks)"));
         }
     }

@@ -23,7 +23,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
             {
                 if (logger.IsTraceEnabled)
                 {
-                    logger.Trace("Locates ok because not SELL/SHORT: {0}", order.ToString(":"));
+                    logger.Trace("Locates ok because not SELL/SHORT: {0}", order.ToString());
                 }
 
                 return null;
@@ -38,7 +38,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
             {
                 if (logger.IsTraceEnabled)
                 {
-                    logger.Trace("Locates ok because max locate is {0} but used locate if accepted is {1}: {2}", context.MaxLocate, usedLocateIfAccepted, order.ToString(":"));
+                    logger.Trace("Locates ok because max locate is {0} but used locate if accepted is {1}: {2}", context.MaxLocate, usedLocateIfAccepted, order.ToString());
                 }
 
                 return null;
@@ -66,7 +66,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
                 message = Strings.T("Order side {0} is invalid", order.Side);
             }
 
-            logger.Debug("Reject - {0} {1} {2}", order.ToString(":"), message, reason);
+            logger.Debug("Reject - {0} {1} {2}", order.ToString(), message, reason);
             return new ValidationResult(reason, message);
         }
     }
@@ -89,7 +89,7 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
             if (context.CurrentLevel1 == null) return null;
             if (!context.CurrentLevel1.IsUpTickRuleEnabled) return null;
 
-            logger.Trace("Reject - {0} {1} {2}", order.ToString(":"), order.RejectMessage, order.RejectReason);
+            logger.Trace("Reject - {0} {1} {2}", order.ToString(), order.RejectMessage, order.RejectReason);
             return new ValidationResult(RejectReasons.UptickRuleValidationError, Strings.T("MOC not permitted. UptickRule"));
         }
     }

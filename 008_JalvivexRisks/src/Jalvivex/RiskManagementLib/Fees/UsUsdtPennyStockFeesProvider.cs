@@ -9,7 +9,7 @@ namespace Jalvivex.RiskManagementLib.Fees
     public class UsUsdtPennyStockFeeSettingsProvider : PennyStockFeeSettingsProvider
     {
         public UsUsdtPennyStockFeeSettingsProvider(string statementsUrl)
-            : base(MajorMarkets.UsUsdt, statementsUrl)
+            : base(MajorMarkets.USUSDT, statementsUrl)
         { }
     }
 
@@ -19,7 +19,7 @@ namespace Jalvivex.RiskManagementLib.Fees
         /// Taking the UsUsdt provider type means another market's settings provider cannot be
         /// passed in by mistake.
         /// </summary>
-        public UsUsdtPennyStockFeeCalculator(UsUsdtPennyStockFeeSettingsProvider provider) : base(MajorMarkets.UsUsdt, provider)
+        public UsUsdtPennyStockFeeCalculator(UsUsdtPennyStockFeeSettingsProvider provider) : base(MajorMarkets.USUSDT, provider)
         {
         }
     }
