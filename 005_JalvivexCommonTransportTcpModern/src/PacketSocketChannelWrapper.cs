@@ -55,7 +55,7 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 						// When the queue is full, the message is dropped unless the behavior says
 						// to close the connection.
 						if (!incomingMessages.Enqueue(msg))
-							if (ReceiveQueueOverflowBehavior == ReceiveQueueOverflowBehavior.CloseConnection)
+							if (ReceiveQueueOverflowBehavior == ReceiveQueueOverflowBehavior.CloseSocket)
 							{
 								Close();
 								return;

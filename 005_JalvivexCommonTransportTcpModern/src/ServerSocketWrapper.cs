@@ -62,7 +62,7 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 		}
 
 		/// <summary>
-		/// Reports Stopped until the first StartListening creates the server socket. After that it
+		/// Reports Disconnected until the first StartListening creates the server socket. After that it
 		/// forwards the socket's own state, including after StopListening.
 		/// </summary>
 		public ChannelManagerState State
@@ -70,8 +70,8 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 			get
 			{
 				if (serverSocket == null)
-					return ChannelManagerState.Stopped;
-				return serverSocket.State;
+					return ChannelManagerState.Disconnected;
+				return (ChannelManagerState)serverSocket.State;
 			}
 		}
 
@@ -112,14 +112,14 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 		public virtual SendQueueOverflowBehavior SendQueueOverflowBehavior { get; set; }
 
 		/// <summary>
-		/// Only a Stopped manager may start. Each start builds a fresh ServerSocketSlim from the
+		/// Only a Disconnected manager may start. Each start builds a fresh ServerSocketSlim from the
 		/// current property values, so settings changed while stopped take effect on the next
 		/// start.
 		/// </summary>
 		public virtual void StartListening()
 		{
 			logger.Trace("ServerSocketWrapper Start");
-			if (State != ChannelManagerState.Stopped)
+			if (State != ChannelManagerState.Disconnected)
 				throw new InvalidOperationException(
 					"Can't start listening while socket already is listening");
 			try
@@ -226,7 +226,7 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 		void OnServerSocketStateChanged(object sender, StateChangedEventArgs<ServerState> e)
 		{
 			logger.Debug("{0} -> {1}", e.OldState, e.NewState);
-			RaiseStateChanged(e.OldState, e.NewState);
+			RaiseStateChanged((ChannelManagerState)e.OldState, (ChannelManagerState)e.NewState);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using Jalvivex.Common.Transport.Interface.Util;
 using SocketSlim;
 using SocketSlim.ChannelWrapper;
 using SocketSlim.Client;
+using ChannelState = Jalvivex.Common.Transport.Interface.ChannelState;
 
 namespace Jalvivex.Common.Transport.Tcp.Modern2
 {

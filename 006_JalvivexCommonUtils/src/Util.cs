@@ -32,13 +32,13 @@ namespace Jalvivex.Common.Utils
 			return IsAssignableToGenericType(baseType, genericType);
 		}
 
-		public static T Min<T>(T a, T b) where T : IComparable
+		public static T Min<T>(this T a, T b) where T : IComparable
 		{
 			// On ties b is returned; the same holds for the two-argument Max.
 			return a.CompareTo(b) < 0 ? a : b;
 		}
 
-		public static T Max<T>(T a, T b) where T : IComparable
+		public static T Max<T>(this T a, T b) where T : IComparable
 		{
 			return a.CompareTo(b) > 0 ? a : b;
 		}

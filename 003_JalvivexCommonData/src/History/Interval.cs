@@ -10,17 +10,17 @@ namespace Jalvivex.Common.Data.History
   /// </summary>
   public class Interval
   {
-    public static readonly Interval OneMinute = new Interval(TimeSpan.FromMinutes(1), ChartIntervals.OneMinute);
-    public static readonly Interval FiveMinutes = new Interval(TimeSpan.FromMinutes(5), ChartIntervals.FiveMinutes);
-    public static readonly Interval FifteenMinutes = new Interval(TimeSpan.FromMinutes(15), ChartIntervals.FifteenMinutes);
-    public static readonly Interval ThirtyMinutes = new Interval(TimeSpan.FromMinutes(30), ChartIntervals.ThirtyMinutes);
-    public static readonly Interval Hour = new Interval(TimeSpan.FromHours(1), ChartIntervals.OneHour);
-    public static readonly Interval Day = new Interval(TimeSpan.FromDays(1), ChartIntervals.OneDay);
-    public static readonly Interval Week = new Interval(TimeSpan.FromDays(7), ChartIntervals.OneWeek);
+    public static readonly Interval OneMinute = new Interval(TimeSpan.FromMinutes(1), ChartIntervals.Min1);
+    public static readonly Interval FiveMinutes = new Interval(TimeSpan.FromMinutes(5), ChartIntervals.Min5);
+    public static readonly Interval FifteenMinutes = new Interval(TimeSpan.FromMinutes(15), ChartIntervals.Min15);
+    public static readonly Interval ThirtyMinutes = new Interval(TimeSpan.FromMinutes(30), ChartIntervals.Min30);
+    public static readonly Interval Hour = new Interval(TimeSpan.FromHours(1), ChartIntervals.Hour);
+    public static readonly Interval Day = new Interval(TimeSpan.FromDays(1), ChartIntervals.Day);
+    public static readonly Interval Week = new Interval(TimeSpan.FromDays(7), ChartIntervals.Week);
     /// <summary>
     /// A month has no fixed length, so it has no TimeSpan; seconds and span requests throw for it.
     /// </summary>
-    public static readonly Interval Month = new Interval(null, ChartIntervals.OneMonth);
+    public static readonly Interval Month = new Interval(null, ChartIntervals.Month);
 
     private static readonly Interval[] availableIntervals = { OneMinute, FiveMinutes, FifteenMinutes, ThirtyMinutes, Hour, Day, Week, Month };
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Data.Generic.Provider;
+using Castle.MicroKernel;
 using Castle.Windsor;
 
 namespace Jalvivex.Common.Data.History
@@ -52,10 +53,10 @@ namespace Jalvivex.Common.Data.History
 
         // The anonymous object's property name "settings" must match the provider constructor's
         // parameter name for Windsor to pass it in.
-        provider = windsorContainer.Resolve(parameters.Type, new
+        provider = windsorContainer.Resolve(parameters.Type, Arguments.FromProperties(new
         {
           settings = parameters.Settings
-        });
+        }));
         providerCache.Add(parameters, provider);
         return provider;
       }

@@ -6,36 +6,36 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 	/// <summary>
 	/// Maps the configuration enum to the transport enum and back. The two directions are inverse
 	/// only for the three listed members, and any unknown value falls back to
-	/// Disconnect/NotifyNewMessages.
+	/// Kick/DiscardException.
 	/// </summary>
 	public static class BehaviourTranslation
 	{
-		public static SendQueueOverflowBehavior Translate(OutgoingOverfullBehavior b)
+		public static SendQueueOverflowBehavior Translate(this OutgoingOverfullBehavior b)
 		{
 			switch (b)
 			{
-				case OutgoingOverfullBehavior.Disconnect:
-					return SendQueueOverflowBehavior.NotifyNewMessages;
-				case OutgoingOverfullBehavior.WaitUntilRoom:
-					return SendQueueOverflowBehavior.DiscardAllMessages;
-				case OutgoingOverfullBehavior.DropOldestPackagesInQueue:
-					return SendQueueOverflowBehavior.RetireOldestMessages;
+				case OutgoingOverfullBehavior.Kick:
+					return SendQueueOverflowBehavior.DiscardException;
+				case OutgoingOverfullBehavior.Ignore:
+					return SendQueueOverflowBehavior.ClearQueue;
+				case OutgoingOverfullBehavior.ClearQueue:
+					return SendQueueOverflowBehavior.RetireOldMessages;
 			}
-			return SendQueueOverflowBehavior.NotifyNewMessages;
+			return SendQueueOverflowBehavior.DiscardException;
 		}
 
-		public static OutgoingOverfullBehavior Translate(SendQueueOverflowBehavior b)
+		public static OutgoingOverfullBehavior Translate(this SendQueueOverflowBehavior b)
 		{
 			switch (b)
 			{
-				case SendQueueOverflowBehavior.NotifyNewMessages:
-					return OutgoingOverfullBehavior.Disconnect;
-				case SendQueueOverflowBehavior.RetireOldestMessages:
-					return OutgoingOverfullBehavior.DropOldestPackagesInQueue;
-				case SendQueueOverflowBehavior.DiscardAllMessages:
-					return OutgoingOverfullBehavior.WaitUntilRoom;
+				case SendQueueOverflowBehavior.DiscardException:
+					return OutgoingOverfullBehavior.Kick;
+				case SendQueueOverflowBehavior.RetireOldMessages:
+					return OutgoingOverfullBehavior.ClearQueue;
+				case SendQueueOverflowBehavior.ClearQueue:
+					return OutgoingOverfullBehavior.Ignore;
 				default:
-					return OutgoingOverfullBehavior.Disconnect;
+					return OutgoingOverfullBehavior.Kick;
 			}
 		}
 	}

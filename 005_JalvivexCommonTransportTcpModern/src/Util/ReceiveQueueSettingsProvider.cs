@@ -18,9 +18,9 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 			{
 				switch (provider.ReceiveQueueOverflowBehavior)
 				{
-					case ReceiveQueueOverflowBehavior.Notify:
+					case ReceiveQueueOverflowBehavior.Ignore:
 						return MessageQueueOverflowBehavior.Notify;
-					case ReceiveQueueOverflowBehavior.DiscardAdded:
+					case ReceiveQueueOverflowBehavior.DiscardSilently:
 						return MessageQueueOverflowBehavior.DiscardAdded;
 					case ReceiveQueueOverflowBehavior.RetireOldMessages:
 						return MessageQueueOverflowBehavior.RetireOldMessages;
@@ -29,7 +29,7 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 					// No disconnect is available at queue level, so the sender-disconnect setting
 					// is reported as Notify. Turning that refusal into a disconnect is left to
 					// whoever calls Enqueue.
-					case ReceiveQueueOverflowBehavior.DisconnectSender:
+					case ReceiveQueueOverflowBehavior.CloseSocket:
 						return MessageQueueOverflowBehavior.Notify;
 					default:
 						throw new ArgumentOutOfRangeException();

@@ -122,6 +122,14 @@ public class StoredDataInterval<TX, TDataPoint>
     }
 
     /// <summary>
+    /// Appends a point after the last one; the relevant range is left as it is.
+    /// </summary>
+    public void AddDataPoint(TDataPoint point)
+    {
+        points.Add(point);
+    }
+
+    /// <summary>
     /// DO NOT CHANGE POINTS IN THIS COLLECTION!
     /// </summary>
     public List<TDataPoint> Points => points;

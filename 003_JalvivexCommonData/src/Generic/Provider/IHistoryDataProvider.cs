@@ -1,4 +1,6 @@
 using Jalvivex.Common.Threading.Tasks;
+using System;
+using Jalvivex.Common.Data.Generic.Points;
 
 namespace Jalvivex.Common.Data.Generic.Provider;
 
@@ -9,4 +11,15 @@ public interface IHistoryDataProvider<out TSettings>
     /// Settings this provider was created with.
     /// </summary>
     TSettings Settings { get; }
+}
+
+/// <summary>
+/// Data provider of TDataPoint points created with TSettings.
+/// </summary>
+public interface IHistoryDataProvider<TX, TDataPoint, out TSettings>
+    : IDataProvider<TX, TDataPoint>, IHistoryDataProvider<TSettings>
+    where TX : IComparable
+    where TDataPoint : IDataPoint<TX>
+    where TSettings : IDataProviderSettings
+{
 }

@@ -32,6 +32,19 @@ namespace Jalvivex.Common.Data.Generic.Uplink
         {
             this.dataProvider = dataProvider;
         }
+
+        /// <summary>
+        /// Resolves the provider through the history manager from its settings, on first request.
+        /// </summary>
+        public DataProviderHistoryDataUplink(TSettings dataProviderSettings, IHistoryDataManager historyDataManager, ITimeoutProvider timeoutProvider)
+            : this(new LazyCreator<TDataProvider>(() => historyDataManager.GetProvider<TDataProvider>(dataProviderSettings)), timeoutProvider)
+        {
+        }
+
+        public DataProviderHistoryDataUplink(TDataProvider dataProvider, ITimeoutProvider timeoutProvider)
+            : this(new ComponentContainer<TDataProvider>(dataProvider), timeoutProvider)
+        {
+        }
         
         public override void SendRequest(DataRequest<TX, TDataPoint> dataRequest)
         {

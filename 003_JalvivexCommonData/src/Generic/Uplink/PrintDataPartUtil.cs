@@ -6,12 +6,12 @@ namespace Jalvivex.Common.Data.Generic.Uplink
     public static class PrintDataPartUtil
     {
         /// <summary>
-        /// Only NASDAQ prints are split by whether they update last price, cumulative volume, both
+        /// Only USMARKET prints are split by whether they update last price, cumulative volume, both
         /// or neither. Other markets always report both.
         /// </summary>
         public static PrintDataPart GetDataPart(MajorMarkets market, MarketPrint marketPrint)
         {
-            if (market == MajorMarkets.NASDAQ)
+            if (market == MajorMarkets.USMARKET)
             {
                 bool updatesPrice = marketPrint.DoesUpdateLastPrice;
                 bool updatesVolume = marketPrint.DoesUpdateCumulativeVolume(market);

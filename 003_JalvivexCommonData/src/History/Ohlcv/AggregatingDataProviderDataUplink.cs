@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Data.Generic.Provider;
 using Jalvivex.Common.Data.Generic.Provider.Request;
 using Jalvivex.Common.Data.Generic.Uplink;

@@ -268,7 +268,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 		private IDataResult<DateTime, OhlcvDataPoint> ReturnCachedResult(OhlcvDataPoint[] result)
 		{
-			return new DataResult<DateTime, OhlcvDataPoint>(DataResultType.Valid, result);
+			return new DataResult<DateTime, OhlcvDataPoint>(DataResultType.Success, result);
 		}
 
 		protected ITimeService TimeService
@@ -472,7 +472,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 				// The request stays registered as timed out so that a late answer can still be
 				// cached. Keeping it also holds the response subscription open.
-				if (resultType == DataResultType.DataTimeout && waitForTimedOutData)
+				if (resultType == DataResultType.Timeout && waitForTimedOutData)
 				{
 					// Remove later, to prevent problem with timed out and then return request.
 					timedOutRequests.Add(requestId, new TimedOutRequestRecord(request));
@@ -490,13 +490,13 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 			// For errors and timeouts, the waiters get the result type with no points, and the
 			// cache is left unchanged.
-			if (resultType != DataResultType.Valid && resultType != DataResultType.NoData)
+			if (resultType != DataResultType.Success && resultType != DataResultType.EmptySnapshot)
 			{
 				request.SetResult(null, resultType);
 				return true;
 			}
 
-			if (resultType == DataResultType.NoData || getPoints == null || (points = getPoints()) == null)
+			if (resultType == DataResultType.EmptySnapshot || getPoints == null || (points = getPoints()) == null)
 			{
 				points = new OhlcvDataPoint[0];
 			}
@@ -533,11 +533,11 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 			if (points == null || points.Length == 0)
 			{
-				request.SetResult(null, DataResultType.NoData);
+				request.SetResult(null, DataResultType.EmptySnapshot);
 				return true;
 			}
 
-			request.SetResult(points, DataResultType.Valid);
+			request.SetResult(points, DataResultType.Success);
 			return true;
 		}
 
@@ -571,7 +571,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			OhlcvDataPoint[] points;
 			// A late answer only goes into the cache. The original callers already received their
 			// timeout result.
-			if (resultType != DataResultType.Valid || getPoints == null || (points = getPoints()) == null)
+			if (resultType != DataResultType.Success || getPoints == null || (points = getPoints()) == null)
 			{
 				return;
 			}

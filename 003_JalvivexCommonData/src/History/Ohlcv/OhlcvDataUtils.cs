@@ -12,6 +12,12 @@ namespace Jalvivex.Common.Data.History.Ohlcv
     {
         private const double BarEpsilon = 1e-15;
 
+        extension(ChartIntervals interval)
+        {
+            /// <summary>True for the intervals that bars are aggregated into (those Interval knows).</summary>
+            public bool IsAggregation => (Interval)interval != null;
+        }
+
         public static HistoryChartRequest CreateRequest(DataRequest<DateTime, OhlcvDataPoint> dataRequest, string ticker,
                                                         ChartIntervals interval, string userLogin = null)
         {
@@ -43,24 +49,24 @@ namespace Jalvivex.Common.Data.History.Ohlcv
         {
             switch (interval)
             {
-                case ChartIntervals.OneMinute:
+                case ChartIntervals.Min1:
                     return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0);
-                case ChartIntervals.FiveMinutes:
+                case ChartIntervals.Min5:
                     return new DateTime(time.Year, time.Month, time.Day, time.Hour, AlignTo(5, time.Minute), 0);
-                case ChartIntervals.FifteenMinutes:
+                case ChartIntervals.Min15:
                     return new DateTime(time.Year, time.Month, time.Day, time.Hour, AlignTo(15, time.Minute), 0);
-                case ChartIntervals.ThirtyMinutes:
+                case ChartIntervals.Min30:
                     return new DateTime(time.Year, time.Month, time.Day, time.Hour, AlignTo(30, time.Minute), 0);
-                case ChartIntervals.Hourly:
+                case ChartIntervals.Hour:
                     return new DateTime(time.Year, time.Month, time.Day, time.Hour, 0, 0);
-                case ChartIntervals.Daily:
+                case ChartIntervals.Day:
                     return time.Date;
-                case ChartIntervals.Weekly:
+                case ChartIntervals.Week:
                     // DayOfWeek runs Sunday=0 to Saturday=6, so weeks start on Monday. Sunday goes
                     // back 6 days, and Wednesday (3) goes back 2 days.
                     int shift = (int)time.DayOfWeek;
                     return time.AddDays(shift == 0 ? -6 : -shift + 1).Date;
-                case ChartIntervals.Monthly:
+                case ChartIntervals.Month:
                     return new DateTime(time.Year, time.Month, 1);
                 default:
                     throw new InvalidOperationException("Unsupported chart interval " + interval);
@@ -134,10 +140,10 @@ namespace Jalvivex.Common.Data.History.Ohlcv
         /// The interval enum value is cast to Interval and converted to seconds. Monthly returns
         /// null because months vary in length.
         /// </summary>
-        public static TimeSpan? GetAggregationInterval(ChartIntervals interval)
+        public static TimeSpan? GetAggregationInterval(this ChartIntervals interval)
         {
             Interval y = (Interval)interval;
-            if (interval == ChartIntervals.Monthly) // aggregating monthly time points isn't supported yet
+            if (interval == ChartIntervals.Month) // aggregating monthly time points isn't supported yet
                 return null;
             return TimeSpan.FromSeconds(y.GetSeconds());
         }
@@ -149,7 +155,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
             return nullableStep == null ? time.AddMonths(1) : time + nullableStep.Value;
         }
 
-        public static TimeSpan GetAggregationIntervalApprox(ChartIntervals interval)
+        public static TimeSpan GetAggregationIntervalApprox(this ChartIntervals interval)
         {
             TimeSpan? nullableStep = GetAggregationInterval(interval);
             if (nullableStep != null)

@@ -34,6 +34,19 @@ namespace Jalvivex.Common.Data.Generic.Provider.Fwd
 		}
 
 		/// <summary>
+		/// Resolves the parent through the history manager from its settings, on first use.
+		/// </summary>
+		protected ForwardingDataProvider(TSettings settings, IDataProviderSettings parentProviderSettings, IHistoryDataManager historyDataManager)
+			: this(settings, new LazyCreator<TParentDataProvider>(() => historyDataManager.GetProvider<TParentDataProvider>(parentProviderSettings)))
+		{
+		}
+
+		protected ForwardingDataProvider(TSettings settings, TParentDataProvider parentDataProvider)
+			: this(settings, new ComponentContainer<TParentDataProvider>(parentDataProvider))
+		{
+		}
+
+		/// <summary>
 		/// Returning null drops the point from both snapshots and updates.
 		/// </summary>
 		protected abstract Nullable<TDataPoint> ConvertPoint(TParentDataPoint parentPoint);
