@@ -6,8 +6,8 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 {
 	/// <summary>
 	/// Splits a byte stream into messages framed by a 4-byte length prefix in platform byte order
-	/// (little-endian on x86), followed by that many payload bytes. A header or payload may span
-	/// any number of chunks.
+	/// (little-endian on x86; reversed when UseBigEndian), followed by that many payload bytes. A
+	/// header or payload may span any number of chunks.
 	/// </summary>
 	public class StreamTokenizer
 	{
@@ -61,6 +61,9 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 						headerBytesRequired -= bytesToCopy;
 						if (headerBytesRequired == 0)
 						{
+							// Reversed back for big-endian channels, as Send reversed it.
+							if (settings.UseBigEndian)
+								Array.Reverse(headerBuffer);
 							messageBytesRequired = BitConverter.ToInt32(headerBuffer, 0);
 
 							// A negative length or one above MaxMessageSize is rejected before any

@@ -20,5 +20,6 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 	public interface IStreamTokenizerSettingsProvider
 	{
 		long MaxMessageSize { get; }
+		bool UseBigEndian { get; }
 	}
 }

@@ -1,6 +1,6 @@
-using Jalvivex.Common.Threading.Tasks;
 using System;
 using Jalvivex.Common.Data.Generic.Points;
+using Jalvivex.Common.Threading.Tasks;
 
 namespace Jalvivex.Common.Data.Generic.Provider;
 
