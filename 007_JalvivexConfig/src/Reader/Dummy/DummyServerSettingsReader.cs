@@ -23,13 +23,13 @@ namespace Jalvivex.Config.Reader.Dummy
             return InpcRollbackProxyCreator.Instance.Create<DummyServerSettingsReader>();
         }
 
-        public int ListenPort { get; set; }
-        public bool UseBigEndian { get; set; }
-        public Enums.OutgoingOverfullBehavior OverfullBehavior { get; set; }
-        public int MaxOutgoingQueueLength { get; set; }
+        public virtual int ListenPort { get; set; }
+        public virtual bool UseBigEndian { get; set; }
+        public virtual Enums.OutgoingOverfullBehavior OverfullBehavior { get; set; }
+        public virtual int MaxOutgoingQueueLength { get; set; }
 
 
-        public TimeSpan KickUnknownAfter
+        public virtual TimeSpan KickUnknownAfter
         {
             get => kickUnknownAfter;
             set => kickUnknownAfter = value;
