@@ -59,7 +59,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
 
         private void ScanAssembly(Assembly assembly, string exportProtoPath)
         {
-            if (assembly.ManifestModule.GetType().Namespace == "System.Reflection.Emit")
+            if (assembly.IsDynamic)
             {
                 return;
             }

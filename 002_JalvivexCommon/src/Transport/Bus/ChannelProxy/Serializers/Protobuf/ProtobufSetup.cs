@@ -30,7 +30,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
         {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.ManifestModule.GetType().Namespace == "System.Reflection.Emit")
+                if (assembly.IsDynamic)
                 {
                     continue;
                 }
