@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 
 namespace Jalvivex.Common.Utils
 {
@@ -30,6 +32,14 @@ namespace Jalvivex.Common.Utils
 			}
 
 			return IsAssignableToGenericType(baseType, genericType);
+		}
+
+		/// <summary>
+		/// The one non-generic method of that name, where generic overloads of it stand beside it.
+		/// </summary>
+		public static MethodInfo GetNonGenericMethod(this Type type, string name, BindingFlags bindingAttr)
+		{
+			return type.GetMethods(bindingAttr).Single(method => method.Name == name && !method.IsGenericMethodDefinition);
 		}
 
 		public static T Min<T>(T a, T b) where T : IComparable

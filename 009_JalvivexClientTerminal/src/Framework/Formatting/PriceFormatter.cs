@@ -33,11 +33,11 @@ namespace Jalvivex.ClientTerminal.Framework.Formatting {
         }
 
         /// <summary>
-        /// Forex always shows 2 to 4 decimals. For other markets, a negative digit count (lot size
+        /// UTEX always shows 2 to 4 decimals. For other markets, a negative digit count (lot size
         /// larger than the increment precision) falls back to the raw increment decimals.
         /// </summary>
         private static string GetFormat(int decimalDigits, int priceIncrementDecimals, MajorMarkets market) {
-            if (market == MajorMarkets.Forex) {
+            if (market == MajorMarkets.UTEX) {
                 if (decimalDigits == 0) {
                     return "0.00";
                 }

@@ -85,7 +85,10 @@ namespace Jalvivex.ClientTerminal.Framework.Resolver
 
             // Registered as transient, so every call returns a new proxy built with the given
             // parameters.
-            return this.container.Resolve<TObject>(parameters);
+            var arguments = new Arguments();
+            foreach (DictionaryEntry parameter in parameters)
+                arguments.Add(parameter.Key, parameter.Value);
+            return this.container.Resolve<TObject>(arguments);
         }
 
         /// <summary>

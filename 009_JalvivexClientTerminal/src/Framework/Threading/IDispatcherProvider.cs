@@ -9,8 +9,8 @@ namespace Jalvivex.ClientTerminal.Framework.Threading {
         /// Runs the action on the dispatcher thread; in synchronous mode the call waits up to
         /// msTimeOut milliseconds, 5000 by default.
         /// </summary>
-        IDispatcherTaskResult RunOnDispatcher(Action action, AsyncInvocationType async = AsyncInvocationType.Sync, int msTimeOut = 5000, DispatcherPriority priority = DispatcherPriority.Normal);
-        IDispatcherTaskResult RunOnDispatcher(Delegate method, AsyncInvocationType async = AsyncInvocationType.Sync, int msTimeOut = 5000, DispatcherPriority priority = DispatcherPriority.Normal, params object[] args);
+        IDispatcherTaskResult RunOnDispatcher(Action action, AsyncInvocationType async = AsyncInvocationType.Synchronous, int msTimeOut = 5000, DispatcherPriority priority = DispatcherPriority.Normal);
+        IDispatcherTaskResult RunOnDispatcher(Delegate method, AsyncInvocationType async = AsyncInvocationType.Synchronous, int msTimeOut = 5000, DispatcherPriority priority = DispatcherPriority.Normal, params object[] args);
         /// <summary>
         /// The thread that runs dispatched work, so callers can tell whether they are already on
         /// it.

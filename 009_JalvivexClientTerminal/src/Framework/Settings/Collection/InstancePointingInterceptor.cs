@@ -24,6 +24,14 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
         }
 
         /// <summary>
+        /// The instance the proxy's calls go to now.
+        /// </summary>
+        public T Target
+        {
+            get { return target; }
+        }
+
+        /// <summary>
         /// Only the proxy whose target is the replaced instance follows it; a proxy for any other
         /// instance ignores the event.
         /// </summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalvivex.ClientTerminal.Framework.Settings.Interface;
 using Jalvivex.Common.Utils;
 
 namespace Jalvivex.ClientTerminal.Framework.Settings.Collection

@@ -6,7 +6,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.Common.Threading.Dispatcher;
 using Jalvivex.Common.Utils;
 using Castle.DynamicProxy;
-using PriorityAttribute = Jalvivex.ClientTerminal.Framework.Threading.Dispatcher.PriorityAttribute;
+using PriorityAttribute = Jalvivex.ClientTerminal.Framework.Threading.Resolution.PriorityAttribute;
 
 namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
 {
@@ -100,7 +100,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
 					if (miAsync != AsyncInvocationType.Synchronous)
 						throw new InvalidOperationException("Method " + type.Name + "." + mi.Name + " is decorated with both " + asyncAttribute.Name +
 															" and " + asyncWhenRequiredAttribute.Name + " which isn't allowed");
-					miAsync = AsyncInvocationType.AsynchronousWhenRequired;
+					miAsync = AsyncInvocationType.AsyncIfRequired;
 				}
 				// Only the first Priority attribute counts; without one the priority is Normal.
 				var priorityAttributes = mi.GetCustomAttributes(prorityAttribute, true);

@@ -22,7 +22,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Standalone
         /// </summary>
         public IDispatcherTaskResult RunOnDispatcher
             (Action action,
-             AsyncInvocationType async = AsyncInvocationType.WaitForTaskToComplete,
+             AsyncInvocationType async = AsyncInvocationType.Synchronous,
              int msTimeOut = 5000,
              DispatcherPriority priority = DispatcherPriority.Normal)
         {
@@ -34,7 +34,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Standalone
         /// </summary>
         public IDispatcherTaskResult RunOnDispatcher
             (Delegate method,
-             AsyncInvocationType async = AsyncInvocationType.WaitForTaskToComplete,
+             AsyncInvocationType async = AsyncInvocationType.Synchronous,
              int msTimeOut = 5000,
              DispatcherPriority priority = DispatcherPriority.Normal,
              params object[] args)

@@ -13,7 +13,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
     {
         public DispatcherAsynchronouslyStartedWrappedTask(DispatcherOperation operation)
         {
-            Status = DispatcherTaskStatus.StartedAsynchronously;
+            Status = DispatcherTaskStatus.Started;
             Task = new DispatcherOperationAsyncResultWrapper(operation);
         }
 

@@ -13,11 +13,11 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
     /// </summary>
     public class WpfDispatcherProvider : IDispatcherProvider
     {
-        private readonly Dispatcher dispatcher;
+        private readonly System.Windows.Threading.Dispatcher dispatcher;
 
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
-        public WpfDispatcherProvider(Dispatcher dispatcher)
+        public WpfDispatcherProvider(System.Windows.Threading.Dispatcher dispatcher)
         {
             if (dispatcher == null)
             {
@@ -28,7 +28,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
 
         public IDispatcherTaskResult RunOnDispatcher(
             Action action, 
-            AsyncInvocationType async = AsyncInvocationType.WaitForTaskToComplete, 
+            AsyncInvocationType async = AsyncInvocationType.Synchronous, 
             int msTimeOut = 5000, 
             DispatcherPriority priority = DispatcherPriority.Normal)
         {
@@ -37,7 +37,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
 
         public IDispatcherTaskResult RunOnDispatcher(
             Delegate method, 
-            AsyncInvocationType async = AsyncInvocationType.WaitForTaskToComplete, 
+            AsyncInvocationType async = AsyncInvocationType.Synchronous, 
             int msTimeOut = 5000,
             DispatcherPriority priority = DispatcherPriority.Normal, 
             params object[] args)
@@ -47,8 +47,8 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
                 throw new ArgumentNullException("method");
             }
 
-            // OnlyCallAsynchronously always queues, even when already on the dispatcher thread.
-            if (async == AsyncInvocationType.OnlyCallAsynchronously)
+            // Asynchronous always queues, even when already on the dispatcher thread.
+            if (async == AsyncInvocationType.Asynchronous)
             {
                 // Starts an asynchronous operation but does not wait for it to complete. 
                 return new DispatcherAsynchronouslyStartedWrappedTask(dispatcher.BeginInvoke(method, priority, args));
@@ -58,7 +58,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Wpf
             // thread they run inline.
             if (!dispatcher.CheckAccess())
             {
-                if (async == AsyncInvocationType.CallAndForget)
+                if (async == AsyncInvocationType.AsyncIfRequired)
                 {
                     // Starts an asynchronous operation but does not wait for it to complete. 
                     return new DispatcherAsynchronouslyStartedWrappedTask(dispatcher.BeginInvoke(method, priority, args));

@@ -1,4 +1,3 @@
-using Jalvivex.ClientTerminal.Framework.Logging;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 

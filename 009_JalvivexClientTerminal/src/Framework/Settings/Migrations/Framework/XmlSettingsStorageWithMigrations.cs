@@ -1,5 +1,4 @@
 using Jalvivex.Common.Utils;
-using Jalvivex.ClientTerminal.Framework.Settings.Persistence;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -32,6 +32,23 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 		}
 	}
 
+	/// <summary>
+	/// An integer spinner for a nullable setting: a null setting shows the spinner's default, and
+	/// clearing the spinner does not write null back.
+	/// </summary>
+	public class NullableIntegerUpDownEditor : IntegerUpDownEditor
+	{
+		public NullableIntegerUpDownEditor(string label, int minimum, int maximum, int increment)
+			: base(label, minimum, maximum, increment)
+		{
+		}
+
+		protected override IValueConverter ValueConverter
+		{
+			get { return new NullableIntToIntConverter(); }
+		}
+	}
+
 	public static class NullableIntergerUpDownEditorPaneExtension
 	{
 		/// <summary>

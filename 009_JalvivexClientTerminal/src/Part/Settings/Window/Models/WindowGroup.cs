@@ -16,7 +16,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window.Models
 	{
 		private readonly IWindowSettingsManager manager;
 		private readonly Type windowType;
-		private readonly List<Pair<string, string>> additionalPersistIds = new List<Pair<string, string>>(2);
+		private readonly List<KeyValuePair<string, string>> additionalPersistIds = new List<KeyValuePair<string, string>>(2);
 
 		public WindowGroup([NotNull] IWindowSettingsManager manager, [NotNull] Type windowType)
 		{
@@ -200,7 +200,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window.Models
 
 		public IGroupSettingsObject ShowPersistId(string persistId, string categoryId, string title)
 		{
-			additionalPersistIds.Add(new Pair<string, string>(persistId, title));
+			additionalPersistIds.Add(new KeyValuePair<string, string>(persistId, title));
 			WindowItem item = new WindowItem(this, windowType)
 			{
 				Title = title,

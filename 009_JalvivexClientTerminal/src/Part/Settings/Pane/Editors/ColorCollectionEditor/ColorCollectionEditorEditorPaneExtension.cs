@@ -1,7 +1,5 @@
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
-using Jalvivex.ClientTerminal.Framework.Settings.Eventing;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Helpers;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColorCollectionEditor
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Helpers;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.CollectionInfo;
 using Castle.Core;
 

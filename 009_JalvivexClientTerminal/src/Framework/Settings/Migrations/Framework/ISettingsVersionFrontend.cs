@@ -1,0 +1,4 @@
+namespace Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework {
+    public interface ISettingsVersionFrontend : ISettingsVersion, ISettings {
+    }
+}

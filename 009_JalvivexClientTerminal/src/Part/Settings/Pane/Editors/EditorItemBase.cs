@@ -1,0 +1,93 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
+{
+    /// <summary>
+    /// A settings editor: a label beside the control that edits the value. The value binding goes
+    /// to the control's value property (through ValueConverter when there is one); extra bindings
+    /// go to the editor itself.
+    /// </summary>
+    public abstract class EditorItemBase : UserControl, IBindableEditorItem
+    {
+        private readonly DependencyObject valueTarget;
+        private readonly DependencyProperty valueProperty;
+
+        protected EditorItemBase(string label, FrameworkElement control, DependencyProperty valueProperty, DependencyObject valueTarget = null)
+        {
+            this.valueTarget = valueTarget ?? control;
+            this.valueProperty = valueProperty;
+            var panel = new DockPanel();
+            if (label != null)
+            {
+                var text = new TextBlock { Text = label, MinWidth = 120, Margin = new Thickness(0, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center };
+                DockPanel.SetDock(text, Dock.Left);
+                panel.Children.Add(text);
+            }
+            panel.Children.Add(control);
+            Content = panel;
+        }
+
+        protected virtual IValueConverter ValueConverter
+        {
+            get { return null; }
+        }
+
+        public Control EditorControl
+        {
+            get { return this; }
+        }
+
+        public void SetValueBinding(object obj, string propertyName)
+        {
+            SetValueBinding(new Binding(propertyName)
+            {
+                Source = obj, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, Converter = ValueConverter
+            });
+        }
+
+        public void SetValueBinding(BindingBase binding)
+        {
+            BindingOperations.SetBinding(valueTarget, valueProperty, binding);
+        }
+
+        public void SetExtraBinding(DependencyProperty property, BindingBase binding)
+        {
+            BindingOperations.SetBinding(this, property, binding);
+        }
+
+        public virtual void Dispose()
+        {
+            BindingOperations.ClearAllBindings(valueTarget);
+            BindingOperations.ClearAllBindings(this);
+        }
+    }
+
+    /// <summary>
+    /// A value converter made of two functions; a null convertBack leaves the source as it is.
+    /// </summary>
+    internal class EditorValueConverter : IValueConverter
+    {
+        private readonly Func<object, object> convert;
+        private readonly Func<object, object> convertBack;
+
+        public EditorValueConverter(Func<object, object> convert, Func<object, object> convertBack = null)
+        {
+            this.convert = convert;
+            this.convertBack = convertBack;
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return convert(value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return convertBack == null ? Binding.DoNothing : convertBack(value);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Linq.Expressions;
+using Jalvivex.Config.Reader.Impl.Base;
+using Xceed.Wpf.Toolkit;
+
+namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
+{
+    /// <summary>
+    /// A spinner for an integer between minimum and maximum, stepping by increment.
+    /// </summary>
+    public class IntegerUpDownEditor : EditorItemBase
+    {
+        public IntegerUpDownEditor(string label, int minimum, int maximum, int increment)
+            : base(label, new IntegerUpDown { Minimum = minimum, Maximum = maximum, Increment = increment }, IntegerUpDown.ValueProperty)
+        {
+        }
+
+        public static IntegerUpDownEditor Create(string label, object obj, string propertyName, int minimum, int maximum, int increment)
+        {
+            var editor = new IntegerUpDownEditor(label, minimum, maximum, increment);
+            editor.SetValueBinding(obj, propertyName);
+            return editor;
+        }
+
+        public static IntegerUpDownEditor Create<T>(string label, object obj, Expression<Func<T>> propertyExpression, int minimum, int maximum, int increment)
+        {
+            return Create(label, obj, ReaderBase.GetPropertyName(propertyExpression), minimum, maximum, increment);
+        }
+    }
+}
