@@ -4,7 +4,7 @@
 // <Properties><Simple name="P" value="1"/></Properties></Complex></Item></Items></Dictionary>,
 // and reads it back. An object met again is written as <Reference name=".." id="N"/>, its first
 // element carrying id="N". The type attribute is written where the value's type differs from the
-// declared one.
+// declared one. A Type is a simple value: its type name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,7 +65,7 @@ namespace Polenter.Serialization
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
-                || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid);
+                || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid) || typeof(Type).IsAssignableFrom(type);
         }
 
         /// <summary>Item type of a list or ICollection&lt;T&gt;; null for other types.</summary>
@@ -119,6 +119,7 @@ namespace Polenter.Serialization
             if (type == typeof(DateTimeOffset)) return DateTimeOffset.Parse(text, Invariant);
             if (type == typeof(TimeSpan)) return TimeSpan.Parse(text, Invariant);
             if (type == typeof(Guid)) return Guid.Parse(text);
+            if (typeof(Type).IsAssignableFrom(type)) return GraphReader.ResolveType(text);
             return Convert.ChangeType(text, type, Invariant);
         }
     }
@@ -145,10 +146,10 @@ namespace Polenter.Serialization
             Type type = value.GetType();
             string kind = Graph.Kind(type);
             bool declaredType = type == (Nullable.GetUnderlyingType(declared) ?? declared);
-            var element = new XElement(kind, nameAttribute, declaredType ? null : new XAttribute("type", TypeName(type)));
+            var element = new XElement(kind, nameAttribute, declaredType || (value is Type && typeof(Type).IsAssignableFrom(declared)) ? null : new XAttribute("type", TypeName(type)));
             if (kind == "Simple")
             {
-                element.Add(new XAttribute("value", Graph.Format(value)));
+                element.Add(new XAttribute("value", value is Type typeValue ? TypeName(typeValue) : Graph.Format(value)));
                 return element;
             }
             written.Add(value, element);
@@ -275,7 +276,7 @@ namespace Polenter.Serialization
         }
 
         // Type names carry no version, so an assembly already loaded is taken by its simple name.
-        private static Type ResolveType(string name)
+        internal static Type ResolveType(string name)
         {
             return Type.GetType(name,
                 assemblyName => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == assemblyName.Name) ?? Assembly.Load(assemblyName),
