@@ -8,17 +8,17 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
     /// <summary>
     /// A settings editor: a label beside the control that edits the value. The value binding goes
-    /// to the control's value property (through ValueConverter when there is one); extra bindings
-    /// go to the editor itself.
+    /// to the value property of the control, or of the editor itself when valueOnEditor (through
+    /// ValueConverter when there is one); extra bindings go to the editor.
     /// </summary>
     public abstract class EditorItemBase : UserControl, IBindableEditorItem
     {
         private readonly DependencyObject valueTarget;
         private readonly DependencyProperty valueProperty;
 
-        protected EditorItemBase(string label, FrameworkElement control, DependencyProperty valueProperty, DependencyObject valueTarget = null)
+        protected EditorItemBase(string label, FrameworkElement control, DependencyProperty valueProperty, bool valueOnEditor = false)
         {
-            this.valueTarget = valueTarget ?? control;
+            valueTarget = valueOnEditor ? this : (DependencyObject)control;
             this.valueProperty = valueProperty;
             var panel = new DockPanel();
             if (label != null)

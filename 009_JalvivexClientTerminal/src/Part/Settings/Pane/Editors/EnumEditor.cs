@@ -27,7 +27,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         }
 
         private EnumEditor(string label, ComboBox comboBox)
-            : base(label, comboBox, ValueProperty, null)
+            : base(label, comboBox, ValueProperty, true)
         {
             this.comboBox = comboBox;
             var text = new FrameworkElementFactory(typeof(TextBlock));
