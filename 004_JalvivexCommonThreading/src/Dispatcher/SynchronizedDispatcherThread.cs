@@ -203,7 +203,7 @@ namespace Jalvivex.Common.Threading.Dispatcher
 			return true;
 		}
 
-		public object Invoke(Delegate method, object[] args)
+		public object Invoke(Delegate method, params object[] args)
 		{
 			return this.Invoke(method, true, args);
 		}
@@ -215,7 +215,7 @@ namespace Jalvivex.Common.Threading.Dispatcher
 			return task.Result;
 		}
 
-		public CancelableTask<object> BeginInvoke(Delegate method, object[] args)
+		public CancelableTask<object> BeginInvoke(Delegate method, params object[] args)
 		{
 			return this.BeginInvoke(method, true, args);
 		}

@@ -16,7 +16,7 @@ using IEvent = Jalvivex.ClientTerminal.Framework.Hotkeys.Events.IEvent;
 namespace Jalvivex.ClientTerminal.Framework.Hotkeys {
     [ SettingsInstallerType(typeof(HotkeyManagerSettingsInstaller)) ]
     [ SettingsInterfaceInstallerType(typeof(HotkeyManagerSettingsInterfaceInstaller)) ]
-    public class HotkeyManager : IHotkeyManager {
+    public class HotkeyManager : IHotkeyManager, ISettingsApplier<HotkeyManagerSettings> {
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>

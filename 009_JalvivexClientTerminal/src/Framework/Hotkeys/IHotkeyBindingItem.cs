@@ -5,7 +5,6 @@ using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using System.Collections.ObjectModel;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Events;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Commands;
-using Jalvivex.ClientTerminal.Framework.Settings.Backends;
 
 namespace Jalvivex.ClientTerminal.Framework.Hotkeys
 {

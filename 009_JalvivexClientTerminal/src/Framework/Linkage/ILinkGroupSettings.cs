@@ -3,7 +3,6 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.Common.Utils;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.Launcher.Data;
 using System.Collections.ObjectModel;
 
 namespace Jalvivex.ClientTerminal.Framework.Linkage

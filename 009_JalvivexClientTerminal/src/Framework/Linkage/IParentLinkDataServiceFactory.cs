@@ -1,5 +1,4 @@
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
-using IWindowId = Jalvivex.Common.Windows.WindowOuterId;
 
 namespace Jalvivex.ClientTerminal.Framework.Linkage
 {

@@ -12,7 +12,6 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 	using System.Reactive.Linq;
 	using System.Runtime.CompilerServices;
 	using Jalvivex.ClientApi.Data;
-	using Jalvivex.ClientTerminal.Extensions;
 	using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 	using Jalvivex.ClientTerminal.Framework.Manager;
 	using Jalvivex.ClientTerminal.Framework.Manager.Views;

@@ -7,7 +7,6 @@ using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.Utils;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;

@@ -5,15 +5,12 @@ using Jalvivex.ClientApi;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
-using Jalvivex.ClientTerminal.Framework.Logging;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Framework.Threading.Services;
 using Jalvivex.ClientTerminal.Framework.Threading.Standalone;
 using Jalvivex.ClientTerminal.Framework.Tickers;
-using Jalvivex.Common.Data.Threading;
 using Jalvivex.Common.Utils;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 

@@ -9,7 +9,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
     /// Window manager that refuses to create presenters for window types the restriction manager
     /// reports as unavailable, and exposes that same check to callers.
     /// </summary>
-    public class RestrictiveWindowManager : WindsorWindowManager, IWindowRestrictionManager
+    public class RestrictiveWindowManager : WindsorWindowManager, IWindowRestrictionManager, IWindowManagerEx
     {
         private readonly IWindowRestrictionManager windowRestrictionManager;
 

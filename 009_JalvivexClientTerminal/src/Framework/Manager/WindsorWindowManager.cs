@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Standalone;
 using Castle.Windsor;
-using Common.CustomLogger;
-using Common.UI.Manager;
-using Common.UI.Threading;
 
 namespace Jalvivex.ClientTerminal.Framework.Manager
 {
@@ -216,7 +213,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
             object p = new { parameters };
             // Resolved on the new interface thread so the presenter and its view belong to that
             // thread's dispatcher.
-            var newForm = (IManagedPresenter)uiThread.Invoke((Func<Type, object, IWindsorContainer, object>)((t, a, c) => c.Resolve(t, a)), type, p, this.container);
+            var newForm = (IManagedPresenter)uiThread.Invoke((Func<Type, object, IWindsorContainer, object>)((t, a, c) => c.Resolve(t, Castle.MicroKernel.Arguments.FromProperties(a))), type, p, this.container);
 
             logger.Info(
                 "Form {0} created in {1:0.000}s",

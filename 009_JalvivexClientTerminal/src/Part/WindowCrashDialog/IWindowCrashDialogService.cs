@@ -1,6 +1,3 @@
-using Jalvivex.ClientTerminal.Framework.Manager.Core;
-using Jalvivex.ClientTerminal.Framework.Session.ScreenSession;
-using Jalvivex.Common.Logging;
 using System;
 using Jalvivex.ClientTerminal.Framework.Settings;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Forms;
-using Jalvivex.ClientTerminal.Framework.Effect;
 
 namespace Jalvivex.ClientTerminal.Part.WpfMessageBoxForm
 {

@@ -11,7 +11,7 @@ namespace Jalvivex.ClientTerminal.Framework.Hotkeys.Commands
         /// subclass only narrows where the marker applies.
         /// </summary>
         public ParametersEditorInterfaceAttribute(
-            System.Type editorType, string dependencyPropertyName)
+            global::System.Type editorType, string dependencyPropertyName)
             : base(editorType, dependencyPropertyName)
         {
         }

@@ -4,7 +4,6 @@ using System.Threading;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;
-using Jalvivex.Common.Transport.Tcp.Messages.Data.Quotes;
 using Jalvivex.Common.Utils;
 using Castle.Core;
 

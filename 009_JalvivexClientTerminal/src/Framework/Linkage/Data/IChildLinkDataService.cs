@@ -1,5 +1,4 @@
 using System;
-using IWindowId = Jalvivex.Common.Windows.WindowOuterId;
 
 namespace Jalvivex.ClientTerminal.Framework.Linkage.Data
 {

@@ -1,5 +1,4 @@
 using Jalvivex.ClientApi.Data.Events;
-using IWindowId = Jalvivex.Common.Windows.WindowOuterId;
 using System;
 
 namespace Jalvivex.ClientTerminal.Framework.Linkage.Data

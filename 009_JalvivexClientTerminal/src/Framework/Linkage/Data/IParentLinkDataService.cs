@@ -1,6 +1,5 @@
 using Jalvivex.ClientApi.Data.Events;
 using System;
-using IWindowId = Jalvivex.Common.Windows.WindowOuterId;
 
 namespace Jalvivex.ClientTerminal.Framework.Linkage.Data
 {

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
-using Jalvivex.ClientTerminal.Framework.Manager.Views.MainWindowServices;
 using Jalvivex.ClientTerminal.Framework.Manager.Views.Sticky;
 using Jalvivex.ClientTerminal.Framework.Menu;
 using Jalvivex.ClientTerminal.Framework.Program;
@@ -30,7 +29,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
   /// </summary>
   [SettingsInterfaceInstallerType(typeof(CloseMinimizeSettingsInstaller))]
   [SettingsInstallerType(typeof(CloseMinimizeSettingsInstaller))]
-  public class CloseMinimizeManager : ICloseMinimizeManager, IMenuAware, ISettingsAware<CloseMinimizeManagerSettings>
+  public class CloseMinimizeManager : ICloseMinimizeManager, IMenuAware, ISettingsAware<CloseMinimizeManagerSettings>, ISettingsApplier<CloseMinimizeManagerSettings>
   {
     private const int StopWindowTimeoutMs = 1000;
 

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Jalvivex.Common.Windows;
 
 namespace Jalvivex.ClientTerminal.Framework.Manager.Views
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using Jalvivex.ClientTerminal.Framework.Wpf.Extensions;
 
 namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters {
     /// <summary>

@@ -1,5 +1,5 @@
 using Jalvivex.ClientTerminal.Framework.Selector;
-using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Framework.Wpf.Controls.Selector {
 
