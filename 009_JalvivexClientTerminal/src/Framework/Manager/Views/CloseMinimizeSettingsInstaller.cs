@@ -23,7 +23,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
             if (persistId != CloseMinimizeManagerPersistId)
                 return null;
 
-            return new CloseMinimizeManagerSettingsBackend
+            return SettingsWrapper.WrapBackend(new CloseMinimizeManagerSettingsBackend
             {
                 PersistId = persistId,
                 MinimizeAllWindows = true, MinimizeAllWindowsHasValue = true,
@@ -39,7 +39,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
                 SnapGridWidth = 80, SnapGridWidthHasValue = true,
                 SnapGridHeight = 80, SnapGridHeightHasValue = true,
                 CurrentTheme = JalvivexTheme.Dark, CurrentThemeHasValue = true,
-            }.WrapBackend();
+            });
         }
 
         public void SetUpSettingsGroup(IGroupSettingsObject settings, Type windowType)
