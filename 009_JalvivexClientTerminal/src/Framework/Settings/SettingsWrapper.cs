@@ -18,7 +18,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings
         /// Returns the same cached frontend on repeated calls with the same backend; the lock makes
         /// lookup and insert atomic across threads.
         /// </summary>
-        public static ISettings WrapBackend(ISettingsBackend backend)
+        public static ISettings WrapBackend(this ISettingsBackend backend)
         {
             if (backend.PersistId == null)
                 throw new InvalidOperationException("[WRAP] Settings backend object should have PersistId filled in");
