@@ -2,7 +2,6 @@ using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.ClientApi.Users;
 using Jalvivex.Common.Service;
-using Jalvivex.Common.Threading.Extensions;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
@@ -10,6 +9,7 @@ using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Common.Transport.Tcp.Messages.Data.Base;
 using Jalvivex.Common.Utils;
 using JetBrains.Annotations;
+using NotNull = JetBrains.Annotations.NotNullAttribute;
 using NLog;
 using System;
 using System.Collections.Concurrent;
@@ -65,7 +65,7 @@ namespace Jalvivex.ClientApi.Data
             IParametersProvider<ImmutableDataParameters> dataParametersProvider,
             ITradingModeIdentity tradingModeIdentity,
             IResponseService responseService)
-            : base(serversMultiplexor, new[] { ApplicationBusNames.DataServer, "ExecutionServer" })
+            : base(serversMultiplexor, new[] { ChannelNames.DataServerChannel, "ExecutionServer" })
         {
             this.bus = bus;
             this.currentUserService = currentUserService;
@@ -111,9 +111,9 @@ namespace Jalvivex.ClientApi.Data
         {
             // The base listens to both DataServer and ExecutionServer, but market data
             // subscriptions live only on DataServer.
-            if (serverChannelName.GeneralChannelName() == ApplicationBusNames.DataServer)
+            if (ChannelNames.GeneralChannelName(serverChannelName) == ChannelNames.DataServerChannel)
             {
-                ResubscribeLevel1(ApplicationBusNames.DataServer);
+                ResubscribeLevel1(ChannelNames.DataServerChannel);
                 ResubscribeLevel2();
             }
         }
@@ -143,7 +143,7 @@ namespace Jalvivex.ClientApi.Data
             if (!copy.Any())
                 return;
 
-            SendResubscribeRequests(ApplicationBusNames.DataServer, DataType.Level2, copy);
+            SendResubscribeRequests(ChannelNames.DataServerChannel, DataType.Level2, copy);
         }
 
         private void SendResubscribeRequests(string channel, DataType dataType, List<string> list)
@@ -310,7 +310,7 @@ namespace Jalvivex.ClientApi.Data
             {
                 Symbol = ticker,
                 DataType = DataTypes.L1,
-            }, ApplicationBusNames.DataServer);
+            }, ChannelNames.DataServerChannel);
             logger.Debug("Level 1 snapshot of {0} has been requested from DataServer", ticker);
         }
 
@@ -667,7 +667,7 @@ namespace Jalvivex.ClientApi.Data
             // not awaited here; it only logs the outcome.
             PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
-            bus.SendTo(request, ApplicationBusNames.DataServer);
+            bus.SendTo(request, ChannelNames.DataServerChannel);
 
             logger.Debug("DataSubscriptionRequest send to DataServer. Ticker={0}, DataType=Level1", ticker);
         }
@@ -728,7 +728,7 @@ namespace Jalvivex.ClientApi.Data
                 };
                 PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
-                bus.SendTo(request, ApplicationBusNames.DataServer);
+                bus.SendTo(request, ChannelNames.DataServerChannel);
 
                 logger.Debug("DataSubscriptionRequest (Subscribe = false) send to DataServer. Ticker={0}, DataType=Level1", ticker);
             }
@@ -745,7 +745,7 @@ namespace Jalvivex.ClientApi.Data
             // HandlePrintsHistoryResponse ignores.
             PrepareWaitForResponse<PrintsHistoryResponse>(request.RequestId).ContinueWith(t => HandlePrintsHistoryResponse(t.Result));
 
-            bus.SendTo(request, ApplicationBusNames.DataServer);
+            bus.SendTo(request, ChannelNames.DataServerChannel);
 
             logger.Debug("HistoryRequest sent to DataServer. Ticker={0}", ticker);
         }
@@ -777,7 +777,7 @@ namespace Jalvivex.ClientApi.Data
             };
             PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
-            bus.SendTo(request, ApplicationBusNames.DataServer);
+            bus.SendTo(request, ChannelNames.DataServerChannel);
 
             logger.Debug("DataSubscriptionRequest send to DataServer. Ticker={0}, DataType=Level2", ticker);
         }
@@ -811,7 +811,7 @@ namespace Jalvivex.ClientApi.Data
             };
             PrepareWaitForResponse<DataSubscriptionResponse>(request.RequestId);
 
-            bus.SendTo(request, ApplicationBusNames.DataServer);
+            bus.SendTo(request, ChannelNames.DataServerChannel);
 
             logger.Debug("DataSubscriptionRequest (Subscribe=false) send to DataServer. Ticker={0}, DataType=Level2", ticker);
         }

@@ -99,7 +99,7 @@ namespace Jalvivex.ClientApi.Data
         private void HandleQuoteUpdateEvent(QuoteUpdatedEventArgs args)
         {
             // Updates that change no price are dropped before subscribers see them.
-            if (args.PriceChangedType == PricesChangeType.None) return;
+            if (args.PriceChangedType == PricesChangeType.NothingChanged) return;
             if (_eventSources.TryGetValue(args.Symbol, out var src))
             {
                 src.RaiseEvent(args);
@@ -166,7 +166,7 @@ namespace Jalvivex.ClientApi.Data
 
             // The cache entry is read again after the lock is released, so a concurrent Disable or
             // new snapshot can change which quote is passed.
-            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.Print, PricesChangeType.Print,
+            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.MarketPrint, PricesChangeType.MarketPrintChanged,
                                                              _level1Cache[symbol], symbol.GetMarket()));
         }
 
@@ -191,7 +191,7 @@ namespace Jalvivex.ClientApi.Data
                 }
             }
 
-            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.Level1, PricesChangeType.All, message,
+            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.WholeLevel1, PricesChangeType.BothChanged, message,
                                                               symbol.GetMarket()));
 
             // Handlers run outside the lock so they may call back into the cache.
@@ -218,7 +218,7 @@ namespace Jalvivex.ClientApi.Data
                 }
             }
 
-            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.BidAsk, PricesChangeType.BidOrAsk,
+            HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.BidAsk, PricesChangeType.BidAskChanged,
                                                              _level1Cache[symbol], symbol.GetMarket()));
         }
 

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.Common.Service;
-using Jalvivex.Common.Tcp.Serialization;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Tcp.Messages;
-using Jalvivex.Common.Transport.Tcp.Messages.Headers;
 using Jalvivex.Common.Utils.Extensions;
-using Jalvivex.Config.CommonConfig;
 using NGTcpClient;
 using NLog;
 

@@ -49,14 +49,14 @@ namespace Jalvivex.ClientApi.Data
             }
             switch (message.Market)
             {
-                case MajorMarkets.USEquity:
-                case MajorMarkets.USOption:
+                case MajorMarkets.USMARKET:
+                case MajorMarkets.USMID:
                     // US updates address book rows by index directly; non-US updates are keyed by
                     // price and the book is rebuilt.
                     HandleUsUpdate(message);
                     break;
-                case MajorMarkets.Europe:
-                case MajorMarkets.Asia:
+                case MajorMarkets.UTEX:
+                case MajorMarkets.UTEXUSDT:
                     HandleNonUsUpdate(message);
                     break;
                 default:

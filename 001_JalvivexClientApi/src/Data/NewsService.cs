@@ -38,7 +38,7 @@ namespace Jalvivex.ClientApi.Data
         public const int RecentTweetsCount = 250;
 
         public NewsService(IBus bus, IServersMultiplexor serversMultiplexor)
-            : base(serversMultiplexor, ChannelNames.DataServer)
+            : base(serversMultiplexor, ChannelNames.DataServerChannel)
         {
             this.bus = bus;
         }
@@ -115,7 +115,7 @@ namespace Jalvivex.ClientApi.Data
             TwitterSubscriptionRequest tweetSub = new TwitterSubscriptionRequest{
                 Symbol = ticker, Subscribe = subscribe
             };
-            bus.SendTo(tweetSub, ChannelNames.DataServer);
+            bus.SendTo(tweetSub, ChannelNames.DataServerChannel);
             logger.Debug("TwitterSubscriptionRequest {0} send to DataServer.", tweetSub);
 
         }

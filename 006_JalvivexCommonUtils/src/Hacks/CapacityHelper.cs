@@ -38,6 +38,12 @@ namespace Jalvivex.Common.Utils.Hacks
         public static HashSet<T> CreateHashSetHack<T>(int capacity) =>
             CreateHashSetHack(new T[0], capacity);
 
+        /// <summary>
+        /// A copy of the set, presized like the first load so that merging into it rarely grows it.
+        /// </summary>
+        public static HashSet<T> CloneHack<T>(this HashSet<T> set) =>
+            CreateHashSetHack(set, GetRoundedCapacity(set.Count, GuaranteedTickerCount, Delta1000));
+
         public static ObservableCollection<T> CreateObservableCollectionHack<T>(IEnumerable<T> collection, int capacity) =>
             new ObservableCollection<T>(new HackCountList<T>(collection, capacity));
 

@@ -59,6 +59,20 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule
             }
         }
 
+        private void OnSubscriptionHandleUpdateSubscription(object sender, EventArgs e)
+        {
+            // The cache's updates are followed only after the snapshot has been handed over.
+            scheduleCache.OnUpdate += subscriptionHandle.HandleUpdate;
+        }
+
+        private void OnSubscriptionHandleUnsubscribed(object sender, DataUnsubscriptionEventArgs args)
+        {
+            if (args.UnsubscribeFromSnapshot)
+                cancellationRequestTokenSource?.Cancel();
+            else
+                scheduleCache.OnUpdate -= subscriptionHandle.HandleUpdate;
+        }
+
         private void OnRequestEnded(DateTime snapshotStart, DateTime? snapshotEnd)
         {
             // An open end is read up to DateTime.MaxValue. GetPhases can return null, and ToList

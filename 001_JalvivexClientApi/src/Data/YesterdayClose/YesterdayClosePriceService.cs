@@ -9,7 +9,6 @@ using Jalvivex.Common.Utils;
 using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Threading.Tasks;
 using Jalvivex.Config.Enums;
-using Castle.Core.Internal;
 
 namespace Jalvivex.ClientApi.Data.YesterdayClose
 {
@@ -38,7 +37,7 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
             // A ticker with no known market resolves to null at once, and no history is requested.
             MajorMarkets market = SymbolUtils.GetMarket(ticker);
 
-            if (market == MajorMarkets.Undefined)
+            if (market == MajorMarkets.Unknown)
             {
                 tcs.TrySetResult(null);
 
@@ -59,7 +58,7 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
         private CancelableTask<IDataResult> RequestOhlcDataAsync(string ticker)
         {
             OhlcProviderSettings ohlcSettings = 
-                        new OhlcProviderSettings(ticker, ChartIntervals.OneDay, new TradeScheduleEventType[0], false);
+                        new OhlcProviderSettings(ticker, ChartIntervals.Day, new TradeScheduleEventType[0], false);
             ohlcDataProvider = historyDataManager.GetProvider<IOhlcDataProvider>(ohlcSettings);
             // Ten calendar days of daily bars reach back past a weekend or holidays. On a Monday,
             // for example, the range starts on the Friday of the week before. The Unspecified kind
@@ -76,7 +75,7 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
             var history = task.Result.Data.ToList();
 
             // No bars in the range gives null rather than a price.
-            if (history.IsNullOrEmpty())
+            if (history.Count == 0)
             {
                 tcs.TrySetResult(null);
             }

@@ -7,7 +7,7 @@ namespace Jalvivex.Common.Data.Generic.Subscription
 	/// Caller-facing handle that delivers a snapshot, then updates, and signals the owner to
 	/// subscribe or unsubscribe.
 	/// </summary>
-	public class DataSubscriptionHandle<TDataSnapshot, TDataUpdate> : IDataSubscriptionHandleBackend<TDataSnapshot, TDataUpdate>, IDataSubscriptionHandle
+	public class DataSubscriptionHandle<TDataSnapshot, TDataUpdate> : IDataSubscriptionHandleBackend<TDataSnapshot, TDataUpdate>, IDataSubscriptionHandle, IDisposable
 	{
 		private readonly Action<TDataSnapshot> snapshotHandler;
 		private readonly Action<TDataUpdate> updateHandler;

@@ -26,7 +26,7 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule.Cache
 
 		private readonly object dataSync = new object();
 		private readonly DataIntervalCollection<DateTime, TradeScheduleEventPoint> data =
-			new DataIntervalCollection<DateTime, TradeScheduleEventPoint>(DataIntervalUnionMode.Exact);
+			new DataIntervalCollection<DateTime, TradeScheduleEventPoint>(DataIntervalUnionMode.OverrideRelevant);
 
 		private readonly object requestSync = new object();
 		private readonly Dictionary<Guid, MarketScheduleRequestDetails> requests = new Dictionary<Guid, MarketScheduleRequestDetails>();

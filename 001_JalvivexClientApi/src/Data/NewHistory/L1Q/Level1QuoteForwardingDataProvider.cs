@@ -74,8 +74,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.L1Q
                                                 {
                                                     // Only full results wait for level-1; other result
                                                     // types are returned at once.
-                                                    case DataResultType.Normal:
-                                                    case DataResultType.Whole:
+                                                    case DataResultType.Success:
                                                         // TickCount wraps; the helper measures the elapsed
                                                         // time across that wrap.
                                                         int start = Environment.TickCount;
@@ -110,8 +109,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.L1Q
 
                                                         switch (dataTask.Result.ResultType)
                                                         {
-                                                            case DataResultType.Normal:
-                                                            case DataResultType.Whole:
+                                                            case DataResultType.Success:
                                                                 {
                                                                     if (cacheTask.Status != TaskStatus.RanToCompletion)
                                                                     {

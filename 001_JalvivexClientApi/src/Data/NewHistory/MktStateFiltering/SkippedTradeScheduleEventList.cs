@@ -18,14 +18,14 @@ namespace Jalvivex.ClientApi.Data.NewHistory.MktStateFiltering
 
         public SkippedTradeScheduleEventList(params TradeScheduleEventType[] eventTypes)
         {
-            // Null or empty means nothing skipped; unused slots hold All.
+            // Null or empty means nothing skipped; unused slots hold Undefined.
             if (eventTypes == null || eventTypes.Length == 0)
             {
                 this.count = 0;
-                this.eventType1 = TradeScheduleEventType.All;
-                this.eventType2 = TradeScheduleEventType.All;
-                this.eventType3 = TradeScheduleEventType.All;
-                this.eventType4 = TradeScheduleEventType.All;
+                this.eventType1 = TradeScheduleEventType.Undefined;
+                this.eventType2 = TradeScheduleEventType.Undefined;
+                this.eventType3 = TradeScheduleEventType.Undefined;
+                this.eventType4 = TradeScheduleEventType.Undefined;
                 return;
             }
 
@@ -41,19 +41,19 @@ namespace Jalvivex.ClientApi.Data.NewHistory.MktStateFiltering
                     throw new InvalidOperationException("Duplicate event types not allowed, got: [" + string.Join(", ", eventTypes) + "]");
             }
 
-            // All is reserved as the empty-slot marker, so it cannot be a real entry.
-            if (eventTypes.Contains(TradeScheduleEventType.All)) throw new InvalidOperationException("There can't be " + TradeScheduleEventType.All + " in the event type array.");
+            // Undefined is reserved as the empty-slot marker, so it cannot be a real entry.
+            if (eventTypes.Contains(TradeScheduleEventType.Undefined)) throw new InvalidOperationException("There can't be " + TradeScheduleEventType.Undefined + " in the event type array.");
 
-            var value1 = eventTypes.Length >= 1 ? (int)eventTypes[0] : (int)TradeScheduleEventType.All;
+            var value1 = eventTypes.Length >= 1 ? (int)eventTypes[0] : (int)TradeScheduleEventType.Undefined;
             eventType1 = (TradeScheduleEventType)value1;
 
-            var value2 = eventTypes.Length >= 2 ? (int)eventTypes[1] : (int)TradeScheduleEventType.All;
+            var value2 = eventTypes.Length >= 2 ? (int)eventTypes[1] : (int)TradeScheduleEventType.Undefined;
             eventType2 = (TradeScheduleEventType)value2;
 
-            var value3 = eventTypes.Length >= 3 ? (int)eventTypes[2] : (int)TradeScheduleEventType.All;
+            var value3 = eventTypes.Length >= 3 ? (int)eventTypes[2] : (int)TradeScheduleEventType.Undefined;
             eventType3 = (TradeScheduleEventType)value3;
 
-            var value4 = eventTypes.Length >= 4 ? (int)eventTypes[3] : (int)TradeScheduleEventType.All;
+            var value4 = eventTypes.Length >= 4 ? (int)eventTypes[3] : (int)TradeScheduleEventType.Undefined;
             eventType4 = (TradeScheduleEventType)value4;
             count = (byte)eventTypes.Length;
         }

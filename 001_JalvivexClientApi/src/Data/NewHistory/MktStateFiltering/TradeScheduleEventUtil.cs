@@ -4,14 +4,14 @@ using Jalvivex.Common.TradeSchedule;
 namespace Jalvivex.ClientApi.Data.NewHistory.MktStateFiltering
 {
     /// <summary>
-    /// Maps event types to dense indexes 0..6; All has no index.
+    /// Maps event types to dense indexes 0..6; Undefined has no index.
     /// </summary>
     public static class TradeScheduleEventUtil
     {
         private static readonly int count;
 
         /// <summary>
-        /// Counts enum values that have an index, so Count excludes All. Any unmapped enum value
+        /// Counts enum values that have an index, so Count excludes Undefined. Any unmapped enum value
         /// makes GetIndex throw here, failing type initialization.
         /// </summary>
         static TradeScheduleEventUtil()
@@ -30,13 +30,13 @@ namespace Jalvivex.ClientApi.Data.NewHistory.MktStateFiltering
             switch (eventType)
             {
                 case TradeScheduleEventType.PreMarket: return 0;
-                case TradeScheduleEventType.Closed: return 1;
-                case TradeScheduleEventType.Holiday: return 2;
-                case TradeScheduleEventType.TradingDay: return 3;
+                case TradeScheduleEventType.MarketClosed: return 1;
+                case TradeScheduleEventType.Break: return 2;
+                case TradeScheduleEventType.Trading: return 3;
                 case TradeScheduleEventType.PostMarket: return 4;
-                case TradeScheduleEventType.Early: return 5;
-                case TradeScheduleEventType.Late: return 6;
-                case TradeScheduleEventType.All: return -1;
+                case TradeScheduleEventType.Clearing: return 5;
+                case TradeScheduleEventType.AdditionalTrading: return 6;
+                case TradeScheduleEventType.Undefined: return -1;
             }
             throw new InvalidOperationException("Unknown " + typeof(TradeScheduleEventType).Name + " value: " + eventType);
         }

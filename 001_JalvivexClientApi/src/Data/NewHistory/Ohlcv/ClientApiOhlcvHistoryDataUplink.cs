@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Data.Generic.Provider.Request;
-using Jalvivex.Common.Data.Generic.Uplayer;
 using Jalvivex.Common.Data.Generic.Uplink;
 using Jalvivex.Common.Data.History.Ohlcv;
 using Jalvivex.Common.Service;
@@ -107,11 +106,11 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Ohlcv
         protected virtual void OnRequestTimeout(Guid requestId)
         {
             logger.Warn("Request {0} is timed out or result lost", requestId);
-            // A timeout completes the request as partial with error and no points, so waiting
+            // A timeout completes the request as timed out with no points, so waiting
             // consumers are not left pending.
             this.OnRequestSatisfied(
                 requestId,
-                DataResultType.PartialWithError,
+                DataResultType.Timeout,
                 null);
         }
 

@@ -56,7 +56,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Ohlcv
             
             var changePoint = new OhlcvDataPoint(marketPrint);
 
-            OnReceivedPointUpdate(new OhlcvPointChangeData(changePoint, PointChangeAction.Modified), PrintDataPartUtil.GetDataPart(market, marketPrint));
+            OnReceivedPointUpdate(new OhlcvPointChangeData(changePoint, PointChangeAction.Updated), PrintDataPartUtil.GetDataPart(market, marketPrint));
         }
     }
 }

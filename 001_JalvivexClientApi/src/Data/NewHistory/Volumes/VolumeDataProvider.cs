@@ -8,7 +8,6 @@ using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Data.Generic.Provider;
 using Jalvivex.Common.Data.Generic.Provider.Request;
 using Jalvivex.Common.Data.History.Ohlcv;
-using Jalvivex.Common.L1Data;
 using Jalvivex.Common.Threading;
 using Jalvivex.Common.Threading.Tasks;
 

@@ -11,6 +11,7 @@ using Jalvivex.Common.Data.Generic.Provider;
 using Jalvivex.Common.Data.Generic.Provider.Fwd;
 using Jalvivex.Common.Data.Generic.Provider.Request;
 using Jalvivex.ClientApi.Data.NewHistory.Indicators.Transform;
+using Jalvivex.Common.Utils.LazyCreation;
 using TicTacTec.TA.Library;
 
 namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc
@@ -38,6 +39,22 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc
         /// Index of the last filled cache slot; -1 means the cache is empty.
         /// </summary>
         private int lookbackCacheEndIdx;
+
+        /// <summary>
+        /// The parent is resolved through the history manager from the type and settings that
+        /// the settings carry, on first use. The settings are validated against the metadata first.
+        /// </summary>
+        protected IndicatorDataProvider(IIndicatorParentDataPointExtractor<TX, TParentDataPoint, TInPoints> parentDataPointExtractor,
+            IIndicatorDataPointBuilder<TX, TDataPoint, TParentDataPoint, TOutPoints> dataPointBuilder,
+            IndicatorDataProviderSettings settings, IHistoryDataManager historyDataManager)
+            : base(settings, new LazyCreator<IDataProvider<TX, TParentDataPoint>>(() => (IDataProvider<TX, TParentDataPoint>)historyDataManager.GetProvider(settings))) {
+            this.parentDataPointExtractor = parentDataPointExtractor;
+            this.dataPointBuilder = dataPointBuilder;
+            ValidateSettingsDictionary();
+            InitializeLookbackPeriods(out lookbackPeriods);
+            InitializeLookbackCache(out lookbackCache, out stableLookbackPeriods);
+            ResetCache();
+        }
 
         /// <summary>
         /// Throws if the settings have no "TimePeriods" key or its value is not a boxed int.
@@ -165,14 +182,14 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc
         }
 
         /// <summary>
-        /// Insert updates are dropped on purpose, as the rolling cache can only append or replace
-        /// the last point. Add first moves the cache end forward one slot, then the update is
-        /// converted.
+        /// Ignored updates (points inside the history) are dropped on purpose, as the rolling cache
+        /// can only append or replace the last point. Added first moves the cache end forward one
+        /// slot, then the update is converted.
         /// </summary>
         protected override void ForwardPointUpdate(IPointUpdateData<TX, TParentDataPoint> pointData, Action<IPointUpdateData<TX, TDataPoint>> pointHandler) {
-            if (pointData.Action == PointChangeAction.Insert) {
+            if (pointData.Action == PointChangeAction.Ignore) {
             } else {
-                if (pointData.Action == PointChangeAction.Add)
+                if (pointData.Action == PointChangeAction.Added)
                     ShiftCache();
                 base.ForwardPointUpdate(pointData, pointHandler);
             }

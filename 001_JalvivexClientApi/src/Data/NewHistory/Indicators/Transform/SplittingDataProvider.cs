@@ -7,6 +7,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Transform
     using Jalvivex.Common.Data.Generic.Provider;
     using Jalvivex.Common.Data.Generic.Provider.Fwd;
     using Jalvivex.Common.Data.Generic.Provider.Request;
+    using Jalvivex.Common.Utils.LazyCreation;
 
     /// <summary>
     /// Turns each parent point into a one-value indicator point at the same X, selecting the value
@@ -24,6 +25,16 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Transform
         where TParentDataPoint : struct, IDataPoint<TX>
     {
         private readonly Func<TParentDataPoint, double?> converter;
+
+        /// <summary>
+        /// The parent is resolved through the history manager from the settings' type and
+        /// settings, on first use.
+        /// </summary>
+        protected SplittingDataProvider(Func<TParentDataPoint, double?> converter, ParentDataProviderSettings settings, IHistoryDataManager historyDataManager)
+            : base(settings, new LazyCreator<IDataProvider<TX, TParentDataPoint>>(() => (IDataProvider<TX, TParentDataPoint>)historyDataManager.GetProvider(settings)))
+        {
+            this.converter = converter;
+        }
 
         protected override SingleIndicatorDataPoint<TX>? ConvertPoint(TParentDataPoint parentPoint)
         {

@@ -1,3 +1,6 @@
+using Jalvivex.ClientApi.Data.NewHistory.Indicators.Transform.Stoch;
+using TicTacTec.TA.Library;
+
 namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.FromOhlc
 {
     /// <summary>
@@ -20,5 +23,17 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.F
 
         public const string SlowDMaTypeKey = "SlowDMaType";
         public const string SlowDMaTypeText = "SlowD MA type";
+
+        /// <summary>
+        /// Periods 5, 3 and 3 smoothed by simple averages by default; slow K and slow D share a
+        /// separate panel.
+        /// </summary>
+        public StochIndicatorMetadata()
+            : base("Stoch", "Stochastic",
+                new TransformProviderList { { typeof(StochSlowKDataProvider), DestinationPanelType.SeparatePanel }, { typeof(StochSlowDDataProvider), DestinationPanelType.SeparatePanel } },
+                new[] { PathOsc }, new ParameterMetadataList { { FastKPeriodsKey, FastKPeriodsText, 1, 100000, 5 }, { SlowKPeriodsKey, SlowKPeriodsText, 1, 100000, 3 }, { SlowKMaTypeKey, SlowKMaTypeText, typeof(Core.MAType), Core.MAType.Sma },
+                    { SlowDPeriodsKey, SlowDPeriodsText, 1, 100000, 3 }, { SlowDMaTypeKey, SlowDMaTypeText, typeof(Core.MAType), Core.MAType.Sma } })
+        {
+        }
     }
 }

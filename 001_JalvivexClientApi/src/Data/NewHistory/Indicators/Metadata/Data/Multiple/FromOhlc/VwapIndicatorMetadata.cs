@@ -1,3 +1,4 @@
+using Jalvivex.ClientApi.Data.NewHistory.Indicators.Transform.Vwap;
 using Jalvivex.Common.Utils;
 
 namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.FromOhlc
@@ -15,6 +16,17 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.F
 
         public const string TimePeriodKey = "TimePeriod";
         public const string TimePeriodText = "Period";
+
+        /// <summary>
+        /// Two deviations each way around a VWAP that restarts every day by default; all three
+        /// lines are drawn over the source chart.
+        /// </summary>
+        public VwapIndicatorMetadata()
+            : base("VWAP", "Volume Weighted Average Price",
+                new TransformProviderList { { typeof(VwapMiddleIndicatorDataProvider), DestinationPanelType.SameAsSource }, { typeof(VwapUpperLineDataProvider), DestinationPanelType.SameAsSource }, { typeof(VwapLowerLineDataProvider), DestinationPanelType.SameAsSource } },
+                new[] { PathOther }, new ParameterMetadataList { { NumDevUpKey, NumDevUpText, 0, 100, 2 }, { NumDevDownKey, NumDevDownText, 0, 100, 2 }, { TimePeriodKey, TimePeriodText, typeof(VwapIntervals), VwapIntervals.Day } })
+        {
+        }
     }
 
     /// <summary>
