@@ -21,9 +21,13 @@ namespace Jalvivex.ClientApi.Auth
 	/// then authorizes by password or by one-time code, then hands off to the base login sequence
 	/// with the resulting access token.
 	/// </summary>
-	public class ClientToServerConnectionManager : AbstractClientToServerConnectionManager<UserLoginMessage, ITwoStepsAuthCredentialsReader>, IMessageHandler<AuthServerAddressResponse>
+	public class ClientToServerConnectionManager : AbstractConnectionManager<UserLoginMessage, ITwoStepsAuthCredentialsReader>, IMessageHandler<AuthServerAddressResponse>
 	{
 		public event EventHandler<string> AccessTokenUpdated;
+		/// <summary>
+		/// Raised when the server rejects the connection after login: the session was ended there.
+		/// </summary>
+		public event EventHandler<UserKickedEventArgs> CurrentUserKicked;
 		public string JwtToken => jwtTokenResponse?.AccessToken;
 
 		private static readonly Logger logger = LogManager.GetCurrentClassLogger();
@@ -57,68 +61,68 @@ namespace Jalvivex.ClientApi.Auth
 
 		protected override void ConfigureStateMachine(StateMachine<ServerConnectionStatus, AuthenticationTriggers> stateMachine)
 		{
-			//Initial State
-			stateMachine.Configure(ServerConnectionStatus.Initial).Ignore(AuthenticationTriggers.IrrecoverableExceptionFound).
-				Ignore(AuthenticationTriggers.RepeatConnecting).Permit(AuthenticationTriggers.Connect, ServerConnectionStatus.Connecting);
+			//Initial State (Disconnected)
+			stateMachine.Configure(ServerConnectionStatus.Disconnected).Ignore(AuthenticationTriggers.Stop).
+				Ignore(AuthenticationTriggers.ProceedAfterWait).Permit(AuthenticationTriggers.Start, ServerConnectionStatus.Connecting);
 			// The trigger and target pairs here are taken as they stand; each state's entry action
 			// fires the trigger that moves it on, so a change to a Permit must match the
 			// Transition calls in these methods.
 			stateMachine.Configure(ServerConnectionStatus.Connecting).OnEntry(() => Connect()).
-				Permit(AuthenticationTriggers.CouldNotConnect, ServerConnectionStatus.Connected).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
+				Permit(AuthenticationTriggers.HandleConnectionEstablished, ServerConnectionStatus.Connected).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 			stateMachine.Configure(ServerConnectionStatus.Connected).OnEntry(() => StartAuthServerSequense()).
-				Permit(AuthenticationTriggers.GetAuthResponse, ServerConnectionStatus.GettingAuthToken).
-				Permit(AuthenticationTriggers.AuthRequestTimeout, ServerConnectionStatus.Disconnecting).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			stateMachine.Configure(ServerConnectionStatus.Disconnecting).OnEntry(() => Disconnect()).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
-			stateMachine.Configure(ServerConnectionStatus.GettingAuthToken).OnEntry(() => StartAuthSequence()).
-				Permit(AuthenticationTriggers.SecondFactorRequired, ServerConnectionStatus.GotSecondaryFactor).
-				Permit(AuthenticationTriggers.GetAuthToken, ServerConnectionStatus.GettingServerManagerResponse).
-				Permit(AuthenticationTriggers.AuthReject, ServerConnectionStatus.Rejetting).
-				Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Disconnected).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			stateMachine.Configure(ServerConnectionStatus.Rejetting).OnEntry(() => HandleAuthReject()).
-				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Initial).
-				Permit(AuthenticationTriggers.LoginRejected, ServerConnectionStatus.Initial).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
-			// Stop is ignored here so that a stop raised while the second-factor result is being
-			// reported does not leave this state; only Connect, after the code is entered, moves
+				Permit(AuthenticationTriggers.HandleAuthServerAddress, ServerConnectionStatus.AuthServerAddressRecieved).
+				Permit(AuthenticationTriggers.HandleAuthServerAddressFail, ServerConnectionStatus.AuthServerAddressRequestFailed).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.AuthServerAddressRequestFailed).OnEntry(() => Disconnect()).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
+			stateMachine.Configure(ServerConnectionStatus.AuthServerAddressRecieved).OnEntry(() => StartAuthSequence()).
+				Permit(AuthenticationTriggers.WaitingAuthCode, ServerConnectionStatus.WaitingVerificationCode).
+				Permit(AuthenticationTriggers.HandleAuthToken, ServerConnectionStatus.AuthTokenRecieved).
+				Permit(AuthenticationTriggers.HandleAuthTokenReject, ServerConnectionStatus.AuthTokenFailed).
+				Permit(AuthenticationTriggers.HandleAuthTimeout, ServerConnectionStatus.NoAuthResponse).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.AuthTokenFailed).OnEntry(() => HandleAuthReject()).
+				Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.Disconnected).
+				Permit(AuthenticationTriggers.ResetCredentials, ServerConnectionStatus.Disconnected).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
+			// HandleDisconnected is ignored here so that a drop while the second-factor result is being
+			// reported does not leave this state; only Start, after the code is entered, moves
 			// on.
-			stateMachine.Configure(ServerConnectionStatus.GotSecondaryFactor).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.Stop).
-				Permit(AuthenticationTriggers.Connect, ServerConnectionStatus.Connecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			stateMachine.Configure(ServerConnectionStatus.GettingServerManagerResponse).OnEntry(() => StartLoginSequence()).
-				Permit(AuthenticationTriggers.GetLoginMessageResponse, ServerConnectionStatus.PassedServerManager).
-				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
-				Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Disconnected).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			stateMachine.Configure(ServerConnectionStatus.Disconnected).OnEntry(() => Disconnect()).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
-			stateMachine.Configure(ServerConnectionStatus.RejectedAtServerManager).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.Stop)
-				.Permit(AuthenticationTriggers.LoginRejected, ServerConnectionStatus.Initial).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			// While waiting to reconnect, repeated Stop triggers are ignored so that several
+			stateMachine.Configure(ServerConnectionStatus.WaitingVerificationCode).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.HandleDisconnected).
+				Permit(AuthenticationTriggers.Start, ServerConnectionStatus.Connecting).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.AuthTokenRecieved).OnEntry(() => StartLoginSequence()).
+				Permit(AuthenticationTriggers.HandleAuthenticated, ServerConnectionStatus.LoggedIn).
+				Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected).
+				Permit(AuthenticationTriggers.HandleAuthTimeout, ServerConnectionStatus.NoAuthResponse).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			stateMachine.Configure(ServerConnectionStatus.NoAuthResponse).OnEntry(() => Disconnect()).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
+			stateMachine.Configure(ServerConnectionStatus.Rejected).OnEntry(() => FinishLoginSequence()).Ignore(AuthenticationTriggers.HandleDisconnected)
+				.Permit(AuthenticationTriggers.ResetCredentials, ServerConnectionStatus.Disconnected).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			// While waiting to reconnect, repeated HandleDisconnected triggers are ignored so that several
 			// failures in a row produce only one wait.
-			stateMachine.Configure(ServerConnectionStatus.Reconnecting).OnEntry(() => OnWaitStarted()).Ignore(AuthenticationTriggers.Stop).
-				Permit(AuthenticationTriggers.RepeatConnecting, ServerConnectionStatus.Connecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Initial);
-			stateMachine.Configure(ServerConnectionStatus.PassedServerManager).OnEntry(() => FinishLoginSequence()).
-				Permit(AuthenticationTriggers.LoginRejectResponse, ServerConnectionStatus.RejectedAtServerManager).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Reconnecting).
-				Permit(AuthenticationTriggers.IrrecoverableExceptionFound, ServerConnectionStatus.Stopping);
-			// GetAuthToken is ignored while stopping because a token request that was already
+			stateMachine.Configure(ServerConnectionStatus.WaitingBeforeReconnect).OnEntry(() => OnWaitStarted()).Ignore(AuthenticationTriggers.HandleDisconnected).
+				Permit(AuthenticationTriggers.ProceedAfterWait, ServerConnectionStatus.Connecting).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
+			stateMachine.Configure(ServerConnectionStatus.LoggedIn).OnEntry(() => FinishLoginSequence()).
+				Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
+				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
+			// HandleAuthToken is ignored while stopping because a token request that was already
 			// running can still finish and fire it.
 			stateMachine.Configure(ServerConnectionStatus.Stopping).OnEntry(() => DoStop()).
-				Ignore(AuthenticationTriggers.IrrecoverableExceptionFound).
-				Ignore(AuthenticationTriggers.GetAuthToken).
-				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Initial);
+				Ignore(AuthenticationTriggers.Stop).
+				Ignore(AuthenticationTriggers.HandleAuthToken).
+				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.Disconnected);
 		}
 
 		public override void Dispose()
@@ -132,10 +136,10 @@ namespace Jalvivex.ClientApi.Auth
 		{
 			logger.Info("Auth server address response arrived from ServerManager: {0}", message);
 			// The event is set before the transition so that the timeout thread wakes without
-			// timing out and does not fire AuthRequestTimeout over a response that has arrived.
+			// timing out and does not fire HandleAuthServerAddressFail over a response that has arrived.
 			addressSequenceEnded.Set();
 			authServerCredentials = message;
-			Transition(AuthenticationTriggers.GetAuthResponse);
+			Transition(AuthenticationTriggers.HandleAuthServerAddress);
 		}
 
 		public void SetModeAndVersion(TradingMode mode, string version)
@@ -199,7 +203,7 @@ namespace Jalvivex.ClientApi.Auth
 				if (timeoutOver)
 				{
 					logger.Info("Auth server address request to {0} is timeout", ServerChannelName);
-					Transition(AuthenticationTriggers.AuthRequestTimeout);
+					Transition(AuthenticationTriggers.HandleAuthServerAddressFail);
 				}
 			}
 			catch (ThreadAbortException)
@@ -241,16 +245,16 @@ namespace Jalvivex.ClientApi.Auth
 				var response = FindResponseAtAuthServer();
 				if (response == null)
 				{
-					Transition(AuthenticationTriggers.AuthReject);
+					Transition(AuthenticationTriggers.HandleAuthTokenReject);
 					return;
 				}
 				// If a one-time code is required, no token comes back yet. The request id is kept
-				// and the code is cleared so that the next Connect sends the code the user enters.
+				// and the code is cleared so that the next Start sends the code the user enters.
 				if (response.OtpType != OtpType.None)
 				{
 					Credentials.SecondFactorId = response.SecondFactorRequestId;
 					Credentials.Code = null;
-					Transition(AuthenticationTriggers.SecondFactorRequired);
+					Transition(AuthenticationTriggers.WaitingAuthCode);
 					return;
 				}
 				jwtTokenResponse = response.Tokens;
@@ -265,7 +269,7 @@ namespace Jalvivex.ClientApi.Auth
 				reconnectionTimer.Refresh(jwtTokenResponse.AccessExpiresIn, jwtTokenResponse.RefreshExpiresIn);
 			}
 			// A null response or an empty access token both count as a reject.
-			Transition(string.IsNullOrEmpty(JwtToken) ? AuthenticationTriggers.AuthReject : AuthenticationTriggers.GetAuthToken);
+			Transition(string.IsNullOrEmpty(JwtToken) ? AuthenticationTriggers.HandleAuthTokenReject : AuthenticationTriggers.HandleAuthToken);
 		}
 
 		private void RefreshToken()
@@ -281,8 +285,8 @@ namespace Jalvivex.ClientApi.Auth
 			// The request is built before this check, so authServerCredentials and
 			// jwtTokenResponse must already be non-null, or a NullReferenceException is thrown
 			// even when no refresh will happen.
-			if (Status != ServerConnectionStatus.GettingServerManagerResponse
-				&& Status != ServerConnectionStatus.PassedServerManager)
+			if (Status != ServerConnectionStatus.AuthTokenRecieved
+				&& Status != ServerConnectionStatus.LoggedIn)
 				return;
 			reconnectionTimer.Set();
 			SsoService.SsoServiceClient ssoServiceClient;
@@ -410,6 +414,15 @@ namespace Jalvivex.ClientApi.Auth
 			}
 
 			return response;
+		}
+
+		protected override void OnConnectionReject(ConnectionReject message)
+		{
+			if (Status == ServerConnectionStatus.LoggedIn)
+			{
+				CurrentUserKicked?.Invoke(this, new UserKickedEventArgs(message.ConnectionFailure));
+			}
+			base.OnConnectionReject(message);
 		}
 
 		private void HandleAuthReject()

@@ -130,10 +130,10 @@ namespace Jalvivex.ClientApi.Auth
 
 		private AuthenticationResult GetAuthenticationResult(ConnectionReject reject)
 		{
-			// A run with no reject that stopped at GotSecondaryFactor means a one-time code is
+			// A run with no reject that stopped at WaitingVerificationCode means a one-time code is
 			// needed before access is granted.
 			if (reject == null) // Login procedure is finished without hitching
-				return Status == ServerConnectionStatus.GotSecondaryFactor ? AuthenticationResult.SecondFactorRequired : AuthenticationResult.AccessGranted;
+				return Status == ServerConnectionStatus.WaitingVerificationCode ? AuthenticationResult.TwoStepsAuth : AuthenticationResult.Success;
 			switch (reject.ConnectionFailure)
 			{
 				case ConnectionFailure.InvalidLogin:

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Jalvivex.ClientApi.Connection;
 using Jalvivex.ClientApi.Users;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.ManagerParams;

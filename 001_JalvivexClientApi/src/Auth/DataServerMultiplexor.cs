@@ -244,7 +244,7 @@ namespace Jalvivex.ClientApi.Auth
 
         public void Handle(DataSubscriptionRequest message, IDictionary<string, string[]> headers)
         {
-            if (message.Market == MajorMarkets.NULL)
+            if (message.Market == MajorMarkets.Unknown)
             {
                 logger.Error("Could not parse market from symbol: {0}", message);
                 return;
@@ -275,7 +275,7 @@ namespace Jalvivex.ClientApi.Auth
 
         public void Handle(PrintsHistoryRequest message, IDictionary<string, string[]> headers)
         {
-            if (message.Market == MajorMarkets.NULL)
+            if (message.Market == MajorMarkets.Unknown)
             {
                 logger.Error("Could not parse market from symbol: {0}", message);
                 return;
@@ -291,7 +291,7 @@ namespace Jalvivex.ClientApi.Auth
 
         public void Handle(HistoryChartRequest message, IDictionary<string, string[]> headers)
         {
-            if (message.Market == MajorMarkets.NULL)
+            if (message.Market == MajorMarkets.Unknown)
             {
                 logger.Error("Could not parse market from symbol: {0}", message);
                 return;
@@ -345,7 +345,7 @@ namespace Jalvivex.ClientApi.Auth
 
         public void Handle(ForceUpdateQuoteSnapShot message, IDictionary<string, string[]> headers)
         {
-            if (message.Market == MajorMarkets.NULL)
+            if (message.Market == MajorMarkets.Unknown)
             {
                 logger.Error("Could not parse market from symbol: {0}", message);
                 return;

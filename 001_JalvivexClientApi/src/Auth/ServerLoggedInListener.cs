@@ -6,7 +6,7 @@ using Jalvivex.Common.Auth;
 namespace Jalvivex.ClientApi.Auth
 {
    /// <summary>
-   /// Reacts when one of the given server channels becomes Authorized, and unsubscribes on Dispose.
+   /// Reacts when one of the given server channels becomes LoggedIn, and unsubscribes on Dispose.
    /// </summary>
    public abstract class ServerLoggedInListener : IDisposable
    {
@@ -28,9 +28,9 @@ namespace Jalvivex.ClientApi.Auth
 
       private void OnServerStatusChanged(object sender, ServerStatusChangedArgs e)
       {
-         // Only the Authorized status is handled; HandleServerNotLoggedIn is never called from
+         // Only the LoggedIn status is handled; HandleServerNotLoggedIn is never called from
          // here.
-         if (e.Status != ServerConnectionStatus.Authorized)
+         if (e.Status != ServerConnectionStatus.LoggedIn)
          {
             return;
          }

@@ -217,7 +217,7 @@ namespace Jalvivex.ClientApi.Auth
 			}
 			// ServerManagerInfo is updated only when the connection manager accepts the host and
 			// port. A non-null result is an error message and leaves the old info in place.
-			ServerManagerInfo = new ReadOnlyServerInfo(uri.Host, port);
+			ServerManagerInfo = new ReadOnlyServerInfo(uri.Host, port, false, null, null);
 			return null;
 		}
 
@@ -270,9 +270,9 @@ namespace Jalvivex.ClientApi.Auth
 				_serversAreProvided.Reset();
 			}
 
-			// LoggedOut stops the dependent servers and is not forwarded as a status change. Every
+			// Stopping stops the dependent servers and is not forwarded as a status change. Every
 			// other status is raised under the name "ServerManager".
-			if (args.NewStatus == Common.Auth.ServerConnectionStatus.LoggedOut)
+			if (args.NewStatus == Common.Auth.ServerConnectionStatus.Stopping)
 			{
 				StopOtherThanSmAsync();
 			}
@@ -454,26 +454,26 @@ namespace Jalvivex.ClientApi.Auth
 		{
 			lock (servers)
 			{
-				// An empty set counts as LoggedOut, so a kind with no servers yet never reports
+				// An empty set counts as Stopping, so a kind with no servers yet never reports
 				// LoggedIn.
 				if (servers.Count == 0)
 				{
-					return Common.Auth.ServerConnectionStatus.LoggedOut;
+					return Common.Auth.ServerConnectionStatus.Stopping;
 				}
 
 				// Aggregate status over all servers of one kind. Precedence is Disconnected, then
-				// LoggedOut, then LoggedIn, else NotLoggedIn. For example, {Disconnected,
-				// Disconnected} gives Disconnected, {Disconnected, LoggedOut} gives LoggedOut, and
-				// {LoggedIn, Connecting} gives NotLoggedIn.
+				// Stopping, then LoggedIn, else Connecting. For example, {Disconnected,
+				// Disconnected} gives Disconnected, {Disconnected, Stopping} gives Stopping, and
+				// {LoggedIn, Connecting} gives Connecting.
 				var loggedOut = true;
 				var loggedIn = true;
 				var disconnected = true;
 
 				foreach (var streamingManager in servers.Select(s => s.ConnectionManager))
 				{
-					// A Disconnected server still counts toward loggedOut, so a mix of LoggedOut
-					// and Disconnected servers reports LoggedOut.
-					if (streamingManager.Status != Common.Auth.ServerConnectionStatus.LoggedOut &&
+					// A Disconnected server still counts toward loggedOut, so a mix of Stopping
+					// and Disconnected servers reports Stopping.
+					if (streamingManager.Status != Common.Auth.ServerConnectionStatus.Stopping &&
 						streamingManager.Status != Common.Auth.ServerConnectionStatus.Disconnected)
 					{
 						loggedOut = false;
@@ -496,7 +496,7 @@ namespace Jalvivex.ClientApi.Auth
 				}
 				else if (loggedOut)
 				{
-					return Common.Auth.ServerConnectionStatus.LoggedOut;
+					return Common.Auth.ServerConnectionStatus.Stopping;
 				}
 				else if (loggedIn)
 				{
@@ -504,7 +504,7 @@ namespace Jalvivex.ClientApi.Auth
 				}
 				else
 				{
-					return Common.Auth.ServerConnectionStatus.NotLoggedIn;
+					return Common.Auth.ServerConnectionStatus.Connecting;
 				}
 			}
 		}
@@ -566,8 +566,8 @@ namespace Jalvivex.ClientApi.Auth
 					break;
 			}
 
-			// LoggedOut is passed to the channel managers but not raised to listeners.
-			if (args.NewStatus == Common.Auth.ServerConnectionStatus.LoggedOut)
+			// Stopping is passed to the channel managers but not raised to listeners.
+			if (args.NewStatus == Common.Auth.ServerConnectionStatus.Stopping)
 			{
 				return;
 			}

@@ -1,3 +1,4 @@
+using System;
 using Jalvivex.Common.Auth;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Tcp.Messages;
@@ -10,9 +11,14 @@ namespace Jalvivex.ClientApi.Auth
     /// Connection manager that signs in with a token and drives each server connection through a
     /// Stateless state machine.
     /// </summary>
-    public class TokenClientToServerConnectionManager : AbstractClientToServerConnectionManager<TokenLoginMessage, ITokenCredentialsReader>
+    public class TokenClientToServerConnectionManager : AbstractConnectionManager<TokenLoginMessage, ITokenCredentialsReader>
     {
         private readonly ITradingModeIdentity _tradingModeIdentity;
+
+        /// <summary>
+        /// Raised when the server rejects the connection after login: the session was ended there.
+        /// </summary>
+        public event EventHandler<UserKickedEventArgs> CurrentUserKicked;
 
         public TokenClientToServerConnectionManager(IBus bus,
             ITokenCredentialsReader credentials,
@@ -29,63 +35,72 @@ namespace Jalvivex.ClientApi.Auth
         /// </summary>
         protected override void ConfigureStateMachine(StateMachine<ServerConnectionStatus, AuthenticationTriggers> stateMachine)
         {
-            // Break and OnWait are ignored here so late timers or stop requests after a return to
-            // Idle do not throw.
-            stateMachine.Configure(ServerConnectionStatus.Idle)
-                .Ignore(AuthenticationTriggers.Break)
-                .Ignore(AuthenticationTriggers.OnWait)
-                .Permit(AuthenticationTriggers.Init, ServerConnectionStatus.Connecting);
+            // Stop and ProceedAfterWait are ignored here so late timers or stop requests after a
+            // return to Disconnected do not throw.
+            stateMachine.Configure(ServerConnectionStatus.Disconnected)
+                .Ignore(AuthenticationTriggers.Stop)
+                .Ignore(AuthenticationTriggers.ProceedAfterWait)
+                .Permit(AuthenticationTriggers.Start, ServerConnectionStatus.Connecting);
 
-            // Entering Connecting starts the connect attempt; a Disconnect goes to Wait so a retry
-            // can follow via OnWait.
+            // Entering Connecting starts the connect attempt; a disconnect goes to
+            // WaitingBeforeReconnect so a retry can follow via ProceedAfterWait.
             stateMachine.Configure(ServerConnectionStatus.Connecting)
                 .OnEntry(Connect)
-                .Permit(AuthenticationTriggers.Connect, ServerConnectionStatus.Connected)
-                .Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Wait)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Stopping);
+                .Permit(AuthenticationTriggers.HandleConnectionEstablished, ServerConnectionStatus.Connected)
+                .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 
-            // SendFailed is routed to InvalidVersion rather than straight to a retry.
+            // A reject is routed to Rejected rather than straight to a retry.
             stateMachine.Configure(ServerConnectionStatus.Connected)
                 .OnEntry(StartLoginSequence)
-                .Permit(AuthenticationTriggers.SendFailed, ServerConnectionStatus.InvalidVersion)
-                .Permit(AuthenticationTriggers.SendInfoRequest, ServerConnectionStatus.LoggedIn)
-                .Permit(AuthenticationTriggers.InfoReceived, ServerConnectionStatus.Disconnected)
-                .Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Wait)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Stopping);
+                .Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected)
+                .Permit(AuthenticationTriggers.HandleAuthenticated, ServerConnectionStatus.LoggedIn)
+                .Permit(AuthenticationTriggers.HandleAuthTimeout, ServerConnectionStatus.NoAuthResponse)
+                .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 
-            stateMachine.Configure(ServerConnectionStatus.Disconnected)
+            stateMachine.Configure(ServerConnectionStatus.NoAuthResponse)
                 .OnEntry(Disconnect)
-                .Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Wait)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Idle);
+                .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
 
-            // Disconnect is ignored while finishing login so a drop during this step does not
+            // HandleDisconnected is ignored while finishing login so a drop during this step does not
             // leave the state.
             stateMachine.Configure(ServerConnectionStatus.LoggedIn)
                 .OnEntry(FinishLoginSequence)
-                .Ignore(AuthenticationTriggers.Disconnect)
-                .Permit(AuthenticationTriggers.SuccessLogin, ServerConnectionStatus.Idle)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Idle);
+                .Ignore(AuthenticationTriggers.HandleDisconnected)
+                .Permit(AuthenticationTriggers.ResetCredentials, ServerConnectionStatus.Disconnected)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
 
-            // Wait returns to Connecting only on OnWait, giving a retry loop of Connecting, Wait,
-            // Connecting until Break moves to Idle.
-            stateMachine.Configure(ServerConnectionStatus.Wait)
+            // WaitingBeforeReconnect returns to Connecting only on ProceedAfterWait, giving a retry
+            // loop of Connecting, WaitingBeforeReconnect, Connecting until Stop moves to Disconnected.
+            stateMachine.Configure(ServerConnectionStatus.WaitingBeforeReconnect)
                 .OnEntry(OnWaitStarted)
-                .Ignore(AuthenticationTriggers.Disconnect)
-                .Permit(AuthenticationTriggers.OnWait, ServerConnectionStatus.Connecting)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Idle);
+                .Ignore(AuthenticationTriggers.HandleDisconnected)
+                .Permit(AuthenticationTriggers.ProceedAfterWait, ServerConnectionStatus.Connecting)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
 
-            // InvalidVersion shares the login-finishing entry action with LoggedIn.
-            stateMachine.Configure(ServerConnectionStatus.InvalidVersion)
+            // Rejected shares the login-finishing entry action with LoggedIn.
+            stateMachine.Configure(ServerConnectionStatus.Rejected)
                 .OnEntry(FinishLoginSequence)
-                .Permit(AuthenticationTriggers.SendInfoRequest, ServerConnectionStatus.LoggedIn)
-                .Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Wait)
-                .Permit(AuthenticationTriggers.Break, ServerConnectionStatus.Stopping);
+                .Permit(AuthenticationTriggers.HandleAuthenticated, ServerConnectionStatus.LoggedIn)
+                .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
+                .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 
-            // Stopping only leaves on Disconnect, so DoStop must lead to a Disconnect trigger or
+            // Stopping only leaves on HandleDisconnected, so DoStop must lead to that trigger or
             // the machine stays here.
             stateMachine.Configure(ServerConnectionStatus.Stopping)
                 .OnEntry(DoStop)
-                .Permit(AuthenticationTriggers.Disconnect, ServerConnectionStatus.Idle);
+                .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.Disconnected);
+        }
+
+        protected override void OnConnectionReject(ConnectionReject message)
+        {
+            if (Status == ServerConnectionStatus.LoggedIn)
+            {
+                CurrentUserKicked?.Invoke(this, new UserKickedEventArgs(message.ConnectionFailure));
+            }
+            base.OnConnectionReject(message);
         }
 
         /// <summary>

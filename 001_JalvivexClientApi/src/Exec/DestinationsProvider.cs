@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using Jalvivex.ClientApi.Auth;
-using Jalvivex.ClientApi.Controllers;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Tcp.Messages;

@@ -102,7 +102,7 @@ namespace Jalvivex.ClientApi.Exec
             var segmentMarketAndLogin = new SegmentMarketAndLogin(orderRequest.SegmentId, orderRequest.Market, TraderId);
             // Either an undefined segment or an undefined market rejects the request as
             // MarketClosed before any other check.
-            if (segmentMarketAndLogin.SegmentId == TradingMarkets.Unknown.ToGuid() || segmentMarketAndLogin.Market == MajorMarkets.NotDefined)
+            if (segmentMarketAndLogin.SegmentId == TradingMarkets.Unknown.ToGuid() || segmentMarketAndLogin.Market == MajorMarkets.Unknown)
             {
                 _activityLog.AddLogRecord("OrderSend error: Unable to send orders to unknown market",
                     LogMessageType.Error);
@@ -196,7 +196,7 @@ namespace Jalvivex.ClientApi.Exec
                 throw new OrderFailedException(segmentMarketAndLogin, RejectReasons.PermissionDeniedForMarket);
             }
 
-            // NYSE accepts only limit orders here. NotDefined is rejected for every destination.
+            // NYSE accepts only limit orders here. Unknown is rejected for every destination.
             if ((order.Destination == "NYSE" && order.OrderType != OrderType.Limit)
                 || order.OrderType == OrderType.Unknown)
             {
@@ -227,9 +227,9 @@ namespace Jalvivex.ClientApi.Exec
                 throw new OrderFailedException(segmentMarketAndLogin, riskValidationResult.Reason);
             }
 
-            // A null destination, or one equal to the NotDefined market name in any case, is
+            // A null destination, or one equal to the Unknown market name in any case, is
             // refused unless empty destinations are allowed.
-            if (!_allowEmptyDestination && (order.Destination == null || order.Destination.ToUpper() == MajorMarkets.NotDefined.ToString().ToUpper()))
+            if (!_allowEmptyDestination && (order.Destination == null || order.Destination.ToUpper() == MajorMarkets.Unknown.ToString().ToUpper()))
             {
                 logger.Info("OrderSend error: Destination is unknown");
                 _activityLog.AddLogRecord("OrderSend error: Invalid Destination",
@@ -707,7 +707,7 @@ namespace Jalvivex.ClientApi.Exec
         /// <summary>
         /// Segment and market come from the first order, or if there are none, the first execution,
         /// or if there are none, the first position. An empty snapshot throws, so the caller never
-        /// queues work for it. A NotDefined market is logged but still returned.
+        /// queues work for it. An Unknown market is logged but still returned.
         /// </summary>
         private static void ExtractSegmentAndMarketFromTradingSnapshot(TradingSnapshot message, out Guid segmentId, out MajorMarkets market)
         {
@@ -715,7 +715,7 @@ namespace Jalvivex.ClientApi.Exec
             {
                 segmentId = message.Orders[0].SegmentId;
                 market = message.Orders[0].Market;
-                if (market == MajorMarkets.NotDefined)
+                if (market == MajorMarkets.Unknown)
                 {
                     logger.Error("Could not parse market from symbol: {0}", message.Orders[0]);
                 }
@@ -724,7 +724,7 @@ namespace Jalvivex.ClientApi.Exec
             {
                 segmentId = message.Executions[0].SegmentId;
                 market = message.Executions[0].Market;
-                if (market == MajorMarkets.NotDefined)
+                if (market == MajorMarkets.Unknown)
                 {
                     logger.Error("Could not parse market from symbol: {0}", message.Executions[0]);
                 }
@@ -733,7 +733,7 @@ namespace Jalvivex.ClientApi.Exec
             {
                 segmentId = message.Positions[0].SegmentId;
                 market = message.Positions[0].Market;
-                if (market == MajorMarkets.NotDefined)
+                if (market == MajorMarkets.Unknown)
                 {
                     logger.Error("Could not parse market from symbol: {0}", message.Positions[0]);
                 }

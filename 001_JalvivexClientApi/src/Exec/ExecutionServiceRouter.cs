@@ -369,9 +369,9 @@ namespace Jalvivex.ClientApi.Exec
                 return;
             }
 
-            // Managers issue ids in the office space and traders in their own, so order ids from
+            // Managers issue ids in the manager space and traders in their own, so order ids from
             // the two roles do not share a space.
-            OrderSpace os = _currentUserService.IsManagerOrFailSync() ? OrderSpace.Office : OrderSpace.Trader;
+            OrderSpace os = _currentUserService.IsManagerOrFailSync() ? OrderSpace.Manager : OrderSpace.Trader;
             _orderIdsGenerator = new OrderIdsGenerator(os);
             _commonCoverMessagesBuilder = new CommonCoverMessagesBuilder(_orderIdsGenerator, _marketStateRegistry, _timeService, WhoCancel.System);
         }

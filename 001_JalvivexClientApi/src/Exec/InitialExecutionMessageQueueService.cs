@@ -11,7 +11,6 @@ using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Risks.TraderState;
 using NLog;
-using Event = Jalvivex.Common.Transport.Tcp.Messages.Data.Event;
 
 namespace Jalvivex.ClientApi.Exec
 {

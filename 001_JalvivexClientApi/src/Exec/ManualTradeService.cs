@@ -57,7 +57,7 @@ namespace Jalvivex.ClientApi.Exec
             {
                 // Currency crosses without a quote are still sent, carrying fallback increment and
                 // step values of 1.
-                if (level1Quote == null && manualTradeRequest.Market == MajorMarkets.CurrencyCrosses)
+                if (level1Quote == null && manualTradeRequest.Market == MajorMarkets.VIRTUAL)
                 {
                     // Add fallback pip size and pip cost if we don't have level1Quote
                     manualTradeRequest.FallbackPriceIncrement = 1;

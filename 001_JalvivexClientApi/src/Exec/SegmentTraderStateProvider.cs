@@ -161,11 +161,11 @@ namespace Jalvivex.ClientApi.Exec
 
         private static bool ValidateSegmentMarketAndLogin(SegmentMarketAndLogin segmentMarketAndLogin)
         {
-            // A key needs a non-empty segment id, a concrete market rather than MajorMarkets.All,
+            // A key needs a non-empty segment id, a concrete market rather than MajorMarkets.Unknown,
             // and a non-empty login.
             if (segmentMarketAndLogin == null ||
                 segmentMarketAndLogin.SegmentId == Guid.Empty ||
-                segmentMarketAndLogin.Market == MajorMarkets.All ||
+                segmentMarketAndLogin.Market == MajorMarkets.Unknown ||
                 string.IsNullOrEmpty(segmentMarketAndLogin.Login))
             {
                 logger.Error("Invalid call - {0}", segmentMarketAndLogin);

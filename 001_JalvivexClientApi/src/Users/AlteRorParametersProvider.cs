@@ -6,7 +6,6 @@ using Jalvivex.ClientApi.Auth;
 using Jalvivex.Common.Auth;
 using Jalvivex.Common.Domain;
 using Jalvivex.Common.Service;
-using Jalvivex.Common.Transport.LowLevel;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Common.Utils;
@@ -164,9 +163,9 @@ namespace Jalvivex.ClientApi.Users
 
 		private void OnServerStatusChanged(object sender, ServerStatusChangedArgs e)
 		{
-			// Only an execution server that reaches Authenticated triggers a full resync of its
+			// Only an execution server that reaches LoggedIn triggers a full resync of its
 			// users. Other statuses and server types are ignored.
-			if (e.ServerName == "ExecutionServer" && e.Status == ServerConnectionStatus.Authenticated)
+			if (e.ServerName == "ExecutionServer" && e.Status == ServerConnectionStatus.LoggedIn)
 			{
 				var serverName = _channelToExecutionServerNameConverter.Convert(e.ServerChannelName);
 				if (string.IsNullOrWhiteSpace(serverName))

@@ -5,7 +5,6 @@ using System.Linq;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.Common.Domain;
 using Jalvivex.Common.Service;
-using Jalvivex.Common.Transport.LowLevel;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Common.Utils;

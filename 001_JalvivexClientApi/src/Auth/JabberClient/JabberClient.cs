@@ -30,7 +30,7 @@ public class JabberClient: IJabberChannel
     private string failDescription;
     private readonly Pulser pulser;
     private bool isReconnectEnabled = true;
-    private ServerConnectionStatus status = ServerConnectionStatus.NotConnected;
+    private ServerConnectionStatus status = ServerConnectionStatus.Disconnected;
 
     public JabberClient(
         JabberMessagesCache jabberMessagesCache,
@@ -51,7 +51,7 @@ public class JabberClient: IJabberChannel
     {
         // Credentials can be replaced only while not connected. A null login throws on
         // ToLowerInvariant.
-        if (client != null && status == ServerConnectionStatus.Connected)
+        if (client != null && status == ServerConnectionStatus.LoggedIn)
         {
             throw new InvalidOperationException("Failed to apply credentials. messaging server is already connected");
         }
@@ -100,7 +100,7 @@ public class JabberClient: IJabberChannel
         
     private void StartInternal(){
         // Repeated Reconnect calls do nothing while a connection is up.
-        if (status == ServerConnectionStatus.Connected) return; // is already connected
+        if (status == ServerConnectionStatus.LoggedIn) return; // is already connected
         // Computed before failDescription is cleared and StopInternal resets the status. A retry
         // after a failed attempt sees Connecting with a reason set, so repeat I/O and
         // authentication warnings are not logged again. XMPP and other errors are always logged.
@@ -119,7 +119,7 @@ public class JabberClient: IJabberChannel
             Status = ServerConnectionStatus.Connecting;
             try{
                 client.Connect();
-                Status = ServerConnectionStatus.Connected;
+                Status = ServerConnectionStatus.LoggedIn;
             }catch (IOException e){
                 failDescription = "Cannot connect";
                 if (needToErrorLog)
@@ -172,13 +172,13 @@ public class JabberClient: IJabberChannel
             }
             client = null;
         }
-        // Reached only when a client existed, so NotConnected is not raised twice.
-        Status = ServerConnectionStatus.NotConnected;
+        // Reached only when a client existed, so Disconnected is not raised twice.
+        Status = ServerConnectionStatus.Disconnected;
     }
 
     private void OnError(object sender, S22.Xmpp.Im.ErrorEventArgs e)
     {
-        // The client is kept here. NotConnected lets the next StartInternal pass its connected
+        // The client is kept here. Disconnected lets the next StartInternal pass its connected
         // check and rebuild the client.
         failDescription = e.Reason;
         if (e.Exception is IOException){
@@ -186,12 +186,12 @@ public class JabberClient: IJabberChannel
         }else{
             logger.Error(e.Exception, "error in jabber client. reason={0}", e.Reason);
         }
-        Status = ServerConnectionStatus.NotConnected;
+        Status = ServerConnectionStatus.Disconnected;
     }
 
     private void OnMessage(object sender, MessageEventArgs e){
         var message =
-            new MessageRecord(e.Message.From.Node, e.Message.Body, e.Message.Timestamp, e.Message.To.Node);
+            new MessageRecord(e.Message.From.Node, e.Message.Body, e.Message.Timestamp, e.Message.To.Node, isRead: false);
         logger.Info("new message received: {0}", message);
         // The conversation is registered before its message is saved.
         jabberConversationsProvider.TryAddConversationAndNotify(e.Jid.Node);

@@ -47,7 +47,7 @@ namespace Jalvivex.ClientApi.Exec.CashBalances
 
 		public void Handle(CashBalanceUpdate message, IDictionary<string, string[]> headers)
 		{
-			logger.TraceIfEnabled(() => "Got cash balance update from execution server...");
+			logger.Trace(() => "Got cash balance update from execution server...");
 			// Managers cache every trader in the message; other users accept only their own
 			// entries.
 			if (currentUserService.IsManagerOrFailSync())
@@ -67,7 +67,7 @@ namespace Jalvivex.ClientApi.Exec.CashBalances
 				// The cache key is lowered in GetUserBalances, whatever case the server sends.
 				string loweredTraderId = b.TraderId;
 				var record = new CashBalanceRecord(b);
-				logger.TraceIfEnabled(() => string.Format("Cash balance data for {0}: {1} {2} {3}", loweredTraderId, record.Currency, record.Balance, record.TradingMarket));
+				logger.Trace(() => string.Format("Cash balance data for {0}: {1} {2} {3}", loweredTraderId, record.Currency, record.Balance, record.TradingMarket));
 
 				// Update cached data
 				var userBalances = GetUserBalances(loweredTraderId);

@@ -176,13 +176,13 @@ namespace Jalvivex.ClientApi.Exec.RiskStatuses
             {
                 // With risk management off, even a blocked trader is only reported at the warning
                 // line.
-                return @record.IsRiskManagementOn ? TraderRiskStatus.Blocked : TraderRiskStatus.AboveLine2;
+                return @record.IsRiskManagementOn ? TraderRiskStatus.OutOfLimits : TraderRiskStatus.CloseOnly;
             }
             if (pnl <= stopLoss && pnl > stopLossByTotalPnlLine2)
             {
-                return TraderRiskStatus.AboveLine2;
+                return TraderRiskStatus.CloseOnly;
             }
-            return TraderRiskStatus.Normal;
+            return TraderRiskStatus.WithinRiskLimits;
         }
 
         private double GetRiskPnl(ImmutableTradingParameters tradingParameters)

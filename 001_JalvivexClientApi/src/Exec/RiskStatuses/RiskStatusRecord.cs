@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.Common.Extensions;
 using Jalvivex.Config.Enums;
 using Jalvivex.Risks;
 using Jalvivex.Common.Domain;

@@ -3,13 +3,11 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Jalvivex.Common.Domain;
-using Jalvivex.Common.Domain.Risk;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Common.Utils;
 using Jalvivex.Common.Utils.Extensions;
-using Jalvivex.ClientApi.Risks;
 using Jalvivex.Risks;
 using Jalvivex.Risks.BuyingPower;
 using Jalvivex.Risks.Fees;
@@ -51,8 +49,8 @@ namespace Jalvivex.ClientApi.Exec.State
             // The starting status comes only from the blocked flag. A warning-line status can only
             // arrive later, through UpdateRiskStatus.
             _riskStatus =  traderParameters.IsBlocked
-                    ? TraderRiskStatus.Blocked
-                    : TraderRiskStatus.Normal;
+                    ? TraderRiskStatus.OutOfLimits
+                    : TraderRiskStatus.WithinRiskLimits;
         }
 
         public override TraderRiskStatus RiskStatus => _riskStatus;
@@ -128,9 +126,9 @@ namespace Jalvivex.ClientApi.Exec.State
             {
                 // Only Normal is escalated to Blocked. A warning-line status is kept even if the
                 // trader is now flagged blocked.
-                if (RiskStatus == TraderRiskStatus.Normal)
+                if (RiskStatus == TraderRiskStatus.WithinRiskLimits)
                 {
-                    UpdateRiskStatus(TraderRiskStatus.Blocked);
+                    UpdateRiskStatus(TraderRiskStatus.OutOfLimits);
                 }
             }
             else
@@ -139,7 +137,7 @@ namespace Jalvivex.ClientApi.Exec.State
                 // at all, including flat or inactive ones. Otherwise the current status stays.
                 if (!Orders.Any() && !Positions.Any())
                 {
-                    UpdateRiskStatus(TraderRiskStatus.Normal);
+                    UpdateRiskStatus(TraderRiskStatus.WithinRiskLimits);
                 }
             }
         }

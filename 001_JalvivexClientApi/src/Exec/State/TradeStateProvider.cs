@@ -5,7 +5,6 @@ using Jalvivex.Common.Domain;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
-using Jalvivex.ClientApi.Risks;
 using Jalvivex.Risks.TraderState;
 using NLog;
 

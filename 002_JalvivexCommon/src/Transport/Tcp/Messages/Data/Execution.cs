@@ -15,7 +15,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
     [ProtoBufMessage(MessageType.Execution)]
     [ProtoContract]
     [BusOptional]
-    public class Execution : BaseSymbolRelatedMessage, IReadonlyExecution
+    public class Execution : BaseSymbolRelatedMessage, IReadonlyExecution, Jalvivex.Common.Domain.ISegmentMarketAndTraderRelated
     {
         /// <summary>
         /// Starts with an empty fee object so AllDraftFees and callers see a non-null DraftExchFees

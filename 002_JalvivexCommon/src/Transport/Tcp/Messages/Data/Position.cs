@@ -15,7 +15,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
 	[ProtoContract]
 	[ProtoBufMessage(MessageType.Position)]
     [Jalvivex.Common.Transport.Bus.BusOptional]
-	public class Position : BaseSymbolRelatedMessage, IReadonlyPosition, ISegmentRelated
+	public class Position : BaseSymbolRelatedMessage, IReadonlyPosition, ISegmentRelated, ISegmentMarketAndTraderRelated
 	{
 		[ProtoMember(1)]
 		public override string Symbol { get; set; }
