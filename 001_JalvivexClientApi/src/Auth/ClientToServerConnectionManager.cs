@@ -181,7 +181,7 @@ namespace Jalvivex.ClientApi.Auth
 			Bus.SendTo(new AuthServerAddressRequest(), ServerChannelName);
 
 			// The thread is started before it is stored, so a thread that finishes very quickly
-			// can clear the field before the exchange puts it back; the exchange then aborts only
+			// can clear the field before the exchange puts it back; the exchange then interrupts only
 			// the previous watcher.
 			var newLoginTimeoutReconnectorThread = new Thread(AuthServerSequenseOperation) { Name = "Auth server address timeout rerequester" };
 			newLoginTimeoutReconnectorThread.Start();
@@ -196,8 +196,8 @@ namespace Jalvivex.ClientApi.Auth
 				// event. Because the event is manual-reset and is never reset in this class, later
 				// waits return at once after the first response.
 				bool timeoutOver = !addressSequenceEnded.WaitOne(addressResponseTimeoutMs);
-				// The field is cleared so that a later replacement does not abort a thread that
-				// has already finished.
+				// The field is cleared so that a later replacement does not interrupt a thread
+				// that has already finished.
 				loginTimeoutReconnectorThread = null;
 
 				if (timeoutOver)
@@ -206,11 +206,10 @@ namespace Jalvivex.ClientApi.Auth
 					Transition(AuthenticationTriggers.HandleAuthServerAddressFail);
 				}
 			}
-			catch (ThreadAbortException)
+			catch (ThreadInterruptedException)
 			{
-				// Aborting is how a newer request cancels this watcher; ResetAbort keeps the abort
-				// from spreading any further.
-				Thread.ResetAbort();
+				// Interrupting is how a newer request cancels this watcher (.NET can't abort a
+				// thread).
 			}
 			catch (InvalidOperationException)
 			{
@@ -225,9 +224,9 @@ namespace Jalvivex.ClientApi.Auth
 		private void ReplaceLoginTimeoutReconnectorThread(Thread newThread)
 		{
 			// The exchange is atomic, so two concurrent starts never both keep a watcher; the one
-			// that loses is aborted.
+			// that loses is interrupted.
 			var old = Interlocked.Exchange(ref loginTimeoutReconnectorThread, newThread);
-			old?.Abort();
+			old?.Interrupt();
 		}
 
 		private void StartAuthSequence()
