@@ -5,16 +5,6 @@ using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 
 namespace Jalvivex.ClientTerminal.Part.BidAskControl
 {
-    public interface IBidAskControlView
-    {
-        void Attach(BidAskControlModel model, ILinkDataService dataService);
-
-        void Detach();
-
-        void ApplySettings(IBidAskControlSettingsFrontend savedSettings);
-    }
-
-
     public partial class BidAskControlView : Control, IBidAskControlView
     {
         public BidAskControlViewModel ViewModel => viewModel;

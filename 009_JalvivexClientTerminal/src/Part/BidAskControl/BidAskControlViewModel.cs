@@ -27,11 +27,11 @@ namespace Jalvivex.ClientTerminal.Part.BidAskControl
         /// Cached property names; the model handler compares incoming names against these on every
         /// quote, so they are built once.
         /// </summary>
-        private static readonly string modelBidPropertyName = Property.NameOf<BidAskControlModel>(m => m.Bid);
-        private static readonly string modelAskPropertyName = Property.NameOf<BidAskControlModel>(m => m.Ask);
-        private static readonly string bidPricePropertyName = Property.NameOf<BidAskControlViewModel>(m => m.BidPrice);
-        private static readonly string askPricePropertyName = Property.NameOf<BidAskControlViewModel>(m => m.AskPrice);
-        private static readonly string priceDecimalPlacesPropertyName = Property.NameOf<BidAskControlViewModel>(m => m.PriceDecimalPlaces);
+        private static readonly string modelBidPropertyName = Property.NameOf<BidAskControlModel, double>(m => m.Bid);
+        private static readonly string modelAskPropertyName = Property.NameOf<BidAskControlModel, double>(m => m.Ask);
+        private static readonly string bidPricePropertyName = Property.NameOf<BidAskControlViewModel, double>(m => m.BidPrice);
+        private static readonly string askPricePropertyName = Property.NameOf<BidAskControlViewModel, double>(m => m.AskPrice);
+        private static readonly string priceDecimalPlacesPropertyName = Property.NameOf<BidAskControlViewModel, int>(m => m.PriceDecimalPlaces);
 
         private readonly IBidAskControlViewModelUI uiResolver;
         private readonly IBidAskControlViewModelBg backgroundResolver;

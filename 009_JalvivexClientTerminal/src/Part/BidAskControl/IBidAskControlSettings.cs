@@ -1,4 +1,3 @@
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.Common.Utils;
 

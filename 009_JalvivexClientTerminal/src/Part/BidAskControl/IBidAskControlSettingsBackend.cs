@@ -1,4 +1,3 @@
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings;
 
 namespace Jalvivex.ClientTerminal.Part.BidAskControl

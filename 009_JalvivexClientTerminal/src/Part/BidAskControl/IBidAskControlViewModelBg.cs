@@ -1,6 +1,6 @@
 using Jalvivex.ClientApi.Data.Events;
-using Jalvivex.Common.Application.Impl.Presentation;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.BidAskControl

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
-using Jalvivex.Common.Application.Impl.Presentation;
-using Jalvivex.Common.Utils.Model;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.BidAskControl

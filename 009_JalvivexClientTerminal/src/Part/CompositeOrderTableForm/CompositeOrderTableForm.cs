@@ -35,16 +35,6 @@ using static Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
 {
-    public interface ICompositeOrderTablesFormSettings
-    {
-        IOrdersControlSettingsFrontend AllOrdersGridsSettings { get; }
-        IOrdersControlSettingsFrontend OpenOrdersGridsSettings { get; }
-        IExecutionsControlSettingsFrontend ExecutionsGridSettings { get; }
-        CompositeOrdersType OpenTab { get; }
-        string Filter { get; }
-        bool ShowFilter { get; }
-    }
-
     // Назначение формы - объединить статус ордеров, статус сделок, и последние сделки
     [MenuWindow(AllowCreation = true, GroupCaption = "T(Orders & _Executions)", MenuName = "T(_Windows)", MenuPosition = 3, GroupPosition = 8, ShowCreated = false, PresetInstaller = typeof(CompositeOrderTablesFormPresetInstaller), AutomationId = "NewOrdersExecutionsMenuItem")]
     [SettingsInstallerType(typeof (CompositeOrderTablesFormSettingsInstaller))]

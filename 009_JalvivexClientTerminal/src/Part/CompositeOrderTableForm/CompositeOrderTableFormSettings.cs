@@ -8,17 +8,6 @@ using Jalvivex.Config.Reader.Impl.Inpc;
 namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
 {
     /// <summary>
-    /// Tabs of the composite window. The settings default to AllOrders when neither this window nor
-    /// its parent sets a tab.
-    /// </summary>
-    public enum CompositeOrdersType
-    {
-        AllOrders,
-        ActiveOrders,
-        ExecutionsTable
-    }
-
-    /// <summary>
     /// Raw stored values. Each XxxHasValue flag records whether the value was set on this level, so
     /// that an unset value can fall back to the parent.
     /// </summary>
@@ -140,26 +129,6 @@ namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
             get;
             set;
         }
-    }
-
-    public interface ICompositeOrderTablesFormSettingsBackend : ICompositeOrderTablesFormSettings
-    {
-        new IOrdersControlSettingsBackend AllOrdersGridsSettings { get; set; }
-        new IOrdersControlSettingsBackend OpenOrdersGridsSettings { get; set; }
-        new IExecutionsControlSettingsBackend ExecutionsGridSettings { get; set; }
-        new CompositeOrdersType OpenTab { get; set; }
-        new string Filter { get; set; }
-        new bool ShowFilter { get; set; }
-    }
-
-    public interface ICompositeOrderTablesFormSettingsFrontend : ICompositeOrderTablesFormSettings
-    {
-        new IOrdersControlSettingsFrontend AllOrdersGridsSettings { get; set; }
-        new IOrdersControlSettingsFrontend OpenOrdersGridsSettings { get; set; }
-        new IExecutionsControlSettingsFrontend ExecutionsGridSettings { get; set; }
-        new CompositeOrdersType OpenTab { get; set; }
-        new string Filter { get; set; }
-        new bool ShowFilter { get; set; }
     }
 
     /// <summary>

@@ -1,13 +1,9 @@
 using System.ComponentModel;
-using Jalvivex.ClientTerminal.Framework.Builtin.Hotkey;
-using Jalvivex.ClientTerminal.Framework.Manager.Context;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Wpf.App;
 using Jalvivex.ClientTerminal.Part.CompositeOrderTableForm;
 using Jalvivex.ClientTerminal.Part.ExecutionsControl;
-using Jalvivex.ClientTerminal.Part.MonetaryInput.Common;
 using Jalvivex.ClientTerminal.Part.OrderTableControl;
-using Jalvivex.ClientTerminal.Part.Security;
 using Jalvivex.ClientTerminal.Part.Settings.Common;
 using Component = System.ComponentModel.Component;
 

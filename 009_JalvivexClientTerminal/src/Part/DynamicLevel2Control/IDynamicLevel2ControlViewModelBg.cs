@@ -3,6 +3,7 @@ using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Linkage;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 

@@ -258,7 +258,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
                     if (askLine != null)
                     {
                         // Index 0 is the top of book and gets the best-ask type.
-                        askLine.Type = i == 0 ? QuoteType.RestrictedBestAsk : QuoteType.Ask;
+                        askLine.Type = i == 0 ? QuoteType.BestAsk : QuoteType.Ask;
                         askLine.SemanticType = Level2LevelType.Ask;
                         askLine.Volume = quoteLine.Ask.Size;
                         askLine.FeedId = ExchangeHelper.EncodeMMID(snapshot.Feed);
@@ -296,7 +296,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
                     if (bidLine != null)
                     {
                         // Index 0 is the top of book and gets the best-bid type.
-                        bidLine.Type = i == 0 ? QuoteType.RestrictedBestBid : QuoteType.Bid;
+                        bidLine.Type = i == 0 ? QuoteType.BestBid : QuoteType.Bid;
                         bidLine.SemanticType = Level2LevelType.Bid;
                         bidLine.Volume = quoteLine.Bid.Size;
                         bidLine.FeedId = ExchangeHelper.EncodeMMID(snapshot.Feed);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using Jalvivex.ClientTerminal.Part.DynamicLevel2Control.DragDrop;
 using Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine;
+using Jalvivex.Common.Transport.Tcp.Messages.Data;
 
 namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 {

@@ -15,6 +15,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Common.Utils;
 using NCalc;
 using Jalvivex.Config.Enums;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
 {
@@ -165,7 +166,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
             // arrives between the two steps can be missed.
             foreach (var execution in executionQueryService.GetExecutions())
             {
-                backgroundResolver.OnExecutionQueryServiceOrderExecutionArrived(this, new OrderExecutionArrivedEventArgs(execution));
+                backgroundResolver.OnExecutionQueryServiceOrderExecutionArrived(this, new OrderExecutionArrivedEventArgs(execution.Clone()));
             }
             executionQueryService.OrderExecutionArrived += backgroundResolver.OnExecutionQueryServiceOrderExecutionArrived;
             resetExecutionService.ExecutionReset += backgroundResolver.OnResetExecutionServiceExecutionReset;

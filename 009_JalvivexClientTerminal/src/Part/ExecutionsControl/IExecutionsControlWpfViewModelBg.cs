@@ -1,4 +1,5 @@
 using Jalvivex.ClientApi.Exec.Events;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.ExecutionsControl

@@ -1,6 +1,7 @@
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.InfoPanelControl

@@ -7,7 +7,6 @@ using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.Common.Logging;
 using Jalvivex.Risks.TraderState;
 
 namespace Jalvivex.ClientTerminal.Part.InfoPanelControl

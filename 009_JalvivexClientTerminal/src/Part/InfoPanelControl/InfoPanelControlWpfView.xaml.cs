@@ -4,15 +4,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Jalvivex.ClientApi.Exec;
-using Jalvivex.ClientTerminal.Framework.Logging;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
 using Jalvivex.ClientTerminal.Framework.Wpf.App;
-using Jalvivex.ClientTerminal.Framework.Wpf.Draggables;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
-using Jalvivex.Common.Transport.Tcp.Messages.Message.Order;
 using Jalvivex.Common.Utils;
 using ApplicationWrapper = Jalvivex.ClientTerminal.Framework.Wpf.App.ApplicationWrapper;
 

@@ -3,7 +3,6 @@
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.ClientApi.Exec;
-using Jalvivex.ClientApi.Market;
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Framework.Manager;
@@ -11,13 +10,9 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Part.CommonRowControl;
 using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
-using Jalvivex.ClientTerminal.Part.CommonRowControl.Observer;
 using Jalvivex.ClientTerminal.Part.InfoPanelControl;
 using Jalvivex.Common.Data.Generic;
-using Jalvivex.Common.Transport.Tcp.Messages.Collections;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
-using Jalvivex.Common.Transport.Tcp.Messages.Message.Part;
-using Jalvivex.Common.Transport.Tcp.Messages.Message.Style;
 using Jalvivex.Common.Utils;
 
 #endregion

@@ -57,7 +57,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
                     {
                         RecordType = Level2RecordType.BidLevel,
                         LevelType = Level2LevelType.Bid,
-                        FeedId = l2.Feed.EncodeMMID(),
+                        FeedId = ExchangeHelper.EncodeMMID(l2.Feed),
                         Price = quote.Bid.Price,
                         LotPrice = quote.Bid.Price * lotSize,
                         Size = quote.Bid.Size,
@@ -77,7 +77,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
                     {
                         RecordType = Level2RecordType.AskLevel,
                         LevelType = Level2LevelType.Ask,
-                        FeedId = l2.Feed.EncodeMMID(),
+                        FeedId = ExchangeHelper.EncodeMMID(l2.Feed),
                         Price = quote.Ask.Price,
                         LotPrice = quote.Ask.Price*lotSize,
                         Size = quote.Ask.Size,
@@ -117,10 +117,10 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
         public int PriceLevelNumber { get; set; }
 
         /// <summary>
-        /// Only BidOrder and StopOrder count as order rows. Rows made by FeedTableRows are BidLevel
+        /// Only BasicOrder and StopOrder count as order rows. Rows made by FeedTableRows are BidLevel
         /// or AskLevel and never qualify.
         /// </summary>
-        public bool IsOrderRecord => RecordType == Level2RecordType.BidOrder
+        public bool IsOrderRecord => RecordType == Level2RecordType.BasicOrder
                                     || RecordType == Level2RecordType.StopOrder; 
     }
 }

@@ -7,9 +7,9 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Common.Utils;
-using Jalvivex.Common.Interfaces;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
+using JetBrains.Annotations;
 using Shtirlitz;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Control

@@ -136,7 +136,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
             }
 
             var segmentId = linkInfo.GetSegmentId(tradingModeIdentity.TradingMode);
-            if (market != MajorMarkets.Undefined && segmentId != Guid.Empty)
+            if (market != MajorMarkets.Unknown && segmentId != Guid.Empty)
             {
                 var orders = linkableExecutionQueryService.GetActiveOrders(segmentId, linkInfo.Ticker);
                 bids.AddRange(orders.Where(o => o.Side == Side.Buy).Select(CreateOrderRow));
@@ -350,7 +350,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
                 return;
             }
 
-            lotSize = l1Quote.LotSize;
+            lotSize = (long)l1Quote.LotSize;
         }
     }
 }

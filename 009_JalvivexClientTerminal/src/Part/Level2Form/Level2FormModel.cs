@@ -2,13 +2,9 @@ using System;
 using Castle.Core;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Contract.Base;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Part.Level1Control;
-using Jalvivex.ClientTerminal.Part.MainForm;
 using Jalvivex.ClientTerminal.Part.Settings.Common;
-using Jalvivex.ClientTerminal.Part.SuggestedContracts;
-using Jalvivex.ClientTerminal.Quote.Core.Linkage;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Form
 {

@@ -34,6 +34,7 @@ using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Enums;
 using Jalvivex.Risks.TraderState;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Form
 {
@@ -336,7 +337,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
                 return;
             }
 
-            settingsApplier.Settings.LinkInfo = settingsApplier.Settings.LinkInfo.GetMergedInfo(changedLinkInfo);
+            settingsApplier.Settings.LinkInfo = ((LinkInfo) settingsApplier.Settings.LinkInfo).GetMergedInfo(changedLinkInfo);
         }
 
         private void ApplyLink(LinkInfo newLinkInfo)
@@ -384,10 +385,10 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
         {
             switch (market)
             {
-                case MajorMarkets.US:
+                case MajorMarkets.USMARKET:
                     return this.GetSettings().UsSizeUnits;
                 case MajorMarkets.UTEX:
-                case MajorMarkets.UTEXEXT:
+                case MajorMarkets.UTEXUSDT:
                     return this.GetSettings().UtexSizeUnits;
                 default:
                     return SizeUnits.Shares;
@@ -441,7 +442,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
             // ApplyLink through OnSettingsPropertyChanged.
             if (preSettingsLinkInfo != null)
             {
-                settingsApplier.Settings.LinkInfo = settingsApplier.Settings.LinkInfo.GetMergedInfo(preSettingsLinkInfo);
+                settingsApplier.Settings.LinkInfo = ((LinkInfo) settingsApplier.Settings.LinkInfo).GetMergedInfo(preSettingsLinkInfo);
                 preSettingsLinkInfo = null;
             }
             else

@@ -7,7 +7,6 @@ using Jalvivex.ClientTerminal.Part.Level1Control;
 using Jalvivex.ClientTerminal.Part.Level2Control;
 using Jalvivex.ClientTerminal.Part.PositionRowControl;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
-using Jalvivex.ClientTerminal.Part.Widgets.CgQuikCombo;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 using System;

@@ -1,14 +1,12 @@
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Settings;
-using Jalvivex.ClientTerminal.Framework.Sorting;
 using Jalvivex.ClientTerminal.Part.DynamicLevel2Control;
 using Jalvivex.ClientTerminal.Part.InfoPanelControl;
 using Jalvivex.ClientTerminal.Part.Level1Control;
 using Jalvivex.ClientTerminal.Part.Level2Control;
 using Jalvivex.ClientTerminal.Part.PositionRowControl;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
-using Jalvivex.ClientTerminal.Part.Widgets.CgQuikCombo;
 using System;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Form

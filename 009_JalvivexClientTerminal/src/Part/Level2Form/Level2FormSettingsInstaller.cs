@@ -4,17 +4,11 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 	using Castle.Core;
 	using Jalvivex.ClientTerminal.CustomControl.Grid;
 	using Jalvivex.ClientTerminal.Framework.Settings;
-	using Jalvivex.ClientTerminal.Framework.Settings.Command.Incoming;
-	using Jalvivex.ClientTerminal.Framework.Settings.Command.SettingsCommands;
 	using Jalvivex.ClientTerminal.Framework.Settings.Library;
 	using Jalvivex.ClientTerminal.Part.Level2Control;
-	using Jalvivex.ClientTerminal.Part.ModifyOrder;
 	using Jalvivex.ClientTerminal.Part.SendOrderControl;
-	using Jalvivex.Common.CommandLine;
 	using Jalvivex.Common.Utils;
-	using Jalvivex.Config.Closure.Provider;
 	using Jalvivex.Config.Reader.Impl.Inpc;
-	using Jalvivex.Config.Utils;
 	
 	public class Level2FormSettingsInstaller : ISettingsInstaller
 	{

@@ -5,9 +5,6 @@ using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Part.CommonWindowControl;
-using Jalvivex.ClientTerminal.Part.Confirmation.Settings;
-using Jalvivex.ClientTerminal.Part.CustomAlert;
 using Jalvivex.ClientTerminal.Part.Level2Control;
 using Jalvivex.ClientTerminal.Part.Level2Form;
 using Jalvivex.ClientTerminal.Part.Settings;
@@ -15,18 +12,7 @@ using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColorCollectionEditor;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColumnsCollectionEditor;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.GroupsCollectionEditor;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.InstrumentBaseEdit;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.InstrumentCollectionEdit;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.PersistIdCollectionEditor;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.PositionControlProductSearch;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.RouteCollectionEditorEditControl;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.RouteNamingTemplateEdit;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.SecurityTypeCollectionEdit;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ShortcutEditor;
-using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.UrlCollectionEditor;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
-using Jalvivex.ClientTerminal.UiConfiguration.Configuration;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Form
@@ -108,19 +94,19 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
                                casted, () => casted.IsNumpadEditsQty)
                 .AddEnumEditor(Strings.T("Type"),
                                casted, () => casted.Type)
-                .AddEnumEditor(Strings.T("Show Size on {0} market in", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.US)),
+                .AddEnumEditor(Strings.T("Show Size on {0} market in", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.USMARKET)),
                                casted, () => casted.UsSizeUnits)
                 .AddEnumEditor(Strings.T("Show Size on {0} market in", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.UTEX)),
                                casted, () => casted.UtexSizeUnits)
-                .AddEnumEditor(Strings.T("Show Size on {0} market in", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.JSE)),
+                .AddEnumEditor(Strings.T("Show Size on {0} market in", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.UTEXUSDT)),
                                casted, () => casted.UtexSizeUnits)
                 .AddBoolEditor(Strings.T("Show own orders"),
                                casted.StaticLevel2Settings, () => casted.StaticLevel2Settings.ShowOrders)
-                .AddBoolEditor(Strings.T("Show quantity fields in shares on {0} market", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.US)),
+                .AddBoolEditor(Strings.T("Show quantity fields in shares on {0} market", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.USMARKET)),
                                casted.SendOrderControlSettings, () => casted.SendOrderControlSettings.UsShowSharesQuantityFields)
                 .AddBoolEditor(Strings.T("Show quantity fields in shares on {0} market", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.UTEX)),
                                casted.SendOrderControlSettings, () => casted.SendOrderControlSettings.UtexShowSharesQuantityFields)
-                .AddBoolEditor(Strings.T("Show quantity fields in shares on {0} market", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.JSE)),
+                .AddBoolEditor(Strings.T("Show quantity fields in shares on {0} market", DisplayNameHelper.GetEnumValueDisplayName(MajorMarkets.UTEXUSDT)),
                                casted.SendOrderControlSettings, () => casted.SendOrderControlSettings.UtexShowSharesQuantityFields)
                 .AddColumnsCollectionEditor(Strings.T("Allowed MM:"), casted.StaticLevel2Settings.AllowedMMs, "Header", "Visible")
                 .AddEnumEditor(Strings.T("Color scheme"), casted.StaticLevel2Settings, () => casted.StaticLevel2Settings.ColorScheme)

@@ -1,4 +1,3 @@
-using Jalvivex.ClientTerminal.Dao.Settings.Core.WindowSettings;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
@@ -107,7 +106,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 			if(GetSendOrderControl().IsAccountFocused)
 				return;
 
-			var key = e.GetWinForms();
+			var key = KeyUtil.GetWinForms(e);
 
 			// Enter is checked first and returns at once, so it always sends the order and is
 			// never treated as a letter or a digit.

@@ -12,22 +12,20 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 	using Jalvivex.ClientTerminal.Framework;
 	using Jalvivex.ClientTerminal.Framework.AutoNotify;
 	using Jalvivex.ClientTerminal.Framework.Hotkeys;
-	using Jalvivex.ClientTerminal.Framework.Information.Comment;
 	using Jalvivex.ClientTerminal.Framework.Manager;
 	using Jalvivex.ClientTerminal.Framework.Manager.Views.Sticky;
 	using Jalvivex.ClientTerminal.Framework.Settings;
 	using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-	using Jalvivex.ClientTerminal.Framework.Settings.Command.SettingsCommands;
 	using Jalvivex.ClientTerminal.Framework.Settings.Library;
 	using Jalvivex.ClientTerminal.Framework.Settings.Utils.Segmenting;
 	using Jalvivex.ClientTerminal.Framework.Threading;
 	using Jalvivex.ClientTerminal.Part.Level2Control;
-	using Jalvivex.ClientTerminal.Part.ModifyOrder;
 	using Jalvivex.ClientTerminal.Part.SendOrderControl;
 	using Jalvivex.Common.Threading.Dispatcher;
 	using Jalvivex.Common.Transport.Tcp.Messages.Data;
 	using Jalvivex.Common.Utils;
 	using Jalvivex.Config.Reader.Impl.Inpc;
+	using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 	
 	/// <summary>
 	/// Must be built through Create so the proxy can raise property change notifications for its
@@ -84,7 +82,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 				this.positionSettings = new ObservableCollectionAsyncProxy<DataGridColumnSettings>(positionColumns, positionColumns, dispatcherProvider);
 				this.RaisePropertyChanged(() => this.PositionSettings);
 			},
-			AsyncInvocationType.TryAsync, 5000);
+			AsyncInvocationType.AsyncIfRequired, 5000);
 		}
 	
 		/// <summary>

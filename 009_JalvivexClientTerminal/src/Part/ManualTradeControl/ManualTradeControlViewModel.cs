@@ -9,7 +9,6 @@ using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Strings;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
@@ -22,6 +21,7 @@ using Jalvivex.Config.Enums;
 using Jalvivex.Risks;
 using Jalvivex.Risks.BuyingPower;
 using Jalvivex.Risks.TraderState;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.ManualTradeControl
 {
@@ -191,8 +191,8 @@ namespace Jalvivex.ClientTerminal.Part.ManualTradeControl
             {
                 // Runs before the null/change checks, so a null symbol reaches GetMarket here even
                 // when nothing else changes.
-                QtyDescription = value.GetMarket() == MajorMarkets.Bitmex
-                    || value.GetMarket() == MajorMarkets.Bitforex
+                QtyDescription = value.GetMarket() == MajorMarkets.UTEXUSDT
+                    || value.GetMarket() == MajorMarkets.USUSDT
                     ? Strings.T("Qty (Coin)")
                     : Strings.T("Qty (Shares)");
 
@@ -323,7 +323,7 @@ namespace Jalvivex.ClientTerminal.Part.ManualTradeControl
                 return;
             }
 
-            if (Symbol.GetMarket() == MajorMarkets.Undefined)
+            if (Symbol.GetMarket() == MajorMarkets.Unknown)
             {
                 ResultDescription = Strings.T("Symbol invalid");
                 return;
@@ -444,7 +444,7 @@ namespace Jalvivex.ClientTerminal.Part.ManualTradeControl
                 return;
             }
 
-            ResultDescription = result.ResultDescription.IsNullOrEmpty()
+            ResultDescription = LocalizedString.IsNullOrEmpty(result.ResultDescription)
                 ? result.ResultType.ToString()
                 : Strings.ToLocalized(result.ResultDescription);
         }

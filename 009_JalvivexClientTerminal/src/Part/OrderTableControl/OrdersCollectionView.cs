@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientTerminal.Framework.Wpf;
-using Jalvivex.Common.DataStructure.Stratified;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using Castle.Core;
-using Jalvivex.ClientApi.Data.QuoteCollector;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Formatting;
@@ -236,7 +235,7 @@ namespace Jalvivex.ClientTerminal.Part.OrderTableControl
             this.DisplayQnty = order.DisplayQty;
             this.UpdateTime = order.UpdateTime;
             this.OrderTime = order.PlaceTime;
-            this.RejectMessage = order.RejectMessage.TMessage();
+            this.RejectMessage = order.RejectMessage.ToLocalized();
             // Company name is null when the provider has no description for the symbol.
             this.CompanyName = this.tickerInfoProvider.FindTickerDescription(order.Symbol)?.Name;
         }

@@ -1,6 +1,5 @@
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
-using Jalvivex.ClientApi.Map;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 

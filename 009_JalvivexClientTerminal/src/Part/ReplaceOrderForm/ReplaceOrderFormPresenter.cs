@@ -1,8 +1,6 @@
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
-using Jalvivex.ClientApi.Map;
 using Jalvivex.ClientTerminal.Part.ReplaceOrderControl;
-using Jalvivex.ClientTerminal.Part.ReplaceOrderStatus;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using System;
 

@@ -464,8 +464,8 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
 
 		public void UpdateFromLevel1Quote(Level1Quote level1Quote)
 		{
-			LotSize = level1Quote.LotSize;
-			SharePriceIncrement = level1Quote.PriceIncrement;
+			LotSize = (decimal)level1Quote.LotSize;
+			SharePriceIncrement = (decimal)level1Quote.PriceIncrement;
 			PriceDecimals = level1Quote.GetDecimals();
 
 			// The instrument parameters above are applied even when there is no ask quote. Only
@@ -479,12 +479,12 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
 			// user entered are kept.
 			if (SharePrice == 0)
 			{
-				SharePrice = level1Quote.Quote.Ask.Price;
+				SharePrice = (decimal)level1Quote.Quote.Ask.Price;
 			}
 
 			if (ShareStopPrice == 0)
 			{
-				ShareStopPrice = level1Quote.Quote.Ask.Price;
+				ShareStopPrice = (decimal)level1Quote.Quote.Ask.Price;
 			}
 		}
 

@@ -83,7 +83,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
             model.LinkInfo = newLinkInfo;
             // An empty ticker, market or segment leaves the panel unlinked, and no subscriptions
             // are made.
-            if (String.IsNullOrEmpty(newLinkInfo.Ticker) || SymbolUtils.GetMarket(newLinkInfo.Ticker) == MajorMarkets.Empty ||
+            if (String.IsNullOrEmpty(newLinkInfo.Ticker) || SymbolUtils.GetMarket(newLinkInfo.Ticker) == MajorMarkets.Unknown ||
                 newLinkInfo.SegmentOrMarket == SegmentOrMarket.Empty)
             {
                 return;
@@ -213,13 +213,13 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
 
         private void NotifyOrderSentSuccessfully(string orderId)
         {
-            metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.ManuallyTrading, true);
+            metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.Level2, true);
             RaiseOrderSent(orderId, null);
         }
 
         private void NotifyErrorSendingOrder(string rejectMessage)
         {
-            metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.ManuallyTrading, false);
+            metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.Level2, false);
             RaiseOrderSent(null, rejectMessage);
         }
 
@@ -230,7 +230,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
         public void OnOrderSendButtonClick()
         {
             var market = SymbolUtils.GetMarket(model.LinkInfo.Ticker);
-            if (market == MajorMarkets.Empty)
+            if (market == MajorMarkets.Unknown)
             {
                 logger.Info("Send button click failed for link {0}", model.LinkInfo);
                 return;
@@ -390,7 +390,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
         private string CheckFields()
         {
             // The destination is compared case-insensitively with the empty-market name.
-            if (model.Destination == null || model.Destination.ToUpper() == MajorMarkets.Empty.ToString().ToUpper())
+            if (model.Destination == null || model.Destination.ToUpper() == MajorMarkets.Unknown.ToString().ToUpper())
             {
                 logger.Info("Send button click failed for link {0}. Destination is unknown", model.LinkInfo);
                 return Strings.T("Order Destination undefined");

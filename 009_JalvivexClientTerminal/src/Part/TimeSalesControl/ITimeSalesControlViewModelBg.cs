@@ -1,4 +1,5 @@
 using Jalvivex.ClientApi.Data.Events;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.TimeSalesControl {

@@ -1,4 +1,5 @@
 using Jalvivex.Common.Utils;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using System.Windows.Threading;
 

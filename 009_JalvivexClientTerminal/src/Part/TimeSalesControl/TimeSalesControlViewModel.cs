@@ -174,7 +174,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
 
                 // Markets that convert lot sizes always show lots, fractional lots and lot price,
                 // overriding the user's settings until the ticker moves to another market.
-                if (IsLotSizeConvertable(GetMarket(model.Ticker)))
+                if (model.Ticker.GetMarket().IsLotSizeConvertable())
                 {
                     printFormatter.SizeUnits = SizeUnits.Lots;
                     baqFormatter.SizeUnits = SizeUnits.Lots;
@@ -199,8 +199,8 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
 
             // Fractional-lot and lot-price settings apply only to a known market that does not
             // convert lots; otherwise the forced lot display or the current values stay in place.
-            if (!IsLotSizeConvertable(GetMarket(model.Ticker)) //- we need it because in case of changing market we don't call OnModelPropertyChanged() method
-                && GetMarket(model.Ticker) != Jalvivex.Config.Enums.MajorMarkets.Undefined)
+            if (!model.Ticker.GetMarket().IsLotSizeConvertable() //- we need it because in case of changing market we don't call OnModelPropertyChanged() method
+                && model.Ticker.GetMarket() != Jalvivex.Config.Enums.MajorMarkets.Unknown)
             {
                 printFormatter.ShowFractionalLots = settings.ShowFractionalLots;
                 baqFormatter.ShowFractionalLots = settings.ShowFractionalLots;

@@ -124,7 +124,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             // quote.
             switch (direction)
             {
-                case BidAskDirection.Flat:
+                case BidAskDirection.FlatBidAsk:
                     category = RecordCategory.FlatBidAskRow;
                     break;
                 case BidAskDirection.IncreasingBid:

@@ -244,7 +244,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesForm {
             // Listeners are told only when the persist id really changes, including the first
             // switch away from the Guid.
             if (newSettings.PersistId != oldPersistId)
-                RaisePersistIdChanged(oldPersistId, newSettings.PersistId);
+                RaisePersistIdChanged(oldPersistId, newSettings.PersistId, PersistIdChangeResponse.None);
         }
 
         /// <summary>

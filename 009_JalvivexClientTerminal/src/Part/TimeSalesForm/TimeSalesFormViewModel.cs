@@ -1,5 +1,6 @@
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
+using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.TimeSalesForm {
     /// <summary>

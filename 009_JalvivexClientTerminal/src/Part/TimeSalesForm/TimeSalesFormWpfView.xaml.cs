@@ -46,7 +46,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesForm
             // Blocks for up to 5000 ms until the grid settings are applied on this window's
             // dispatcher, so the column settings are in place before ApplySettings returns.
             dispatcherProvider.RunOnDispatcher(() => GridSettingsPopupApplySettings(settings.DisplaySettings.GridSettings),
-                AsyncInvocationType.WaitWithTimeout, 5000, DispatcherPriority.Normal);
+                AsyncInvocationType.Synchronous, 5000, DispatcherPriority.Normal);
         }
 
         private void GridSettingsPopupApplySettings(IDataGridSettingsFrontend newSettings)

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
-using Jalvivex.ClientTerminal.Framework.Extension;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
 using Jalvivex.ClientTerminal.Framework.Settings;

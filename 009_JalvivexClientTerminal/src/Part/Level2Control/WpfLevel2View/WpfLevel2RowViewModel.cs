@@ -5,6 +5,7 @@ using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Framework.Wpf.Services;
 using Jalvivex.Common.Utils;
+using System.Collections.Generic;
 
 namespace Jalvivex.ClientTerminal.Part.Level2Control.WpfLevel2View
 {
@@ -203,7 +204,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control.WpfLevel2View
                     }
                     break;
                 case ColorScheme.PriceLevels:
-                    var priceLevelItems = settings.PriceLevelItems;
+                    IList<Level2BackColorItem> priceLevelItems = settings.PriceLevelItems;
                     if (priceLevelItems == null || priceLevelItems.Count == 0)
                     {
                         return settings.DefaultColor;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Formatting;
-using Jalvivex.ClientTerminal.Framework.Layout;
 using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
@@ -20,7 +19,6 @@ using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
-using Jalvivex.ClientTerminal.Framework.Windows;
 using Jalvivex.Common.Utils;
 using Jalvivex.Common.Utils.Extensions;
 using Jalvivex.Common.Transport.Tcp.Messages.ManagerParams;
@@ -60,7 +58,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 		private string _oldAccount;
 		private readonly ISet<string> sentOrders = new HashSet<string>();
 		#region binding properties
-		public virtual MajorMarkets Market { get; protected set; } = MajorMarkets.Usa;
+		public virtual MajorMarkets Market { get; protected set; } = MajorMarkets.USMARKET;
 		#endregion binding properties
 
 		#region ctor & init
@@ -394,7 +392,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 			SetCurrentCurrency();
 			switch (market)
 			{
-				case MajorMarkets.Usa:
+				case MajorMarkets.USMARKET:
 					// SellExempt is offered only for the USA market. The Contains check keeps
 					// repeated link changes from adding it twice.
 					if (!Sides.Contains(Side.SellExempt))
@@ -437,8 +435,8 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 
 		private void SetCurrentCurrency()
 		{
-			// For MajorMarkets.Any the previous currency is kept.
-			if (Market != MajorMarkets.Any)
+			// For MajorMarkets.Unknown the previous currency is kept.
+			if (Market != MajorMarkets.Unknown)
 			{
 				CurrentCurrency = MarketsUtils.GetCurrency(Market);
 			}
@@ -463,7 +461,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 		{
 			string defaultDestination;
 
-			if (Market == MajorMarkets.Usa)
+			if (Market == MajorMarkets.USMARKET)
 			{
 				// For the USA, the default comes from settings, upper-cased, when settings exist.
 				// Otherwise it is the first terminal destination.
@@ -529,10 +527,10 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 		{
 			switch (Market)
 			{
-				case MajorMarkets.Usa:
+				case MajorMarkets.USMARKET:
 					return this.GetSettings().UsShowSharesQuantityFields;
-				case MajorMarkets.TurkeyStock:
-				case MajorMarkets.TurkeyStockDw:
+				case MajorMarkets.UTEX:
+				case MajorMarkets.UTEXUSDT:
 					return this.GetSettings().UtexShowSharesQuantityFields;
 			}
 			// Markets without their own setting always show shares.
