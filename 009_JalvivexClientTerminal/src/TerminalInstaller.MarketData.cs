@@ -38,7 +38,6 @@ namespace Jalvivex.ClientTerminal
 
 				Component.For<CompositeOrderTablesFormPresenter>().LifestyleTransient(),
 				Component.For<ICompositeOrderTablesFormView>().ImplementedBy<CompositeOrderTablesFormWpfView>().LifestyleTransient(),
-				Component.For<CompositeOrderTablesFormSettingsInstaller>().LifestyleTransient(),
 
 				Component.For<ReplaceOrderFormService>(),
 				Component.For<ManualTradeFormService>());

@@ -1,7 +1,7 @@
 namespace Jalvivex.ClientTerminal.Part.InfoPanelControl
 {
     /// <summary>
-    /// UI-thread side of the view model; no call is routed there yet.
+    /// UI-thread side of the view model, which routes no call there.
     /// </summary>
     public interface IInfoPanelControlWpfViewModelUI
     {

@@ -1,7 +1,7 @@
 namespace Jalvivex.ClientTerminal.Part.Level2Control.WpfLevel2View
 {
     /// <summary>
-    /// UI-thread side of the view model; no call is routed there yet.
+    /// UI-thread side of the view model, which routes no call there.
     /// </summary>
     public interface IWpfLevel2ViewModelUI
     {

@@ -1,7 +1,7 @@
 namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 {
     /// <summary>
-    /// Background side of the view model; no call is routed there yet.
+    /// Background side of the view model, which routes no call there.
     /// </summary>
     public interface ISendOrderControlViewModelBg
     {
