@@ -99,6 +99,10 @@ namespace SciChart.Charting.Visuals.Annotations
         public AnnotationCoordinateMode CoordinateMode { get => (AnnotationCoordinateMode)GetValue(CoordinateModeProperty); set => SetValue(CoordinateModeProperty, value); }
 
         public string YAxisId { get; set; } = "DefaultAxisId";
+
+        /// <summary>Raised when the user starts and ends dragging the annotation; the stand-in routes no mouse input.</summary>
+        public event EventHandler DragStarted { add { } remove { } }
+        public event EventHandler DragEnded { add { } remove { } }
         public ISciChartSurface ParentSurface { get; set; }
         public bool IsAttached => ParentSurface != null;
 

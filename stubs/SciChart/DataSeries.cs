@@ -85,6 +85,21 @@ namespace SciChart.Charting.Model.DataSeries
         public void Append(IEnumerable<TX> x, IEnumerable<TY> y) { lock (SyncRoot) InsertRangeCore(Count, x, y); }
 
         public void InsertRange(int index, IEnumerable<TX> x, IEnumerable<TY> y) { lock (SyncRoot) InsertRangeCore(index, x, y); }
+
+        public void Append(TX x, TY y) => Insert(Count, x, y);
+
+        public void Insert(int index, TX x, TY y) { lock (SyncRoot) InsertRangeCore(index, new[] { x }, new[] { y }); }
+
+        /// <summary>Overwrites the Y value at X; a point that is not there is left alone.</summary>
+        public void Update(TX x, TY y)
+        {
+            lock (SyncRoot)
+            {
+                int i = FindIndex(x);
+                if (i >= 0)
+                    YValues[i] = y;
+            }
+        }
     }
 
     /// <summary>Open, high and low beside X; the close values are the Y values.</summary>

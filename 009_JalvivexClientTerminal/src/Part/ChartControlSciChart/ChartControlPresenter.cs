@@ -19,7 +19,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart
     /// Connects series, annotations, zoom commands and settings to the chart view. It registers
     /// itself with the view when constructed.
     /// </summary>
-    public class ChartControlPresenter : IChartControlPresenter
+    public class ChartControlPresenter : IChartControlPresenter, ISettingsAware<ChartSettings>, IDisposablePresenter
     {
         private readonly SimpleSettingsApplier<ChartSettings> settingsApplier;
         private readonly ISeriesProvider seriesProvider;

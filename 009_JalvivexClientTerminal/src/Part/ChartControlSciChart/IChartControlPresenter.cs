@@ -1,13 +1,9 @@
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Users;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
-using Jalvivex.ClientTerminal.Framework.Manager.Assemble;
-using Jalvivex.ClientTerminal.Part.AlertCreation.View;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Time;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
-using Jalvivex.Common.Utils.Model;
 using SciChart.Charting.Visuals.Axes;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart

@@ -22,14 +22,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
         private readonly List<IntervalItemViewModel> availableIntervals =
             new List<IntervalItemViewModel>
             {
-                new IntervalItemViewModel(ChartIntervals.Minute1),
-                new IntervalItemViewModel(ChartIntervals.Minute5),
-                new IntervalItemViewModel(ChartIntervals.Minute15),
-                new IntervalItemViewModel(ChartIntervals.Minute30),
-                new IntervalItemViewModel(ChartIntervals.Hour1),
-                new IntervalItemViewModel(ChartIntervals.Daily),
-                new IntervalItemViewModel(ChartIntervals.Weekly),
-                new IntervalItemViewModel(ChartIntervals.Monthly)
+                new IntervalItemViewModel(ChartIntervals.Min1),
+                new IntervalItemViewModel(ChartIntervals.Min5),
+                new IntervalItemViewModel(ChartIntervals.Min15),
+                new IntervalItemViewModel(ChartIntervals.Min30),
+                new IntervalItemViewModel(ChartIntervals.Hour),
+                new IntervalItemViewModel(ChartIntervals.Day),
+                new IntervalItemViewModel(ChartIntervals.Week),
+                new IntervalItemViewModel(ChartIntervals.Month)
 };
 
 		/// <summary>

@@ -387,7 +387,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
             }
             finally
             {
-                metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.Ui, isOrderFromUiSucceeded);
+                metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.ChartPanel, isOrderFromUiSucceeded);
             }
         }
 

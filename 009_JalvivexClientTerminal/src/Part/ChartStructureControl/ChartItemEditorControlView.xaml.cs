@@ -18,13 +18,12 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.Box;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.HorizontalLine;
-using Jalvivex.ClientTerminal.Part.ChartStructureControl.ItemProperties.Editors.Units;
 using Jalvivex.ClientTerminal.Part.ChartStructureControl.Items;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
 using Jalvivex.Config.Reader.Impl.Base;
 using SciChart.Charting.Visuals.Annotations;
-using TicTacTec.TA.Library.Core;
+using static TicTacTec.TA.Library.Core;
 
 namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
 {
@@ -378,7 +377,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             {
                 editorPane.AddEditor(CreateSeriesSourceEditor(Strings.T("Source"),
                     item, () => item.AvailableSources,
-                    item.SourceSettings, () => item.SourceSettings.ParentSettings,
+                    item.SourceSettings, () => ((IIndicatorSeriesSettings)item.SourceSettings).ParentSettings,
                     item.Manager), false);
             }
 
@@ -400,7 +399,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
                     // All parameters bind the same IndicatorParameters property.
                     // DictionaryConverter receives paramData.Key as its parameter to pick the
                     // entry for this editor.
-                    var binding = CreateTwoWayBinding(item.SourceSettings, () => item.SourceSettings.IndicatorParameters, new DictionaryConverter(), paramData.Key);
+                    var binding = CreateTwoWayBinding(item.SourceSettings, () => ((IIndicatorSeriesSettings)item.SourceSettings).IndicatorParameters, new DictionaryConverter(), paramData.Key);
                     editor.SetValueBinding(binding);
                     editorPane.AddEditor(editor, false);
                 }

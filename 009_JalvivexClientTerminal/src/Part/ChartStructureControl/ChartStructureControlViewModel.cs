@@ -12,6 +12,7 @@ using Jalvivex.ClientTerminal.Framework.Settings.Utils;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Wpf;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Indicator;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt;
 using Jalvivex.ClientTerminal.Part.ChartStructureControl.Items;
@@ -384,7 +385,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
                 UpdateAnnotations(panel);
                 RaiseTickerChanged(item);
             }
-            else if (propertyName == nameof(ISeriesSettings.IndicatorParameters))
+            else if (propertyName == nameof(IIndicatorSeriesSettings.IndicatorParameters))
             {
                 UpdateAvailableSources();
                 RaiseParamsChanged(item);

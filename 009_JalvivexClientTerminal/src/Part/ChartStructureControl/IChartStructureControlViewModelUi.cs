@@ -1,4 +1,5 @@
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.ChartStructureControl

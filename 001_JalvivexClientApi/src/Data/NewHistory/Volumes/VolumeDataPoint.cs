@@ -10,7 +10,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Volumes
     /// Volume bar for charts. Y repeats Volume so the point can be plotted as an XY value, and
     /// BarType records whether the source bar closed down or up.
     /// </summary>
-    public struct VolumeDataPoint : IVolumeDataPoint<DateTime, double>
+    public struct VolumeDataPoint : IVolumeDataPoint<DateTime, double>, IXyDataPoint<DateTime, double>
     {
         private readonly DateTime x;
         private readonly double volume;

@@ -9,6 +9,8 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection {
     /// whether this level holds its own list.
     /// </summary>
     public interface ISettingsBindingList<T> : IList<T>, IBindingList, INotifyCollectionChanged, INotifyPropertyChanged, ISavable where T : class, ISettingsBindingListMember {
+        new int Count { get; }
+        new T this[int index] { get; set; }
         bool HasValue { get; set; }
         ISettingsBindingList<T> Parent { get; set; }
         event ClassInstanceChangedHandler<T> InstanceChanged;

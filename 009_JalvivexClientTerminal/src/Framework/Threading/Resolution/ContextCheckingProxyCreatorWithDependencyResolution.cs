@@ -21,8 +21,13 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
             CheckInterfaces<TObject, TUIInterface, TBackgroundInterface>();
             var parameters = new Hashtable();
             var constructorParameters = typeof(TObject).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First().GetParameters();
+            // A dictionary passes named values; a null leaves its parameter to the container.
             foreach (var arg in args)
-                parameters[constructorParameters.First(p => !parameters.ContainsKey(p.Name) && p.ParameterType.IsInstanceOfType(arg)).Name] = arg;
+                if (arg is IDictionary named)
+                    foreach (DictionaryEntry entry in named)
+                        parameters[entry.Key] = entry.Value;
+                else if (arg != null)
+                    parameters[constructorParameters.First(p => !parameters.ContainsKey(p.Name) && p.ParameterType.IsInstanceOfType(arg)).Name] = arg;
 
             var interceptorTypes = new[] { typeof(ContextCheckingInterceptor<TUIInterface>), typeof(ContextCheckingInterceptor<TBackgroundInterface>) }
                 .Concat(ContextCheckingProxyCreator.GetAttributeInterceptorTypes(typeof(TObject))).ToArray();

@@ -11,7 +11,6 @@ using Jalvivex.Common.Data.History.Ohlcv;
 using Jalvivex.Common.MarketDateTime;
 using Jalvivex.Common.TradeSchedule;
 using Jalvivex.Common.Utils;
-using Jalvivex.Common.Utils.Observing;
 using Jalvivex.Common.Time;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.ClientApi.Data;
@@ -218,7 +217,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
             // requested and the result is marked as having no instrument definition.
             if (this.market == MajorMarkets.Unknown)
             {
-                SetResultType(DataResultType.NoInstrumentDefinition);
+                SetResultType(DataResultType.Error);
                 return;
             }
 
@@ -248,9 +247,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
         {
             get
             {
-                // Tick charts have no bar length and report -1; every other interval reports its
-                // length in seconds.
-                if (seriesInfo.Interval == ChartIntervals.Tick)
+                // Monthly charts have no fixed bar length and report -1; every other interval
+                // reports its length in seconds.
+                if (seriesInfo.Interval == ChartIntervals.Month)
                 {
                     return -1;
                 }

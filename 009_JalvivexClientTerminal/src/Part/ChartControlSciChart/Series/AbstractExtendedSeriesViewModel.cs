@@ -10,33 +10,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Jalvivex.ClientApi.Api.Requests;
-using Jalvivex.ClientApi.Api.Responses;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.MarketSchedule.Cache;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
-using Jalvivex.Common.Connection;
 using Jalvivex.Common.Data;
 using Jalvivex.Common.Data.Generic;
-using Jalvivex.Common.Data.Generic.Iterators;
 using Jalvivex.Common.Data.Generic.Points;
 using Jalvivex.Common.Data.Generic.Provider;
-using Jalvivex.Common.Logging;
 using Jalvivex.Common.TradeSchedule;
 using Jalvivex.Common.Transport;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
-using Jalvivex.Common.Transport.Tcp.Transactions;
-using Jalvivex.Common.Transport.Tcp.Transactions.Client;
-using Jalvivex.Common.Transport.Tcp.Transactions.Data;
-using Jalvivex.Common.Transport.Tcp.Transactions.Response;
 using Jalvivex.Common.Utils;
-using Jalvivex.Common.Utils.Extensions.WPF;
 using Jalvivex.ClientTerminal.Framework.Wpf.Services;
-using Jalvivex.ClientTerminal.Framework.Wpf.Views;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Model;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.DataProviders;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.DataProviders.EventStrip;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Helpers;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
@@ -225,17 +210,15 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
         {
             switch (interval)
             {
-                case ChartIntervals.Ticks:
-                case ChartIntervals.OneMinute:
-                case ChartIntervals.Five_Minutes:
-                // EOD and IOD are grouped with the intraday intervals here, so they also get the
-                // first-point schedule handling.
-                case ChartIntervals.EOD:
-                case ChartIntervals.IOD:
+                case ChartIntervals.Min1:
+                case ChartIntervals.Min5:
+                case ChartIntervals.Min15:
+                case ChartIntervals.Min30:
+                case ChartIntervals.Hour:
                     return true;
-                case ChartIntervals.OneHour:
-                case ChartIntervals.Four_Hours:
-                case ChartIntervals.Daily:
+                case ChartIntervals.Day:
+                case ChartIntervals.Week:
+                case ChartIntervals.Month:
                     return false;
                 default:
                     // An interval missing from this switch fails loudly rather than being treated

@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.DataProvider;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Data.Generic.Provider;
 

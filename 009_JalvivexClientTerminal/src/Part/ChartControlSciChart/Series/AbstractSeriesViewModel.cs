@@ -449,7 +449,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
 
 		protected virtual void OnSnapshotRequested()
 		{
-			SetResultType(DataResultType.NotLoaded);
+			SetResultType(DataResultType.Unknown);
 			IncrementLoadingState();
 
 			EventHandler handler = SnapshotRequested;
@@ -548,11 +548,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
 		{
 			switch (initialData.ResultType)
 			{
-				case DataResultType.Full:
+				case DataResultType.Success:
 					FillInDataSnapshot(initialData.Data);
 					break;
-				case DataResultType.ProviderUnavailable:
-				case DataResultType.DataUnavailable:
+				case DataResultType.Timeout:
+				case DataResultType.EmptySnapshot:
 				case DataResultType.Error:
 					//создадим фейк в 10 точек
 					TDataPoint[] data = new TDataPoint[10];
@@ -586,10 +586,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
 		{
 			switch (pointData.Action)
 			{
-				case PointChangeAction.Add:
+				case PointChangeAction.Added:
 					AddPoint(pointData.DataPoint);
 					break;
-				case PointChangeAction.Update:
+				case PointChangeAction.Updated:
 					UpdatePoint(pointData.DataPoint);
 					break;
 			}

@@ -1,6 +1,7 @@
 using System;
 using Jalvivex.Common.Data.Generic.Points;
 using Jalvivex.Common.Data.Generic.Provider.Request;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series

@@ -1,10 +1,6 @@
 using System.ComponentModel;
 using Jalvivex.ClientApi.Users;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
-using Jalvivex.ClientTerminal.Framework.Manager.Assemble;
-using Jalvivex.ClientTerminal.Framework.Settings.Storage;
 using Jalvivex.ClientTerminal.Framework.Threading;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Generic;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View;
 using SciChart.Charting.Visuals;

@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Annotations;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings

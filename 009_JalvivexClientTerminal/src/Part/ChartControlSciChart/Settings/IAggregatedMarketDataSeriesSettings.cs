@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Settings;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Vwap;
 using Jalvivex.Common.TradeSchedule;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 

@@ -32,27 +32,27 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             {
                 // Only the top-row digits are matched, not the numeric keypad.
                 case Key.D1:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.M1;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Min1;
                     break;
 
                 case Key.D2:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.M5;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Min5;
                     break;
 
                 case Key.D3:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.M30;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Min15;
                     break;
 
                 case Key.D4:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.H1;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Min30;
                     break;
 
                 case Key.D5:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.H4;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Hour;
                     break;
 
                 case Key.D6:
-                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.H24;
+                    this.ViewModel.SettingsManager.Interval = Common.Transport.Tcp.Messages.Data.ChartIntervals.Day;
                     break;
 
                 case Key.D7:

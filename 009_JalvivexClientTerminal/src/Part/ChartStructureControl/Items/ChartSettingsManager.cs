@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using NLog;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart;
-using Jalvivex.ClientTerminal.Part.StorableIndicators;
 using System.Windows.Markup;
 
 namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items

@@ -38,12 +38,12 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items
             // series that reads bars, volumes or raw input.
             switch (metadata.InputDataType)
             {
-                case IndicatorDataType.Bar:
-                case IndicatorDataType.Volume:
-                case IndicatorDataType.Input:
+                case IndicatorDataType.Ohlc:
+                case IndicatorDataType.Ohlcv:
+                case IndicatorDataType.Single:
                     return settings;
 
-                case IndicatorDataType.Output:
+                case IndicatorDataType.Internal:
                     // Recurses once per level of the indicator chain; a chain that loops back on
                     // itself never ends.
                     return GetSourceSettings(indicatorSettings.ParentSettings);

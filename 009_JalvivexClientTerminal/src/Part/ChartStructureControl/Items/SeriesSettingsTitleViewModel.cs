@@ -8,6 +8,7 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Utils;
 using Castle.Core;
 using JetBrains.Annotations;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items
 {
@@ -155,8 +156,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items
                 // Name stays that of the outermost indicator while the loop walks down to find
                 // where parameters come from.
                 var hasParent = indicator.ParentSettings is IIndicatorSeriesSettings;
-                var hasIncorrectParent = metadata.InputDataType == IndicatorDataType.Volume ||
-                                         metadata.InputDataType == IndicatorDataType.Bar;
+                var hasIncorrectParent = metadata.InputDataType == IndicatorDataType.Ohlcv ||
+                                         metadata.InputDataType == IndicatorDataType.Ohlc;
 
                 // Non-short-circuit & is harmless here because both operands are plain booleans.
                 while (!hasIncorrectParent & hasParent)
@@ -164,8 +165,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items
                     indicator = (IIndicatorSeriesSettings) indicator.ParentSettings;
                     metadata = IndicatorMetadata.GetMetadata(indicator.IndicatorType);
                     hasParent = indicator.ParentSettings is IIndicatorSeriesSettings;
-                    hasIncorrectParent = metadata.InputDataType == IndicatorDataType.Volume ||
-                                         metadata.InputDataType == IndicatorDataType.Bar;
+                    hasIncorrectParent = metadata.InputDataType == IndicatorDataType.Ohlcv ||
+                                         metadata.InputDataType == IndicatorDataType.Ohlc;
                 }
 
                 // Reached when the innermost indicator reads raw input, so no parameters are shown

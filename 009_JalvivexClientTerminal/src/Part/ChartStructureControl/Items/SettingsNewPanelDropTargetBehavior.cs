@@ -2,7 +2,6 @@ using Jalvivex.ClientTerminal.Framework.Wpf.Services;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Panel;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars;
 using SciChart.Drawing.Utility;
 using System.Windows.Controls;

@@ -3,14 +3,12 @@ using Jalvivex.ClientTerminal.Framework.Wpf.Services;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Panel;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars;
 using SciChart.Drawing.Utility;
 using System.Windows.Controls;
 
 namespace Jalvivex.ClientTerminal.Part.ChartStructureControl.Items
 {
-    using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Annotation;
 
     /// <summary>
     /// Behavior to be attached to tree view in order to support drag&amp;drop inside of it

@@ -5,11 +5,11 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.TradeSchedule;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using System.Drawing;
-using ConnectionState = Jalvivex.Common.ConnectionState;
 using System.Linq;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars
 {
+#if BARS_SETTINGS_REPEAT // repeat of IBarsSeriesSettings.cs, which is built: its enum carries the display names and its interface the aggregated settings that callers read
 	/// <summary>
 	/// Defines display style of the series
 	/// </summary>
@@ -88,6 +88,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars
 		bool AlignExecutionMarkersToBarPrices { get; set; }
 	}
 
+#endif
 	/// <summary>
 	/// Settings class used to store settings of <see cref="BarsSeriesViewModel"/> viewmodel
 	/// </summary>

@@ -1,8 +1,6 @@
 using System.ComponentModel;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.Settings.Storage;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Utils;
 

@@ -5,8 +5,6 @@ using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.NewHistory.Indicators;
 using Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc;
 using Jalvivex.ClientApi.Data.NewHistory.Indicators.Points;
-using Jalvivex.ClientApi.Data.NewHistory.OHLC.Window;
-using Jalvivex.ClientApi.Data.NewHistory.Volume.Window;
 using Jalvivex.ClientApi.Data.MarketSchedule.Cache;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars;

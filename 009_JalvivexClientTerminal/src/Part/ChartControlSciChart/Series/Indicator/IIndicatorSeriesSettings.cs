@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
-using Jalvivex.ClientTerminal.Framework.Settings.Storage;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.Common.Utils;

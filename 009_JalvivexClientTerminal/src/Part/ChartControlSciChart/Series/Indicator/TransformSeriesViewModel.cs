@@ -7,7 +7,6 @@ using Jalvivex.Common.Data.Generic.Points;
 using Jalvivex.Common.Data.Generic.Provider;
 
 using Jalvivex.ClientApi.Data;
-using Jalvivex.ClientApi.Data.NewHistory.OHLC.Window;
 
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using System.Linq.Expressions;
@@ -19,7 +18,6 @@ using Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc;
 using Jalvivex.Common.Time;
 
 using Jalvivex.Common.Data.Generic;
-using Jalvivex.ClientApi.Data.NewHistory.Volume.Window;
 using Jalvivex.ClientApi.Data.MarketSchedule.Cache;
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Indicator
 {

@@ -1,4 +1,3 @@
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;

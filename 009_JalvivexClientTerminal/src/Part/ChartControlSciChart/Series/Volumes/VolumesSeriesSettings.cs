@@ -2,7 +2,6 @@ using System.Diagnostics;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy;
-using Jalvivex.Common.Filter;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
 {

@@ -194,8 +194,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
 
         protected override VolumeDataPoint CreateEmptyPoint(System.DateTime x)
         {
-            // NaN volume and no bar type mark a gap bar that is not drawn as a value.
-            return new VolumeDataPoint(x, double.NaN, ClientApi.Data.NewHistory.Ohlcv.BarType.None);
+            // NaN volume and a doji bar type mark a gap bar that is not drawn as a value.
+            return new VolumeDataPoint(x, double.NaN, ClientApi.Data.NewHistory.Ohlcv.BarType.Doji);
         }
 
         public override void Dispose()

@@ -241,6 +241,27 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy
             renderableSeries.Loaded += initDelegate;
         }
 
+        protected override void InsertPoint(int index, TDataPoint dataPoint, bool notify = true)
+        {
+            // Like the batch insert, the chart data takes the point before the base call.
+            if (index == PointCount)
+            {
+                dataSeries.Append(dataPoint.X, dataPoint.Y);
+            }
+            else
+            {
+                dataSeries.Insert(index, dataPoint.X, dataPoint.Y);
+            }
+
+            base.InsertPoint(index, dataPoint, notify);
+        }
+
+        protected override void UpdatePoint(TDataPoint dataPoint)
+        {
+            dataSeries.Update(dataPoint.X, dataPoint.Y);
+            base.UpdatePoint(dataPoint);
+        }
+
         protected override OrderedDataPoint<DateTime, TDataPoint> InsertPoints(int index, System.Collections.Generic.IList<TDataPoint> list, bool notify = true)
         {
             // Inserting at the end uses Append; anything earlier uses InsertRange. Both must run

@@ -63,11 +63,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 		/// </summary>
 		private static readonly Dictionary<ChartIntervals, TimeSpan> defaultDataRanges = new Dictionary<ChartIntervals, TimeSpan>
 		{
-			{ ChartIntervals.OneMinute, TimeSpan.FromDays(7) },
-			{ ChartIntervals.FiveSecond, TimeSpan.FromDays(7) },
-			{ ChartIntervals.TenSeconds, TimeSpan.FromDays(12) },
-			{ ChartIntervals.Eighth, TimeSpan.FromDays(24) },
-			{ ChartIntervals.SixteenthSecond, TimeSpan.FromDays(48) },
+			{ ChartIntervals.Min1, TimeSpan.FromDays(7) },
+			{ ChartIntervals.Min5, TimeSpan.FromDays(7) },
+			{ ChartIntervals.Min15, TimeSpan.FromDays(12) },
+			{ ChartIntervals.Min30, TimeSpan.FromDays(24) },
+			{ ChartIntervals.Hour, TimeSpan.FromDays(48) },
 			{ ChartIntervals.Day, TimeSpan.FromDays(1003) },
 			{ ChartIntervals.Week, TimeSpan.FromDays(7.0 * 1007) },
 			{ ChartIntervals.Month, TimeSpan.FromDays(10999) }
@@ -717,7 +717,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 		}
 
 		/// <summary>
-		/// Hiding means filtering exactly AfterMarket, PreMarket and RegularMarket; a new
+		/// Hiding means filtering exactly PostMarket, PreMarket and Trading; a new
 		/// collection is assigned only when the existing one differs, to avoid needless reloads.
 		/// </summary>
 		private void SetHidePrePostMarket(bool newValue)
@@ -727,9 +727,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 				if (newValue == true)
 				{
 					if ((series.FilterPhases.Count != 3)
-						|| series.FilterPhases.Contains(TradeScheduleEventType.AfterMarket) == false
+						|| series.FilterPhases.Contains(TradeScheduleEventType.PostMarket) == false
 						|| series.FilterPhases.Contains(TradeScheduleEventType.PreMarket) == false
-						|| series.FilterPhases.Contains(TradeScheduleEventType.RegularMarket) == false)
+						|| series.FilterPhases.Contains(TradeScheduleEventType.Trading) == false)
 					{
 						series.FilterPhases = GetFilteredMarketPhases(hidePrePostMarket: true);
 					}
@@ -756,9 +756,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 			}
 			return new System.Collections.ObjectModel.ObservableCollection<TradeScheduleEventType>
 			{
-				TradeScheduleEventType.AfterMarket,
+				TradeScheduleEventType.PostMarket,
 				TradeScheduleEventType.PreMarket,
-				TradeScheduleEventType.RegularMarket
+				TradeScheduleEventType.Trading
 			};
 		}
 
@@ -825,8 +825,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 				AddIndicatorItem(value);
 				uiDispatcher.RunOnDispatcher(
 					() => RaisePropertyChanged(() => AddIndicator),
-					AsyncInvocationType.PreferPost,
-					maximumDelay: 5000,
+					AsyncInvocationType.Asynchronous,
+					msTimeOut: 5000,
 					priority: System.Windows.Threading.DispatcherPriority.Normal);
 			}
 		}
@@ -870,7 +870,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 			ISeriesSettings inputSeries = null;
 			// Only volume-input indicators need the main ticker, to pick the volume series on the
 			// same instrument.
-			var mainTickerString = (metadata.InputDataType == IndicatorDataType.SingleInput &&
+			var mainTickerString = (metadata.InputDataType == IndicatorDataType.Single &&
 				metadata.DefaultInput == IndicatorDefaultInputType.Volume)
 				? GetMainTicker() : null;
 			// Stops at the first ticker series that yields an input; iteration order of the
@@ -879,7 +879,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 			{
 				switch (metadata.InputDataType)
 				{
-					case IndicatorDataType.MultiInput:
+					case IndicatorDataType.Ohlcv:
 						if (series is Series.Bars.BarsSeriesSettings && series.IsMain)
 						{
 							// Multi-input indicators read the main bars through a VWAP parent
@@ -888,14 +888,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 							inputBaseSeries = series;
 						}
 						break;
-					case IndicatorDataType.SingleBaseSeries:
+					case IndicatorDataType.Ohlc:
 						if (series is Series.Bars.BarsSeriesSettings && series.IsMain)
 						{
 							inputSeries = series;
 							inputBaseSeries = series;
 						}
 						break;
-					case IndicatorDataType.SingleInput:
+					case IndicatorDataType.Single:
 						switch (metadata.DefaultInput)
 						{
 							case IndicatorDefaultInputType.Open:
@@ -962,7 +962,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 			// A panel is located only for Copy; other destinations leave it null, so later Copy or
 			// Other transformers then throw.
 			PanelSettings panel = null;
-			if (metadata.DestinationPanel == DestinationPanelType.Copy)
+			if (metadata.DestinationPanel == DestinationPanelType.SameAsSource)
 			{
 				foreach (var p in settings.Panels)
 				{
@@ -994,7 +994,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 					ParentSettings = inputSeries,
 					IsSelected = true,
 				};
-				if (metadata.DestinationPanel == DestinationPanelType.Copy)
+				if (metadata.DestinationPanel == DestinationPanelType.SameAsSource)
 				{
 					if (panel == null)
 					{
@@ -1046,15 +1046,15 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 
 					switch (transformer.DestinationPanel)
 					{
-						case DestinationPanelType.Copy:
-						case DestinationPanelType.Other:
+						case DestinationPanelType.SameAsSource:
+						case DestinationPanelType.SameAsPreviousTransformer:
 							if (panel == null)
 							{
 								throw new InvalidOperationException("Couldn't find the panel for the input");
 							}
 							panel.Series.Add(seriesItem);
 							break;
-						case DestinationPanelType.New:
+						case DestinationPanelType.SeparatePanel:
 							panel = new PanelSettings
 							{
 								Height = 30,

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Jalvivex.ClientTerminal.Framework.Settings.Utils.Segmenting;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Viewmodel;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Factory;
 using SciChart.Charting.Visuals.Annotations;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations

@@ -21,7 +21,7 @@ public class SwitchableDispatcherProvider : IDispatcherProvider
     }
 
     public IDispatcherTaskResult RunOnDispatcher(Action action,
-        AsyncInvocationType async = AsyncInvocationType.None, int msTimeOut = 5000,
+        AsyncInvocationType async = AsyncInvocationType.Synchronous, int msTimeOut = 5000,
         DispatcherPriority priority = DispatcherPriority.Normal)
     {
         // The priority argument is not passed on; this overload always forwards
@@ -29,7 +29,7 @@ public class SwitchableDispatcherProvider : IDispatcherProvider
         return RunOnDispatcher((Delegate)action, async, msTimeOut, DispatcherPriority.Normal);
     }
 
-    public IDispatcherTaskResult RunOnDispatcher(Delegate method, AsyncInvocationType async = AsyncInvocationType.None,
+    public IDispatcherTaskResult RunOnDispatcher(Delegate method, AsyncInvocationType async = AsyncInvocationType.Synchronous,
         int msTimeOut = 5000, DispatcherPriority priority = DispatcherPriority.Normal,
         params object[] args)
     {

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;

@@ -1,3 +1,4 @@
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Models
@@ -28,10 +29,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Models
         void OnChartPanelViewModelSeriesSnapshotLoaded(object sender, SeriesArgs e);
 
         [AsyncWhenRequired]
-        void OnChartPanelViewModelSeriesRemoved(Series.ISeriesViewModel<System.DateTime> seriesViewModel);
+        void OnChartPanelViewModelSeriesRemoved(ChartControlSciChart.Series.ISeriesViewModel<System.DateTime> seriesViewModel);
 
         [AsyncWhenRequired]
-        void OnChartPanelViewModelSeriesBecameMain(ChartPanelViewModel sender, Series.ISeriesViewModel seriesViewModel, int seriesIndex);
+        void OnChartPanelViewModelSeriesBecameMain(ChartPanelViewModel sender, ChartControlSciChart.Series.ISeriesViewModel seriesViewModel, int seriesIndex);
 
         [IsAsync]
         void OnZoomUpdateRequest(System.Reactive.EventPattern<System.EventArgs> e);

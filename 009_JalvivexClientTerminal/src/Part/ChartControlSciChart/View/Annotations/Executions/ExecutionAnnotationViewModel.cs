@@ -114,14 +114,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Exe
         {
             switch (parentSeriesSettings.DisplayStyle)
             {
-                case BarsDisplayStyle.VolumeHistogram:
-                case BarsDisplayStyle.HeikinAshi:
-                case BarsDisplayStyle.RandomWalk:
-                case BarsDisplayStyle.RenkoClosed:
+                case BarsDisplayStyle.Linear:
+                case BarsDisplayStyle.Mountain:
+                case BarsDisplayStyle.DigitalLine:
+                case BarsDisplayStyle.DigitalMountain:
                     annotation.Y1 = parentSeries.GetCloseValue(pointIndex);
                     break;
-                case BarsDisplayStyle.CandleStick:
-                case BarsDisplayStyle.Ohlc:
+                case BarsDisplayStyle.Candle:
+                case BarsDisplayStyle.Bar:
                     // Buys sit at the bar low and sells at the bar high, so markers sit outside
                     // the candle body.
                     annotation.Y1 = execution.Side == Side.Buy ? (IComparable)parentSeries.GetLowValue(pointIndex) : parentSeries.GetHighValue(pointIndex);

@@ -7,6 +7,7 @@ using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Bars;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
 using Jalvivex.Common.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
@@ -170,7 +171,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Exe
       currentLevel1Quote = quote;
       var market = ticker.GetMarket();
       IEnumerable<IReadonlyExecution> executions = Array.Empty<IReadonlyExecution>();
-      if (market != MajorMarkets.NA)
+      if (market != MajorMarkets.Unknown)
       {
         // An empty segment id means all segments, so fills are gathered from every segment for
         // this market.

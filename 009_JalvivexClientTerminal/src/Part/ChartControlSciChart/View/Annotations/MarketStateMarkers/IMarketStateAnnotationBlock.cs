@@ -1,4 +1,5 @@
 using Jalvivex.ClientApi.Data.MarketSchedule;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.MarketStateMarkers

@@ -82,10 +82,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Mar
             {
                 case TradeScheduleEventType.Undefined:
                     return emptyColor.Value;
-                case TradeScheduleEventType.UserOpen:
-                case TradeScheduleEventType.StandardOpen:
-                case TradeScheduleEventType.MarginPeriodOpen:
-                case TradeScheduleEventType.Re_Open:
+                case TradeScheduleEventType.PreMarket:
+                case TradeScheduleEventType.Trading:
+                case TradeScheduleEventType.AdditionalTrading:
+                case TradeScheduleEventType.PostMarket:
                     return filledColor.Value;
                 default:
                     return emptyColor.Value;

@@ -10,11 +10,11 @@ using Jalvivex.ClientApi.Service;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.ItemsCollection;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
+using Jalvivex.Config.Enums;
 using NLog;
 
 
@@ -186,7 +186,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 			// with no order lines.
 			_uiResolver.ClearAnnotations();
 			var market = SymbolUtils.GetMarket(ticker);
-			if (market == Market.Undefined) {
+			if (market == MajorMarkets.Unknown) {
 				_logger.Info("Entered ticker {0} for unknown market. Orders could not be shown on chart", ticker);
 				return;
 			}
@@ -337,7 +337,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 			} catch (Exception) {
 				// ok;
 			} finally {
-				_metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.DblClickOrder, metricsValue);
+				_metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.ChartDragged, metricsValue);
 			}
 
 			_draggedRequest = null;

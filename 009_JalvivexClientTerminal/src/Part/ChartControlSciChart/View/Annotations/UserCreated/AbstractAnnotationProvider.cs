@@ -74,7 +74,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Use
       {
         Type = annotationType,
         LineColor =
-          ((SolidColorBrush) Application.Current.Resources["ChartLineAnnotationForeground"]).ToDrawingColor()
+          ((SolidColorBrush) Application.Current.Resources["ChartLineAnnotationForeground"]).Color
       };
       SetUpSettings(settings);
       return settings;

@@ -4,6 +4,7 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.Converters;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils;
+using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColorCollectionEditor;
 using SciChart.Charting.Visuals.Annotations;
 using System;
 using System.Windows;
@@ -33,7 +34,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Use
   public abstract class AbstractAnnotationViewModel<TAnnotation> : IAnnotationViewModelEx
     where TAnnotation : AnnotationBase, new()
   {
-    protected static readonly StorableColorToBrushConverter ColorToSolidColorBrushConverter = new StorableColorToBrushConverter();
+    protected static readonly StorableColorToSolidColorBrushConverter ColorToSolidColorBrushConverter = new StorableColorToSolidColorBrushConverter();
     private static readonly InverseBooleanConverter inverseBoolConverter = new InverseBooleanConverter();
     private static readonly AnnotationSurfaceConverter annotationSurfaceConverter = new AnnotationSurfaceConverter();
     private static readonly AnnotationCoordinatesConverter annotationCoordinatesConverter = new AnnotationCoordinatesConverter();

@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading;
 using Jalvivex.ClientTerminal.Framework;
-using Jalvivex.ClientTerminal.Framework.Collections.Extensions;
-using Jalvivex.ClientTerminal.Framework.DataBinding.Extensions;
 using Jalvivex.ClientTerminal.Framework.Settings.Utils;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
@@ -61,7 +59,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Use
 			settings.PropertyChanged += OnPanelSettingsPropertyChanged;
 			// With no instrument set yet there is no key to file drawings under, so loading waits
 			// for the first Ticker change.
-			if (!CurrentTicker.IsNullOrEmpty())
+			if (!string.IsNullOrEmpty(CurrentTicker))
 			{
 				UpdateAnnotations();
 			}

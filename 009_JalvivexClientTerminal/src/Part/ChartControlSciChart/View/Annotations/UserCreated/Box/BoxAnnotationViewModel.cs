@@ -17,7 +17,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Use
         /// Stateless converters, so one static instance is shared by every box.
         /// </summary>
         private static readonly DoubleToCornerRadiusConverter doubleToCornerRadiusConverter = new DoubleToCornerRadiusConverter();
-        private static readonly DoubleToThicknessConverter doubleToThicknessConverter = new DoubleToThicknessConverter();
+        private static readonly WidthToThicknessConverter doubleToThicknessConverter = new WidthToThicknessConverter { Element = ThicknessElement.All };
 
         public BoxAnnotationViewModel(AnnotationSettings annotationSettings, IPanelCoordinateValueProvider coordinateValueProvider, IPanelLayerContext context)
             : base(annotationSettings, coordinateValueProvider, context)

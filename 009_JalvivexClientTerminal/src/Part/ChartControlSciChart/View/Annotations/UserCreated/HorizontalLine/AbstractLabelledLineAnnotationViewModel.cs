@@ -6,7 +6,6 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCre
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.Line;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils;
 using Jalvivex.Common.Utils;
-using Jalvivex.Common.Utils.Exceptions;
 using SciChart.Charting.Visuals.Annotations;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.HorizontalLine
