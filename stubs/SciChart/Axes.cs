@@ -318,16 +318,4 @@ namespace SciChart.Charting.Visuals.Axes
                 : null;
         }
     }
-
-    /// <summary>Pens for axis grid lines.</summary>
-    public static class CustomAxisHelper
-    {
-        public static IPen2D GetStyledPen(IRenderContext2D renderContext, Line line, bool snapsToDevicePixels) =>
-            line.Stroke is SolidColorBrush brush
-                ? renderContext.CreatePen(brush.Color, !snapsToDevicePixels, (float)line.StrokeThickness, line.Opacity, line.StrokeDashArray?.ToArray(), line.StrokeDashCap)
-                : null;
-
-        /// <summary>Draws nothing.</summary>
-        public static void DrawGridLine(IRenderSurface2D renderSurface, IRenderContext2D renderContext, IPen2D pen, XyDirection direction, float coord) { }
-    }
 }

@@ -25,6 +25,7 @@ namespace SciChart.Drawing.Common
         IPen2D CreatePen(Color color, bool antiAliasing, float strokeThickness, double opacity, double[] strokeDashArray, PenLineCap strokeEndLineCap);
         IBrush2D CreateBrush(Color color, double opacity);
         IBrush2D CreateBrush(Brush brush, double opacity);
+        void DrawLine(IPen2D pen, Point pt1, Point pt2);
         void SetPrimitvesCachingEnabled(bool enabled);
     }
 

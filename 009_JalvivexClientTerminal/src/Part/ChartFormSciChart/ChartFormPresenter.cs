@@ -47,6 +47,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
     using NLog;
     using Framework.Enums;
     using Framework.Settings.Library;
+    using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
     [MenuWindow(GroupCaption = "T(_Chart)", MenuName = "T(_Windows)", AllowCreation = true, AllowHistory = true, MenuPosition = 3.0, GroupPosition = 1.0, AutomationId = "NewChartMenuItem")]
     [SettingsInstallerType(typeof(ChartFormSettingsInstaller))]
@@ -241,7 +242,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
 
             if (newSettings.PersistId != oldPersistId)
             {
-                this.RaisePersistIdChanged(oldPersistId, newSettings.PersistId);
+                this.RaisePersistIdChanged(oldPersistId, newSettings.PersistId, PersistIdChangeResponse.None);
             }
 
             if (this.preSettingsLinkInfo != null)

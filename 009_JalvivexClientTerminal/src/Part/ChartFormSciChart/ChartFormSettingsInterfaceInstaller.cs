@@ -8,6 +8,7 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
+using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
 using static Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart

@@ -209,7 +209,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Pos
             var tickerMarket = SymbolUtils.GetMarket(ticker);
 
             // Unknown markets are logged and skipped. No line is drawn.
-            if (tickerMarket == Common.Transport.Tcp.Messages.Data.Market.Unknown)
+            if (tickerMarket == Config.Enums.MajorMarkets.Unknown)
             {
                 Logger.Info("Entered ticker {0} for unknown market. Position could not be shown on chart", ticker);
                 return;

@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
             // Blue means an above-price alert (last price greater than or equal to the level); any
             // other category gives a below-price alert (less than or equal).
             var alert = new AlertRule(Ticker, AlertTrigger.LastPrice,
-                category == AlertCategory.Blue ? AlertCondition.GreaterThanOrEqual : AlertCondition.LessThanOrEqual,
+                category == AlertCategory.Blue ? AlertCondition.MoreOrEquals : AlertCondition.LessOrEquals,
                 TriggeredValue, category, AlertNotificationType.MessageBox | AlertNotificationType.Sound, string.Empty);
             _storage.AddRule(alert);
         }

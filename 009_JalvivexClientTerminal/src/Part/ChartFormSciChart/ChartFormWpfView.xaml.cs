@@ -1,0 +1,62 @@
+using System;
+using Jalvivex.ClientTerminal.CustomControl.LinkerControl;
+using Jalvivex.ClientTerminal.Framework.Manager.Views;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Templating;
+using Jalvivex.ClientTerminal.Part.ChartOrderEntryControl;
+using Jalvivex.ClientTerminal.Part.ChartOrderSettingsControl;
+using Jalvivex.ClientTerminal.Part.ChartStructureControl;
+using Jalvivex.ClientTerminal.Part.Settings.Common;
+using Jalvivex.ClientTerminal.Part.TickerPanel;
+
+namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
+{
+    /// <summary>
+    /// The chart window: linker and ticker on top, the chart structure on the left, order entry on
+    /// the right, the order line settings below and the chart in the middle.
+    /// </summary>
+    public partial class ChartFormWpfView : SettingsAwareWpfWindow, IChartFormView
+    {
+        public ChartFormWpfView()
+        {
+            InitializeComponent();
+        }
+
+        public event EventHandler TopUpAccount;
+
+        public TickerPanelWpfView TickerPanelView => TickerPanel;
+
+        public SciChartViewWithControls ChartControlView => ChartControl;
+
+        public ChartStructureControlView ChartStructureControlView => ChartStructure;
+
+        public ChartOrderEntryView ChartOrderEntryView => ChartOrderEntry;
+
+        public ChartOrderSettingsView ChartOrderSettingsView => ChartOrderSettings;
+
+        public void ApplySettings(ChartFormSettings settings)
+        {
+            base.ApplySettings(settings.WindowSettings);
+        }
+
+        /// <summary>
+        /// The window binds to the model, which shows and hides its side panels.
+        /// </summary>
+        public void Attach(ChartFormModel model)
+        {
+            DataContext = model;
+        }
+
+        public ILinkerControlView GetLinkerControlView() => LinkerControlView;
+
+        void IWindowOperations.Close()
+        {
+            Close();
+        }
+
+        event EventHandler IWindowOperations.Activated
+        {
+            add { Activated += value; }
+            remove { Activated -= value; }
+        }
+    }
+}
