@@ -11,7 +11,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Indicator
     /// <summary>
     /// Query parameters of an indicator: those of the market data series at the root of its parent
     /// chain. A new parent anywhere in the chain raises ChainChanged, new parameters of an indicator
-    /// it reads raise IndicatorParametersChanged, and the root's changes are passed on.
+    /// it reads raise IndicatorParametersChanged, and the changes of the root and of the indicator
+    /// itself (its visibility, say) are passed on.
     /// </summary>
     public class IndicatorSeriesInfoProvider : IIndicatorSeriesInfoProvider
     {
@@ -56,7 +57,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Indicator
             {
                 IndicatorParametersChanged?.Invoke(this, EventArgs.Empty);
             }
-            else if (ReferenceEquals(sender, root))
+            else if (ReferenceEquals(sender, root) || ReferenceEquals(sender, settings))
             {
                 PropertyChanged?.Invoke(this, e);
             }
