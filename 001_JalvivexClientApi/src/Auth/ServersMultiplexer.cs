@@ -203,7 +203,8 @@ namespace Jalvivex.ClientApi.Auth
 			Uri uri;
 			try
 			{
-				uri = new Uri(serverAddress);
+				// The login form holds a bare host (e.g. 127.0.0.1); UriBuilder takes it as well as a full URI.
+				uri = new UriBuilder(serverAddress).Uri;
 			}
 			catch (UriFormatException e)
 			{
