@@ -7,7 +7,6 @@ using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Framework.Settings.Registration;
 using Jalvivex.ClientTerminal.Part.Splash;
 using Jalvivex.ClientTerminal.Framework.Wpf;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;

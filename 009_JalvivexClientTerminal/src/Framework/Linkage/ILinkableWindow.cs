@@ -11,4 +11,8 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
         /// </summary>
         LinkInfo GetLink();
     }
+
+    public interface ILinkableWindow<TSettings> : ILinkableWindow, ISettingsAwareWindow<TSettings> where TSettings : ISettings
+    {
+    }
 }

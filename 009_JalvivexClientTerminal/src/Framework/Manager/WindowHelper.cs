@@ -8,7 +8,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
             return IsSingle(typeof(T));
         }
 
-        public static bool IsSingle(Type t)
+        public static bool IsSingle(this Type t)
         {
             // A type counts as single if it implements ISingleWindow, including through a base
             // class or another interface.

@@ -15,7 +15,7 @@ namespace Jalvivex.ClientTerminal.Framework.Shtirlitz {
 
         public void Report(string rootPath, CancellationToken cancellationToken, SimpleProgressCallback progressCallback = null) {
             Regex fileNamesRegex = new Regex(@"^settings.xml(\.(bak|default))?$");
-            string[] layoutFilePaths = Directory.GetFiles(Program.SettingsDirPath)
+            string[] layoutFilePaths = Directory.GetFiles(global::Jalvivex.ClientTerminal.Program.SettingsDirPath)
                 .Where(s => fileNamesRegex.IsMatch(Path.GetFileName(s))).ToArray();
             var layoutPath = Path.Combine(rootPath, "layout");
             if (!Directory.Exists(layoutPath))

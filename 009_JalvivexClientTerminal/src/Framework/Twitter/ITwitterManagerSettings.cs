@@ -13,4 +13,7 @@ namespace Jalvivex.ClientTerminal.Framework.Twitter {
         bool ConsumerKeyHasValue { get; set; }
         bool ConsumerSecretHasValue { get; set; }
     }
+
+    public interface ITwitterManagerSettingsFrontend : ITwitterManagerSettings, ISettings {
+    }
 }

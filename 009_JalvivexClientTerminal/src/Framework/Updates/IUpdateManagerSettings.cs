@@ -11,4 +11,7 @@ namespace Jalvivex.ClientTerminal.Framework.Updates {
     public interface IUpdateManagerSettingsBackend : IUpdateManagerSettings, ISettingsBackend {
         bool UpdateSiteHasValue { get; set; }
     }
+
+    public interface IUpdateManagerSettingsFrontend : IUpdateManagerSettings, ISettings {
+    }
 }

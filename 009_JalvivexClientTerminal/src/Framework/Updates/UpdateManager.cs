@@ -2,7 +2,6 @@ using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Framework.Updates.Wpf;
 using Jalvivex.ClientTerminal.Framework.Wpf;
 using Jalvivex.ClientTerminal.Part.LoginControl;
 using Jalvivex.ClientTerminal.Part.Settings;
@@ -20,6 +19,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Version = System.Version;
 
 namespace Jalvivex.ClientTerminal.Framework.Updates
 {
@@ -249,7 +249,7 @@ namespace Jalvivex.ClientTerminal.Framework.Updates
             try
             {
                 SetPlannedUpdateVersion(latestAvailableUpdate);
-                closeMinimizeManager.ExitApplication(saveStateAndLocation: true);
+                closeMinimizeManager.ExitApplication(dontAskOnExit: true);
                 if (closeMinimizeManager.MainWindow != null &&
                     closeMinimizeManager.MainWindow.UIThread != null)
                 {

@@ -7,9 +7,7 @@ namespace Jalvivex.ClientTerminal.Part.ActivityLog
 
     using NLog;
 
-    using Jalvivex.Common.Utils.Logging;
     using Jalvivex.ClientApi.ActivityLogger;
-    using Jalvivex.ClientApi.Terminal.Private;
     using Jalvivex.ClientTerminal.Framework.Hotkeys;
     using Jalvivex.ClientTerminal.Framework.Manager;
     using Jalvivex.ClientTerminal.Framework.Manager.Views;
@@ -34,7 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.ActivityLog
         PresetInstaller = typeof(ActivityLogPresetInstaller))]
     [SettingsInstallerType(typeof(ActivityLogSettingsInterfaceInstaller))]
     [SettingsInterfaceInstallerType(typeof(ActivityLogSettingsInterfaceInstaller))]
-    public class ActivityLogPresenter : ManagedPresenterBase, IActivityLogObserver
+    public class ActivityLogPresenter : ManagedPresenterBase, IActivityLogObserver, ISettingsAwareWindow<ActivityLogSettings>
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         public const string ActivityLogPersistentId = "ActivityLog";

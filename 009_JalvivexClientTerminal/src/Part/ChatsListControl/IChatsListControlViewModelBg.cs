@@ -1,6 +1,6 @@
 using Jalvivex.Common.Utils;
 using Jalvivex.ClientApi.Auth.JabberClient;
-using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.ChatsListControl
 {

@@ -119,9 +119,9 @@ namespace Jalvivex.ClientTerminal.Part.Clock
 
 		public void SwitchTimeZone()
 		{
-			// Toggles between local and exchange time; any other value also switches to local
-			// time.
-			model.CurrentType = ((model.CurrentType == ExchangeTime.LT) ? ExchangeTime.ET : ExchangeTime.LT);
+			// Toggles between Moscow (local) and New York (exchange) time; any other value also switches to
+			// Moscow time.
+			model.CurrentType = ((model.CurrentType == ExchangeTime.Moscow) ? ExchangeTime.NewYork : ExchangeTime.Moscow);
 		}
 
 		public void HandleViewLoaded()

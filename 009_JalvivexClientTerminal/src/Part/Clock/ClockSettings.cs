@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Part.Clock
                 // child under a parent set to ET reads ET.
                 return backend.CurrentTypeHasValue
                     ? backend.CurrentType
-                    : (parent != null ? parent.CurrentType : ExchangeTime.LT);
+                    : (parent != null ? parent.CurrentType : ExchangeTime.Moscow);
             }
             set
             {

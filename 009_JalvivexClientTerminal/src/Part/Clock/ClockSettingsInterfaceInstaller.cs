@@ -35,7 +35,7 @@ namespace Jalvivex.ClientTerminal.Part.Clock
             var wrapBackend = persistId == "Clock"
                 ? new ClockSettingsBackend
                 {
-                    CurrentType = Jalvivex.Common.Time.ExchangeTime.LT, CurrentTypeHasValue = true, PersistId = persistId,
+                    CurrentType = Jalvivex.Common.Time.ExchangeTime.Moscow, CurrentTypeHasValue = true, PersistId = persistId,
                     WindowSettings = Jalvivex.ClientTerminal.Framework.Settings.Library.WindowPositionSettingsExtensions.CreateDefault()
                 }.WrapBackend()
                 : new ClockSettingsBackend { PersistId = persistId, WindowSettings = new Jalvivex.ClientTerminal.Framework.Settings.Library.WindowPositionSettingsBackend() }.WrapBackend();

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
-using Jalvivex.ClientTerminal.Framework.Hotkeys.Common;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Commands;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
 using Castle.Core;

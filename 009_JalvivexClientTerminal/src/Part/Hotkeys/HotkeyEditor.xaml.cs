@@ -102,7 +102,7 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
                                                              || sortColumnIndex == 2 && e.PropertyName == "Description"
                                                                                      || sortColumnIndex > 2 && e.PropertyName[0] == '~')
             {
-                ItemCollection items = CommandTable.Items;
+                IEditableCollectionView items = CommandTable.Items;
                 
                 items.EditItem(sender);
                 items.CommitEdit();

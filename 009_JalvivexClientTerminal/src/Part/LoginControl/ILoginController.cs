@@ -6,7 +6,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginControl
     /// ShowModal returns whether the login completed; SetServerOverride replaces the server to
     /// connect to.
     /// </summary>
-    public interface ILoginController : IWindowPresenter, ISingleWindow
+    public interface ILoginController : IManagedPresenter, IWindowPresenter, ISingleWindow
     {
         bool ShowModal();
         LoginResult ValidateData(string password, bool needAuth);

@@ -30,7 +30,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginControl
 
             switch (this.CType)
             {
-                case ContentType.Number:
+                case ContentType.OnlyNumbers:
                     // Whitespace is allowed among the digits, so "12 34" passes and "12a" does
                     // not.
                     return Regex.Match(str, @"^[0-9\s]+$").Success

@@ -93,7 +93,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginControl
                 // TwoSteps shows the code panel and waits for another OK. Any other non-OK result
                 // hides it, and LoginClicked fires only on OK.
                 LoginResult result = observer.ValidateData(TxtPass.Password, true);
-                if (result == LoginResult.OK)
+                if (result == LoginResult.Succeded)
                 {
                     var eClicked = LoginClicked;
                     if (eClicked != null)

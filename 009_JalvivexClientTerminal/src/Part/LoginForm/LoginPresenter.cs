@@ -18,6 +18,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 	using Jalvivex.ClientTerminal.Service;
 	using Jalvivex.Common.Transport.Tcp.Messages.Data;
 	using Jalvivex.Common.Utils;
+	using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 	
 	/// <summary>
 	/// Login dialog presenter: loads the remembered login, host, port and mode into the model,
@@ -176,7 +177,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 			}
 			catch (InvalidOperationException)
 			{
-				var errorText = this.GetErrorDescription(AuthenticationResult.ServerError);
+				var errorText = this.GetErrorDescription(AuthenticationResult.NoAuthResponseReceived);
 				this.controlView.ShowErrors(errorText);
 				return LoginResult.Error;
 			}
@@ -184,7 +185,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 			if (loginOnAuthServer == null)
 			{
 				logger.Error("Something went wrong - {0} does not even know that we tried to log in", "CurrentUserService");
-				var errorText = this.GetErrorDescription(AuthenticationResult.ServerError);
+				var errorText = this.GetErrorDescription(AuthenticationResult.NoAuthResponseReceived);
 				this.controlView.ShowErrors(errorText);
 				return LoginResult.Error;
 			}
@@ -194,7 +195,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 			if (loginOnAuthServer.ToLower() != this.model.UserName.ToLower())
 			{
 				logger.Error("Server returned '{0}' but we requested '{1}'", loginOnAuthServer, this.model.UserName);
-				var errorText = this.GetErrorDescription(AuthenticationResult.ServerError);
+				var errorText = this.GetErrorDescription(AuthenticationResult.NoAuthResponseReceived);
 				this.controlView.ShowErrors(errorText);
 				return LoginResult.Error;
 			}
@@ -231,14 +232,14 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 				this.model.IsSimulationMode ? TradingMode.Simulation : TradingMode.RealMoney,
 				this.model.Code);
 	
-			if (authResult == AuthenticationResult.TwoStepsPassword)
+			if (authResult == AuthenticationResult.TwoStepsAuth)
 			{
 				// Clears any earlier error text while the two-step code is requested.
 				this.controlView.ShowErrors(null);
 				return LoginResult.TwoSteps;
 			}
 	
-			if (authResult != AuthenticationResult.Ok)
+			if (authResult != AuthenticationResult.Success)
 			{
 				var errorText = this.GetErrorDescription(authResult);
 				this.controlView.ShowErrors(errorText);
@@ -253,14 +254,15 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 		{
 			switch (result)
 			{
-				case AuthenticationResult.Ok:
-				case AuthenticationResult.TwoStepsPassword:
+				case AuthenticationResult.Success:
+				case AuthenticationResult.TwoStepsAuth:
 					return null;
-				case AuthenticationResult.InvalidCredentials:
+				case AuthenticationResult.AccessDenied:
 					return Strings.T("Access denied. Invalid credentials");
-				case AuthenticationResult.ServerError:
+				case AuthenticationResult.CannotConnectAuthServer:
+				case AuthenticationResult.NoAuthResponseReceived:
 					return Strings.T("Cannot get authentication response from server");
-				case AuthenticationResult.ClientVersionObsolete:
+				case AuthenticationResult.InvalidVersion:
 					return Strings.T("This version is not allowed. Please update.");
 				default:
 					// New AuthenticationResult values must get a case here, or reporting them

@@ -1,29 +1,18 @@
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
-using Jalvivex.ClientTerminal.Framework.Hotkeys.Virtual;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Updates;
-using Jalvivex.ClientTerminal.Part.Layout;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
-using Jalvivex.ClientTerminal.Part.MainForm.ArrangeFixButton;
-using Jalvivex.ClientTerminal.Part.MainForm.MenuFile;
-using Jalvivex.ClientTerminal.Part.MainForm.MenuFiles;
-using Jalvivex.ClientTerminal.Part.MainForm.ThrottlingIndicator;
-using Jalvivex.ClientTerminal.Part.MainForm.TimeAndPpTable;
-using Jalvivex.ClientTerminal.Part.MainForm.TrafficLight;
-using Jalvivex.ClientTerminal.Part.MainForm.WorkspaceBars;
 using MainControl=Jalvivex.ClientTerminal.Part.MainControl;
 using Jalvivex.ClientTerminal.Part.MainControl;
 using System.Windows.Forms;
-using Jalvivex.Common.Prs;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config;
 using Jalvivex.Config.Enums;
-using Jalvivex.ClientTerminal.Framework.AppVersions;
 using Jalvivex.ClientTerminal.Framework.Layout;
 
 

@@ -1,4 +1,4 @@
-using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using Jalvivex.ClientTerminal.Part.WindowMenu;
 
 namespace Jalvivex.ClientTerminal.Part.MainForm

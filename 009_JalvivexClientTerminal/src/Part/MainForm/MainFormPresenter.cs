@@ -195,7 +195,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
         {
             // A base offset of exactly three hours for this market's zone means the zone data is
             // already current; any other offset shows the warning.
-            if (MarketTimeZones.GetMarketTimeZoneInfo(Jalvivex.Config.Enums.MajorMarkets.MICS).BaseUtcOffset == TimeSpan.FromHours(3)) // this will be true only if Windows update is installed
+            if (MarketTimeZones.GetMarketTimeZoneInfo(Jalvivex.Config.Enums.MajorMarkets.VIRTUAL).BaseUtcOffset == TimeSpan.FromHours(3)) // this will be true only if Windows update is installed
             {
                 // no check is needed
                 return;

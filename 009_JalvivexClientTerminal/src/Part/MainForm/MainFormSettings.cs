@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.ClientTerminal.Framework.Serialization;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Common.Utils;

@@ -7,6 +7,7 @@ using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.MainForm
 {

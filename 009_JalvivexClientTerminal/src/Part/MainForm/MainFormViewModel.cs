@@ -14,6 +14,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.MainForm.ServerStatus;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 using Jalvivex.Risks.TraderState;
 using SciChart.Charting.Common.Helpers;
 

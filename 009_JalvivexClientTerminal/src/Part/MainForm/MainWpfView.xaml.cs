@@ -81,7 +81,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
                 message,
                 Framework.Strings.T("Confirm exit"),
                 MessageBoxButtons.YesNo,
-                showExclamationInMessagebox ? MessageBoxIcon.Warning : MessageBoxIcon.Question) != DialogResult.Yes)
+                showExclamationInMessagebox ? MessageBoxIcon.Warning : MessageBoxIcon.Question) != System.Windows.Forms.DialogResult.Yes)
             {
                 // Any answer other than Yes cancels the close and keeps the window open.
                 e.Cancel = true;

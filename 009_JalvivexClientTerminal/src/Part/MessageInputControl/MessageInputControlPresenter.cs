@@ -1,6 +1,5 @@
 using Jalvivex.ClientApi;
 using Jalvivex.ClientTerminal.Framework.Manager;
-using Jalvivex.ClientTerminal.Model.Library.Fields.Components;
 using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.MessageInputControl

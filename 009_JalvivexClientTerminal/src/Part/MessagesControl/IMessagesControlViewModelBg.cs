@@ -1,5 +1,5 @@
 using Jalvivex.ClientApi.Auth.JabberClient;
-using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.MessagesControl
 {

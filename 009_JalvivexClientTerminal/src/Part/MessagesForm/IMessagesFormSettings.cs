@@ -1,4 +1,5 @@
 using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Part.MessageInputControl;
 using Jalvivex.ClientTerminal.Part.MessagesControl;
 
@@ -21,5 +22,9 @@ namespace Jalvivex.ClientTerminal.Part.MessagesForm
     {
         bool CurrentConversationHasValue { get; set; }
         bool FilterHasValue { get; set; }
+    }
+
+    public interface IMessagesFormSettingsFrontend : IMessagesFormSettings, IWindowPresenterSettingsFrontend
+    {
     }
 }

@@ -17,12 +17,9 @@ using Castle.Core;
 using Microsoft.Win32;
 using NLog;
 using Jalvivex.ClientApi;
-using Jalvivex.ClientTerminal.Framework.Popup;
-using Jalvivex.ClientTerminal.Model.Library.Fields.Components;
 using Jalvivex.ClientTerminal.Part.ChatsListControl;
 using Jalvivex.ClientTerminal.Part.MessageInputControl;
 using Jalvivex.ClientTerminal.Part.MessagesControl;
-using Jalvivex.Common.IoC;
 
 namespace Jalvivex.ClientTerminal.Part.MessagesForm
 {
@@ -32,7 +29,7 @@ namespace Jalvivex.ClientTerminal.Part.MessagesForm
     /// </summary>
     [MenuWindow(AllowCreation = false, GroupCaption = "T(Messages)", MenuName = "T(_Windows)", MenuPosition = 3, GroupPosition = 10, ShowCreated = false, AutomationId = "NewMessagesMenuItem")]
     [SettingsInstallerType(typeof(MessagesFormSettingsInstaller))]
-    public sealed class MessagesFormPresenter : ManagedPresenterBase, ISingleWindow, IMenuWindow
+    public sealed class MessagesFormPresenter : ManagedPresenterBase, ISingleWindow, IMenuWindow, ISettingsAwareWindow<MessagesFormSettings>
     {
         public const String MessagesFormPersistId = "MessagesForm";
 

@@ -6,7 +6,6 @@ using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.SettingsForm
 {
-	using Jalvivex.ClientTerminal.Framework.TemplateTransformers;
 	using Jalvivex.Common.Utils;
 
 	[Interceptor(typeof (InpcRollbackInterceptor))]

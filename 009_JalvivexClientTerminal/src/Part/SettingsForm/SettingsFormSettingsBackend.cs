@@ -1,6 +1,5 @@
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.Common.Extensions;
 
 namespace Jalvivex.ClientTerminal.Part.SettingsForm
 {

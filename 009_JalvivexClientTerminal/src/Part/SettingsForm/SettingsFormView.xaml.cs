@@ -9,16 +9,7 @@ using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings;
-using Jalvivex.ClientTerminal.Global.Presentation.Entities;
 using Jalvivex.ClientTerminal.Part.Settings.Common;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Browsers.List;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Brushes.RunTime;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Content.Simple;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Content.Styles;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Tables;
-using Jalvivex.ClientTerminal.Part.Settings.Components.Validation;
-using Jalvivex.Common.Attributes;
-using Keys = Jalvivex.ClientApi.Exec.Keys;
 
 namespace Jalvivex.ClientTerminal.Part.SettingsForm
 {

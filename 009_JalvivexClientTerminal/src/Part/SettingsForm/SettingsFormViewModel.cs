@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Executers;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
 using Jalvivex.ClientTerminal.Framework.Settings;

@@ -36,7 +36,7 @@ namespace Jalvivex.ClientTerminal.Part.TwitterControl
 		{
 			// Calls made through uiResolver run on the UI dispatcher and through
 			// backgroundResolver on a background context.
-			contextResolverHandle = ContextResolutionUtil.SetupContextResolution(uiDispatcher: uiDispatcher, aggregateResolver: this,
+			contextResolverHandle = ContextResolutionUtil.SetupContextResolution(uiDispatcherProvider: uiDispatcher, owner: this,
 			                                                                     uiContextChecker: uiContextChecker, backgroundContextChecker: backgroundContextChecker,
 			                                                                     uiResolver: out this.uiResolver, backgroundResolver: out this.backgroundResolver);
 		}

@@ -10,7 +10,6 @@ using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Menu;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Framework.ViewContainer;
 using Jalvivex.ClientTerminal.Part.TickerPanel;
 using Jalvivex.ClientTerminal.Part.TwitterControl;
 using Jalvivex.Common.Utils;

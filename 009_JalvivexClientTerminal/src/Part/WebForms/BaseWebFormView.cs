@@ -15,6 +15,7 @@ namespace Jalvivex.ClientTerminal.Part.WebForms
 
         protected BaseWebFormView(BaseExternalObject externalObject)
         {
+            this.InitializeComponent();
             externalObject.Window = this;
             this.External = externalObject;
         }

@@ -1,7 +1,6 @@
 using Jalvivex.ClientTerminal.Framework.Settings;
 using System;
 using System.Collections.Generic;
-using Jalvivex.ClientTerminal.Framework.Utils;
 
 namespace Jalvivex.ClientTerminal.Part.WindowCrashDialog
 {

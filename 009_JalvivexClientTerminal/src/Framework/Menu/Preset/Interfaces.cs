@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalvivex.ClientTerminal.Framework.Factory;
 using Jalvivex.ClientTerminal.Framework.Manager;
 
 namespace Jalvivex.ClientTerminal.Framework.Menu.Preset {
@@ -25,5 +26,11 @@ namespace Jalvivex.ClientTerminal.Framework.Menu.Preset {
     public interface IPresetInstaller {
         void SetWindowManager(IWindowManager windowManager);
         void InstallPresets(System.Type windowType, IPresetContainer container);
+    }
+
+    /// <summary>
+    /// Makes the preset installer of a given type.
+    /// </summary>
+    public interface IPresetInstallerProvider : IObjectFactory<IPresetInstaller> {
     }
 }

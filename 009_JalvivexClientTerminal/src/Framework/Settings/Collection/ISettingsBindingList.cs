@@ -17,5 +17,12 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection {
         /// </summary>
         T GetRawValue(int index);
         void Move(int oldIndex, int newIndex);
+        /// <summary>
+        /// Restated from IList&lt;T&gt;, which IBindingList's IList repeats untyped, so calls on the list are not ambiguous.
+        /// </summary>
+        new T this[int index] { get; set; }
+        new int Count { get; }
+        new void Clear();
+        new void RemoveAt(int index);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace Jalvivex.ClientTerminal.Framework.Wpf.App
@@ -7,6 +8,10 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.App
     /// </summary>
     public class WpfApplicationDarkChameleon : Application
     {
+        public WpfApplicationDarkChameleon()
+        {
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Terminal;component/src/Framework/Wpf/Themes/DarkChameleon.xaml", UriKind.Relative) });
+        }
     }
 
     /// <summary>
@@ -14,5 +19,9 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.App
     /// </summary>
     public class WpfApplicationBright : Application
     {
+        public WpfApplicationBright()
+        {
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/Terminal;component/src/Framework/Wpf/Themes/Bright.xaml", UriKind.Relative) });
+        }
     }
 }

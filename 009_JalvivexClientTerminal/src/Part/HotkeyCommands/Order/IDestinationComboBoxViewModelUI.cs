@@ -1,4 +1,4 @@
-using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 using System.Collections.Generic;
 
 namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order

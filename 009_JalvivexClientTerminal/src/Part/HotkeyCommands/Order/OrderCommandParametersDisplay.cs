@@ -124,7 +124,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
                     return DisplayNameHelper.GetEnumValueDisplayName(parameters.OrderType);
 
                 case "Quantity":
-                    if (parameters.QuantitySource == QuantitySource.Default || parameters.QuantitySource == QuantitySource.VolumeRestrictions)
+                    if (parameters.QuantitySource == QuantitySource.Default || parameters.QuantitySource == QuantitySource.Current)
                     {
                         return DisplayNameHelper.GetEnumValueDisplayName(parameters.QuantitySource);
                     }
@@ -132,10 +132,10 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
                     {
                         // Example: 1 lot gives "1 lot", 5 shares with display 2 gives "5 shares (2
                         // shares)". Zero and negative counts also take the singular form.
-                        string qty = parameters.FixedQuantity + " " + (parameters.QuantityUnit == QuantityUnit.Lot ? "lot" : "share") + (parameters.FixedQuantity > 1 ? "s" : "");
+                        string qty = parameters.FixedQuantity + " " + (parameters.QuantityUnit == QuantityUnit.Lots ? "lot" : "share") + (parameters.FixedQuantity > 1 ? "s" : "");
                         if (parameters.FixedDisplayQuantity != parameters.FixedQuantity)
                         {
-                            qty += " (" + parameters.FixedDisplayQuantity + " " + (parameters.QuantityUnit == QuantityUnit.Lot ? "lot" : "share") + (parameters.FixedDisplayQuantity > 1 ? "s" : "") + ")";
+                            qty += " (" + parameters.FixedDisplayQuantity + " " + (parameters.QuantityUnit == QuantityUnit.Lots ? "lot" : "share") + (parameters.FixedDisplayQuantity > 1 ? "s" : "") + ")";
                         }
                         return qty;
                     }
@@ -164,7 +164,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
                     {
                         var disp = DisplayNameHelper.GetEnumValueDisplayName(source);
                         // A predefined source ignores the increment.
-                        if (source == PriceSource.Predefined)
+                        if (source == PriceSource.Current)
                         {
                             return disp;
                         }

@@ -37,7 +37,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
         /// Returns the first bound HotkeyEvent, or null when there is no binding item, no event
         /// list or no hotkey in it.
         /// </summary>
-        public virtual HotkeyEvent HotkeyEvent
+        public virtual HotkeyEvent? HotkeyEvent
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
         /// <summary>
         /// Dereferences HotkeyEvent, which is null when nothing is bound.
         /// </summary>
-        public string HotkeyUserFriendlyName => HotkeyEvent.UserFriendlyName;
+        public string HotkeyUserFriendlyName => HotkeyEvent?.UserFriendlyName;
 
         public virtual ObservableCollection<OrderCommandSide> Sides { get; set; }
 
@@ -186,10 +186,10 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
         {
             if (Parameters == null)
                 return;
-            SideText = Parameters.Side == OrderCommandSide.Default
+            SideText = Parameters.Side == OrderCommandSide.Current
                            ? string.Empty
                            : Parameters.Side.ToString();
-            OrderTypeText = Parameters.OrderType == OrderCommandType.Default
+            OrderTypeText = Parameters.OrderType == OrderCommandType.Current
                                 ? string.Empty
                                 : Parameters.OrderType.ToString();
 
@@ -200,7 +200,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
                           ? string.Empty
                           : Parameters.FixedQuantity.ToString();
 
-            DestinationText = Parameters.DestinationSource == OrderCommandDestinationSource.Default
+            DestinationText = Parameters.DestinationSource == DestinationSource.Current
                                   ? String.Empty
                                   : Parameters.FixedDestination;
         }

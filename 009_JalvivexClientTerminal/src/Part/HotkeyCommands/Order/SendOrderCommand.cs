@@ -82,8 +82,8 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 		protected override bool SupportsEventType(OrderCommandParameters parameters, Type eventType)
 		{
 			if ((parameters.Side == OrderCommandSide.ClickedLevel || parameters.Side == OrderCommandSide.OppositeLevel)
-			    || (parameters.LimitPriceSource == PriceSource.ClickedLevel && (parameters.OrderType == OrderCommandType.Default || parameters.OrderType == OrderCommandType.Limit || parameters.OrderType == OrderCommandType.StopLimit))
-			    || (parameters.StopPriceSource == PriceSource.ClickedLevel && (parameters.OrderType == OrderCommandType.Default || parameters.OrderType == OrderCommandType.StopLimit || parameters.OrderType == OrderCommandType.Stop)))
+			    || (parameters.LimitPriceSource == PriceSource.ClickedLevel && (parameters.OrderType == OrderCommandType.Current || parameters.OrderType == OrderCommandType.Limit || parameters.OrderType == OrderCommandType.StopLimit))
+			    || (parameters.StopPriceSource == PriceSource.ClickedLevel && (parameters.OrderType == OrderCommandType.Current || parameters.OrderType == OrderCommandType.StopLimit || parameters.OrderType == OrderCommandType.Stop)))
 			{
 				// Specific click command required
 				return typeof (IMouseClickEvent).IsAssignableFrom(eventType);
@@ -125,15 +125,15 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 
 			// Any "Default" or "Unchanged" source means "keep the order form's value", which
 			// requires an order form to take that value from.
-			if (!(context is IOrderFormContext) && (parameters.DestinationSource == DestinationSource.Default ||
-			                                        parameters.DisplayQuantitySource == QuantitySource.Unchanged ||
+			if (!(context is IOrderFormContext) && (parameters.DestinationSource == DestinationSource.Current ||
+			                                        parameters.DisplayQuantitySource == QuantitySource.Current ||
 			                                        parameters.DisplayQuantitySource == QuantitySource.Default ||
-			                                        parameters.LimitPriceSource == PriceSource.Default ||
-			                                        parameters.OrderType == OrderCommandType.Default ||
-			                                        parameters.QuantitySource == QuantitySource.Unchanged ||
+			                                        parameters.LimitPriceSource == PriceSource.Current ||
+			                                        parameters.OrderType == OrderCommandType.Current ||
+			                                        parameters.QuantitySource == QuantitySource.Current ||
 			                                        parameters.QuantitySource == QuantitySource.Default ||
-			                                        parameters.Side == OrderCommandSide.Default ||
-			                                        parameters.StopPriceSource == PriceSource.Default))
+			                                        parameters.Side == OrderCommandSide.Current ||
+			                                        parameters.StopPriceSource == PriceSource.Current))
 			{
 				return false;
 			}
@@ -210,7 +210,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 					orderParameters = orderFormContext.OrderForm.OrderParameters.Clone();
 
 					if (level1WithExtra.Quote == null &&
-					    parameters.OrderType == OrderCommandType.Default &&
+					    parameters.OrderType == OrderCommandType.Current &&
 					    ((orderParameters.OrderType == OrderType.Limit || orderParameters.OrderType == OrderType.LimitOnClose || orderParameters.OrderType == OrderType.LimitOnOpen || orderParameters.OrderType == OrderType.StopLimit) && (parameters.LimitPriceSource == PriceSource.BestAsk || parameters.LimitPriceSource == PriceSource.BestBid)
 					     || (orderParameters.OrderType == OrderType.Stop || orderParameters.OrderType == OrderType.StopLimit) && (parameters.StopPriceSource == PriceSource.BestAsk || parameters.StopPriceSource == PriceSource.BestBid))) {
 						ShowMessage(orderFormContext, null, Strings.T("We've got no level 1 quote for ticker while we need best prices ({0})", linkContext.LinkInfo.Ticker));
@@ -302,7 +302,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 			if (parameters.DestinationSource == DestinationSource.Fixed)
 				orderParameters.Destination = parameters.FixedDestination;
 
-			if (parameters.LimitPriceSource != PriceSource.Default)
+			if (parameters.LimitPriceSource != PriceSource.Current)
 			{
 				switch (parameters.LimitPriceSource) {
 					case PriceSource.BestAsk:
@@ -321,7 +321,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 				orderParameters.SharePrice += (decimal) parameters.LimitPriceIncrement;
 			}
 
-			if (parameters.StopPriceSource != PriceSource.Default)
+			if (parameters.StopPriceSource != PriceSource.Current)
 			{
 				switch (parameters.StopPriceSource) {
 					case PriceSource.BestAsk:
@@ -338,7 +338,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 				orderParameters.ShareStopPrice += (decimal) parameters.StopPriceIncrement;
 			}
 
-			if (parameters.OrderType != OrderCommandType.Default)
+			if (parameters.OrderType != OrderCommandType.Current)
 			{
 				switch (parameters.OrderType)
 				{
@@ -371,7 +371,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 
 			// Quantity and display quantity are set only inside this block, so a hotkey with Side
 			// Default never changes quantities.
-			if (parameters.Side != OrderCommandSide.Default)
+			if (parameters.Side != OrderCommandSide.Current)
 			{
 				switch (parameters.Side)
 				{
@@ -396,7 +396,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 						break;
 				}
 
-				if (parameters.QuantitySource != QuantitySource.Unchanged)
+				if (parameters.QuantitySource != QuantitySource.Current)
 				{
 					if (parameters.QuantitySource == QuantitySource.FixedQuantity)
 					{
@@ -415,7 +415,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 					}
 				}
 
-				if (parameters.DisplayQuantitySource != QuantitySource.Unchanged)
+				if (parameters.DisplayQuantitySource != QuantitySource.Current)
 				{
 					if (parameters.DisplayQuantitySource == QuantitySource.FixedQuantity)
 					{

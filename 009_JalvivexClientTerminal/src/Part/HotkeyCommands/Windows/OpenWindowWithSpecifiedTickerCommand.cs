@@ -4,7 +4,6 @@ using Jalvivex.ClientTerminal.Framework.Hotkeys.Events;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
-using Jalvivex.ClientTerminal.Part.ChartFormSciChart;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 

@@ -64,9 +64,9 @@ namespace Jalvivex.ClientTerminal.Part.SettingsForm.ViewModels
 		{
 			// Any state other than Disabled counts as enabled.
 			get { return bindingItem.Enabled != HotkeyBindingEnabledState.Disabled; }
-			// Turning on always sets Global, so a previous non-global enabled state is not
+			// Turning on always sets Enabled, so a previous Conflicted state is not
 			// restored.
-			set { bindingItem.Enabled = value ? HotkeyBindingEnabledState.Global : HotkeyBindingEnabledState.Disabled; }
+			set { bindingItem.Enabled = value ? HotkeyBindingEnabledState.Enabled : HotkeyBindingEnabledState.Disabled; }
 		}
 
 		public virtual HotkeyBindingItem HotkeyBindingItem

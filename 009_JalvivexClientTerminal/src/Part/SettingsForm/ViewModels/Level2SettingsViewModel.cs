@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Jalvivex.Config.Reader.Impl.Base;
-using Jalvivex.Config.Writer;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Part.Level2Control;

@@ -1,0 +1,8 @@
+using Jalvivex.ClientTerminal.Framework.Settings.Library;
+
+namespace Jalvivex.ClientTerminal.Part.Clock
+{
+	public interface IClockSettingsFrontend : IClockSettings, IWindowPresenterSettingsFrontend
+	{
+	}
+}

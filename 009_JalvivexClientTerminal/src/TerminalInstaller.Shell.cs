@@ -1,0 +1,147 @@
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
+using Jalvivex.ClientTerminal.Framework.Hotkeys;
+using Jalvivex.ClientTerminal.Framework.Hotkeys.Commands.System;
+using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
+using Jalvivex.ClientTerminal.Framework.Languages;
+using Jalvivex.ClientTerminal.Framework.Layout;
+using Jalvivex.ClientTerminal.Framework.Linkage;
+using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
+using Jalvivex.ClientTerminal.Framework.Manager;
+using Jalvivex.ClientTerminal.Framework.Manager.Restrictions;
+using Jalvivex.ClientTerminal.Framework.Manager.Views;
+using Jalvivex.ClientTerminal.Framework.Menu.Preset;
+using Jalvivex.ClientTerminal.Framework.Menu;
+using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework;
+using Jalvivex.ClientTerminal.Framework.Shtirlitz;
+using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Tickers;
+using Jalvivex.ClientTerminal.Framework.Updates;
+using Jalvivex.ClientTerminal.Part.ActivityLog;
+using Jalvivex.ClientTerminal.Part.Clock;
+using Jalvivex.ClientTerminal.Part.LoginControl;
+using Jalvivex.ClientTerminal.Part.LoginForm;
+using Jalvivex.ClientTerminal.Part.MainForm;
+using Jalvivex.ClientTerminal.Part.Settings;
+using Jalvivex.ClientTerminal.Part.Settings.Window;
+using Jalvivex.ClientTerminal.Part.SettingsForm;
+using Jalvivex.ClientTerminal.Part.Splash;
+using Jalvivex.ClientTerminal.Part.Test;
+using Jalvivex.ClientTerminal.Part.Tray;
+using Jalvivex.ClientTerminal.Part.WebForms;
+using Jalvivex.ClientTerminal.Part.WebForms.RegistrationForm;
+using Jalvivex.ClientTerminal.Part.WebForms.RestorePasswordForm;
+using Jalvivex.ClientTerminal.Part.WebForms.WithdrawForm;
+using Jalvivex.ClientTerminal.Part.WindowCrashDialog;
+using Jalvivex.ClientTerminal.Part.WindowDispatcher;
+using Jalvivex.ClientTerminal.Service;
+using Jalvivex.Common.Utils;
+using Jalvivex.Config.StartableFacility;
+using Shtirlitz.Archiver;
+using Shtirlitz.Reporter;
+
+namespace Jalvivex.ClientTerminal
+{
+	public partial class TerminalInstaller
+	{
+		private readonly string settingsPath;
+		private readonly bool noLayout;
+
+		/// <summary>
+		/// The settings file the terminal keeps its layout in; with noLayout it starts from an empty one.
+		/// </summary>
+		public TerminalInstaller(string settingsPath = null, bool noLayout = false)
+		{
+			this.settingsPath = settingsPath ?? XmlSettingsStorage.DefaultFilename;
+			this.noLayout = noLayout;
+		}
+
+		/// <summary>
+		/// The shell: settings, the window managers, hotkeys, links, layouts and the shell's own windows. Services are
+		/// singletons, presenters and views transient; what only listens is started with the container.
+		/// </summary>
+		partial void InstallShell(IWindsorContainer container)
+		{
+			container.Register(
+				Component.For<IWindsorContainer>().Instance(container),
+				Component.For<ISettingsStorage>().ImplementedBy<XmlSettingsStorageWithMigrations>()
+					.DependsOn(Dependency.OnValue("path", settingsPath), Dependency.OnValue("noLayout", noLayout)),
+				Component.For<ISettingsManager>().ImplementedBy<SettingsManager>(),
+				Component.For<UIThreadHelper>(),
+				Component.For<IWindowRestrictionManager>().ImplementedBy<WindowRestrictionManager>(),
+				Component.For<IWindowManager, IWindowManagerEx>().ImplementedBy<RestrictiveWindowManager>(),
+				Component.For<ICloseMinimizeManager>().ImplementedBy<CloseMinimizeManager>(),
+				Component.For<IWindowSettingsManager>().ImplementedBy<WindowSettingsManager>(),
+				Component.For<IWindowCrashDialogService>().ImplementedBy<WindowCrashDialogService>(),
+				Component.For<IHotkeyManager>().ImplementedBy<HotkeyManager>(),
+				Component.For<IHotkeyConflictService>().ImplementedBy<HotkeyConflictService>(),
+				Component.For<ConflictServiceStarter>().Start(),
+				Component.For<IParentLinkDataServiceFactory>().ImplementedBy<ParentLinkDataServiceFactory>(),
+				Component.For<ILinkManager>().ImplementedBy<LinkManager>(),
+				Component.For<ILinkableExecutionQueryService>().ImplementedBy<LinkableExecutionQueryService>(),
+				Component.For<ILayoutManager>().ImplementedBy<LayoutManager>(),
+				Component.For<ParentWindowService>().Start(),
+				Component.For<ITickerManager>().ImplementedBy<TickerManager>(),
+				Component.For<IActivator>().ImplementedBy<MemoizedActivator>(),
+				Component.For(typeof(ContextCheckingInterceptor<>)).LifestylePerThread(),
+				Component.For<IPresetInstallerProvider>().ImplementedBy<WindsorPresetInstallerProvider>(),
+				Component.For<ISettingsInterfaceInstallerProvider>().ImplementedBy<WindsorSettingsInterfaceInstallerProvider>(),
+				Component.For<ISplashFormService>().ImplementedBy<SplashFormService>(),
+				Component.For<ILanguageSelector>().ImplementedBy<LanguageSelector>(),
+				Component.For<IUpdateManager>().ImplementedBy<UpdateManager>(),
+				Component.For<ServerManagerUrls>(),
+				Component.For<IArchiver>().ImplementedBy<ZipArchiver>(),
+				Component.For<IReporter>().ImplementedBy<LayoutReporter>(),
+				Component.For<ShtirlitzManager>().Start(),
+				Component.For<WebFormsManager>(),
+
+				Component.For<DebugCommandProvider>().Start(),
+				Component.For<CloseWindowCommand>(),
+				Component.For<ThrowExceptionCommand>(),
+				Component.For<EndUILoopCommand>(),
+				Component.For<AbortThreadCommand>(),
+				Component.For<OpenWindowDispatcherCommand>(),
+				Component.For<HangThreadCommand>(),
+				Component.For<TestFormCommandProvider>().Start(),
+				Component.For<ShowTestFormCommand>(),
+
+				Component.For<ActivityLogPresetInstaller>().LifestyleTransient(),
+				Component.For<ClockPresetInstaller>().LifestyleTransient(),
+				Component.For<SettingsWindowPresetInstaller>().LifestyleTransient(),
+
+				Component.For<IMainFormView>().ImplementedBy<MainWpfView>().LifestyleTransient(),
+				Component.For<LoginPresenter, ILoginController>().ImplementedBy<LoginPresenter>().LifestyleTransient(),
+				Component.For<ILoginFormView>().ImplementedBy<LoginWpfFormView>().LifestyleTransient(),
+				Component.For<LoginModel>().LifestyleTransient(),
+				Component.For<TrayPresenter>().LifestyleTransient(),
+				Component.For<ITrayView>().ImplementedBy<TrayView>().LifestyleTransient(),
+				Component.For<ActivityLogPresenter>().LifestyleTransient(),
+				Component.For<IActivityFormView>().ImplementedBy<ActivityLogWpfFormView>().LifestyleTransient(),
+				Component.For<ActivityLogModel>().LifestyleTransient(),
+				Component.For<ClockPresenter>().LifestyleTransient(),
+				Component.For<IClockView>().ImplementedBy<ClockWpfFormView>().LifestyleTransient(),
+				Component.For<ClockModel>().LifestyleTransient(),
+				Component.For<SettingsFormPresenter>().LifestyleTransient(),
+				Component.For<ISettingsFormView>().ImplementedBy<SettingsFormView>().LifestyleTransient(),
+				Component.For<SettingsWindowPresenter>().LifestyleTransient(),
+				Component.For<ISettingsWindowView>().ImplementedBy<SettingsWpfWindowView>().LifestyleTransient(),
+				Component.For<WindowDispatcherFormPresenter>().LifestyleTransient(),
+				Component.For<IWindowDispatcherFormView>().ImplementedBy<WindowDispatcherFormView>().LifestyleTransient(),
+				Component.For<RegistrationFormPresenter>().LifestyleTransient(),
+				Component.For<IRegistrationFormView>().ImplementedBy<RegistrationFormView>().LifestyleTransient(),
+				Component.For<RestorePasswordFormPresenter>().LifestyleTransient(),
+				Component.For<RestorePasswordFormView>().LifestyleTransient(),
+				Component.For<WithdrawFormPresenter>().LifestyleTransient(),
+				Component.For<WithdrawFormView>().LifestyleTransient());
+
+			InstallShellOnWindows(container);
+		}
+
+		/// <summary>
+		/// The shell's components that stand on the windows of the other groups: the main window (the account
+		/// summary), the window, order and cancel hotkeys, and the services those windows ask the shell for.
+		/// </summary>
+		partial void InstallShellOnWindows(IWindsorContainer container);
+	}
+}
