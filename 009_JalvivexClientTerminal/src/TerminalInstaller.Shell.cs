@@ -23,6 +23,7 @@ using Jalvivex.ClientTerminal.Part.Clock;
 using Jalvivex.ClientTerminal.Part.LoginControl;
 using Jalvivex.ClientTerminal.Part.LoginForm;
 using Jalvivex.ClientTerminal.Part.MainForm;
+using Jalvivex.ClientTerminal.Part.MessagesForm;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Window;
 using Jalvivex.ClientTerminal.Part.SettingsForm;
@@ -128,6 +129,8 @@ namespace Jalvivex.ClientTerminal
 				Component.For<ISettingsWindowView>().ImplementedBy<SettingsWpfWindowView>().LifestyleTransient(),
 				Component.For<WindowDispatcherFormPresenter>().LifestyleTransient(),
 				Component.For<IWindowDispatcherFormView>().ImplementedBy<WindowDispatcherFormView>().LifestyleTransient(),
+				Component.For<MessagesFormPresenter>().LifestyleTransient(),
+				Component.For<IMessagesFormView>().ImplementedBy<MessagesFormView>().LifestyleTransient(),
 				Component.For<RegistrationFormPresenter>().LifestyleTransient(),
 				Component.For<IRegistrationFormView>().ImplementedBy<RegistrationFormView>().LifestyleTransient(),
 				Component.For<RestorePasswordFormPresenter>().LifestyleTransient(),

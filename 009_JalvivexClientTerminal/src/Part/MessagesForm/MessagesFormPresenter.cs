@@ -12,6 +12,7 @@ using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Common;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 using Microsoft.Win32;
