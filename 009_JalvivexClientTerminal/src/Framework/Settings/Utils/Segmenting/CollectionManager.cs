@@ -2,93 +2,99 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
 
 namespace Jalvivex.ClientTerminal.Framework.Settings.Utils.Segmenting
 {
     /// <summary>
-    /// A segmented collection: Collection holds the items of the added blocks, block after block in the order they
-    /// were added, each item converted, and follows every change of the blocks.
+    /// Keeps Collection equal to the converted items of its blocks, block after block, following
+    /// every change of a block's ItemCollection. Dispose detaches from the blocks.
     /// </summary>
-    public interface ICollectionManager<TOuterItem, TInnerItem>
-    {
-        ObservableCollection<TOuterItem> Collection { get; }
-
-        void AddItemBlock(IItemBlock<TInnerItem> itemBlock);
-    }
-
     public class CollectionManager<TOuterItem, TInnerItem> : ICollectionManager<TOuterItem, TInnerItem>, IDisposable
     {
-        private readonly Func<TInnerItem, TOuterItem> converter;
-        private readonly ObservableCollection<TOuterItem> collection;
-        private readonly List<IItemBlock<TInnerItem>> itemBlocks = new List<IItemBlock<TInnerItem>>();
+        private readonly Func<TInnerItem, TOuterItem> convert;
+        private readonly List<IItemBlock<TInnerItem>> blocks = new List<IItemBlock<TInnerItem>>();
+        private readonly List<int> counts = new List<int>();
 
-        public CollectionManager(Func<TInnerItem, TOuterItem> converter)
-            : this(converter, new ObservableCollection<TOuterItem>())
+        public CollectionManager(Func<TInnerItem, TOuterItem> convert) : this(convert, new ObservableCollection<TOuterItem>())
         {
         }
 
-        public CollectionManager(Func<TInnerItem, TOuterItem> converter, ObservableCollection<TOuterItem> collection)
+        public CollectionManager(Func<TInnerItem, TOuterItem> convert, ObservableCollection<TOuterItem> collection)
         {
-            this.converter = converter;
-            this.collection = collection;
+            this.convert = convert;
+            Collection = collection;
         }
 
-        public ObservableCollection<TOuterItem> Collection => collection;
+        public ObservableCollection<TOuterItem> Collection { get; }
 
         public void AddItemBlock(IItemBlock<TInnerItem> itemBlock)
         {
-            itemBlocks.Add(itemBlock);
-            foreach (var item in itemBlock.ItemCollection)
-                collection.Add(converter(item));
-            itemBlock.ItemCollection.CollectionChanged += OnItemCollectionChanged;
+            blocks.Add(itemBlock);
+            counts.Add(0);
+            Refill(blocks.Count - 1);
+            itemBlock.ItemCollection.CollectionChanged += OnBlockCollectionChanged;
         }
 
-        private int GetOffset(object itemCollection)
+        public void RemoveItemBlock(IItemBlock<TInnerItem> itemBlock)
         {
-            int offset = 0;
-            foreach (var itemBlock in itemBlocks)
-            {
-                if (ReferenceEquals(itemBlock.ItemCollection, itemCollection))
-                    break;
-                offset += itemBlock.ItemCollection.Count;
-            }
-
-            return offset;
+            int i = blocks.IndexOf(itemBlock);
+            if (i < 0)
+                return;
+            itemBlock.ItemCollection.CollectionChanged -= OnBlockCollectionChanged;
+            RemoveRange(Offset(i), counts[i]);
+            blocks.RemoveAt(i);
+            counts.RemoveAt(i);
         }
 
-        private void OnItemCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private int Offset(int blockIndex) => counts.Take(blockIndex).Sum();
+
+        private void RemoveRange(int offset, int count)
         {
-            int offset = GetOffset(sender);
+            for (int k = 0; k < count; k++)
+                Collection.RemoveAt(offset);
+        }
+
+        /// <summary>Replaces the block's part of Collection with its current items.</summary>
+        private void Refill(int i)
+        {
+            int offset = Offset(i);
+            RemoveRange(offset, counts[i]);
+            var items = blocks[i].ItemCollection;
+            for (int k = 0; k < items.Count; k++)
+                Collection.Insert(offset + k, convert(items[k]));
+            counts[i] = items.Count;
+        }
+
+        private void OnBlockCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            int i = blocks.FindIndex(b => ReferenceEquals(b.ItemCollection, sender));
+            if (i < 0)
+                return;
+            int offset = Offset(i);
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    for (int i = 0; i < e.NewItems.Count; i++)
-                        collection.Insert(offset + e.NewStartingIndex + i, converter((TInnerItem)e.NewItems[i]));
+                    for (int k = 0; k < e.NewItems.Count; k++)
+                        Collection.Insert(offset + e.NewStartingIndex + k, convert((TInnerItem)e.NewItems[k]));
+                    counts[i] += e.NewItems.Count;
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    for (int i = 0; i < e.OldItems.Count; i++)
-                        collection.RemoveAt(offset + e.OldStartingIndex);
+                    RemoveRange(offset + e.OldStartingIndex, e.OldItems.Count);
+                    counts[i] -= e.OldItems.Count;
                     break;
-                case NotifyCollectionChangedAction.Replace:
-                    for (int i = 0; i < e.NewItems.Count; i++)
-                        collection[offset + e.NewStartingIndex + i] = converter((TInnerItem)e.NewItems[i]);
-                    break;
-                case NotifyCollectionChangedAction.Move:
-                    collection.Move(offset + e.OldStartingIndex, offset + e.NewStartingIndex);
-                    break;
-                case NotifyCollectionChangedAction.Reset:
-                    collection.Clear();
-                    foreach (var itemBlock in itemBlocks)
-                        foreach (var item in itemBlock.ItemCollection)
-                            collection.Add(converter(item));
+                default:
+                    Refill(i);
                     break;
             }
         }
 
         public void Dispose()
         {
-            foreach (var itemBlock in itemBlocks)
-                itemBlock.ItemCollection.CollectionChanged -= OnItemCollectionChanged;
+            foreach (var block in blocks)
+                block.ItemCollection.CollectionChanged -= OnBlockCollectionChanged;
+            blocks.Clear();
+            counts.Clear();
         }
     }
 }

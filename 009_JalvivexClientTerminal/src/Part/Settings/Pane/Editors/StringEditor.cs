@@ -6,7 +6,7 @@ using Jalvivex.Config.Reader.Impl.Base;
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
     /// <summary>
-    /// A text box beside its label.
+    /// A text box for a string setting, written back as it is typed.
     /// </summary>
     public class StringEditor : EditorItemBase
     {
@@ -14,16 +14,20 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
             : base(label, new TextBox(), TextBox.TextProperty)
         {
         }
-    }
 
-    public static class StringEditorEditorPaneExtension
-    {
-        public static IEditorPane AddStringEditor<T>(this IEditorPane pane, string label, object obj, Expression<Func<T>> propertyExpression)
+        public static StringEditor Create<T>(string label, object obj, Expression<Func<T>> propertyExpression)
         {
             var editor = new StringEditor(label);
             editor.SetValueBinding(obj, ReaderBase.GetPropertyName(propertyExpression));
-            pane.AddEditor(editor, false);
-            return pane;
+            return editor;
+        }
+    }
+
+    public static class StringEditorPaneExtension
+    {
+        public static IEditorPane AddStringEditor<T>(this IEditorPane pane, string label, object obj, Expression<Func<T>> propertyExpression, bool stretchVertically = false)
+        {
+            return pane.AddCustomEditor(StringEditor.Create(label, obj, propertyExpression), stretchVertically);
         }
     }
 }
