@@ -2,7 +2,6 @@ using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Commands.System;
 using Jalvivex.ClientTerminal.Framework.Navigation;
-using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands.Charts;
@@ -11,7 +10,6 @@ using Jalvivex.ClientTerminal.Part.HotkeyCommands.Order;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows.Open;
 using Jalvivex.ClientTerminal.Part.MainForm;
-using Jalvivex.ClientTerminal.Part.ReplaceOrderForm;
 using Jalvivex.ClientTerminal.Part.TwitterForm;
 using Jalvivex.Config.StartableFacility;
 
@@ -27,8 +25,6 @@ namespace Jalvivex.ClientTerminal
 				Component.For<ITwitterFormView>().ImplementedBy<TwitterFormView>().LifestyleTransient(),
 				Component.For<IWindowsNavigator>().ImplementedBy<WindowsNavigator>(),
 				Component.For<UrlNavigator>(),
-				Component.For<ReplaceOrderFormService>(),
-				Component.For<IAnnotationProvider, IAnnotationProviderAggregator>().ImplementedBy<AnnotationProviderAggregator>(),
 
 				Component.For<CloseMinimizeManagerCommandProvider>().Start(),
 				Component.For<ExitApplicationCommand>(),
