@@ -112,6 +112,7 @@ namespace Jalvivex.ClientTerminal
 				Component.For<SettingsWindowPresetInstaller>().LifestyleTransient(),
 
 				Component.For<IMainFormView>().ImplementedBy<MainWpfView>().LifestyleTransient(),
+				Component.For<MainFormModel>().LifestyleTransient(),
 				Component.For<LoginPresenter, ILoginController>().ImplementedBy<LoginPresenter>().LifestyleTransient(),
 				Component.For<ILoginFormView>().ImplementedBy<LoginWpfFormView>().LifestyleTransient(),
 				Component.For<LoginModel>().LifestyleTransient(),
