@@ -12,17 +12,15 @@ using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Common;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 using Microsoft.Win32;
 using NLog;
 using Jalvivex.ClientApi;
-using Jalvivex.ClientTerminal.Framework.Popup;
-using Jalvivex.ClientTerminal.Model.Library.Fields.Components;
 using Jalvivex.ClientTerminal.Part.ChatsListControl;
 using Jalvivex.ClientTerminal.Part.MessageInputControl;
 using Jalvivex.ClientTerminal.Part.MessagesControl;
-using Jalvivex.Common.IoC;
 
 namespace Jalvivex.ClientTerminal.Part.MessagesForm
 {
@@ -32,7 +30,7 @@ namespace Jalvivex.ClientTerminal.Part.MessagesForm
     /// </summary>
     [MenuWindow(AllowCreation = false, GroupCaption = "T(Messages)", MenuName = "T(_Windows)", MenuPosition = 3, GroupPosition = 10, ShowCreated = false, AutomationId = "NewMessagesMenuItem")]
     [SettingsInstallerType(typeof(MessagesFormSettingsInstaller))]
-    public sealed class MessagesFormPresenter : ManagedPresenterBase, ISingleWindow, IMenuWindow
+    public sealed class MessagesFormPresenter : ManagedPresenterBase, ISingleWindow, IMenuWindow, ISettingsAwareWindow<MessagesFormSettings>
     {
         public const String MessagesFormPersistId = "MessagesForm";
 
