@@ -28,6 +28,33 @@ namespace Jalvivex.Common.Utils.Extensions
         }
 
         /// <summary>
+        /// Searches a list sorted by comparer, as List&lt;T&gt;.BinarySearch does: the index of the item,
+        /// or the bitwise complement of the index it would be inserted at.
+        /// </summary>
+        public static int BinarySearch<T>(this IList<T> list, T item, IComparer<T> comparer)
+        {
+            int low = 0, high = list.Count - 1;
+            while (low <= high)
+            {
+                var middle = low + ((high - low) >> 1);
+                var order = comparer.Compare(list[middle], item);
+                if (order == 0)
+                {
+                    return middle;
+                }
+                if (order < 0)
+                {
+                    low = middle + 1;
+                }
+                else
+                {
+                    high = middle - 1;
+                }
+            }
+            return ~low;
+        }
+
+        /// <summary>
         /// Returns this sequence as a List&lt;T&gt;, reusing the instance when it already is one.
         /// </summary>
         /// <typeparam name="TSource"> Type of the items. </typeparam>

@@ -4,10 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Reactive.Disposables;
-using Jalvivex.Adhesive.ClientTerminal.View.Binding.Modern;
-using Jalvivex.Adhesive.TradeDesk.ClusterSelectorWindowLib.Modern;
 using Jalvivex.ClientApi.HyperDescriptor;
-using Jalvivex.ClientTerminal.BCL;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
@@ -17,6 +14,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Common.Utils;
 using Castle.Core;
 using Castle.DynamicProxy;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.CommonRowControl
 {

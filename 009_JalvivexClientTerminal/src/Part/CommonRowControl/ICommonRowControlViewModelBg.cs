@@ -1,5 +1,6 @@
 using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.CommonRowControl
 {

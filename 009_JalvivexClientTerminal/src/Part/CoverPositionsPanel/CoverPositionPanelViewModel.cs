@@ -274,7 +274,7 @@ namespace Jalvivex.ClientTerminal.Part.CoverPositionsPanel
             RaisePropertyChanged(() => IsCoverLongsButtonVisible);
             RaisePropertyChanged(() => IsCoverSelectedButtonVisible);
             RaisePropertyChanged(() => IsCoverShortsButtonVisible);
-            executionCommandService.SetDefaultDestination(Config.Enums.MajorMarkets.US,
+            executionCommandService.SetDefaultDestination(Config.Enums.MajorMarkets.USMARKET,
                 savedSettings.DefaultUSCoverDestination);
             executionCommandService.SetDefaultDestination(Config.Enums.MajorMarkets.USUSDT,
                 savedSettings.DefaultUSUSDTCoverDestination);

@@ -34,10 +34,9 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 		/// the order of the server list.
 		/// </summary>
 		private static readonly MajorMarkets[] ApplicableMarkets = {
-			MajorMarkets.UnitedStates,
-			MajorMarkets.NorthAmerica,
-			MajorMarkets.Canada,
-			MajorMarkets.Mexico
+			MajorMarkets.USMARKET,
+			MajorMarkets.USMID,
+			MajorMarkets.USUSDT
 		};
 	    private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 		private IExecutionServerNamesProvider executionServerNamesProvider;

@@ -1,22 +1,12 @@
 using System.Reactive.Disposables;
 using System.Runtime.CompilerServices;
 using System.Timers;
-using Jalvivex.Adhesive.ClientTerminal.View.Binding.Modern;
-using Jalvivex.Adhesive.TradeDesk.ClusterSelectorWindowLib.Modern;
 using Jalvivex.ClientApi.Auth;
-using Jalvivex.Common.Enums.Auth;
-using Jalvivex.Common.Transport.Tcp.Messages.Administration.NetworkAdministration;
-using Jalvivex.Common.Transport.Tcp.Messages.ExecutionServers;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Enums;
-using Jalvivex.Config.Types;
-using Jalvivex.ClientTerminal.CustomControl.ComboBox;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Globalization;
-using Jalvivex.ClientTerminal.Framework.Modern.ItemsControl;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
-using Jalvivex.ClientTerminal.Part.Properties;
 using Castle.Core;
 using Castle.DynamicProxy;
 

@@ -1,5 +1,4 @@
 using System.Windows.Interop;
-using Jalvivex.ClientTerminal.Framework.Controls;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl;

@@ -1,5 +1,6 @@
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Config.Enums;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.MainControl
 {

@@ -2,6 +2,7 @@ using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Risks.TraderState;
 using System;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.MainControl
 {

@@ -13,7 +13,6 @@ using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Castle.Core;
 using Jalvivex.Risks.TraderState;
-using SciChart.Charting.Common.Extensions;
 
 namespace Jalvivex.ClientTerminal.Part.MainControl
 {
@@ -243,14 +242,14 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 
         /// <summary>
         /// Orders by position in marketsOrder. Markets not listed get index -1 and sort before all
-        /// listed ones, e.g. MICEX 0, ForEx 3, anything else -1.
+        /// listed ones, e.g. USMARKET 0, VIRTUAL 3, anything else -1.
         /// </summary>
         private class MajorMarketsComparer : System.Collections.Generic.IComparer<MarketSummaryViewModel>
         {
             public int Compare(MarketSummaryViewModel x, MarketSummaryViewModel y)
             {
-                var indexInOrderCollectionForX = marketsOrder.IndexOf(x.Market);
-                var indexInOrderCollectionForY = marketsOrder.IndexOf(y.Market);
+                var indexInOrderCollectionForX = Array.IndexOf(marketsOrder, x.Market);
+                var indexInOrderCollectionForY = Array.IndexOf(marketsOrder, y.Market);
                 if (indexInOrderCollectionForX > indexInOrderCollectionForY)
                 {
                     return 1;
@@ -259,7 +258,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
                 return indexInOrderCollectionForX < indexInOrderCollectionForY ? -1 : 0;
             }
 
-            private readonly MajorMarkets[] marketsOrder = { MajorMarkets.MICEX, MajorMarkets.BTCUSD, MajorMarkets.BTCEUR, MajorMarkets.ForEx };
+            private readonly MajorMarkets[] marketsOrder = { MajorMarkets.USMARKET, MajorMarkets.USUSDT, MajorMarkets.UTEXUSDT, MajorMarkets.VIRTUAL };
         }
     }
 
@@ -359,8 +358,8 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
         }
 
         /// <summary>
-        /// Live trader state wins; without it, a blocked account shows Blocked and anything else
-        /// Acceptable.
+        /// Live trader state wins; without it, a blocked account shows OutOfLimits and anything else
+        /// WithinRiskLimits.
         /// </summary>
         public Jalvivex.Risks.TraderRiskStatus AccountStatus
         {
@@ -372,9 +371,9 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
                 }
                 else if (_accountParametersModel != null && _accountParametersModel.IsBlocked)
                 {
-                    return Risks.TraderRiskStatus.Blocked;
+                    return Risks.TraderRiskStatus.OutOfLimits;
                 }
-                return Jalvivex.Risks.TraderRiskStatus.Acceptable;
+                return Jalvivex.Risks.TraderRiskStatus.WithinRiskLimits;
             }
         }
 

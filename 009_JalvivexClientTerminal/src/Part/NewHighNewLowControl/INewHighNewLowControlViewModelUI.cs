@@ -1,6 +1,7 @@
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.Common.Transport.Tcp.Messages.Filters;
 using System.Collections.ObjectModel;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.NewHighNewLowControl
 {

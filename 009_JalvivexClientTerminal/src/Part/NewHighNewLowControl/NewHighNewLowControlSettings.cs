@@ -19,23 +19,7 @@ namespace Jalvivex.ClientTerminal.Part.NewHighNewLowControl
         IDataGridSettingsFrontend GridSettings { get; set; }
     }
 
-    public interface INewHighNewLowControlSettings
-    {
-        StorableFont Font { get; set; }
-        decimal AverageVolumeFrom { get; set; }
-        decimal AverageVolumeTo { get; set; }
-        decimal PriceFrom { get; set; }
-        decimal PriceTo { get; set; }
-        decimal TodayVolatilityFrom { get; set; }
-        decimal TodayVolatilityTo { get; set; }
-        decimal TodayVolumeFrom { get; set; }
-        decimal TodayVolumeTo { get; set; }
-    }
-
-    public interface INewHighNewLowControlSettingsBackend : INewHighNewLowControlSettings, ISettingsBackend
-    {
-        new IDataGridSettingsBackend GridSettings { get; set; }
-    }
+    // INewHighNewLowControlSettings and INewHighNewLowControlSettingsBackend are built from their own files, the fuller copies.
 
     /// <summary>
     /// Stores raw values plus a HasValue flag per setting; the frontend reads a stored value only

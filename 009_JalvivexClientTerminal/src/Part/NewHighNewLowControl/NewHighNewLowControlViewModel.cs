@@ -14,19 +14,7 @@ using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.NewHighNewLowControl
 {
-    /// <summary>
-    /// Also acts as the UI and background resolver interfaces so calls can be routed to the right
-    /// thread.
-    /// </summary>
-    public interface INewHighNewLowControlViewModel : INotifyPropertyChanged, IDisposableViewModel, ISettingsAware<INewHighNewLowControlSettingsFrontend>, INewHighNewLowControlViewModelUI, INewHighNewLowControlViewModelBg
-    {
-        void SetUp(IFilterService filterService);
-
-        void SetTicker(string symbol);
-
-        string GetCurrentSymbol();
-    }
-
+    // INewHighNewLowControlViewModel is built from its own file, the fuller copy.
     [Interceptor(typeof (AutoNotifyPropertyChangedInterceptor))]
     public class NewHighNewLowControlViewModel : SettingsAwareNotifyPropertyChangedViewModelBase<INewHighNewLowControlSettingsFrontend>, INewHighNewLowControlViewModel, IFilterUpdatesListener
     {

@@ -5,24 +5,20 @@ using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Formatting;
+using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
+using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Part.CommonPopup.OrderPopupDialog;
 using Jalvivex.ClientTerminal.Part.CommonRowControl;
 using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
-using Jalvivex.ClientTerminal.Part.CommonRowControl.Model.Orders;
 using Jalvivex.Common;
 using Jalvivex.Common.Domain;
-using Jalvivex.Common.Extensions;
-using Jalvivex.Common.MessageQueue;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
-using Jalvivex.Common.Transport.Tcp.Messages.Terminal;
 using Jalvivex.Common.Utils;
 using Jalvivex.Risks.BuyingPower;
 using Jalvivex.Risks.TraderState;
-using ColoredCollectionsLib;
 using NLog;
 using NLog.Fluent;
 
@@ -135,7 +131,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionRowControl
 			model.Ticker = newLink.Ticker;
 			model.SegmentId = segmentId;
 
-			SymbolUtils.GetMarket(newLink.Ticker);
+			model.Market = SymbolUtils.GetMarket(newLink.Ticker);
 
 			// With an invalid link the row stays empty, with no quote subscription and no position
 			// lookup.

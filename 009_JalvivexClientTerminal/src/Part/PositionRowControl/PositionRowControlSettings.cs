@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Framework.Settings;
-using Jalvivex.Common.Extensions;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Reader;
 using Jalvivex.Config.Reader.Impl.Inpc;
@@ -94,7 +93,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionRowControl
 			}
 		}
 
-		public override Settings.ISettings Parent
+		public override Framework.Settings.ISettings Parent
 		{
 			get { return base.Parent; }
 			set

@@ -1,12 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Jalvivex.ClientTerminal.Framework.Helpers.Application;
-using Jalvivex.ClientTerminal.Framework.Threading.Panel;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
 using Jalvivex.ClientTerminal.Part.CommonRowControl;
-using Jalvivex.Common.Contracts.ViewInterface;
-using Jalvivex.Common.Contracts.ViewModel;
-using Jalvivex.Common.Environment;
 using Jalvivex.Common.Utils;
 
 namespace Jalvivex.ClientTerminal.Part.PositionRowControl

@@ -1,6 +1,7 @@
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.PositionsControl
 {

@@ -2,6 +2,7 @@ using System;
 using Jalvivex.ClientTerminal.Framework.Filter;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.PositionsControl
 {

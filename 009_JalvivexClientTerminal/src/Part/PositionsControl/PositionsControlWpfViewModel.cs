@@ -10,7 +10,6 @@ using Jalvivex.ClientTerminal.Framework.Filter;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
-using Jalvivex.ClientTerminal.Framework.Threading.Dispatching;
 using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
 using Jalvivex.Risks.TraderState;
@@ -18,11 +17,11 @@ using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Users;
-using Jalvivex.ClientTerminal.Part.PositionDetails;
 using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Utils;
 using Jalvivex.Common.Utils.Extensions;
 using NLog;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.PositionsControl
 {
@@ -297,7 +296,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsControl
                     // error text in its place.
                     nativeAccountId = Strings.T("Error");
                 }
-                string market = SymbolUtils.GetMarket(message.Symbol);
+                var market = SymbolUtils.GetMarket(message.Symbol);
                 row = PositionRow.Create(message.Symbol, message.TraderId, tickerInfoProvider.FindTickerDescription(message.Symbol)?.Name, message.SegmentId,
                                          new SizesPricesFormatter(true), traderParameters.ExecutionServer, nativeAccountId, message.Market);
 

@@ -20,13 +20,13 @@ using Jalvivex.ClientTerminal.Part.PositionsControl;
 using Jalvivex.ClientTerminal.Part.TotalPositionRowControl;
 using Jalvivex.ClientApi.Users;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
-using Jalvivex.ClientTerminal.CustomControl.AutoMenu;
 using Jalvivex.ClientTerminal.Framework.Menu.Preset;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Part.CoverPositionsPanel;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Data;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.PositionsForm
 {
@@ -155,7 +155,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
             if (newSettings.PersistId != oldPersistId)
             {
-                RaisePersistIdChanged(oldPersistId, newSettings.PersistId);
+                RaisePersistIdChanged(oldPersistId, newSettings.PersistId, PersistIdChangeResponse.None);
             }
 
             // The handler is moved from the old settings to the new ones so that edits to replaced

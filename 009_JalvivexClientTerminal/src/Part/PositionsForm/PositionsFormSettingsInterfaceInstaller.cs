@@ -95,9 +95,9 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
             }
             // The market's display name is put into the translated label text, and the final false
             // argument is passed the same way for both destinations.
-            editorPane.AddStringEditor(Strings.T(@"Default {0} market cover destination", DisplayNameHelper.GetEnumValueDisplayName(Config.Enums.MajorMarkets.Usa)),
+            editorPane.AddStringEditor(Strings.T(@"Default {0} market cover destination", DisplayNameHelper.GetEnumValueDisplayName(Config.Enums.MajorMarkets.USMARKET)),
                 casted.CoverPositionsPanelSettings, () => casted.CoverPositionsPanelSettings.DefaultUSCoverDestination, false);
-            editorPane.AddStringEditor(Strings.T(@"Default {0} market cover destination", DisplayNameHelper.GetEnumValueDisplayName(Config.Enums.MajorMarkets.UsaUsdt)),
+            editorPane.AddStringEditor(Strings.T(@"Default {0} market cover destination", DisplayNameHelper.GetEnumValueDisplayName(Config.Enums.MajorMarkets.USUSDT)),
                 casted.CoverPositionsPanelSettings, () => casted.CoverPositionsPanelSettings.DefaultUSUSDTCoverDestination, false);
         }
     }

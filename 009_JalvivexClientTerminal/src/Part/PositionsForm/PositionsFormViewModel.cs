@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Castle.Core;
-using Jalvivex.ClientApi.Data.Storing;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
@@ -16,6 +15,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.PositionsControl;
 using Jalvivex.Common.Utils;
 using NLog;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 #endregion
 

@@ -4,16 +4,12 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Jalvivex.ClientTerminal.CustomControl.LinkerControl;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
-using Jalvivex.ClientTerminal.Framework.Threading.Panel;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
-using Jalvivex.ClientTerminal.Part.CommonDragAndDrop;
 using Jalvivex.ClientTerminal.Part.CoverPositionsPanel;
 using Jalvivex.ClientTerminal.Part.LinkSettings;
 using Jalvivex.ClientTerminal.Part.PositionsControl;
-using Jalvivex.ClientTerminal.Part.PositionsForm.Events;
 using Jalvivex.ClientTerminal.Part.Settings.Common;
 using Jalvivex.ClientTerminal.Part.TotalPositionRowControl;
-using Jalvivex.Common.Contracts.ViewModel;
 
 namespace Jalvivex.ClientTerminal.Part.PositionsForm
 {

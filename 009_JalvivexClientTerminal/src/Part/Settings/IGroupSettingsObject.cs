@@ -9,7 +9,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings {
     /// <summary>
     /// Shows one item keyed by persist id within a category.
     /// </summary>
-    IGroupSettingsObject ShowGroupItemId(string persistId, string categoryId);
+    IGroupSettingsObject ShowGroupItemId(string persistId, string categoryId = null);
     IGroupSettingsObject ShowDefaultItem(bool showDefaultItem = true);
     IGroupSettingsObject ShowOpenWindows(bool showOpenWindows = true);
     /// <summary>

@@ -1,6 +1,7 @@
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using System.Collections.Generic;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.TickerPanel {
   /// <summary>

@@ -4,7 +4,6 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
     using Jalvivex.Config.Enums;
     using Framework;
     using Framework.AutoNotify;
-    using Framework.Market;
 
     /// <summary>
     /// Header item for a market group: shows the market's display name, has no ticker or

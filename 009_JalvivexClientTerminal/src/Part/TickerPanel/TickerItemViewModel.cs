@@ -3,11 +3,9 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
     using System.Windows;
     using Jalvivex.Config.Enums;
     using Common.Transport.Tcp.Messages.Data;
-    using Common.Transport.Tcp.Messages.SubscriptionManagement;
     using Common.Utils;
     using Config.Reader.Impl.Inpc;
     using Framework;
-    using Framework.Market;
 
     /// <summary>
     /// Selectable item for one instrument; all values are taken from the instrument once and never

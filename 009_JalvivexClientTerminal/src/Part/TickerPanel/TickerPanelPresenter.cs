@@ -2,11 +2,6 @@ using System;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.Enums;
 using Jalvivex.ClientTerminal.Framework.Manager;
-using Jalvivex.ClientTerminal.Framework.MVPV;
-using Jalvivex.ClientTerminal.Framework.MVPV2;
-using Jalvivex.ClientTerminal.Views;
-using Jalvivex.ClientTerminal.Views.Part;
-using Jalvivex.ClientTerminal.Views.Part.TickerPanel;
 using Jalvivex.Common.Utils;
 using NLog;
 

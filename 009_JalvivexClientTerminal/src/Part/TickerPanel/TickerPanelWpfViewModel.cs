@@ -18,6 +18,7 @@ using Jalvivex.Common.Utils;
 using Jalvivex.Common.Utils.Extensions;
 using Jalvivex.Common.Utils.Hacks;
 using Jalvivex.Config.Enums;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.TickerPanel
 {
@@ -371,7 +372,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 		{
 			Logger.Debug("UpdateTickerList current={0}, add={1}, remove={2}", _tickers.Count, added.Count, removed.Count);
 
-			var tickers = CapacityHelper.CreateObservableCollectionHack(_tickers, CapacityHelper.GetRoundedCapacity(_tickers.Count));
+			var tickers = CapacityHelper.CreateObservableCollectionHack(_tickers, CapacityHelper.GetRoundedCapacity(_tickers.Count, CapacityHelper.GuaranteedTickerCount, CapacityHelper.Delta1000));
 
 			foreach (var m in removed)
 			{
@@ -471,7 +472,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 				return TickerValidationResult.Valid;
 			}
 
-			if (SymbolUtils.GetMarket(newTicker) == MajorMarkets.Null)
+			if (SymbolUtils.GetMarket(newTicker) == MajorMarkets.Unknown)
 			{
 				ShowErrors(Strings.T("The symbol for the unknown market"), TickerValidationResult.UnknownMarket);
 				return TickerValidationResult.UnknownMarket;

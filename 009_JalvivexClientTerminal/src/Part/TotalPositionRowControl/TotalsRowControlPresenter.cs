@@ -89,7 +89,7 @@ namespace Jalvivex.ClientTerminal.Part.TotalPositionRowControl
         {
             // Only the size units change is handled per property; other changes reach the view
             // through ApplySettings.
-            if (propertyName == ReflectionUtils<ITotalPositionRowControlSettings>.PropertyName(p => p.SizeUnits))
+            if (propertyName == Property.NameOf<ITotalPositionRowControlSettings, SizeUnits>(p => p.SizeUnits))
             {
                 OnSizeUnitsSettingChanged(settings);
             }

@@ -1,5 +1,6 @@
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl {
   /// <summary>

@@ -78,27 +78,25 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
                 () => tradingParametersModel.PctAutoFlat,
                 1, tradingParametersModel.PctAutoFlatMaximum, 0.1);
 
-            // throwIfAlreadyExists is false so that adding an editor twice is tolerated rather
-            // than throwing.
             this.TradingParametersPane
-                .AddCustomEditor(dayBp, throwIfAlreadyExists: false)
-                .AddCustomEditor(nightBp, throwIfAlreadyExists: false)
-                .AddCustomEditor(orderLimit, throwIfAlreadyExists: false)
-                .AddCustomEditor(positionLimit, throwIfAlreadyExists: false)
-                .AddCustomEditor(stopLoss, throwIfAlreadyExists: false)
-                .AddCustomEditor(maxOpenPositions, throwIfAlreadyExists: false)
-                .AddCustomEditor(pctAutoFlat, throwIfAlreadyExists: false)
+                .AddCustomEditor(dayBp, false)
+                .AddCustomEditor(nightBp, false)
+                .AddCustomEditor(orderLimit, false)
+                .AddCustomEditor(positionLimit, false)
+                .AddCustomEditor(stopLoss, false)
+                .AddCustomEditor(maxOpenPositions, false)
+                .AddCustomEditor(pctAutoFlat, false)
                 .AddEnumEditor(
-                    displayName: "Risk management style",
+                    label: "Risk management style",
                     obj: tradingParametersModel,
-                    expression: () => tradingParametersModel.RiskStyle)
+                    propertyExpression: () => tradingParametersModel.RiskStyle)
                 .AddDoubleUpDownEditor(
-                    displayName: "Commission rate",
+                    label: "Commission rate",
                     obj: tradingParametersModel,
-                    expression: () => tradingParametersModel.ComissionRate,
-                    min: 0,
-                    max: double.MaxValue,
-                    delta: 0.1);
+                    propertyExpression: () => tradingParametersModel.ComissionRate,
+                    minimum: 0,
+                    maximum: double.MaxValue,
+                    increment: 0.1);
 
             // Only a user with the Manager role sees the balance threshold and blocking, and has
             // no caps.
@@ -106,21 +104,21 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
             {
                 this.TradingParametersPane
                     .AddDoubleUpDownEditor(
-                        displayName: "Min balance threshold",
+                        label: "Min balance threshold",
                         obj: tradingParametersModel,
-                        expression: () => tradingParametersModel.MinBalanceThreshold,
-                        min: double.MinValue,
-                        max: double.MaxValue,
-                        delta: 0.1)
+                        propertyExpression: () => tradingParametersModel.MinBalanceThreshold,
+                        minimum: double.MinValue,
+                        maximum: double.MaxValue,
+                        increment: 0.1)
                     .AddBoolEditor(
-                        displayName: "Is blocked",
+                        label: "Is blocked",
                         obj: tradingParametersModel,
-                        expression: () => tradingParametersModel.IsBlocked);
+                        propertyExpression: () => tradingParametersModel.IsBlocked);
             }
             else
             {
                 // Other managers are capped by their own limits, so each capped editor shows its
-                // "max: N" label.
+                // "maximum: N" label.
                 var integerTemplate = (ControlTemplate)this.Resources["IntegerUpDownWithMaxLabel"];
                 var doubleTemplate = (ControlTemplate)this.Resources["DoubleUpDownWithMaxLabel"];
 

@@ -5,7 +5,6 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditForm
     using Jalvivex.ClientTerminal.Framework.Settings.Library;
     using Jalvivex.Common;
     using Jalvivex.Config.Reader.Impl.Inpc;
-    using Jalvivex.Config.Reader.Intf.Inpc;
     using Castle.Core;
     using System;
 

@@ -7,6 +7,7 @@ using Jalvivex.ClientApi.Users;
 using Jalvivex.Common.Transport.Tcp.Messages.NativeAccountId;
 using Jalvivex.Risks.TraderState;
 using Jalvivex.ClientApi.Exec.State;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.UserListControl {
   /// <summary>

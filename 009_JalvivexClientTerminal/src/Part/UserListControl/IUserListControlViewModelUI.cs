@@ -1,5 +1,6 @@
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using System;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.UserListControl {
   /// <summary>

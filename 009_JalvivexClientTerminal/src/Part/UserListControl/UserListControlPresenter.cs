@@ -1,7 +1,5 @@
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
-using Jalvivex.ClientTerminal.Framework.Settings.Data;
-using Jalvivex.Common.Extensions;
 using Jalvivex.ClientTerminal.Framework.Manager;
 namespace Jalvivex.ClientTerminal.Part.UserListControl {
 	public class UserListControlPresenter : IUserListControlObserver, ISettingsAware<IUserListSettingsFrontend>, ISettingsAware, IDisposablePresenter {

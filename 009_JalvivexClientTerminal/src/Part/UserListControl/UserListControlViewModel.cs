@@ -26,12 +26,10 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
-using Jalvivex.ClientTerminal.Part.UserListControl.NativeAccountIdToDisplay;
-using Jalvivex.ClientTerminal.Part.UserListControl.TraderStatemachineStateColumn;
-using Jalvivex.Common.Utils.Threading;
 using Jalvivex.Risks;
 using Jalvivex.Risks.TraderState;
 using NLog;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.UserListControl
 {
@@ -447,7 +445,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 		public ICommand ShowTraderParametersEditFormCommand => _showTraderParametersEditFormCommand;
 
 
-		void IUserListControlViewModelBg.OnRiskStatusProviderRiskStatusChanged(object sender, RiskStatusChangedEventArgs e)
+		void IUserListControlViewModelBg.OnRiskStatusProviderRiskStatusChanged(object sender, Jalvivex.ClientApi.Exec.RiskStatuses.RiskStatusChangedEventArgs e)
 		{
 			if (e.RiskStatus.Market != _selectedMarket) return;
 

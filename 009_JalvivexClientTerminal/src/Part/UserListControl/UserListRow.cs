@@ -58,14 +58,14 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
         }
 
         /// <summary>
-        /// A null state resets RiskStatus to None but leaves the previous P&amp;L and used buying
+        /// A null state resets RiskStatus to WithinRiskLimits but leaves the previous P&amp;L and used buying
         /// power untouched.
         /// </summary>
         public void UpdatePnl(IReadonlyTraderState sts)
         {
             if (sts == null)
             {
-                RiskStatus = TraderRiskStatus.None;
+                RiskStatus = TraderRiskStatus.WithinRiskLimits;
                 return;
             }
             Realized = sts.Overalls.Realized;
@@ -160,7 +160,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
             {
                 if (UsedBuyingPower == null || UsedBuyingPower == 0)
                     return false;
-                if (RiskStatus == TraderRiskStatus.NoTrade)
+                if (RiskStatus == TraderRiskStatus.OutOfLimits)
                     return true;
                 var x = Net;
                 var y = (-1) * StopLoss * PctAutoFlat;

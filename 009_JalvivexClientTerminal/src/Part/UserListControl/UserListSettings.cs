@@ -3,7 +3,6 @@ using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Config.Enums;
-using Jalvivex.Config.Library;
 using Jalvivex.Config.Reader.Impl.Inpc;
 
 namespace Jalvivex.ClientTerminal.Part.UserListControl
@@ -158,7 +157,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
             get { return
                 backend.MarketHasValue ? 
                     backend.Market : 
-                    (parent != null ? parent.Market : MajorMarkets.US); }
+                    (parent != null ? parent.Market : MajorMarkets.USMARKET); }
             set { backend.Market = value; backend.MarketHasValue = true; }
         }
     }

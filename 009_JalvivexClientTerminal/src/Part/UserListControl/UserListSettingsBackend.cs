@@ -3,7 +3,6 @@ using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.Config.Enums;
-using Jalvivex.Config.Library;
 
 namespace Jalvivex.ClientTerminal.Part.UserListControl
 {
@@ -27,7 +26,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
         protected bool showAutoflatProblemsOnly;
         protected bool showBadRiskRatioOnly;
         protected bool showCloseOnly;
-        protected MajorMarkets market = MajorMarkets.US;
+        protected MajorMarkets market = MajorMarkets.USMARKET;
 
         public StorableFont Font
         {

@@ -9,7 +9,6 @@ using Jalvivex.ClientTerminal.Framework.Menu.Preset;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.ViewContainer;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
@@ -19,6 +18,7 @@ using Jalvivex.Common.Utils;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 using Creator = Jalvivex.Config.Reader.Impl.Inpc.InpcRollbackProxyCreator;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.UserListForm {
     public class UserListFormSettingsInstaller : ISettingsInstaller {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Jalvivex.ClientTerminal.CustomControl.SettingsPopup;
-using Jalvivex.ClientTerminal.Framework.Applications;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
 using Jalvivex.ClientTerminal.Part.Settings.Common;

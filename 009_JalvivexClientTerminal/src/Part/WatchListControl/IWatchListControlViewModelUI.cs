@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using Jalvivex.ClientTerminal.Framework.Friendships;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
-using Jalvivex.ClientTerminal.Framework.Utils;
 using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
-using Jalvivex.Common.Logging;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 
 namespace Jalvivex.ClientTerminal.Part.WatchListControl

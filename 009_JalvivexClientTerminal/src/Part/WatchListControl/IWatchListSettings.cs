@@ -2,7 +2,6 @@ using Jalvivex.ClientTerminal.CustomControl.Grid;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.Utils;
 using Jalvivex.Common.Utils;
 using System.Collections.Generic;
 using System.ComponentModel;

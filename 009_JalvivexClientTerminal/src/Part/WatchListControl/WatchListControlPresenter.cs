@@ -13,7 +13,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
 	/// Connects the watch-list view to its view model and forwards settings to the view model
 	/// through a deferred applier.
 	/// </summary>
-	public class WatchListControlPresenter : IWatchListControlObserver
+	public class WatchListControlPresenter : IWatchListControlObserver, ISettingsAware<IWatchListSettingsFrontend>, IDisposablePresenter
 	{
 		private readonly SimpleDeferredSettingsApplier<IWatchListSettingsFrontend> settingsApplier;
 		private readonly IWatchListControlView view;

@@ -29,7 +29,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
     [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public class WatchListControlViewModel : 
         SettingsAwareNotifyPropertyChangedViewModelBase<IWatchListSettingsFrontend>,
-        IWatchListControlViewModel
+        IWatchListControlViewModel, IWatchListControlViewModelUI, IWatchListControlViewModelBg, IFilterUpdatesListener
     {
         public static readonly string SelectedRowProperty = Common.Utils.Property.NameOf<WatchListControlViewModel, Level1Row>(m => m.SelectedRow);
         public virtual Level1Row SelectedRow { get; set; }

@@ -9,7 +9,6 @@ using Jalvivex.ClientTerminal.CustomControl.LinkerControl;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Enums;
-using Jalvivex.ClientTerminal.Framework.Exceptions;
 using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Linkage.Data;
@@ -23,18 +22,10 @@ using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.TickerPanel;
 using Jalvivex.ClientTerminal.Part.WatchListControl;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.WatchListForm {
-    public interface IWatchListFormObserver {
-    }
-
-    public interface IWatchListFormView : IActivatableView, IViewMovableWithMouse {
-        void ApplySettings(WatchListFormSettings settings);
-        ILinkerControlView GetLinkerControlView();
-        IWatchListControlView GetWatchListControl();
-        ITickerPanelControlView GetTickerPanelControl();
-    }
-
+    // IWatchListFormObserver and IWatchListFormView are built from their own files, the fuller copies.
     [MenuWindow(AllowCreation = true, AllowHistory = true, MenuName = "T(_Windows)", GroupCaption = "T(_Watch List)", MenuPosition = 3, GroupPosition = 4, AutomationId = "NewWatchListMenuItem")]
     [SettingsInstallerType(typeof(WatchListFormSettingsInstaller))]
     [SettingsInterfaceInstallerType(typeof(WatchListFormSettingsInterfaceInstaller))]

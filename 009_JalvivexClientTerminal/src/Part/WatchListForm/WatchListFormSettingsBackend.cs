@@ -3,16 +3,7 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.WatchListControl;
 
 namespace Jalvivex.ClientTerminal.Part.WatchListForm {
-    public interface IWatchListFormSettingsFrontend : ILinkableWindowPresenterSettingsFrontend, IWatchListFormSettings {
-        new string Caption { get; set; }
-        IWatchListSettingsFrontend DisplaySettings { get; set; }
-    }
-
-    public interface IWatchListFormSettingsBackend : IWatchListFormSettings {
-        new string Caption { get; set; }
-        IWatchListSettingsBackend DisplaySettings { get; set; }
-    }
-
+    // IWatchListFormSettingsFrontend and IWatchListFormSettingsBackend are built from IWatchListFormSettings.cs, the fuller copies.
     [FrontendSettingsType(typeof(WatchListFormSettings))]
     public class WatchListFormSettingsBackend : LinkableWindowPresenterSettingsBackend, IWatchListFormSettingsBackend {
         /// <summary>

@@ -6,10 +6,7 @@ using Jalvivex.Config.Reader.Impl.Inpc;
 using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.WatchListForm {
-    public interface IWatchListFormSettings {
-        string Caption { get; set; }
-    }
-
+    // IWatchListFormSettings is built from its own file, with the backend and frontend interfaces.
     /// <summary>
     /// The proxy interceptor tracks property changes so edits can be rolled back; it needs the
     /// class abstract with virtual members.

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
-using Jalvivex.ClientTerminal.Framework.Paths;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
-using Jalvivex.ClientTerminal.Framework.Util;
-using Jalvivex.ClientTerminal.Part.Association;
 using Jalvivex.ClientTerminal.Part.WatchListControl;
 
 namespace Jalvivex.ClientTerminal.Part.WatchListForm {

@@ -6,7 +6,6 @@ using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
 using Jalvivex.ClientTerminal.Part.Settings.Common;
-using Jalvivex.ClientTerminal.Part.WatchListForm.Settings;
 using Jalvivex.ClientTerminal.Part.WatchListControl;
 using Jalvivex.ClientTerminal.Part.TickerPanel;
 using Jalvivex.ClientTerminal.CustomControl.LinkerControl;

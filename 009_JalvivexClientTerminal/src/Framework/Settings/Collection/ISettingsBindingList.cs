@@ -17,5 +17,10 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection {
         /// </summary>
         T GetRawValue(int index);
         void Move(int oldIndex, int newIndex);
+        /// <summary>
+        /// The typed indexer and Clear, over the untyped ones IBindingList also brings.
+        /// </summary>
+        new T this[int index] { get; set; }
+        new void Clear();
     }
 }

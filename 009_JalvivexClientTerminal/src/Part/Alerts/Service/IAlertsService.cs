@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.Events;
-using Jalvivex.ClientTerminal.Part.Alerts.Error;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
 using Jalvivex.ClientTerminal.Part.Alerts.Tray;
 using Jalvivex.ClientTerminal.Part.Alerts.Tray.FailedAlerts;
 using Jalvivex.ClientTerminal.Part.Alerts.Tray.LowPerformance;
 using Jalvivex.Common.TradeSchedule;
-using Jalvivex.RiskManagementLib.Filter.ProcessImpl;
 using NLog;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Service

@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.Common.Errors;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using NLog;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalvivex.Common.Errors;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Storage

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
 using Jalvivex.ClientTerminal.Part.Tray;
-using ITrayContentVisibilityManager = Jalvivex.ClientTerminal.Part.Tray.ITrayContentVisibilityManager;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Tray
 {

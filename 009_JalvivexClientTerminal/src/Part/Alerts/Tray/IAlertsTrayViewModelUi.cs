@@ -3,7 +3,7 @@ using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.Alerts.View;
-using Jalvivex.Common.Utils.Model;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Tray
 {

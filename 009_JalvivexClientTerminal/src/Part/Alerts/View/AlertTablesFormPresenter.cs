@@ -11,6 +11,7 @@ using Jalvivex.ClientTerminal.Part.Alerts.Service;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.Common.Utils;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View
 {
@@ -18,7 +19,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
     GroupPosition = 10.0, ShowCreated = false, AutomationId = "NewAlertTablesMenuItem")]
   [SettingsInstallerType(typeof (AlertTablesFormSettingsInstaller))]
   [SettingsInterfaceInstallerType(typeof (AlertTablesFormSettingsInstaller))]
-  public class AlertTablesFormPresenter : ManagedPresenterBase, IAlertTablesFormObserver
+  public class AlertTablesFormPresenter : ManagedPresenterBase, IAlertTablesFormObserver, ISettingsAwareWindow<AlertTablesFormSettings>
   {
     private readonly SimpleSettingsApplier<AlertTablesFormSettings> _settingsApplier;
     private readonly IAlertTablesFormView _view;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
-using Jalvivex.ClientTerminal.Part.Account.Framework;
 using Jalvivex.ClientTerminal.Part.Alerts.View.History;
 using Jalvivex.ClientTerminal.Part.Alerts.View.Rules;
 using Jalvivex.ClientTerminal.Part.Settings.Common;

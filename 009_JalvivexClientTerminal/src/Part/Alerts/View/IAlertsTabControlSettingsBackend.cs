@@ -1,5 +1,4 @@
 using Jalvivex.ClientTerminal.CustomControl.Grid;
-using Jalvivex.ClientTerminal.CustomControl.Grid.Column;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 

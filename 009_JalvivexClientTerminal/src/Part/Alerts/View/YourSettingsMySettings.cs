@@ -4,13 +4,13 @@ using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings;
-using Jalvivex.ClientTerminal.Part.Layout;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColumnsCollectionEditor;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.Reader.Impl.Inpc;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View
 {
@@ -73,7 +73,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
   public abstract class AlertTablesFormSettings : WindowPresenterSettings, IAlertTablesFormSettingsFrontend, IAlertTablesFormSettings
   {
     public AlertTablesFormSettings(AlertTablesFormSettingsBackend backend)
-      : base((ISettingsBackend) backend)
+      : base(backend)
     {
       this.backend = backend;
       // The `as` cast means a backend of another IAlertsTabControlSettingsBackend type leaves this

@@ -141,7 +141,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
             var segmentId = SymbolUtils.GetMarket(Ticker);
             // An undefined market has no trading market to ask about, so the borrow state is
             // cleared straight away and no user lookup is started.
-            if (segmentId == MajorMarkets.UND)
+            if (segmentId == MajorMarkets.Unknown)
             {
                 EtbHtb = BorrowState.Unknown;
                 return;

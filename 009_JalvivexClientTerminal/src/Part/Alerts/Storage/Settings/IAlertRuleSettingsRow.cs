@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Jalvivex.ClientTerminal.Common.Settings.Properties;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.Common.Utils;

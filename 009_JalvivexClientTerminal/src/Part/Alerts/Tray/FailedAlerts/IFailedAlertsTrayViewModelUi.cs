@@ -3,6 +3,7 @@ using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
 using Jalvivex.Common.Utils;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Tray.FailedAlerts
 {

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Tray.LowPerformance
 {

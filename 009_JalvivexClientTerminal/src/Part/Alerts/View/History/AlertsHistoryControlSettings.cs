@@ -1,9 +1,6 @@
 using System.Windows;
-using Jalvivex.ClientTerminal.CustomControl.Clipboard;
-using Jalvivex.ClientTerminal.Extensions.TabGroup.Config.Serialization;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Config;
 using Castle.Core;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.History

@@ -1,14 +1,9 @@
 using System.Windows;
-using Jalvivex.ClientTerminal.CustomControl.Clipboard;
-using Jalvivex.ClientTerminal.CustomControl.ColumnMenu;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
-using Jalvivex.ClientTerminal.Extensions.TabGroup.TabControl.Wpf.Parts;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
-using Jalvivex.ClientTerminal.Framework.Config;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Threading.Wpf;
-using Jalvivex.ClientTerminal.Framework.UiExtension;
 using Jalvivex.ClientTerminal.Framework.Wpf.Controls;
 using Castle.Core;
 using Xceed.Wpf.Toolkit.Core.Utilities;

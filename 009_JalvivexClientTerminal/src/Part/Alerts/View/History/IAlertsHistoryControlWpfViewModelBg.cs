@@ -1,8 +1,8 @@
 using System.Runtime.CompilerServices;
-using Jalvivex.Common.Utils.Model;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.History
 {

@@ -1,5 +1,4 @@
 using System;
-using Jalvivex.Common.Utils.Model;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.History
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
-using Jalvivex.ClientTerminal.Framework.Extensions;
 using Jalvivex.ClientTerminal.Framework.Wpf;
-using Jalvivex.Common.Extensions;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.Rules
 {

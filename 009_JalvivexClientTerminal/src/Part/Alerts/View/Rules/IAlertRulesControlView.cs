@@ -1,6 +1,5 @@
 using System;
 using Jalvivex.ClientTerminal.CustomControl.Grid;
-using Jalvivex.ClientTerminal.CustomControl.Wpf.Controls.AdvancedDataGrid.Column;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.Rules
 {

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
+using Jalvivex.ClientTerminal.Framework.Threading.Dispatcher;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.View.Rules
 {

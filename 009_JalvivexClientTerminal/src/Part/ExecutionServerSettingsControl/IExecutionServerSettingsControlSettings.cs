@@ -1,0 +1,19 @@
+using Jalvivex.ClientTerminal.Framework.Settings;
+
+namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
+{
+    /// <summary>
+    /// Display settings of the execution server settings control; it has none of its own yet.
+    /// </summary>
+    public interface IExecutionServerSettingsControlSettings
+    {
+    }
+
+    public interface IExecutionServerSettingsControlSettingsBackend : IExecutionServerSettingsControlSettings, ISettingsBackend
+    {
+    }
+
+    public interface IExecutionServerSettingsControlSettingsFrontend : IExecutionServerSettingsControlSettings, ISettings
+    {
+    }
+}
