@@ -5,7 +5,6 @@ using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Menu;
-using Jalvivex.ClientTerminal.Framework.Menu.Preset;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
