@@ -348,7 +348,7 @@ namespace Jalvivex.ClientApi.Exec
             _ordersSender.Send(cancelOrders);
         }
 
-        public void CancelBestActiveOrders(string ticker, Guid segmentId, Side[] orderSides)
+        public void CancelBestActiveOrders(string ticker, Guid segmentId, params Side[] orderSides)
         {
             var cancelOrders = _coverMessagesBuilder.GetBestCancelOrders(new TickerInSegment(ticker, segmentId), orderSides);
             _ordersSender.Send(cancelOrders);

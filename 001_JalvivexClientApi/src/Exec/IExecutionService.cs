@@ -41,7 +41,7 @@ namespace Jalvivex.ClientApi.Exec
         /// <param name="ticker">Ticker to cancel orders for</param>
         /// <param name="segmentId">Id of segment to cancel orders for</param>
         /// <param name="orderSides">order sides for filtering</param>
-        void CancelBestActiveOrders(string ticker, Guid segmentId, Side[] orderSides);
+        void CancelBestActiveOrders(string ticker, Guid segmentId, params Side[] orderSides);
 
         /// <summary>
         /// Cancels a single order, given either as an order object or by its id.

@@ -64,13 +64,13 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
             Link(cfss, linkGroup);
             Link(nhnls, linkGroup);
             // Set after the windows are linked, so the group starts on DefaultTicker routed
-            // through the Smart market.
+            // through the US market.
             linkGroup.LinkInfo = (LinkInfoWrapper)ProduceLinkInfo();
         }
 
         private LinkInfo ProduceLinkInfo()
         {
-            var segmentOrMarket = SegmentOrMarketExtensions.ToSegmentOrMarket(MajorMarkets.Smart);
+            var segmentOrMarket = SegmentOrMarketExtensions.ToSegmentOrMarket(MajorMarkets.USMARKET);
             return new LinkInfo(DefaultTicker, segmentOrMarket);
         }
 
@@ -142,11 +142,11 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
             // Chart fills the left 70% between the main window (top 25%) and the bottom 20% strip.
             SetWindowDimensions(cfss.WindowSettings, 0, 25, 70, 55);
             var chartSettings = cfss.ChartSettings;
-            chartSettings.DefaultInterval = ChartIntervals.OneMinuteBars;
+            chartSettings.DefaultInterval = ChartIntervals.Min1;
             cfss.OrderPanelVisible = true;
             // The panels are built for the same ticker and interval as DefaultInterval so the
             // chart opens on one-minute bars of DefaultTicker.
-            var panelSettings = ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.OneMinuteBars,
+            var panelSettings = ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.Min1,
                                                                           false, timeService, new ChartSettingsBackend());
 
             foreach (var panelSetting in panelSettings)

@@ -82,7 +82,7 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
         {
             // Must match DefaultTicker's market; otherwise LinkInfo.IsValid fails and the linked
             // windows subscribe to nothing.
-            var major = MajorMarkets.Nasdaq;
+            var major = MajorMarkets.USMARKET;
             var segment = major.ToSegmentOrMarket();
 
             return new LinkInfo(DefaultTicker, segment);
@@ -206,12 +206,12 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
             var chartSettings = ProduceDefaultChartFormSettings();
             SetWindowDimensions(chartSettings.WindowSettings, 00.00, 33.00, 70.00, 47.00);
 
-            chartSettings.ChartSettings.DefaultInterval = ChartIntervals.OneMinute;
+            chartSettings.ChartSettings.DefaultInterval = ChartIntervals.Min1;
 
             chartSettings.OrderPanelVisible = true;
             // Produces panels for the default ticker with one-minute bars; each panel that has a
             // bar series gets an EMA overlay.
-            var panels = ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.OneMinute, false, timeService, new ChartSettingsBackend());
+            var panels = ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.Min1, false, timeService, new ChartSettingsBackend());
             foreach (var panelSettings in panels)
             {
                 var bars = panelSettings.Series.FirstOrDefault(x => x is BarsSeriesSettings);

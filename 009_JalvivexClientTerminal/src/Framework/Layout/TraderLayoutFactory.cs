@@ -92,7 +92,7 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 		/// </summary>
 		private LinkInfo ProduceLinkInfo()
 		{
-			return new LinkInfo(DefaultTicker, MajorMarkets.NasdaqNms.ToSegmentOrMarket());
+			return new LinkInfo(DefaultTicker, MajorMarkets.USMARKET.ToSegmentOrMarket());
 		}
 
 		private IEnumerable<WatchListItem> ProduceWatches()
@@ -251,10 +251,10 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 			var chartSettings = ProduceDefaultChartFormSettings();
 			SetWindowDimensions(chartSettings.WindowSettings, 37, 33, 33, 47);
 
-			chartSettings.ChartSettings.DefaultInterval = ChartIntervals.Min10;
+			chartSettings.ChartSettings.DefaultInterval = ChartIntervals.Min15;
 
-			// Same panel set as chart 1, but on 10-minute bars and with no indicator added.
-			foreach (var panel in ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.Min10, false, timeService, new ChartSettingsBackend()))
+			// Same panel set as chart 1, but on 15-minute bars and with no indicator added.
+			foreach (var panel in ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.Min15, false, timeService, new ChartSettingsBackend()))
 			{
 				chartSettings.ChartSettings.Panels.Add(panel);
 			}

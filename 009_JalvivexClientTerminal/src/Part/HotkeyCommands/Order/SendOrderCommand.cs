@@ -12,6 +12,7 @@ using Jalvivex.ClientTerminal.Framework.Hotkeys.Events;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Risks;
+using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 {
