@@ -19,13 +19,10 @@ namespace Jalvivex.ClientTerminal
 		/// </summary>
 		partial void InstallMarketDataAndOrderEntryWindows(IWindsorContainer container)
 		{
-			// The window models carry the notifying interceptor; other groups may register it too.
-			if (!container.Kernel.HasComponent(typeof(AutoNotifyPropertyChangedInterceptor)))
-			{
-				container.Register(Component.For<AutoNotifyPropertyChangedInterceptor>().LifestyleTransient());
-			}
-
 			container.Register(
+				// the interceptor that the window models' [Interceptor] attributes name
+				Component.For<AutoNotifyPropertyChangedInterceptor>().LifestyleTransient(),
+
 				Component.For<Level2FormPresenter>().LifestyleTransient(),
 				Component.For<ILevel2FormView>().ImplementedBy<Level2WpfFormView>().LifestyleTransient(),
 				Component.For<Level2FormModel>().LifestyleTransient(),

@@ -15,13 +15,9 @@ namespace Jalvivex.ClientTerminal
 		/// </summary>
 		partial void InstallPositionsListsAndManagerWindows(IWindsorContainer container)
 		{
-			// The row controls' cell activator; the level 1 control shares it, so it is registered once.
-			if (!container.Kernel.HasComponent(typeof(IActivator)))
-			{
-				container.Register(Component.For<IActivator>().ImplementedBy<MemoizedActivator>().DependsOn(Dependency.OnValue("threadsafe", true)));
-			}
-
 			container.Register(
+				// the row controls' cell activator, which the level 1 control shares
+				Component.For<IActivator>().ImplementedBy<MemoizedActivator>().DependsOn(Dependency.OnValue("threadsafe", true)),
 				Component.For<IAlertRulesStorage, IAlertRulesProvider>().ImplementedBy<AlertRulesStorage>(),
 				Component.For<IAlertsHistoryStorage>().ImplementedBy<AlertsHistoryStorage>(),
 				Component.For<IAlertsService, IAlertEventsProvider, IAlertRulesInspector>().ImplementedBy<AlertsService>()

@@ -37,7 +37,6 @@ using Jalvivex.ClientTerminal.Part.WebForms.WithdrawForm;
 using Jalvivex.ClientTerminal.Part.WindowCrashDialog;
 using Jalvivex.ClientTerminal.Part.WindowDispatcher;
 using Jalvivex.ClientTerminal.Service;
-using Jalvivex.Common.Utils;
 using Jalvivex.Config.StartableFacility;
 using Shtirlitz.Archiver;
 using Shtirlitz.Reporter;
@@ -65,7 +64,6 @@ namespace Jalvivex.ClientTerminal
 		partial void InstallShell(IWindsorContainer container)
 		{
 			container.Register(
-				Component.For<IWindsorContainer>().Instance(container),
 				Component.For<ISettingsStorage>().ImplementedBy<XmlSettingsStorageWithMigrations>()
 					.DependsOn(Dependency.OnValue("path", settingsPath), Dependency.OnValue("noLayout", noLayout)),
 				Component.For<ISettingsManager>().ImplementedBy<SettingsManager>(),
@@ -84,7 +82,6 @@ namespace Jalvivex.ClientTerminal
 				Component.For<ILayoutManager>().ImplementedBy<LayoutManager>(),
 				Component.For<ParentWindowService>().Start(),
 				Component.For<ITickerManager>().ImplementedBy<TickerManager>(),
-				Component.For<IActivator>().ImplementedBy<MemoizedActivator>(),
 				Component.For(typeof(ContextCheckingInterceptor<>)).LifestylePerThread(),
 				Component.For<IPresetInstallerProvider>().ImplementedBy<WindsorPresetInstallerProvider>(),
 				Component.For<ISettingsInterfaceInstallerProvider>().ImplementedBy<WindsorSettingsInterfaceInstallerProvider>(),

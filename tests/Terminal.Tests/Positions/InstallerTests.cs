@@ -8,6 +8,7 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.Alerts.Service;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
 using Jalvivex.Common.Time;
+using Terminal.Tests.Shell;
 using Xunit;
 
 namespace Terminal.Tests.Positions
@@ -17,9 +18,14 @@ namespace Terminal.Tests.Positions
         [Fact]
         public void AlertsWindowTrayAndHistoryGetTheServiceThatFollowsTheRulesKeptInStorage()
         {
+            DesktopContext.Run(typeof(InstallerTests), nameof(AlertsServices));
+        }
+
+        public static void AlertsServices()
+        {
             var container = new WindsorContainer();
             container.Register(
-                Component.For<ISettingsManager>().Instance(new SettingsManager(AlertsServiceTests.Fake<ISettingsStorage>())),
+                Component.For<ISettingsStorage>().Instance(AlertsServiceTests.Fake<ISettingsStorage>()),
                 Component.For<IDataService>().Instance(AlertsServiceTests.Fake<IDataService>()),
                 Component.For<ICurrentUserService>().Instance(AlertsServiceTests.Fake<ICurrentUserService>()),
                 Component.For<ITimeService>().Instance(AlertsServiceTests.Fake<ITimeService>()),

@@ -16,6 +16,7 @@ using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Events;
 using Jalvivex.ClientTerminal.Framework.Layout;
+using Jalvivex.ClientTerminal.Framework.Menu;
 using Jalvivex.ClientTerminal.Framework.Manager.Restrictions;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
@@ -123,29 +124,30 @@ namespace Terminal.Tests.Shell
         }
 
         /// <summary>
-        /// Every registered component has what its constructor asks for. The terminal's installer names WPF views, so
-        /// it installs only where WPF loads (Windows); elsewhere the check ends at the ClientApi's installers.
+        /// Every registered component has what its constructor asks for, and every window of the menu is registered:
+        /// the installers of the terminal's start, checked on the container's handlers (no component is made).
         /// </summary>
         [Fact]
         public void TheInstallersRegisterEveryDependency()
         {
+            Assert.Empty((string[])DesktopContext.Run(typeof(ShellTests), nameof(MissingDependencies)));
+        }
+
+        public static string[] MissingDependencies()
+        {
             var container = new WindsorContainer();
             container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
-            container.Install(new ClientApiInstaller(Product.Terminal), new DefaultInstaller(), new JalvivexApiInstaller("Jalvivex Terminal"));
-            try
-            {
-                container.Install(new TerminalInstaller(Path.Combine(Path.GetTempPath(), "settings.xml")));
-            }
-            catch (FileNotFoundException e) when (e.FileName != null && (e.FileName.StartsWith("PresentationFramework") || e.FileName.StartsWith("WindowsBase") || e.FileName.StartsWith("System.Windows.Forms") || e.FileName.StartsWith("PresentationCore")))
-            {
-            }
+            container.Install(new ClientApiInstaller(Product.Terminal), new DefaultInstaller(), new JalvivexApiInstaller("Jalvivex Terminal"),
+                new TerminalInstaller(Path.Combine(Path.GetTempPath(), "settings.xml")));
 
-            // as in the ClientApi's own test, only its data providers wait, for the settings they are made with
-            var missing = container.Kernel.GetAssignableHandlers(typeof(object)).Where(h => h.CurrentState != HandlerState.Valid)
+            // as in the ClientApi's own test, only its data providers wait, for the settings they are made with;
+            // presenters get their window's parameters from the window manager
+            return container.Kernel.GetAssignableHandlers(typeof(object)).Where(h => h.CurrentState != HandlerState.Valid)
                 .SelectMany(h => h.ComponentModel.Constructors.SelectMany(c => c.Dependencies)
-                    .Where(d => !d.IsOptional && !d.TargetItemType.Name.EndsWith("Settings") && !container.Kernel.HasComponent(d.TargetItemType))
-                    .Select(d => h.ComponentModel.Implementation.Name + " needs " + d.TargetItemType.Name));
-            Assert.Empty(missing);
+                    .Where(d => !d.IsOptional && !d.TargetItemType.Name.EndsWith("Settings") && d.DependencyKey != "parameters" && !container.Kernel.HasComponent(d.TargetItemType))
+                    .Select(d => h.ComponentModel.Implementation.Name + " needs " + d.TargetItemType.Name))
+                .Concat(typeof(TerminalInstaller).Assembly.GetTypes().Where(t => t.IsDefined(typeof(MenuWindowAttribute), false) && !container.Kernel.HasComponent(t))
+                    .Select(t => t.Name + " is not registered")).ToArray();
         }
     }
 }
