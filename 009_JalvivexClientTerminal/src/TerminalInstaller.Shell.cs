@@ -78,7 +78,7 @@ namespace Jalvivex.ClientTerminal
 				Component.For<ConflictServiceStarter>().Start(),
 				Component.For<IParentLinkDataServiceFactory>().ImplementedBy<ParentLinkDataServiceFactory>(),
 				Component.For<ILinkManager>().ImplementedBy<LinkManager>(),
-				Component.For<ILinkableExecutionQueryService>().ImplementedBy<LinkableExecutionQueryService>(),
+				Component.For<ILinkableExecutionQueryService>().ImplementedBy<LinkableExecutionQueryService>().LifestyleTransient(),
 				Component.For<ILayoutManager>().ImplementedBy<LayoutManager>(),
 				Component.For<ParentWindowService>().Start(),
 				Component.For<ITickerManager>().ImplementedBy<TickerManager>(),
