@@ -75,6 +75,7 @@ namespace Jalvivex.ClientTerminal
 				Component.For<IWindowCrashDialogService>().ImplementedBy<WindowCrashDialogService>(),
 				Component.For<IHotkeyManager>().ImplementedBy<HotkeyManager>(),
 				Component.For<IHotkeyConflictService>().ImplementedBy<HotkeyConflictService>(),
+				Component.For<HotkeyManagerSettingsInterfaceInstaller>().LifestyleTransient(),
 				Component.For<ConflictServiceStarter>().Start(),
 				Component.For<IParentLinkDataServiceFactory>().ImplementedBy<ParentLinkDataServiceFactory>(),
 				Component.For<ILinkManager>().ImplementedBy<LinkManager>(),

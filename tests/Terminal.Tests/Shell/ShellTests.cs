@@ -19,6 +19,7 @@ using Jalvivex.ClientTerminal.Framework.Layout;
 using Jalvivex.ClientTerminal.Framework.Menu;
 using Jalvivex.ClientTerminal.Framework.Manager.Restrictions;
 using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Terminal.Tests.Framework.Settings;
@@ -124,7 +125,8 @@ namespace Terminal.Tests.Shell
         }
 
         /// <summary>
-        /// Every registered component has what its constructor asks for, and every window of the menu is registered:
+        /// Every registered component has what its constructor asks for, and every window of the menu and every installer
+        /// that the menu and the settings window ask the container for is registered:
         /// the installers of the terminal's start, checked on the container's handlers (no component is made).
         /// </summary>
         [Fact]
@@ -147,6 +149,11 @@ namespace Terminal.Tests.Shell
                     .Where(d => !d.IsOptional && !d.TargetItemType.Name.EndsWith("Settings") && d.DependencyKey != "parameters" && !container.Kernel.HasComponent(d.TargetItemType))
                     .Select(d => h.ComponentModel.Implementation.Name + " needs " + d.TargetItemType.Name))
                 .Concat(typeof(TerminalInstaller).Assembly.GetTypes().Where(t => t.IsDefined(typeof(MenuWindowAttribute), false) && !container.Kernel.HasComponent(t))
+                    .Select(t => t.Name + " is not registered"))
+                // the menu's preset installers and the settings window's installers come from the container, or are made with new
+                .Concat(typeof(TerminalInstaller).Assembly.GetTypes().SelectMany(t => t.GetCustomAttributes<MenuWindowAttribute>(false).Select(a => a.PresetInstaller)
+                        .Concat(t.GetCustomAttributes<SettingsInterfaceInstallerTypeAttribute>(false).Select(a => a.InstallerType)))
+                    .Where(t => t != null && t.GetConstructor(Type.EmptyTypes) == null && !container.Kernel.HasComponent(t))
                     .Select(t => t.Name + " is not registered")).ToArray();
         }
     }
