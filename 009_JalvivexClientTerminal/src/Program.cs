@@ -7,8 +7,10 @@ using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.Windsor;
 using Castle.Windsor.Proxy;
 using Jalvivex.ClientApi;
+using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Languages;
+using Jalvivex.ClientTerminal.Framework.Layout;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
 using Jalvivex.ClientTerminal.Framework.Program;
@@ -18,6 +20,7 @@ using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Updates;
 using Jalvivex.ClientTerminal.Framework.Wpf.App;
 using Jalvivex.ClientTerminal.Part.LoginForm;
+using Jalvivex.ClientTerminal.Part.MainForm;
 using Jalvivex.ClientTerminal.Part.Splash;
 using Jalvivex.ClientTerminal.Part.Tray;
 using Jalvivex.ClientTerminal.Part.WindowCrashDialog;
@@ -31,7 +34,7 @@ namespace Jalvivex.ClientTerminal
 	/// The terminal's start: the container, the WPF application, the splash, the language, the update check, the login,
 	/// the main window and the tray; it returns when the main window's thread has ended.
 	/// </summary>
-	public static partial class Program
+	public static class Program
 	{
 		private static readonly Logger logger = LogManager.GetCurrentClassLogger();
 
@@ -92,8 +95,9 @@ namespace Jalvivex.ClientTerminal
 			var windowManager = container.Resolve<IWindowManager>();
 			if (windowManager.Get<LoginPresenter>().ShowModal())
 			{
-				ProduceDefaultLayoutIfNecessary(container, noLayout);
-				OpenMainWindow(container.Resolve<IWindowSettingsManager>());
+				new DefaultLayoutFactory(container, container.Resolve<ILayoutManager>(), container.Resolve<IAuthenticationService>(),
+					settingsManager, noLayout).ProduceDefaultLayoutIfNecessary();
+				container.Resolve<IWindowSettingsManager>().CreateWindowWithSettings(typeof(CommonMainFormPresenter), null, null, "Main");
 				windowManager.Get<TrayPresenter>();
 				container.Resolve<ICloseMinimizeManager>().MainWindow?.UIThread.Thread.Join();
 			}
@@ -126,15 +130,5 @@ namespace Jalvivex.ClientTerminal
 				return;
 			CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(name);
 		}
-
-		/// <summary>
-		/// Makes the layout of a first start (DefaultLayoutFactory) unless there is one.
-		/// </summary>
-		static partial void ProduceDefaultLayoutIfNecessary(IWindsorContainer container, bool noLayout);
-
-		/// <summary>
-		/// Opens the main window (id "Main") with its settings.
-		/// </summary>
-		static partial void OpenMainWindow(IWindowSettingsManager windowSettingsManager);
 	}
 }

@@ -1,7 +1,15 @@
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
+using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Part.Alerts.Service;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
+using Jalvivex.ClientTerminal.Part.Alerts.View;
+using Jalvivex.ClientTerminal.Part.ExecutionServerSettingsForm;
+using Jalvivex.ClientTerminal.Part.NewHighNewLowForm;
+using Jalvivex.ClientTerminal.Part.PositionsForm;
+using Jalvivex.ClientTerminal.Part.TraderParametersEditForm;
+using Jalvivex.ClientTerminal.Part.UserListForm;
+using Jalvivex.ClientTerminal.Part.WatchListForm;
 using Jalvivex.Common.Utils;
 using Jalvivex.Config.StartableFacility;
 
@@ -23,12 +31,31 @@ namespace Jalvivex.ClientTerminal
 				Component.For<IAlertsService, IAlertEventsProvider, IAlertRulesInspector>().ImplementedBy<AlertsService>()
 					.StartUsingMethod(s => s.Start()).StopUsingMethod(s => s.Stop()));
 
-			InstallPositionsListsAndManagerWindowsViews(container);
-		}
+			container.Register(
+				Component.For<PositionsFormPresenter>().LifestyleTransient(),
+				Component.For<IPositionsFormView>().ImplementedBy<PositionsFormWpfView>().LifestyleTransient(),
+				Component.For<PositionsFormSettingsInterfaceInstaller>().LifestyleTransient(),
 
-		/// <summary>
-		/// The windows' presenters, views, models and settings installers (TerminalInstaller.Positions.Windows.cs).
-		/// </summary>
-		partial void InstallPositionsListsAndManagerWindowsViews(IWindsorContainer container);
+				Component.For<WatchListFormPresenter>().LifestyleTransient(),
+				Component.For<IWatchListFormView>().ImplementedBy<WatchListFormWpfView>().LifestyleTransient(),
+				Component.For<WatchListFormModel>().UsingFactoryMethod(() => AutoNotifyPropertyChangedProxyCreator.Instance.Create<WatchListFormModel>()).LifestyleTransient(),
+				Component.For<WatchListFormSettingsInterfaceInstaller>().LifestyleTransient(),
+
+				Component.For<NewHighNewLowFormPresenter>().LifestyleTransient(),
+				Component.For<INewHighNewLowFormView>().ImplementedBy<NewHighNewLowFormView>().LifestyleTransient(),
+				Component.For<NewHighNewLowFormSettingsInterfaceInstaller>().LifestyleTransient(),
+
+				Component.For<UserListFormPresenter>().LifestyleTransient(),
+				Component.For<IUserListFormView>().ImplementedBy<UserListFormWpfView>().LifestyleTransient(),
+
+				Component.For<TraderParametersEditFormPresenter>().LifestyleTransient(),
+				Component.For<ITraderParametersEditFormView>().ImplementedBy<TraderParametersEditFormView>().LifestyleTransient(),
+
+				Component.For<ExecutionServerSettingsFormPresenter>().LifestyleTransient(),
+				Component.For<IExecutionServerSettingsFormView>().ImplementedBy<ExecutionServerSettingsFormView>().LifestyleTransient(),
+
+				Component.For<AlertTablesFormPresenter>().LifestyleTransient(),
+				Component.For<IAlertTablesFormView>().ImplementedBy<AlertTablesFormWpfView>().LifestyleTransient());
+		}
 	}
 }

@@ -1,39 +1,48 @@
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
-using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Commands.System;
 using Jalvivex.ClientTerminal.Framework.Hotkeys.Conflicts;
+using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Languages;
 using Jalvivex.ClientTerminal.Framework.Layout;
-using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
-using Jalvivex.ClientTerminal.Framework.Manager;
+using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Framework.Manager.Restrictions;
 using Jalvivex.ClientTerminal.Framework.Manager.Views;
+using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Menu.Preset;
 using Jalvivex.ClientTerminal.Framework.Menu;
-using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Framework.Navigation;
 using Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework;
+using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Shtirlitz;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Tickers;
 using Jalvivex.ClientTerminal.Framework.Updates;
 using Jalvivex.ClientTerminal.Part.ActivityLog;
 using Jalvivex.ClientTerminal.Part.Clock;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Charts;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Level2;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Order;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows.Open;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows;
+using Jalvivex.ClientTerminal.Part.HotkeyCommands;
 using Jalvivex.ClientTerminal.Part.LoginControl;
 using Jalvivex.ClientTerminal.Part.LoginForm;
 using Jalvivex.ClientTerminal.Part.MainForm;
 using Jalvivex.ClientTerminal.Part.MessagesForm;
-using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Window;
+using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.SettingsForm;
 using Jalvivex.ClientTerminal.Part.Splash;
 using Jalvivex.ClientTerminal.Part.Test;
 using Jalvivex.ClientTerminal.Part.Tray;
-using Jalvivex.ClientTerminal.Part.WebForms;
+using Jalvivex.ClientTerminal.Part.TwitterForm;
 using Jalvivex.ClientTerminal.Part.WebForms.RegistrationForm;
 using Jalvivex.ClientTerminal.Part.WebForms.RestorePasswordForm;
 using Jalvivex.ClientTerminal.Part.WebForms.WithdrawForm;
+using Jalvivex.ClientTerminal.Part.WebForms;
 using Jalvivex.ClientTerminal.Part.WindowCrashDialog;
 using Jalvivex.ClientTerminal.Part.WindowDispatcher;
 using Jalvivex.ClientTerminal.Service;
@@ -137,13 +146,40 @@ namespace Jalvivex.ClientTerminal
 				Component.For<WithdrawFormPresenter>().LifestyleTransient(),
 				Component.For<WithdrawFormView>().LifestyleTransient());
 
-			InstallShellOnWindows(container);
-		}
+			container.Register(
+				Component.For<CommonMainFormPresenter>().LifestyleTransient(),
+				Component.For<TwitterFormPresenter>().LifestyleTransient(),
+				Component.For<ITwitterFormView>().ImplementedBy<TwitterFormView>().LifestyleTransient(),
+				Component.For<IWindowsNavigator>().ImplementedBy<WindowsNavigator>(),
+				Component.For<UrlNavigator>(),
 
-		/// <summary>
-		/// The shell's components that stand on the windows of the other groups: the main window (the account
-		/// summary), the window, order and cancel hotkeys, and the services those windows ask the shell for.
-		/// </summary>
-		partial void InstallShellOnWindows(IWindsorContainer container);
+				Component.For<CloseMinimizeManagerCommandProvider>().Start(),
+				Component.For<ExitApplicationCommand>(),
+				Component.For<ActivateMainWindowCommand>(),
+				Component.For<OpenLevel2WithTicker>(),
+				Component.For<OpenTimeSalesWithTicker>(),
+				Component.For<OpenChartWithTicker>(),
+				Component.For<OpenTwitterWithTicker>(),
+				Component.For<DuplicateWindowCommand>(),
+				Component.For<ShowAllWindowsCommand>(),
+				Component.For<MinimizeAllWindowsCommand>(),
+				Component.For<CancelCommandsProvider>().Start(),
+				Component.For<CancelAllBestsCommand>(),
+				Component.For<CancelAllBuysCommand>(),
+				Component.For<CancelAllOrdersCommand>(),
+				Component.For<CancelAllSellsAndShortsCommand>(),
+				Component.For<CancelAllSellsCommand>(),
+				Component.For<CancelAllShortsCommand>(),
+				Component.For<CancelBestBuysCommand>(),
+				Component.For<CancelBestSellsCommand>(),
+				Component.For<CancelFirstCommand>(),
+				Component.For<CancelLastCommand>(),
+				Component.For<ChartsCommandsProvider>().Start(),
+				Component.For<ShowHidePrePostMarketCommand>(),
+				Component.For<Level2CommandsProvider>().Start(),
+				Component.For<Level2CenteringCommand>(),
+				Component.For<OrderCommandsProvider>().Start(),
+				Component.For<SendOrderCommand>());
+		}
 	}
 }
