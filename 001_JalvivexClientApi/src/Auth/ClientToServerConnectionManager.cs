@@ -21,13 +21,9 @@ namespace Jalvivex.ClientApi.Auth
 	/// then authorizes by password or by one-time code, then hands off to the base login sequence
 	/// with the resulting access token.
 	/// </summary>
-	public class ClientToServerConnectionManager : AbstractConnectionManager<UserLoginMessage, ITwoStepsAuthCredentialsReader>, IMessageHandler<AuthServerAddressResponse>
+	public class ClientToServerConnectionManager : AbstractClientToServerConnectionManager<UserLoginMessage, ITwoStepsAuthCredentialsReader>, IMessageHandler<AuthServerAddressResponse>
 	{
 		public event EventHandler<string> AccessTokenUpdated;
-		/// <summary>
-		/// Raised when the server rejects the connection after login: the session was ended there.
-		/// </summary>
-		public event EventHandler<UserKickedEventArgs> CurrentUserKicked;
 		public string JwtToken => jwtTokenResponse?.AccessToken;
 
 		private static readonly Logger logger = LogManager.GetCurrentClassLogger();
@@ -413,15 +409,6 @@ namespace Jalvivex.ClientApi.Auth
 			}
 
 			return response;
-		}
-
-		protected override void OnConnectionReject(ConnectionReject message)
-		{
-			if (Status == ServerConnectionStatus.LoggedIn)
-			{
-				CurrentUserKicked?.Invoke(this, new UserKickedEventArgs(message.ConnectionFailure));
-			}
-			base.OnConnectionReject(message);
 		}
 
 		private void HandleAuthReject()

@@ -1,4 +1,3 @@
-using System;
 using Jalvivex.Common.Auth;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Tcp.Messages;
@@ -11,14 +10,9 @@ namespace Jalvivex.ClientApi.Auth
     /// Connection manager that signs in with a token and drives each server connection through a
     /// Stateless state machine.
     /// </summary>
-    public class TokenClientToServerConnectionManager : AbstractConnectionManager<TokenLoginMessage, ITokenCredentialsReader>
+    public class TokenClientToServerConnectionManager : AbstractClientToServerConnectionManager<TokenLoginMessage, ITokenCredentialsReader>
     {
         private readonly ITradingModeIdentity _tradingModeIdentity;
-
-        /// <summary>
-        /// Raised when the server rejects the connection after login: the session was ended there.
-        /// </summary>
-        public event EventHandler<UserKickedEventArgs> CurrentUserKicked;
 
         public TokenClientToServerConnectionManager(IBus bus,
             ITokenCredentialsReader credentials,
@@ -50,11 +44,11 @@ namespace Jalvivex.ClientApi.Auth
                 .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
                 .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 
-            // A reject is routed to Rejected rather than straight to a retry.
+            // A permit leads to LoggedIn and a reject to Rejected, not straight to a retry.
             stateMachine.Configure(ServerConnectionStatus.Connected)
                 .OnEntry(StartLoginSequence)
-                .Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected)
                 .Permit(AuthenticationTriggers.HandleAuthenticated, ServerConnectionStatus.LoggedIn)
+                .Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected)
                 .Permit(AuthenticationTriggers.HandleAuthTimeout, ServerConnectionStatus.NoAuthResponse)
                 .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
                 .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
@@ -64,9 +58,9 @@ namespace Jalvivex.ClientApi.Auth
                 .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
                 .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
 
-            // HandleDisconnected is ignored while finishing login so a drop during this step does not
-            // leave the state.
-            stateMachine.Configure(ServerConnectionStatus.LoggedIn)
+            // HandleDisconnected is ignored once rejected, so the drop that follows a reject does
+            // not leave the state for a retry.
+            stateMachine.Configure(ServerConnectionStatus.Rejected)
                 .OnEntry(FinishLoginSequence)
                 .Ignore(AuthenticationTriggers.HandleDisconnected)
                 .Permit(AuthenticationTriggers.ResetCredentials, ServerConnectionStatus.Disconnected)
@@ -80,10 +74,10 @@ namespace Jalvivex.ClientApi.Auth
                 .Permit(AuthenticationTriggers.ProceedAfterWait, ServerConnectionStatus.Connecting)
                 .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Disconnected);
 
-            // Rejected shares the login-finishing entry action with LoggedIn.
-            stateMachine.Configure(ServerConnectionStatus.Rejected)
+            // LoggedIn shares the login-finishing entry action with Rejected; a drop here retries.
+            stateMachine.Configure(ServerConnectionStatus.LoggedIn)
                 .OnEntry(FinishLoginSequence)
-                .Permit(AuthenticationTriggers.HandleAuthenticated, ServerConnectionStatus.LoggedIn)
+                .Permit(AuthenticationTriggers.HandleRejected, ServerConnectionStatus.Rejected)
                 .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect)
                 .Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
 
@@ -92,15 +86,6 @@ namespace Jalvivex.ClientApi.Auth
             stateMachine.Configure(ServerConnectionStatus.Stopping)
                 .OnEntry(DoStop)
                 .Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.Disconnected);
-        }
-
-        protected override void OnConnectionReject(ConnectionReject message)
-        {
-            if (Status == ServerConnectionStatus.LoggedIn)
-            {
-                CurrentUserKicked?.Invoke(this, new UserKickedEventArgs(message.ConnectionFailure));
-            }
-            base.OnConnectionReject(message);
         }
 
         /// <summary>
