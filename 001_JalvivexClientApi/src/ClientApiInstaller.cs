@@ -23,6 +23,7 @@ using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Common.Transport.Tcp.Modern2;
 using Jalvivex.Config;
 using Jalvivex.Config.Storage;
+using Jalvivex.Config.Storage.Dumb;
 using Jalvivex.Config.StartableFacility;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Auth.JabberClient;

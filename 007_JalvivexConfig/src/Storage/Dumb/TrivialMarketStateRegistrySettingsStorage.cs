@@ -1,7 +1,6 @@
 using Jalvivex.Config.Custom;
 
-// ReSharper disable once CheckNamespace
-namespace Jalvivex.Config.Storage
+namespace Jalvivex.Config.Storage.Dumb
 {
     /// <summary>
     /// No stored settings: every market keeps its default cover destination.
