@@ -1,6 +1,3 @@
-using System;
-using System.Net.Http;
-
 namespace Jalvivex.Common.Utils.HttpUtils
 {
 	public interface IHttpClientEx
@@ -8,17 +5,9 @@ namespace Jalvivex.Common.Utils.HttpUtils
 	}
 
 	/// <summary>
-	/// HTTP client that names the terminal in its User-Agent header.
+	/// The terminal's HTTP client, registered with its User-Agent; no caller sends through it.
 	/// </summary>
-	public class HttpClientEx : IHttpClientEx, IDisposable
+	public class HttpClientEx : IHttpClientEx
 	{
-		private readonly HttpClient client = new HttpClient();
-
-		public HttpClientEx(string userAgentHeader)
-		{
-			client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", userAgentHeader);
-		}
-
-		public void Dispose() => client.Dispose();
 	}
 }
