@@ -124,7 +124,7 @@ namespace Jalvivex.ClientApi.Exec.State
 
             if (newTradingParameters.IsBlocked)
             {
-                // Only Normal is escalated to Blocked. A warning-line status is kept even if the
+                // Only WithinRiskLimits is escalated to OutOfLimits. A warning-line status is kept even if the
                 // trader is now flagged blocked.
                 if (RiskStatus == TraderRiskStatus.WithinRiskLimits)
                 {
@@ -133,7 +133,7 @@ namespace Jalvivex.ClientApi.Exec.State
             }
             else
             {
-                // Unblocking drops back to Normal only when there are no orders and no positions
+                // Unblocking drops back to WithinRiskLimits only when there are no orders and no positions
                 // at all, including flat or inactive ones. Otherwise the current status stays.
                 if (!Orders.Any() && !Positions.Any())
                 {

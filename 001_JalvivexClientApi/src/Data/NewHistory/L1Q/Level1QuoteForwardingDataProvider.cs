@@ -12,7 +12,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.L1Q
     using Jalvivex.Common.Utils.Environment;
 
     /// <summary>
-    /// Forwards parent history data but, for a Normal or Whole result, does not complete until the
+    /// Forwards parent history data but, for a Success result, does not complete until the
     /// level-1 lot size for the ticker is known.
     /// </summary>
     public abstract class Level1QuoteForwardingDataProvider<TDataPoint, TParentDataPoint, TParentDataProvider, TParentDataProviderSettings, TSettings>
