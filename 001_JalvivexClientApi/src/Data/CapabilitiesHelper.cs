@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
+using Jalvivex.Common.Utils;
 using Jalvivex.Config.Enums;
 
 namespace Jalvivex.ClientApi.Data
@@ -16,19 +16,13 @@ namespace Jalvivex.ClientApi.Data
         /// </summary>
         public static bool TryGetMarket(string capability, out MajorMarkets market)
         {
-            market = Enum.GetValues<MajorMarkets>().FirstOrDefault(m => m != MajorMarkets.Unknown && string.Equals(m.ToString(), capability, StringComparison.OrdinalIgnoreCase));
+            market = MarketsUtils.ParseMajorMarket(capability);
             return market != MajorMarkets.Unknown;
         }
 
         public static IEnumerable<MajorMarkets> GetMarkets(IEnumerable<string> capabilities)
         {
-            var markets = new List<MajorMarkets>();
-            foreach (var capability in capabilities ?? Enumerable.Empty<string>())
-            {
-                if (TryGetMarket(capability, out var market))
-                    markets.Add(market);
-            }
-            return markets;
+            return (capabilities ?? Enumerable.Empty<string>()).Select(MarketsUtils.ParseMajorMarket).Where(m => m != MajorMarkets.Unknown).ToList();
         }
     }
 }
