@@ -5,23 +5,7 @@ namespace System.Windows.Interactivity
     /// <summary>Hooks into the element it is attached to; the subclass subscribes in OnAttached and unsubscribes in OnDetaching.</summary>
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
-        protected T AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            if (AssociatedObject != null)
-                throw new InvalidOperationException(GetType().Name + " is already attached");
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            if (AssociatedObject == null)
-                return;
-            OnDetaching();
-            AssociatedObject = null;
-        }
+        protected T AssociatedObject { get; }
 
         protected virtual void OnAttached()
         {

@@ -111,7 +111,7 @@ namespace Jalvivex.ClientTerminal.Framework.Shtirlitz
         }
 
         /// <summary>
-        /// Requests not coming from the server manager get an InternalError reply to the sender and
+        /// Requests not coming from the server manager get a Failed reply to the sender and
         /// produce no report.
         /// </summary>
         public void Handle(ShtirlitzReportRequest message, IDictionary<string, string[]> headers) {

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
-using System.Windows.Media;
 
 namespace Jalvivex.ClientTerminal.Framework.Wpf
 {
     /// <summary>
-    /// Searches the visual tree below an element, depth first.
+    /// Searches the visual tree below an element through WpfUiHelper.
     /// </summary>
     public static class VisualChildrenHelper
     {
@@ -14,26 +14,15 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf
         /// </summary>
         public static T FindChild<T>(this DependencyObject parent) where T : DependencyObject
         {
-            foreach (var child in FindVisualChildren<T>(parent))
-                return child;
-            return null;
+            return parent.FindVisualDescendant<T>();
         }
 
         /// <summary>
-        /// Every descendant that is a T, parents before their children.
+        /// Every descendant that is a T.
         /// </summary>
         public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent)
         {
-            if (parent == null)
-                yield break;
-            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T typed)
-                    yield return typed;
-                foreach (var descendant in FindVisualChildren<T>(child))
-                    yield return descendant;
-            }
+            return parent.FindAllVisualDescendants<DependencyObject>().OfType<T>();
         }
     }
 }

@@ -9,6 +9,7 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
+using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColumnsCollectionEditor;
 using static Jalvivex.ClientTerminal.Framework.Strings;
 
 namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart

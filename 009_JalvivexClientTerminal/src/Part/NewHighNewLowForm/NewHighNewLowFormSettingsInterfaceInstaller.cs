@@ -4,6 +4,7 @@ using Jalvivex.ClientTerminal.Framework.Linkage;
 using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.ClientTerminal.Part.Settings.Pane;
 using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors;
+using Jalvivex.ClientTerminal.Part.Settings.Pane.Editors.ColumnsCollectionEditor;
 
 namespace Jalvivex.ClientTerminal.Part.NewHighNewLowForm
 {

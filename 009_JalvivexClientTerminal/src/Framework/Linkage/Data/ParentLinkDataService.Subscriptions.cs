@@ -59,18 +59,18 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Data
         }
 
         /// <summary>
-        /// Subscribes every source that has handlers to the ticker of linkInfo; a pending history request is sent again for it.
+        /// Subscribes every source that has handlers to the ticker of linkInfo, quotes with their cached values; a pending history request is sent again for it.
         /// </summary>
         private void SubscribeTickerIfValid()
         {
             if (!LinkInfoIsValid)
                 return;
 
-            SubscribeEventSource(level1QuoteSource, dataService.SubscribeLevel1Quote);
+            SubscribeEventSource(level1QuoteSource, dataService.SubscribeLevel1Quote, GetLevel1QuoteFromCache);
             SubscribeEventSource(bidAskQuoteSource, dataService.SubscribeBidAskQuote);
             SubscribeEventSource(marketPrintSource, dataService.SubscribeMarketPrint);
             SubscribeEventSource(imbalanceSource, dataService.SubscribeImbalances);
-            SubscribeEventSource(l2QuoteSnapShotSource, l2QuoteUpdateSource, dataService.SubscribeLevel2Quotes);
+            SubscribeEventSource(l2QuoteSnapShotSource, l2QuoteUpdateSource, dataService.SubscribeLevel2Quotes, GetLevel2QuotesFromCache);
             if (historyResponseSource.HasHandlers)
                 dataService.RequestHistory(linkInfo.Ticker, OnPrintsHistoryResponse);
         }

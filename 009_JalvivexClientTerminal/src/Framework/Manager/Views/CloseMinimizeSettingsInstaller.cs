@@ -13,14 +13,9 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
     /// </summary>
     public class CloseMinimizeSettingsInstaller : ISettingsInstaller, ISettingsInterfaceInstaller
     {
-        /// <summary>
-        /// The persist id CloseMinimizeManager keeps its settings under.
-        /// </summary>
-        private const string CloseMinimizeManagerPersistId = "CloseMinimizeManager";
-
         public ISettings GetHardcodedDefaults(string persistId, Type windowType)
         {
-            if (persistId != CloseMinimizeManagerPersistId)
+            if (persistId != CloseMinimizeManager.CloseMinimizeManagerPersistId)
                 return null;
 
             return SettingsWrapper.WrapBackend(new CloseMinimizeManagerSettingsBackend
@@ -47,7 +42,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
             settings
                 .SetSectionName(SettingsSectionNames.PlatformSectionName)
                 .SetGroupName(Strings.T("Windows"))
-                .ShowGroupItemId(CloseMinimizeManagerPersistId, null);
+                .ShowGroupItemId(CloseMinimizeManager.CloseMinimizeManagerPersistId, null);
         }
 
         public void BuildSettingPane(IEditorPane editorPane, ISettings settings, Type windowType)

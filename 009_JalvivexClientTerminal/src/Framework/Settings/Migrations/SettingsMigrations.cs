@@ -1,4 +1,5 @@
 using System.CodeDom;
+using Jalvivex.ClientTerminal.Framework.Manager.Views.Sticky;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
 using Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework;
 using Jalvivex.ClientTerminal.Framework.Settings.Utils;

@@ -6,27 +6,18 @@ using NCalc;
 namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters
 {
     /// <summary>
-    /// Converts bound values by evaluating the converter parameter as an expression: a single
-    /// value is [value]; with a multi-binding the values are [values0], [values1] and so on.
+    /// Converts a bound value by evaluating the converter parameter as an expression over [value].
     /// </summary>
-    public class JScriptConverter : IValueConverter, IMultiValueConverter
+    public class JScriptConverter : IValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
-            Convert(new[] { value }, targetType, parameter, culture);
-
-        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var expression = new Expression((string)parameter);
-            expression.Parameters["value"] = values.Length > 0 ? values[0] : null;
-            for (var i = 0; i < values.Length; i++)
-                expression.Parameters["values" + i] = values[i];
+            expression.Parameters["value"] = value;
             return expression.Evaluate();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
-            throw new NotSupportedException();
-
-        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) =>
             throw new NotSupportedException();
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Media;
-using Jalvivex.ClientTerminal.Framework.Settings.Library;
 
 namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
 {
@@ -24,8 +23,5 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
                 return brush;
             }
         }
-
-        public static SolidColorBrush GetSolidColorBrush(StorableColor color) =>
-            GetSolidColorBrush(Color.FromArgb(color.A, color.R, color.G, color.B));
     }
 }

@@ -6,6 +6,8 @@ using System.Windows.Data;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.BindingHelpers;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
+using Jalvivex.ClientTerminal.Framework.Wpf;
+using Jalvivex.ClientTerminal.Framework.Wpf.App;
 using Xceed.Wpf.Toolkit;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors

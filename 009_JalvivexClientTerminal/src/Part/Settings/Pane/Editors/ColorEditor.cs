@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
@@ -23,7 +24,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             get
             {
-                return new EditorValueConverter(
+                return new FunctionMappedConverter(
                     value => value is StorableColor color
                         ? (usingAlphaChannel ? $"#{color.A:X2}{color.R:X2}{color.G:X2}{color.B:X2}" : $"#{color.R:X2}{color.G:X2}{color.B:X2}")
                         : null,

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
@@ -22,7 +23,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             get
             {
-                return new EditorValueConverter(value => ((DateTime?)value)?.ToString("G", CultureInfo.CurrentCulture),
+                return new FunctionMappedConverter(value => ((DateTime?)value)?.ToString("G", CultureInfo.CurrentCulture),
                     text => string.IsNullOrWhiteSpace((string)text)
                         ? (IsNullable ? null : Binding.DoNothing)
                         : DateTime.TryParse((string)text, CultureInfo.CurrentCulture, DateTimeStyles.None, out var value) ? value : Binding.DoNothing);

@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -63,31 +61,6 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             BindingOperations.ClearAllBindings(valueTarget);
             BindingOperations.ClearAllBindings(this);
-        }
-    }
-
-    /// <summary>
-    /// A value converter made of two functions; a null convertBack leaves the source as it is.
-    /// </summary>
-    internal class EditorValueConverter : IValueConverter
-    {
-        private readonly Func<object, object> convert;
-        private readonly Func<object, object> convertBack;
-
-        public EditorValueConverter(Func<object, object> convert, Func<object, object> convertBack = null)
-        {
-            this.convert = convert;
-            this.convertBack = convertBack;
-        }
-
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return convert(value);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return convertBack == null ? Binding.DoNothing : convertBack(value);
         }
     }
 }

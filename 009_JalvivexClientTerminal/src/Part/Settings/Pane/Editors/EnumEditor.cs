@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Jalvivex.ClientTerminal.Framework;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
@@ -31,7 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             this.comboBox = comboBox;
             var text = new FrameworkElementFactory(typeof(TextBlock));
-            text.SetBinding(TextBlock.TextProperty, new Binding { Converter = new EditorValueConverter(GetDisplayName) });
+            text.SetBinding(TextBlock.TextProperty, new Binding { Converter = new FunctionMappedConverter(GetDisplayName) });
             comboBox.ItemTemplate = new DataTemplate { VisualTree = text };
             comboBox.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(Value)) { Source = this, Mode = BindingMode.TwoWay });
         }

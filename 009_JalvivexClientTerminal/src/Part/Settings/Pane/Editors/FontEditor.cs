@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Jalvivex.ClientTerminal.Framework.Settings.Library;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 using Jalvivex.Config.Reader.Impl.Base;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
@@ -25,7 +26,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             get
             {
-                return new EditorValueConverter(
+                return new FunctionMappedConverter(
                     value =>
                     {
                         shown = value as StorableFont;

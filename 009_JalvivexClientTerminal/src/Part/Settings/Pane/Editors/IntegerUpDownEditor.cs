@@ -15,16 +15,11 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
         }
 
-        public static IntegerUpDownEditor Create(string label, object obj, string propertyName, int minimum, int maximum, int increment)
-        {
-            var editor = new IntegerUpDownEditor(label, minimum, maximum, increment);
-            editor.SetValueBinding(obj, propertyName);
-            return editor;
-        }
-
         public static IntegerUpDownEditor Create<T>(string label, object obj, Expression<Func<T>> propertyExpression, int minimum, int maximum, int increment)
         {
-            return Create(label, obj, ReaderBase.GetPropertyName(propertyExpression), minimum, maximum, increment);
+            var editor = new IntegerUpDownEditor(label, minimum, maximum, increment);
+            editor.SetValueBinding(obj, ReaderBase.GetPropertyName(propertyExpression));
+            return editor;
         }
     }
 }

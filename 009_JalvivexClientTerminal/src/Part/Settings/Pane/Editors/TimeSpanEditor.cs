@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Data;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 
 namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
 {
@@ -21,7 +22,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
         {
             get
             {
-                return new EditorValueConverter(value => converter.Convert(value, typeof(string), null, null),
+                return new FunctionMappedConverter(value => converter.Convert(value, typeof(string), null, null),
                     text => converter.ConvertBack(text, typeof(object), null, null) ?? (IsNullable ? null : Binding.DoNothing));
             }
         }
