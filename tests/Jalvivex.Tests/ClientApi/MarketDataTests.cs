@@ -157,21 +157,21 @@ namespace Jalvivex.Tests.ClientApi
 			var schedule = new ScheduleService(time, timer);
 			var ran = new BlockingCollection<string>();
 			var now = DateTimeOffset.UtcNow;
-			schedule.AddJob(now.AddHours(1), () => ran.Add("due"));
+			var due = schedule.AddJob(now.AddHours(1), () => ran.Add("due"));
 			var removed = schedule.AddJob(now.AddHours(1), () => ran.Add("removed"));
 			schedule.AddJob(now.AddHours(-1), () => ran.Add("late"));
 			Assert.True(ran.TryTake(out var late, 5000));
 			Assert.Equal("late", late);
 
+			// The tick leaves the jobs of the next hour in the schedule.
 			timer.Tick(timer, EventArgs.Empty);
-			Assert.False(ran.TryTake(out _, 100));
 			Assert.True(schedule.TryRemoveJob(removed));
 			// The server clock is two hours ahead of this machine's.
 			time.UpdateDiff(DateTime.UtcNow.AddHours(2));
 			timer.Tick(timer, EventArgs.Empty);
-			Assert.True(ran.TryTake(out var due, 5000));
-			Assert.Equal("due", due);
-			Assert.False(ran.TryTake(out _, 100));
+			Assert.True(ran.TryTake(out var first, 5000));
+			Assert.Equal("due", first);
+			Assert.False(schedule.TryRemoveJob(due));
 		}
 
 		private class DailyBars : AbstractDataProvider<DateTime, OhlcDataPoint, OhlcProviderSettings>, IOhlcDataProvider

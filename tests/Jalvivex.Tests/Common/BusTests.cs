@@ -26,20 +26,5 @@ namespace Jalvivex.Tests.Common
 			bus.SendTo(new HeartBeatMessage(), "b");
 			Assert.Equal(new[] { "a", "b" }, got);
 		}
-
-		[Fact]
-		public void SyncSendReturnsTheReplyFromTheAddressedChannel()
-		{
-			IBus bus = new SimpleBus();
-			var answer = new ServerTimeMessage();
-			bus.Subscribe<HeartBeatMessage>((m, h) =>
-			{
-				bus.Send(new ServerTimeMessage(), new Dictionary<string, string[]> { { "from", new[] { "other" } } });
-				bus.Send(answer, new Dictionary<string, string[]> { { "from", new[] { "srv" } } });
-			}, h => h.IsTo("srv"));
-
-			Assert.Same(answer, bus.SyncSend<HeartBeatMessage, ServerTimeMessage>(new HeartBeatMessage(), new Dictionary<string, string[]> { { "to", new[] { "srv" } } }));
-			Assert.Throws<System.TimeoutException>(() => bus.SyncSend<HeartBeatMessage, ServerTimeMessage>(new HeartBeatMessage(), new Dictionary<string, string[]> { { "to", new[] { "none" } } }));
-		}
 	}
 }

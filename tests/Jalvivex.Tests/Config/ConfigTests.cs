@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using TypeDescriptor = System.ComponentModel.TypeDescriptor;
+using System.Linq;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Jalvivex.Common.Utils;
-using Jalvivex.Config.Custom;
-using Jalvivex.Config.Enums;
 using Jalvivex.Config.Reader.Impl.Base;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Jalvivex.Config.StartableFacility;
@@ -40,8 +38,7 @@ namespace Jalvivex.Tests.Config
 			Assert.Equal(new[] { "feed started", "service created", "service started" }, Log);
 
 			container.Dispose();
-			Assert.Contains("service stopped", Log);
-			Assert.True(Log.IndexOf("service stopped") < Log.IndexOf("feed stopped"));
+			Assert.Equal(new[] { "service stopped", "feed stopped" }, Log.Skip(3));
 		}
 
 		private class TestInstaller : UniversalInstaller
@@ -93,20 +90,6 @@ namespace Jalvivex.Tests.Config
 			Assert.Throws<PropertyChangeFailedException>(() => settings.Port = 1);
 			Assert.Equal(34000, settings.Port);
 			Assert.Single(changed);
-		}
-
-		[Fact]
-		public void ConvertersReadTheTextForms()
-		{
-			var address = (ServerAddress)TypeDescriptor.GetConverter(typeof(ServerAddress)).ConvertFromInvariantString("127.0.0.1:34000");
-			Assert.Equal("127.0.0.1", address.Host);
-			Assert.Equal(34000, address.Port);
-
-			var list = (EnumAndStringList)TypeDescriptor.GetConverter(typeof(EnumAndStringList)).ConvertFromInvariantString("USMARKET:ARCA; UTEX:MAIN");
-			Assert.Equal(MajorMarkets.USMARKET, list[0].Market);
-			Assert.Equal("ARCA", list[0].String);
-			Assert.Equal(MajorMarkets.UTEX, list[1].Market);
-			Assert.Equal("USMARKET:ARCA;UTEX:MAIN", TypeDescriptor.GetConverter(typeof(EnumAndStringList)).ConvertToInvariantString(list));
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Jalvivex.Common.Threading.Tasks;
 using Xunit;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Jalvivex.Common.Transport.Channels;
 using Jalvivex.Common.Transport.Interface;

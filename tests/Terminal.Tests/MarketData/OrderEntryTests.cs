@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Castle.DynamicProxy;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
@@ -8,17 +7,12 @@ using Jalvivex.ClientTerminal.Part.ReplaceOrderControl;
 using Jalvivex.ClientTerminal.Part.SendOrderControl;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Xunit;
+using static Terminal.Tests.Positions.AlertsServiceTests;
 
 namespace Terminal.Tests.MarketData
 {
     public class OrderEntryTests
     {
-        private class Calls : IInterceptor
-        {
-            public readonly List<object[]> Made = new List<object[]>();
-            public void Intercept(IInvocation invocation) { Made.Add(invocation.Arguments); }
-        }
-
         private class ReplaceView : IReplaceOrderControlView
         {
             public ReplaceOrderControlViewModel ViewModel { get; set; }
@@ -37,9 +31,9 @@ namespace Terminal.Tests.MarketData
         {
             var view = new ReplaceView();
             var viewModel = AutoNotifyPropertyChangedProxyCreator.Instance.Create<ReplaceOrderControlViewModel>(view);
-            var calls = new Calls();
+            var calls = new List<object[]>();
             var quotes = new Quotes();
-            viewModel.Initialize(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IExecutionService>(calls),
+            viewModel.Initialize(Fake<IExecutionService>(i => { calls.Add(i.Arguments); return null; }),
                 new Order { Id = "o1", Symbol = "ABC~UTEX", OrderType = OrderType.Limit, Price = 0.25 }, quotes);
             Assert.Equal(0, viewModel.OrderPrice);
 
@@ -50,8 +44,8 @@ namespace Terminal.Tests.MarketData
             viewModel.OrderPrice = 30;
             viewModel.ReplaceOrderCommand.Execute(null);
 
-            Assert.Equal("o1", calls.Made[0][0]);
-            Assert.Equal(0.3, (double)calls.Made[0][1], 6);
+            Assert.Equal("o1", calls[0][0]);
+            Assert.Equal(0.3, (double)calls[0][1], 6);
             Assert.True(view.Closed);
         }
 

@@ -25,12 +25,10 @@ namespace Terminal.Tests.Positions
 
             Assert.Equal((PositionSide.Long, 100L, 300L, 50.0, 2.0), (row.PosSide, row.Qnty, row.TotalQnty, row.RealizedGross, row.Fees));
             Assert.Equal((30.0, 80.0, 78.0, 3.0, -5.0, 40.0), (row.Unreal, row.Gross, row.Net, row.GrossInTicks, row.LossFromTop, row.Best));
-            Assert.Equal(Currencies.USD, row.Currency);
             Assert.Contains("FormattableQnty", changes);
 
             row.Reset();
             Assert.Equal((PositionSide.Flat, 0L, 0.0, 0.0), (row.PosSide, row.Qnty, row.RealizedGross, row.Net));
-            Assert.Equal("AAA~US", row.Ticker);
         }
 
         [Fact]

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Castle.MicroKernel;
-using Castle.MicroKernel.Handlers;
 using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.Windsor;
 using Jalvivex.ClientApi;
@@ -23,31 +22,13 @@ using Jalvivex.ClientTerminal.Part.Settings;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Terminal.Tests.Framework.Settings;
+using static Terminal.Tests.Positions.AlertsServiceTests;
 using Xunit;
 
 namespace Terminal.Tests.Shell
 {
     public class ShellTests
     {
-        /// <summary>An interface whose members answer from a table by member name (get_X for properties).</summary>
-        public class Fake<T> : DispatchProxy
-        {
-            private Dictionary<string, object> answers;
-
-            public static T With(Dictionary<string, object> answers)
-            {
-                var fake = Create<T, Fake<T>>();
-                ((Fake<T>)(object)fake).answers = answers;
-                return fake;
-            }
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                return answers.TryGetValue(method.Name, out var answer) ? answer
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-            }
-        }
-
         [IsRestrictedTo(RestrictionRules.IsManager)] private class ManagerWindow { }
         [IsRestrictedTo(RestrictionRules.IsDerbyManager, RestrictionRules.IsDemo)] private class DerbyManagerOrDemoWindow { }
         private class OpenWindow { }
@@ -56,9 +37,7 @@ namespace Terminal.Tests.Shell
         {
             var user = new ImmutableUserInfo("1", "login", role, DateTime.MinValue, DateTime.MaxValue, null);
             return new WindowRestrictionManager(
-                Fake<IAuthenticationService>.With(new Dictionary<string, object> { { "get_Product", product } }),
-                Fake<ICurrentUserService>.With(new Dictionary<string, object> { { "FindCurrentUserSync", user } }),
-                Fake<ITradingModeIdentity>.With(new Dictionary<string, object> { { "get_TradingMode", mode } }));
+                Fake<IAuthenticationService>(i => product), Fake<ICurrentUserService>(i => user), Fake<ITradingModeIdentity>(i => mode));
         }
 
         [Fact]
@@ -117,7 +96,7 @@ namespace Terminal.Tests.Shell
             XmlSettingsStorage.DoSaveToStream(new Dictionary<string, ISettingsBackend> { { layout.PersistId, layout } }, stream);
             stream.Position = 0;
 
-            var read = Assert.IsType<LayoutManagerSettingsBackend>(XmlSettingsStorageTests.ReadingStorage.Read(stream)[LayoutManager.LayoutManagerPersistId]);
+            var read = Assert.IsType<LayoutManagerSettingsBackend>(ReadingStorage.Read(stream)[LayoutManager.LayoutManagerPersistId]);
             var restored = Assert.Single(read.OpenWindows);
             Assert.Equal((typeof(OpenWindow), "Chart1", "Charts", false), (restored.PresenterType, restored.SettingsPersistId, restored.SettingsCategoryId, restored.Visible));
             Assert.Equal("AAPL", restored.Parameters["Ticker"]);

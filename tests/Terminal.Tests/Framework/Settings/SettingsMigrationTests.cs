@@ -38,7 +38,7 @@ namespace Terminal.Tests.Framework.Settings
             var migrated = new MemoryStream();
             manager.MigrateUp(XmlReader.Create(old), XmlWriter.Create(migrated, new XmlWriterSettings { CloseOutput = false }), version);
             migrated.Position = 0;
-            var settings = XmlSettingsStorageTests.ReadingStorage.Read(migrated);
+            var settings = ReadingStorage.Read(migrated);
 
             Assert.Equal(0, version);
             var fileVersion = Assert.IsType<SettingsVersionBackend>(settings[XmlSettingsStorageWithMigrations.VersionKeyName]);

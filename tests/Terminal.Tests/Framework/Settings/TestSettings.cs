@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Collection;
+using Xunit;
 
 namespace Terminal.Tests.Framework.Settings
 {
@@ -31,5 +34,25 @@ namespace Terminal.Tests.Framework.Settings
         }
 
         public IList<ItemBackend> Items { get; }
+    }
+
+    /// <summary>
+    /// Reads as the storage does. Made without its constructor, whose save thread needs Windows.
+    /// </summary>
+    public class ReadingStorage : XmlSettingsStorage
+    {
+        private ReadingStorage() : base(null, true, true)
+        {
+        }
+
+        public static IDictionary<string, ISettingsBackend> Read(Stream stream)
+        {
+            var storage = (ReadingStorage)RuntimeHelpers.GetUninitializedObject(typeof(ReadingStorage));
+            var memory = new MemoryStream();
+            stream.CopyTo(memory);
+            memory.Position = 0;
+            Assert.Equal(StreamReadResult.Success, storage.ReadFromStream(memory, out var settings));
+            return settings;
+        }
     }
 }
