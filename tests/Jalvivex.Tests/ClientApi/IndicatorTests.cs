@@ -140,11 +140,22 @@ namespace Jalvivex.Tests.ClientApi
 		private const string Periods = IndicatorMetadata.ParameterTimePeriodsKey;
 
 		[Fact]
-		public void MovingAverageOfTheCloseFollowsLiveBars()
+		public void MovingAveragesOfTheCloseFollowLiveBars()
 		{
 			// Closes 1 3 2 4 6 5, three periods.
+			Equal(new double[] { 1, 3, 2, 4, 6, 5 }, Line(typeof(ClosePriceDataProvider), ohlc));
 			var sma = Provider<SingleIndicatorDataPoint<DateTime>>(typeof(SmaIndicatorDataProvider<DateTime>), close, (Periods, 3));
 			Equal(new double[] { 2, 3, 4, 5 }, Points(sma).Select(p => p.Indicator).ToArray());
+			// Weights 1 2 3 over 6: (1 + 6 + 6) / 6 ...
+			Equal(new[] { 13 / 6.0, 19 / 6.0, 28 / 6.0, 31 / 6.0 }, Line(typeof(WmaIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			// Seeded with the first SMA (2), then halfway to each close: 3, 4.5, 4.75.
+			Equal(new[] { 2, 3, 4.5, 4.75 }, Line(typeof(EmaIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			// EMA of that EMA seeded with (2 + 3 + 4.5) / 3 = 19/6, then 95/24; DEMA = 2 EMA - EMA(EMA).
+			Equal(new[] { 9 - 19 / 6.0, 9.5 - 95 / 24.0 }, Line(typeof(DemaIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			// From the previous close 2; the efficiency is 3/5 each time (a move of 3 over a path of 5), so the factor is
+			// (3/5 * (2/3 - 2/31) + 2/31) squared.
+			double sc = Math.Pow(0.6 * (2 / 3.0 - 2 / 31.0) + 2 / 31.0, 2), k3 = 2 + sc * 2, k4 = k3 + sc * (6 - k3), k5 = k4 + sc * (5 - k4);
+			Equal(new[] { k3, k4, k5 }, Line(typeof(KamaIndicatorDataProvider<DateTime>), close, (Periods, 3)));
 
 			// A new bar closing at 8 moves the average to (6 + 5 + 8) / 3; a tick that changes it to 11 gives (6 + 5 + 11) / 3.
 			double last = 0;
@@ -153,15 +164,26 @@ namespace Jalvivex.Tests.ClientApi
 			Assert.Equal(19 / 3.0, last, 9);
 			bars.Updates(new ForwardedPointUpdateData<DateTime, OhlcDataPoint>(new OhlcDataPoint(T0.AddMinutes(6), 5, 11, 5, 11), PointChangeAction.Updated));
 			Assert.Equal(22 / 3.0, last, 9);
+		}
 
-			// Windows 1 3 2, 3 2 4, 2 4 6, 4 6 5 about their means 2, 3, 4, 5: variances 2/3, 2/3, 8/3, 2/3, times the multiplier.
+		[Fact]
+		public void RangeAndSpreadOfTheClose()
+		{
+			Equal(new double[] { 3, 4, 6, 6 }, Line(typeof(MaxIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			Equal(new double[] { 1, 2, 2, 4 }, Line(typeof(MinIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			Equal(new double[] { 3, 3, 3 }, Line(typeof(MomIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+			// Windows 1 3 2, 3 2 4, 2 4 6, 4 6 5 about their means 2, 3, 4, 5.
+			Equal(new[] { 2 / 3.0, 2 / 3.0, 8 / 3.0, 2 / 3.0 }, Line(typeof(VarIndicatorDataProvider<DateTime>), close, (Periods, 3)));
 			Equal(new[] { 2 / 3.0, 2 / 3.0, 8 / 3.0, 2 / 3.0 }.Select(v => 2 * Math.Sqrt(v)).ToArray(),
 				Line(typeof(StdDevIndicatorDataProvider<DateTime>), close, (Periods, 3), ("Multiplier", 2.0)));
 		}
 
 		[Fact]
-		public void MultiLineIndicatorsSplitIntoTheirLines()
+		public void Oscillators()
 		{
+			// Changes +2 -1 +2 +2 -1: average gain 4/3 and loss 1/3, then Wilder-smoothed to 14/9 and 2/9, 28/27 and 13/27.
+			Equal(new[] { 80, 87.5, 2800 / 41.0 }, Line(typeof(RsiIndicatorDataProvider<DateTime>), close, (Periods, 3)));
+
 			// EMA(2) from 2.5: 3.5, 31/6, 91/18; EMA(3) from 2: 3, 4.5, 4.75; MACD 1/2, 1/2, 2/3, 11/36; signal EMA(2) from 1/2.
 			var macd = typeof(MacdIndicatorDataProvider<DateTime>);
 			var macdSettings = new (string, object)[] { ("FastPeriods", 2), ("SlowPeriods", 3), ("SignalPeriods", 2) };
@@ -174,15 +196,22 @@ namespace Jalvivex.Tests.ClientApi
 				(StochIndicatorMetadata.SlowDPeriodsKey, 2), (StochIndicatorMetadata.SlowDMaTypeKey, MAType.Sma) };
 			Equal(new[] { 77.5, 62.5 }, Split(typeof(StochIndicatorDataProvider), ohlc, typeof(StochSlowKDataProvider), stoch));
 			Equal(new[] { 71.25, 70 }, Split(typeof(StochIndicatorDataProvider), ohlc, typeof(StochSlowDDataProvider), stoch));
+
+			// Typical prices 1, 8/3, 5/3 average 16/9 with mean deviation 16/27: (5/3 - 16/9) / (0.015 * 16/27) = -12.5.
+			Equal(new[] { -12.5, 100, 100, -100 / 11.0 }, Line(typeof(CciIndicatorDataProvider), ohlc, (Periods, 3)));
 		}
 
 		[Fact]
-		public void IndicatorsOfTheBarsTakeTheirPrices()
+		public void RangesAndTrendOfTheBars()
 		{
-			// Open, high, low and close; high, low and close; high and low.
 			Equal(new[] { 1, 9 / 4.0, 8 / 4.0, 13 / 4.0, 22 / 4.0, 20 / 4.0 }, Line(typeof(AvgPriceIndicatorDataProvider), ohlc));
-			// Mean of the first three true ranges 3 3 3, then (ATR * 2 + range) / 3 over the ranges 4 and 3.
+			Equal(new double[] { 3, 3, 3, 4, 3 }, Line(typeof(TrIndicatorDataProvider), ohlc));
+			// Mean of the first three ranges, then (ATR * 2 + range) / 3.
 			Equal(new[] { 3, 10 / 3.0, 29 / 9.0 }, Line(typeof(AtrIndicatorDataProvider), ohlc, (Periods, 3)));
+			// +DM 2 0 2 3 0 and -DM 0 1 0 0 1: sums over two bars, then s - s/3 + dm: +10/3 -2/3, +47/9 -4/9, +94/27 -35/27.
+			var dx = new[] { 100 * 8 / 12.0, 100 * 43 / 51.0, 100 * 59 / 129.0 };
+			Equal(dx, Line(typeof(DxIndicatorDataProvider), ohlc, (Periods, 3)));
+			Equal(new[] { dx.Average() }, Line(typeof(AdxIndicatorDataProvider), ohlc, (Periods, 3)));
 			// Long from the first low 0 towards 4; the low 0 breaks it (short from 4), the high 5 breaks that (long from 0,
 			// held at the lows), the new high 8 raises the factor to 0.2: 0 + 0.2 * 8.
 			Equal(new[] { 0, 4, 0, 0, 1.6 }, Line(typeof(SarIndicatorDataProvider), ohlc,

@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using Jalvivex.Common.Domain;
+using Jalvivex.Common.Sequencing;
 using Jalvivex.Common.Service.HeartBeat;
 using Jalvivex.Common.Transport.Bus;
 using Jalvivex.Common.Transport.Bus.ChannelProxy.Messages;
+using Jalvivex.Common.Transport.Tcp;
 using Jalvivex.Common.Transport.Tcp.Messages;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
+using Jalvivex.Config.Enums;
 using Xunit;
 
 namespace Jalvivex.Tests.Common
@@ -28,6 +34,38 @@ namespace Jalvivex.Tests.Common
 			Assert.Equal((RejectReasons.InvalidQuantity, reject.RejectMessage), (order.RejectReason, order.RejectMessage));
 			Assert.False(order.TryUpdateStatus(new OrderStatusUpdate { OrderId = "o1", NewStatus = OrderStatus.Canceled }));
 			Assert.Throws<ArgumentException>(() => order.TryUpdateStatus(new OrderStatusUpdate { OrderId = "o2", NewStatus = OrderStatus.Canceled }));
+
+			// a partial fill may still be filled or canceled, but not expire
+			Assert.True(OrderStatus.PartiallyFilled.IsStatusChangeAllowed(OrderStatus.Filled));
+			Assert.False(OrderStatus.PartiallyFilled.IsStatusChangeAllowed(OrderStatus.Expired));
+		}
+
+		private static L2QuoteUpdatePart Part(bool bid, int index, double price) =>
+			new L2QuoteUpdatePart { IsBid = bid, Index = index, HalfQuote = new PriceSizeTime { Price = price, Size = 100 } };
+
+		private static L2QuoteUpdateCache Cache(string symbol, Exchange feed, params L2QuoteUpdatePart[] parts) =>
+			new L2QuoteUpdateCache { Symbol = symbol, Feed = feed, Updates = parts.ToList() };
+
+		[Fact]
+		public void L2UpdateCacheMergeKeepsTheLatestLevelPerSideAndIndex()
+		{
+			var cache = Cache("AAPL~US", Exchange.A, Part(true, 0, 10.0), Part(false, 0, 10.2));
+			cache.Merge(Cache("AAPL~US", Exchange.A, Part(false, 0, 10.1), Part(true, 1, 9.9)));
+
+			Assert.Equal(new[] { "True0:10", "False0:10.1", "True1:9.9" },
+				cache.Updates.Select(u => FormattableString.Invariant($"{u.IsBid}{u.Index}:{u.HalfQuote.Price}")));
+			Assert.Throws<ArgumentException>(() => cache.Merge(Cache("MSFT~US", Exchange.A)));
+			Assert.Throws<ArgumentException>(() => cache.Merge(Cache("AAPL~US", Exchange.BMF)));
+		}
+
+		[Fact]
+		public void MoneyIsRoundedPerMarketAndNeverMixesMarkets()
+		{
+			Assert.Equal(1.12345679, new Money(1.123456789, MajorMarkets.UTEX).Value);
+			Assert.Equal(1.123457, 1.123456789.ToMoney("AAPL~US").Value);
+			Assert.Equal(new Money(0.3, MajorMarkets.USMARKET), new Money(0.1, MajorMarkets.USMARKET) + new Money(0.2, MajorMarkets.USMARKET));
+			Assert.NotEqual(new Money(1, MajorMarkets.USMARKET), new Money(1, MajorMarkets.USUSDT));
+			Assert.ThrowsAny<Exception>(() => new Money(1, MajorMarkets.USMARKET) - new Money(1, MajorMarkets.UTEX));
 		}
 
 		[Fact]
@@ -63,6 +101,35 @@ namespace Jalvivex.Tests.Common
 				Assert.True(heartbeats.TryTake(out _, 5000));
 				Assert.True(reconnect.Wait(5000));
 			}
+		}
+
+		[PartOfSequence("s")]
+		private class Step : IWorkFinishedHandleProvider
+		{
+			public ManualResetEvent WorkFinishedEvent { get; } = new ManualResetEvent(false);
+		}
+
+		[PartOfSequence("other")]
+		private class OtherStep : IWorkFinishedHandleProvider
+		{
+			public ManualResetEvent WorkFinishedEvent { get; } = new ManualResetEvent(false);
+		}
+
+		[Fact]
+		public void SequenceRunsOnceEveryStepOfItsNameHasFinished()
+		{
+			var first = new Step();
+			var second = new Step();
+			var other = new OtherStep();
+			var ran = new ManualResetEventSlim();
+			var sequencer = new NamedSequencer("s", ran.Set, first, second, other);
+
+			first.WorkFinishedEvent.Set();
+			Assert.False(ran.Wait(100));
+			second.WorkFinishedEvent.Set();
+			Assert.True(sequencer.Join(5000));
+			Assert.Equal(SequencerState.Completed, sequencer.State);
+			Assert.Throws<ArgumentException>(() => new NamedSequencer("s", ran.Set, other));
 		}
 	}
 }

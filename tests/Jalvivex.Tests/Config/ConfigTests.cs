@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TypeDescriptor = System.ComponentModel.TypeDescriptor;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Jalvivex.Common.Utils;
+using Jalvivex.Config.Custom;
+using Jalvivex.Config.Enums;
 using Jalvivex.Config.Reader.Impl.Base;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using Jalvivex.Config.StartableFacility;
@@ -90,6 +93,20 @@ namespace Jalvivex.Tests.Config
 			Assert.Throws<PropertyChangeFailedException>(() => settings.Port = 1);
 			Assert.Equal(34000, settings.Port);
 			Assert.Single(changed);
+		}
+
+		[Fact]
+		public void ConvertersReadTheTextForms()
+		{
+			var address = (ServerAddress)TypeDescriptor.GetConverter(typeof(ServerAddress)).ConvertFromInvariantString("127.0.0.1:34000");
+			Assert.Equal("127.0.0.1", address.Host);
+			Assert.Equal(34000, address.Port);
+
+			var list = (EnumAndStringList)TypeDescriptor.GetConverter(typeof(EnumAndStringList)).ConvertFromInvariantString("USMARKET:ARCA; UTEX:MAIN");
+			Assert.Equal(MajorMarkets.USMARKET, list[0].Market);
+			Assert.Equal("ARCA", list[0].String);
+			Assert.Equal(MajorMarkets.UTEX, list[1].Market);
+			Assert.Equal("USMARKET:ARCA;UTEX:MAIN", TypeDescriptor.GetConverter(typeof(EnumAndStringList)).ConvertToInvariantString(list));
 		}
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Jalvivex.Common.Data.Generic.Cache;
@@ -9,6 +11,7 @@ using Jalvivex.Common.Data.Generic.Uplink;
 using Jalvivex.Common.Data.History;
 using Jalvivex.Common.Data.History.Ohlcv;
 using Jalvivex.Common.Threading.Tasks;
+using Jalvivex.Common.Threading.Timeouts;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Xunit;
 
@@ -23,16 +26,27 @@ namespace Jalvivex.Tests.Data
 
 		private static OhlcvDataPoint Bar(double minute, double close = 1) => Bar(minute, close, close, close, close, 1);
 
-		/// <summary>A provider the history manager makes with the settings asked for.</summary>
+		/// <summary>Provider that answers every request with its fixed bars.</summary>
 		public class MinuteBars : AbstractDataProvider<DateTime, OhlcvDataPoint, OhlcvProviderSettings>
 		{
 			public MinuteBars(OhlcvProviderSettings settings) : base(settings) { }
 
-			public override CancelableTask<IDataResult<DateTime, OhlcvDataPoint>> GetData(DateTime from, DateTime to) => throw new NotSupportedException();
+			public OhlcvDataPoint[] Bars;
+
+			public override CancelableTask<IDataResult<DateTime, OhlcvDataPoint>> GetData(DateTime from, DateTime to) =>
+				new CancelableTask<IDataResult<DateTime, OhlcvDataPoint>>(
+					Task.FromResult<IDataResult<DateTime, OhlcvDataPoint>>(new DataResult<DateTime, OhlcvDataPoint>(DataResultType.Success, Bars)),
+					new CancellationTokenSource());
 
 			public override IDisposable SubscribeForUpdates(Action<IPointUpdateData<DateTime, OhlcvDataPoint>> pointHandler) => throw new NotSupportedException();
 
 			public override IDisposable GetDecimalDigits(DecimalDigitsHandler<DateTime> dataHandler) => throw new NotSupportedException();
+		}
+
+		private class NoTimeouts : ITimeoutProvider
+		{
+			public bool CancelTimeout(Guid timeoutId) => true;
+			public bool RequestTimeout(Guid timeoutId, TimeSpan timeout, Action<Guid> timeoutHandler) => true;
 		}
 
 		[Fact]
@@ -73,6 +87,24 @@ namespace Jalvivex.Tests.Data
 			Assert.Null(cache.GetPointsFromCache(T0.AddMinutes(15), T0.AddMinutes(45), T0.AddMinutes(15), T0.AddMinutes(45), out var missing));
 			Assert.Equal((T0.AddMinutes(20), T0.AddMinutes(40)), (missing.RelevantFrom, missing.RelevantTo));
 			Assert.Equal((Bar(20).X, Bar(45).X), (missing.DataFrom, missing.DataTo));
+		}
+
+		[Fact]
+		public void AggregatingUplinkMergesBarsIntoLongerIntervals()
+		{
+			var provider = new MinuteBars(new OhlcvProviderSettings("AAPL", ChartIntervals.Min1))
+			{
+				Bars = new[] { Bar(3, 1, 2, 0.5, 1.5, 10), Bar(4, 1.5, 3, 1, 2, 5), Bar(5, 0, 0, 0, 0, 7), Bar(6, 2, 2.5, 1.8, 2.2, 4) }
+			};
+			var uplink = new AggregatingDataProviderDataUplink<MinuteBars, OhlcvProviderSettings>(provider, new NoTimeouts(), ChartIntervals.Min5);
+			var result = new TaskCompletionSource<OhlcvDataPoint[]>();
+			uplink.RequestSatisfied += (s, e) => result.TrySetResult(e.GetData());
+
+			uplink.SendRequest(new DataRequest<DateTime, OhlcvDataPoint>(T0, T0.AddMinutes(10), T0, T0.AddMinutes(10), T0, T0.AddMinutes(10)));
+
+			Assert.True(result.Task.Wait(TimeSpan.FromSeconds(10)));
+			// The zero bar at 10:05 is skipped; the 10:06 bar opens the 10:05 bucket.
+			Assert.Equal(new[] { Bar(0, 1, 3, 0.5, 2, 15), Bar(5, 2, 2.5, 1.8, 2.2, 4) }, result.Task.Result);
 		}
 
 		[Fact]

@@ -55,6 +55,15 @@ namespace Jalvivex.Tests.Risks
 			validator.Validate(order ?? Order(), context)?.Reason;
 
 		[Fact]
+		public void BlockedUsersAreRefused()
+		{
+			Assert.Equal(RejectReasons.OrderNotAllowedForTrader, Check(new BlockedUserValidator(), new Context { TraderParams = Params(blocked: true) }));
+			Assert.Null(Check(new BlockedUserValidator(), new Context()));
+			Assert.Equal(RejectReasons.UserIsAutoBlocked, Check(new AutoBlockedUserValidator(), new Context { IsAutoBlocked = true }));
+			Assert.Null(Check(new AutoBlockedUserValidator(), new Context()));
+		}
+
+		[Fact]
 		public void CloseOnlyRefusesOpeningOrdersAndEndsValidationOfClosingOnes()
 		{
 			Assert.Equal(RejectReasons.OnlyClosingOrdersAllowed, Check(new ClosingOrdersValidator(), new Context { IsCloseOrdersOnly = true }));
@@ -114,8 +123,11 @@ namespace Jalvivex.Tests.Risks
 		}
 
 		[Fact]
-		public void PositionShareLimitHoldsOnBothSides()
+		public void OrderAndPositionShareLimits()
 		{
+			Assert.Equal(RejectReasons.OrderShareLimit, Check(new OrderShareLimitValidator(), new Context(), Order(qty: 101)));
+			Assert.Null(Check(new OrderShareLimitValidator(), new Context(), Order(qty: 100)));
+
 			var validator = new PositionShareLimitValidator();
 			var context = new Context { TraderPosition = new Position { Qnty = 150 }, QtyLeftToBuy = 100 };
 			Assert.Equal(RejectReasons.PositionShareLimit, Check(validator, context, Order(qty: 51)));
@@ -135,6 +147,15 @@ namespace Jalvivex.Tests.Risks
 		}
 
 		[Fact]
+		public void OrdersWithoutAPriceAreRefusedUnlessReverting()
+		{
+			var validator = new PriceNotPresentValidator();
+			Assert.Equal(RejectReasons.PriceNotPresent, Check(validator, new Context()));
+			Assert.Null(Check(validator, new Context { IsRevertingOrder = true }));
+			Assert.Null(Check(validator, new Context { OrderBuyingPower = 1 }));
+		}
+
+		[Fact]
 		public void StopLossBlocksNewExposureOnNetOrGrossLoss()
 		{
 			var validator = new StopLossValidator();
@@ -146,8 +167,46 @@ namespace Jalvivex.Tests.Risks
 		}
 
 		[Fact]
-		public void UptickRuleRefusesMarketOnCloseSales()
+		public void SpecialOrdersAreRefusedOnceTheOtherSideFilled()
 		{
+			var validator = new CloseSpecialOrderValidator();
+			var filledBuy = Order(type: OrderType.MarketOnClose);
+			Assert.Null(Check(validator, new Context(), filledBuy));
+			filledBuy.Status = OrderStatus.Filled;
+			var sell = Order(Side.Sell, type: OrderType.CloseAtPrevClose);
+			sell.Id = "o2";
+			Assert.Equal(RejectReasons.ReplaceOrdersNotAllowed, Check(validator, new Context(), sell));
+			Assert.Null(Check(new OpenSpecialOrderValidator(), new Context(), Order(Side.Sell, type: OrderType.A_Open)));
+		}
+
+		[Fact]
+		public void UsSymbolRules()
+		{
+			Assert.Equal(RejectReasons.InstrumentHaveLowAverageDayVolume, Check(new LowAverageDayVolumeValidator(), new Context { LowAverageDayVolume = true }));
+			Assert.Null(Check(new LowAverageDayVolumeValidator(), new Context()));
+
+			var toNyse = Order();
+			toNyse.Destination = "NYSE";
+			Assert.Equal(RejectReasons.NyseValidationError, Check(new NyseValidator(), new Context(), toNyse));
+			toNyse.OrderType = OrderType.MarketOnClose;
+			Assert.Null(Check(new NyseValidator(), new Context(), toNyse));
+
+			var hedge = new SmartHedgeValidator();
+			Assert.Equal(RejectReasons.CommonAllocationOrderQtyMustBeMultipleOfTen, Check(hedge, new Context(), Order(qty: 37)));
+			Assert.Null(Check(hedge, new Context { IsClosingOrder = true, PositionQty = -37 }, Order(qty: 37)));
+			Assert.Null(Check(hedge, new Context(), Order(qty: 37, symbol: "AAA~UTEX")));
+		}
+
+		[Fact]
+		public void ShortSalesNeedLocatesAndRespectTheUptickRule()
+		{
+			var locates = new SellOrShortOnHardToBorrowValidator();
+			var htb = new Context { BorrowState = BorrowState.HTB, MaxLocate = 500, UsedLocateIfAccepted = 501 };
+			Assert.Equal(RejectReasons.LocatesExceeded, Check(locates, htb, Order(Side.SellShort)));
+			Assert.Null(Check(locates, htb, Order(Side.Buy)));
+			htb.UsedLocateIfAccepted = 500;
+			Assert.Null(Check(locates, htb, Order(Side.SellShort)));
+
 			var uptick = new UptickRuleValidator();
 			var etb = new Context { BorrowState = BorrowState.ETB, CurrentLevel1 = new Level1Quote { IsUpTickRuleEnabled = true } };
 			Assert.Equal(RejectReasons.UptickRuleValidationError, Check(uptick, etb, Order(Side.Sell, type: OrderType.MarketOnClose)));
