@@ -19,9 +19,6 @@ using Jalvivex.Common.MarketDateTime;
 using Jalvivex.Common.TradeSchedule;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Utils;
-using NLog;
-using NLog.Config;
-using NLog.Targets;
 
 namespace Jalvivex.Example
 {
@@ -39,12 +36,6 @@ namespace Jalvivex.Example
 			{
 				Console.Error.WriteLine("Usage: Example <login> <password> [symbol=AAPL~US] [host=127.0.0.1] [port=34000]");
 				return 2;
-			}
-			if (Environment.GetEnvironmentVariable("EXAMPLE_TRACE") != null)
-			{
-				var config = new LoggingConfiguration();
-				config.AddRule(LogLevel.Debug, LogLevel.Fatal, new ConsoleTarget("console"));
-				LogManager.Configuration = config;
 			}
 			var symbol = args.Length > 2 ? args[2] : "AAPL~US";
 			using var client = new DefaultClient();

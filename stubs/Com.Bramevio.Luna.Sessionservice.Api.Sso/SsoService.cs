@@ -3,9 +3,8 @@
 // server we can't have, so this client plays it: a non-empty login and password get tokens naming
 // the login, anything else is refused with UnauthorizedAccessException (the callers log the error
 // and treat it as a reject). Tokens are unsigned JWTs ("alg":"none", "header.payload.") whose
-// payload carries sub / preferred_username = login, exp, iat, jti, typ ("Bearer" or "Refresh"),
-// azp and aud = client id, iss; a stand-in server reads the login from the payload. No keys.
-// It never asks for a second factor, so it knows no second factor request to complete.
+// payload carries sub = login, typ ("Bearer" or "Refresh") and exp; the stand-in servers read the
+// login from it. No keys. It never asks for a second factor.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -62,11 +61,8 @@ namespace Com.Bramevio.Luna.Sessionservice.Api.Sso
 		{
 			private const int AccessSeconds = 300;
 			private const int RefreshSeconds = 1800;
-			private readonly string address;
-
 			public SsoServiceClient(string host, int port, bool useSSL)
 			{
-				address = (useSSL ? "https://" : "http://") + host + ":" + port;
 			}
 
 			public FirstFactorAuthorizationResponse authorizeByFirstFactor(AuthorizeByPasswordRequest request)
@@ -76,7 +72,7 @@ namespace Com.Bramevio.Luna.Sessionservice.Api.Sso
 				return new FirstFactorAuthorizationResponse
 				{
 					OtpType = OtpType.None,
-					Tokens = Issue(request.LoginOrEmail, request.Realm, request.ClientId)
+					Tokens = Issue(request.LoginOrEmail)
 				};
 			}
 
@@ -101,29 +97,25 @@ namespace Com.Bramevio.Luna.Sessionservice.Api.Sso
 				}
 				if (string.IsNullOrEmpty(login))
 					throw new UnauthorizedAccessException("Refresh token is not valid or has expired");
-				return Issue(login, request.Realm, request.ClientId);
+				return Issue(login);
 			}
 
-			private Tokens Issue(string login, string realm, string clientId)
+			private static Tokens Issue(string login)
 			{
-				var session = Guid.NewGuid();
 				return new Tokens
 				{
-					AccessToken = Jwt(login, realm, clientId, session, "Bearer", AccessSeconds),
-					RefreshToken = Jwt(login, realm, clientId, session, "Refresh", RefreshSeconds),
+					AccessToken = Jwt(login, "Bearer", AccessSeconds),
+					RefreshToken = Jwt(login, "Refresh", RefreshSeconds),
 					AccessExpiresIn = AccessSeconds,
 					RefreshExpiresIn = RefreshSeconds
 				};
 			}
 
-			private string Jwt(string login, string realm, string clientId, Guid session, string type, int seconds)
+			private static string Jwt(string login, string type, int seconds)
 			{
-				var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				var claims = new Dictionary<string, object>
 				{
-					["jti"] = Guid.NewGuid(), ["session_state"] = session, ["iat"] = now, ["exp"] = now + seconds,
-					["iss"] = address + "/realms/" + realm, ["aud"] = clientId, ["azp"] = clientId, ["typ"] = type,
-					["sub"] = login, ["preferred_username"] = login
+					["sub"] = login, ["typ"] = type, ["exp"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds
 				};
 				return Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(JsonSerializer.Serialize(claims)) + ".";
 			}

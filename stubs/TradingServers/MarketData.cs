@@ -49,7 +49,6 @@ namespace Jalvivex.TradingServers
 	public class Tick
 	{
 		public string Symbol;
-		public double Last, Bid, Ask;
 		public bool NewHigh, NewLow;
 		public int Number;
 	}
@@ -133,7 +132,7 @@ namespace Jalvivex.TradingServers
 					s.AskSize = 100 * random.Next(1, 10);
 					s.LastSize = 100 * random.Next(1, 6);
 					s.Volume += s.LastSize;
-					var tick = new Tick { Symbol = s.FullSymbol, Last = s.Last, Bid = s.Bid, Ask = s.Ask, NewHigh = s.Last > s.High, NewLow = s.Last < s.Low, Number = number };
+					var tick = new Tick { Symbol = s.FullSymbol, NewHigh = s.Last > s.High, NewLow = s.Last < s.Low, Number = number };
 					s.High = Math.Max(s.High, s.Last);
 					s.Low = Math.Min(s.Low, s.Last);
 					s.Prints.Add(Print(s, s.Last, s.LastSize, LocalNow(s.Market)));

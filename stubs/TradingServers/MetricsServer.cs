@@ -18,7 +18,5 @@ namespace Jalvivex.TradingServers
 					Log.Info(Name, $"{received} metrics received, last: {m.MetricName}={m.MetricValue} from {m.UserLogin}");
 			});
 		}
-
-		public long Received => Interlocked.Read(ref received);
 	}
 }

@@ -1,17 +1,13 @@
 // Stand-in for the trading servers, which this repository doesn't hold: one console program that
 // plays the server manager, data, execution, filter, messaging and metrics servers on 127.0.0.1 so
 // that the client library (001) runs against its own protocol. Settings come from appsettings.json
-// next to the program; "--Name=value" overrides a port (e.g. --ServerManager=35000) or a setting
-// (--Host, --DataFile, --TickMilliseconds, --Seed, --Settings=path); --trace logs the transport.
+// next to the program.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
-using NLog;
-using NLog.Config;
-using NLog.Targets;
 
 namespace Jalvivex.TradingServers
 {
@@ -47,24 +43,12 @@ namespace Jalvivex.TradingServers
 
 		public int Port(string server) => Ports[server];
 
-		/// <summary>Reads the settings file (appsettings.json next to the program unless --Settings names one), then applies the overrides.</summary>
-		public static Settings Load(string[] args)
+		/// <summary>Reads appsettings.json next to the program; a relative DataFile lies there too.</summary>
+		public static Settings Load()
 		{
-			var overrides = args.Where(a => a.StartsWith("--") && a.Contains('='))
-				.ToDictionary(a => a.Substring(2, a.IndexOf('=') - 2), a => a.Substring(a.IndexOf('=') + 1), StringComparer.OrdinalIgnoreCase);
-			var path = overrides.TryGetValue("Settings", out var p) ? p : Path.Combine(AppContext.BaseDirectory, "appsettings.json");
+			var path = Path.Combine(AppContext.BaseDirectory, "appsettings.json");
 			var settings = File.Exists(path) ? JsonSerializer.Deserialize<Settings>(File.ReadAllText(path)) : new Settings();
-			foreach (var (key, value) in overrides)
-			{
-				var port = settings.Ports.Keys.FirstOrDefault(k => k.Equals(key, StringComparison.OrdinalIgnoreCase));
-				if (port != null) settings.Ports[port] = int.Parse(value);
-				else if (key.Equals("Host", StringComparison.OrdinalIgnoreCase)) settings.Host = value;
-				else if (key.Equals("DataFile", StringComparison.OrdinalIgnoreCase)) settings.DataFile = value;
-				else if (key.Equals("TickMilliseconds", StringComparison.OrdinalIgnoreCase)) settings.TickMilliseconds = int.Parse(value);
-				else if (key.Equals("Seed", StringComparison.OrdinalIgnoreCase)) settings.Seed = int.Parse(value);
-			}
-			if (!Path.IsPathRooted(settings.DataFile))
-				settings.DataFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), settings.DataFile);
+			settings.DataFile = Path.Combine(AppContext.BaseDirectory, settings.DataFile);
 			return settings;
 		}
 	}
@@ -79,23 +63,20 @@ namespace Jalvivex.TradingServers
 	{
 		private readonly List<IDisposable> parts = new List<IDisposable>();
 
-		public MarketData Market { get; }
-		public Accounts Accounts { get; }
-
 		public Servers(Settings settings)
 		{
-			Market = new MarketData(settings.DataFile, settings.Seed, settings.TickMilliseconds);
-			Accounts = new Accounts(settings);
-			var sm = new ServerManager(settings, Accounts);
-			var ds = new DataServer(settings, Market);
-			var es = new ExecutionServer(settings, Market, Accounts);
-			var fs = new FilterServer(settings, Market);
+			var market = new MarketData(settings.DataFile, settings.Seed, settings.TickMilliseconds);
+			var accounts = new Accounts(settings);
+			var sm = new ServerManager(settings, accounts);
+			var ds = new DataServer(settings, market);
+			var es = new ExecutionServer(settings, market, accounts);
+			var fs = new FilterServer(settings, market);
 			var ms = new MetricsServer(settings);
 			var chat = new MessagingServer(settings.Host, settings.Port("MessagingServer"));
-			parts.AddRange(new IDisposable[] { Market, sm, ds, es, fs, ms, chat });
+			parts.AddRange(new IDisposable[] { market, sm, ds, es, fs, ms, chat });
 			foreach (var server in new ProtoServer[] { sm, ds, es, fs, ms }) server.Start();
 			chat.Start();
-			Market.Start();
+			market.Start();
 		}
 
 		public void Dispose()
@@ -106,15 +87,9 @@ namespace Jalvivex.TradingServers
 
 	public static class Program
 	{
-		public static int Main(string[] args)
+		public static int Main()
 		{
-			if (args.Contains("--trace"))
-			{
-				var config = new LoggingConfiguration();
-				config.AddRule(LogLevel.Debug, LogLevel.Fatal, new ConsoleTarget("console"));
-				LogManager.Configuration = config;
-			}
-			var settings = Settings.Load(args);
+			var settings = Settings.Load();
 			Servers servers;
 			try
 			{
@@ -122,7 +97,7 @@ namespace Jalvivex.TradingServers
 			}
 			catch (System.Net.Sockets.SocketException e)
 			{
-				Console.Error.WriteLine($"Cannot listen: {e.Message}. Is another instance running? Ports are set in appsettings.json or with --Name=port.");
+				Console.Error.WriteLine($"Cannot listen: {e.Message}. Is another instance running? Ports are set in appsettings.json.");
 				return 1;
 			}
 			using (servers)

@@ -37,14 +37,12 @@ namespace Jalvivex.TradingServers
 	/// <summary>The token rule: the sign-in stand-in's token is "header.payload." with a base64url JSON payload; no signature is checked.</summary>
 	public static class Token
 	{
-		/// <summary>The lower-cased login the payload names (preferred_username or sub), or null when there is none.</summary>
+		/// <summary>The lower-cased login the payload names (sub), or null when there is none.</summary>
 		public static string Login(string jwt)
 		{
 			var payload = Payload(jwt);
-			foreach (var claim in new[] { "preferred_username", "sub" })
-				if (payload != null && payload.Value.TryGetProperty(claim, out var value) && value.ValueKind == JsonValueKind.String && value.GetString().Trim().Length > 0)
-					return value.GetString().Trim().ToLowerInvariant();
-			return null;
+			return payload != null && payload.Value.TryGetProperty("sub", out var value) && value.ValueKind == JsonValueKind.String && value.GetString().Trim().Length > 0
+				? value.GetString().Trim().ToLowerInvariant() : null;
 		}
 
 		public static JsonElement? Payload(string jwt)

@@ -48,18 +48,11 @@ namespace Jalvivex.Common.Threading.Tasks
 
 		public bool IsCanceled => this.canceled != 0;
 
-		public CancellationToken Token => this.tokenSource.Token;
-
 		public event EventHandler Canceled;
 
 		public void Start()
 		{
 			this.task.Start();
-		}
-
-		public bool Wait(int millisecondsTimeout)
-		{
-			return this.task.Wait(millisecondsTimeout);
 		}
 
 		public void Cancel()

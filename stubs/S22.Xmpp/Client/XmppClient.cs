@@ -3,28 +3,12 @@
 // speak real XMPP but the line protocol below, over plain TCP (the tls flag and certificate
 // callback are accepted and not used: the stand-in server offers no TLS).
 //
-// Line protocol: UTF-8, one JSON object per line ending in "\n"; every object has a "type".
-//   1. The client connects and sends first
-//        {"type":"login","user":"alice","password":"Bearer eyJ..."}
-//      "user" is the login (the terminal lower-cases it); "password" is what the terminal was
-//      given: "Bearer " + the sign-in token, an unsigned JWT whose payload holds
-//      "preferred_username"/"sub" = login and "exp" (see stubs/Com.Bramevio.Luna.Sessionservice.Api.Sso).
-//      The server answers with one line, within 10 s:
-//        {"type":"login-ok"}                              and keeps the connection, or
-//        {"type":"login-failed","reason":"..."}           and closes it.
-//      Suggested check: the token names "user" (ignoring case) and has not expired.
-//   2. Client to server, any number of times:
-//        {"type":"message","to":"bob@host","body":"text"}
-//      The server routes on the part before '@' (the part after it is the address the sender used
-//      for the server). It sends every connection logged in as that user:
-//        {"type":"message","from":"alice@host","to":"bob@host","body":"text","timestamp":"2024-05-01T12:00:00.0000000Z"}
-//      "from" is the login of the sending connection; "timestamp" is the server's UTC time, ISO 8601.
-//      The sender gets no echo. A message for a user with no connection is kept by the server and
-//      sent when that user next logs in (or dropped); it is never an error.
-//   3. Server to client, at any time, for a fault that ends the session:
-//        {"type":"error","reason":"..."}                  then the server closes the connection.
-//   Either side may close the connection at any time; that ends the session. Unknown types are
-//   ignored by the client. Empty lines are ignored.
+// Line protocol: UTF-8, one JSON object per line; every object has a "type".
+//   1. Client first: {"type":"login","user":"alice","password":"Bearer <sign-in token>"}; the server
+//      answers {"type":"login-ok"} or {"type":"login-failed","reason":"..."} (and closes).
+//   2. Client: {"type":"message","to":"bob@host","body":"text"}; the server sends every connection
+//      of the user before '@' {"type":"message","from":"alice@host","to":..,"body":..,"timestamp":<UTC ISO 8601>}.
+//   3. Server, for a fault that ends the session: {"type":"error","reason":"..."}, then it closes.
 using System;
 using System.Net.Security;
 using S22.Xmpp.Im;

@@ -16,12 +16,12 @@ namespace Jalvivex.Config.Reader.Impl.Base
 
 		public event PropertyChangingExEventHandler PropertyChangingEx;
 
-		protected void NotifyPropertyChanging(PropertyChangingExEventArgs e)
+		protected internal void NotifyPropertyChanging(PropertyChangingExEventArgs e)
 		{
 			PropertyChangingEx?.Invoke(this, e);
 		}
 
-		protected void NotifyPropertyChanged(string propertyName)
+		protected internal void NotifyPropertyChanged(string propertyName)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}
@@ -30,10 +30,6 @@ namespace Jalvivex.Config.Reader.Impl.Base
 		{
 			NotifyPropertyChanged(GetPropertyName(propertyExpression));
 		}
-
-		internal void RaisePropertyChanging(PropertyChangingExEventArgs e) => NotifyPropertyChanging(e);
-
-		internal void RaisePropertyChanged(string propertyName) => NotifyPropertyChanged(propertyName);
 
 		/// <summary>
 		/// The name of the member that the expression reads, as in () => x.Visibility.

@@ -31,7 +31,7 @@ namespace Jalvivex.Config.Reader.Impl.Inpc
 
 			try
 			{
-				target.RaisePropertyChanging(args);
+				target.NotifyPropertyChanging(args);
 			}
 			catch (Exception ex)
 			{
@@ -62,7 +62,7 @@ namespace Jalvivex.Config.Reader.Impl.Inpc
 
 			try
 			{
-				target.RaisePropertyChanged(propertyName);
+				target.NotifyPropertyChanged(propertyName);
 			}
 			catch (Exception ex)
 			{

@@ -6,9 +6,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
 	public interface IReadonlyExecution : ISymbolAndMarketRelated, ITraderRelated
 	{
 		string Id { get; }
-		Guid SegmentId { get; }
 		Side Side { get; }
-		OrderType OrderType { get; }
 		long ExecutedQty { get; }
 		double ExecutedPrice { get; }
 		DateTime ExecutionTime { get; }

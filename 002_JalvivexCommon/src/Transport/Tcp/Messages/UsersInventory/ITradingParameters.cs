@@ -1,4 +1,3 @@
-using System;
 using Jalvivex.Config.Enums;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 
@@ -9,10 +8,6 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.UsersInventory
 	/// </summary>
 	public interface ITradingParameters
 	{
-		string Login { get; }
-		string UserId { get; }
-		string ExecutionServer { get; }
-		Guid SegmentId { get; }
 		MajorMarkets Market { get; }
 		double DayBP { get; }
 		double NightBP { get; }
@@ -20,10 +15,8 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.UsersInventory
 		long PositionShareLimit { get; }
 		double StopLoss { get; }
 		int MaxOpenPositions { get; }
-		double PctAutoFlat { get; }
 		RiskManagementStyle RiskStyle { get; }
 		double CommissionRate { get; }
 		bool IsBlocked { get; }
-		double MinBalanceThreshold { get; }
 	}
 }
