@@ -2,6 +2,5 @@ namespace Jalvivex.Common.Utils.HttpUtils
 {
 	public interface IJsonSerializer
 	{
-		string Serialize(object contentObject);
 	}
 }

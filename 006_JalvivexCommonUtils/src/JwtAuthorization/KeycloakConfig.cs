@@ -1,5 +1,3 @@
-using System;
-
 namespace Jalvivex.Common.Utils.JwtAuthorization
 {
 	/// <summary>
@@ -21,8 +19,5 @@ namespace Jalvivex.Common.Utils.JwtAuthorization
 
 	public interface IJwtHttpRequestValidator
 	{
-		bool ValidateWeb(string str, out JwtSecurityToken token);
-		bool ValidateTerminal(string str, out JwtSecurityToken token);
-		DateTime? RevokeTime { get; set; }
 	}
 }

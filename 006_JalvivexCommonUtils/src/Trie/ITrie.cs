@@ -6,8 +6,6 @@ namespace Jalvivex.Common.Utils.Trie
 	{
 		void Add(string index, TValue value);
 		bool Remove(string index, TValue value);
-		bool ContainsIndex(string index);
-		void Clear();
 		IEnumerable<TValue> GetFromPrefix(string prefix);
 	}
 

@@ -9,7 +9,6 @@ namespace Jalvivex.Config.Reader
 	/// </summary>
 	public interface IServerSettingsReader : IServerProperties, INotifyPropertyChangingEx
 	{
-		bool UseBigEndian { get; set; }
 	}
 
 	/// <summary>
