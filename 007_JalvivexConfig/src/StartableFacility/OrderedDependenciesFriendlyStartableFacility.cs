@@ -6,10 +6,7 @@ using CastleStartable = Castle.Facilities.Startable;
 namespace Jalvivex.Config.StartableFacility
 {
 	/// <summary>
-	/// Starts the components marked by Start or StartUsingMethod once all their dependencies can
-	/// be resolved - a dependency that is startable too is started first, as it is created on the
-	/// way - and stops them when the container releases them. With DeferredStart nothing starts
-	/// before the running installation is complete.
+	/// Castle's startable facility, which already starts a startable dependency first.
 	/// </summary>
 	public class OrderedDependenciesFriendlyStartableFacility : CastleStartable.StartableFacility
 	{

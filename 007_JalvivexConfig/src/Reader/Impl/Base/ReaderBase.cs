@@ -6,9 +6,7 @@ using Jalvivex.Config.Reader.Impl.Inpc;
 namespace Jalvivex.Config.Reader.Impl.Base
 {
 	/// <summary>
-	/// Base of settings readers: raises PropertyChangingEx before a change and PropertyChanged
-	/// after it. Made through InpcRollbackProxyCreator, its virtual setters raise both by
-	/// themselves.
+	/// Base of settings readers; made through InpcRollbackProxyCreator, its virtual setters raise PropertyChangingEx and PropertyChanged.
 	/// </summary>
 	public abstract class ReaderBase : INotifyPropertyChangingEx
 	{
