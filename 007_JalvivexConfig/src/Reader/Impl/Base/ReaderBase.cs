@@ -6,9 +6,7 @@ using Jalvivex.Config.Reader.Impl.Inpc;
 namespace Jalvivex.Config.Reader.Impl.Base
 {
 	/// <summary>
-	/// Base of settings readers: raises PropertyChangingEx before a change and PropertyChanged
-	/// after it. Made through InpcRollbackProxyCreator, its virtual setters raise both by
-	/// themselves.
+	/// Base of settings readers; made through InpcRollbackProxyCreator, its virtual setters raise PropertyChangingEx and PropertyChanged.
 	/// </summary>
 	public abstract class ReaderBase : INotifyPropertyChangingEx
 	{
@@ -16,12 +14,12 @@ namespace Jalvivex.Config.Reader.Impl.Base
 
 		public event PropertyChangingExEventHandler PropertyChangingEx;
 
-		protected void NotifyPropertyChanging(PropertyChangingExEventArgs e)
+		protected internal void NotifyPropertyChanging(PropertyChangingExEventArgs e)
 		{
 			PropertyChangingEx?.Invoke(this, e);
 		}
 
-		protected void NotifyPropertyChanged(string propertyName)
+		protected internal void NotifyPropertyChanged(string propertyName)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}
@@ -30,10 +28,6 @@ namespace Jalvivex.Config.Reader.Impl.Base
 		{
 			NotifyPropertyChanged(GetPropertyName(propertyExpression));
 		}
-
-		internal void RaisePropertyChanging(PropertyChangingExEventArgs e) => NotifyPropertyChanging(e);
-
-		internal void RaisePropertyChanged(string propertyName) => NotifyPropertyChanged(propertyName);
 
 		/// <summary>
 		/// The name of the member that the expression reads, as in () => x.Visibility.
