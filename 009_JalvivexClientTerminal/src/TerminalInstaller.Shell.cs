@@ -114,10 +114,6 @@ namespace Jalvivex.ClientTerminal
 				Component.For<TestFormCommandProvider>().Start(),
 				Component.For<ShowTestFormCommand>(),
 
-				Component.For<ActivityLogPresetInstaller>().LifestyleTransient(),
-				Component.For<ClockPresetInstaller>().LifestyleTransient(),
-				Component.For<SettingsWindowPresetInstaller>().LifestyleTransient(),
-
 				Component.For<IMainFormView>().ImplementedBy<MainWpfView>().LifestyleTransient(),
 				Component.For<MainFormModel>().LifestyleTransient(),
 				Component.For<LoginPresenter, ILoginController>().ImplementedBy<LoginPresenter>().LifestyleTransient(),
@@ -151,7 +147,6 @@ namespace Jalvivex.ClientTerminal
 				Component.For<TwitterFormPresenter>().LifestyleTransient(),
 				Component.For<ITwitterFormView>().ImplementedBy<TwitterFormView>().LifestyleTransient(),
 				Component.For<IWindowsNavigator>().ImplementedBy<WindowsNavigator>(),
-				Component.For<UrlNavigator>(),
 
 				Component.For<CloseMinimizeManagerCommandProvider>().Start(),
 				Component.For<ExitApplicationCommand>(),

@@ -27,24 +27,6 @@ namespace SciChart.Charting.Numerics
         IList<double> GetMajorTicks(IAxis axis);
         IList<double> GetMinorTicks(IAxis axis);
     }
-
-    /// <summary>Multiples of the axis' major and minor deltas inside its visible range.</summary>
-    internal sealed class NumericTickProvider : ITickProvider
-    {
-        public IList<double> GetMajorTicks(IAxis axis) => Ticks(axis, ((AxisBase)axis).MajorDelta);
-        public IList<double> GetMinorTicks(IAxis axis) => Ticks(axis, ((AxisBase)axis).MinorDelta);
-
-        private static IList<double> Ticks(IAxis axis, double delta)
-        {
-            var range = axis.VisibleRange?.AsDoubleRange();
-            var ticks = new List<double>();
-            if (range == null || !(delta > 0))
-                return ticks;
-            for (double v = Math.Ceiling(range.Min / delta) * delta; v <= range.Max; v += delta)
-                ticks.Add(v);
-            return ticks;
-        }
-    }
 }
 
 namespace SciChart.Charting.Numerics.CoordinateCalculators
@@ -94,39 +76,20 @@ namespace SciChart.Charting.Numerics.CoordinateCalculators
 
 namespace SciChart.Charting.Numerics.CoordinateProviders
 {
+    /// <summary>Ticks and their pixel positions; only the major positions are read.</summary>
     public class TickCoordinates
     {
         public TickCoordinates(double[] minorTicks, double[] majorTicks, float[] minorTickCoordinates, float[] majorTickCoordinates)
         {
-            MinorTicks = minorTicks;
-            MajorTicks = majorTicks;
-            MinorTickCoordinates = minorTickCoordinates;
             MajorTickCoordinates = majorTickCoordinates;
         }
 
-        public double[] MinorTicks { get; }
-        public double[] MajorTicks { get; }
-        public float[] MinorTickCoordinates { get; }
         public float[] MajorTickCoordinates { get; }
     }
 
     public interface ITickCoordinatesProvider
     {
         TickCoordinates GetTickCoordinates(IList<double> minorTicks, IList<double> majorTicks);
-    }
-
-    internal sealed class TickCoordinatesProvider : ITickCoordinatesProvider
-    {
-        private readonly Visuals.Axes.AxisBase axis;
-
-        public TickCoordinatesProvider(Visuals.Axes.AxisBase axis) { this.axis = axis; }
-
-        public TickCoordinates GetTickCoordinates(IList<double> minorTicks, IList<double> majorTicks)
-        {
-            var calc = axis.GetCurrentCoordinateCalculator();
-            float[] Coords(IList<double> ticks) => ticks.Select(t => calc == null ? 0f : (float)calc.GetCoordinate(t)).ToArray();
-            return new TickCoordinates(minorTicks.ToArray(), majorTicks.ToArray(), Coords(minorTicks), Coords(majorTicks));
-        }
     }
 }
 
@@ -204,12 +167,6 @@ namespace SciChart.Charting.Visuals.Axes
         public static readonly DependencyProperty AutoRangeProperty = Dp.Register<AxisBase, AutoRange>(nameof(AutoRange), AutoRange.Once);
         public static readonly DependencyProperty MinorsPerMajorProperty = Dp.Register<AxisBase, int>(nameof(MinorsPerMajor), 5);
 
-        protected AxisBase()
-        {
-            TickProvider = new NumericTickProvider();
-            TickCoordinatesProvider = new TickCoordinatesProvider(this);
-        }
-
         public ISciChartSurface ParentSurface { get; set; }
         public bool IsXAxis { get; set; }
         public virtual bool IsHorizontalAxis => IsXAxis;
@@ -218,8 +175,6 @@ namespace SciChart.Charting.Visuals.Axes
         public IRenderSurface2D RenderSurface => ParentSurface?.RenderSurface;
         public ITickProvider TickProvider { get; set; }
         public ITickCoordinatesProvider TickCoordinatesProvider { get; set; }
-        internal double MajorDelta { get; private set; }
-        internal double MinorDelta { get; private set; }
 
         public IRange VisibleRange
         {
@@ -285,22 +240,10 @@ namespace SciChart.Charting.Visuals.Axes
         /// <summary>At most this many major ticks are laid out.</summary>
         protected int GetMaxAutoTicks() => 10;
 
-        /// <summary>Picks a 1, 2 or 5 times a power of ten major step and splits it into the minor steps.</summary>
-        protected virtual void CalculateDelta()
-        {
-            var range = VisibleRange?.AsDoubleRange();
-            if (range == null || !(range.Diff > 0))
-                return;
-            double raw = range.Diff / GetMaxAutoTicks(), power = Math.Pow(10, Math.Floor(Math.Log10(raw)));
-            MajorDelta = new[] { 1, 2, 5, 10 }.Select(m => m * power).First(step => step >= raw);
-            MinorDelta = MajorDelta / Math.Max(1, MinorsPerMajor);
-        }
+        /// <summary>Tick layout serves drawing, which the stand-in never does.</summary>
+        protected virtual void CalculateDelta() { }
 
-        protected virtual TickCoordinates CalculateTicks()
-        {
-            CalculateDelta();
-            return TickCoordinatesProvider.GetTickCoordinates(TickProvider.GetMinorTicks(this), TickProvider.GetMajorTicks(this));
-        }
+        protected virtual TickCoordinates CalculateTicks() => null;
 
         protected virtual void DrawGridLine(IRenderContext2D renderContext, Style gridLineStyle, IEnumerable<float> coordsToDraw) { }
     }

@@ -1,7 +1,6 @@
 // Stand-in for SciChart, which no registry serves: written from this repository's calls only.
 // The surface holds its axes, series, annotations and modifier canvas; drawing does nothing.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,12 +31,10 @@ namespace SciChart.Charting.HistoryManagers
 {
     public sealed record AxisKey(IAxis Axis);
 
-    /// <summary>Remembers the latest visible range of each axis.</summary>
+    /// <summary>Zoom history; the stand-in offers no undo of zooms, so it keeps nothing.</summary>
     public class ZoomHistoryManager
     {
-        private readonly Dictionary<AxisKey, IRange> latest = new Dictionary<AxisKey, IRange>();
-
-        public void SaveLatestRange(AxisKey key, IRange range) { lock (latest) latest[key] = range; }
+        public void SaveLatestRange(AxisKey key, IRange range) { }
     }
 }
 

@@ -1,26 +1,19 @@
 namespace Jalvivex.ClientTerminal.Part.ChartOrderSettingsControl
 {
-    using System;
-    using System.Windows.Input;
+    using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
 
     /// <summary>
     /// Hides every trading line on the chart: orders, positions, alerts and yesterday's close.
     /// Does nothing before settings are applied.
     /// </summary>
-    public class ChartOrderSettingsHideAllCommmand : ICommand
+    public class ChartOrderSettingsHideAllCommmand : SimpleDelegateCommand
     {
-        private readonly ChartOrderSettingsViewModel viewModel;
-
         public ChartOrderSettingsHideAllCommmand(ChartOrderSettingsViewModel viewModel)
+            : base((sender, parameter) => HideAll(viewModel))
         {
-            this.viewModel = viewModel;
         }
 
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public bool CanExecute(object parameter) => true;
-
-        public void Execute(object parameter)
+        private static void HideAll(ChartOrderSettingsViewModel viewModel)
         {
             var chartSettings = viewModel.Settings?.ChartSettings;
             if (chartSettings == null)

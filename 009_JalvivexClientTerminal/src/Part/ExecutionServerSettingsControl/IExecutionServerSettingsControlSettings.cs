@@ -5,15 +5,11 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
     /// <summary>
     /// Display settings of the execution server settings control; it has none of its own yet.
     /// </summary>
-    public interface IExecutionServerSettingsControlSettings
+    public interface IExecutionServerSettingsControlSettingsBackend : ISettingsBackend
     {
     }
 
-    public interface IExecutionServerSettingsControlSettingsBackend : IExecutionServerSettingsControlSettings, ISettingsBackend
-    {
-    }
-
-    public interface IExecutionServerSettingsControlSettingsFrontend : IExecutionServerSettingsControlSettings, ISettings
+    public interface IExecutionServerSettingsControlSettingsFrontend : ISettings
     {
     }
 }

@@ -162,8 +162,6 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
             }
         }
 
-        public bool IsConflicted => owner.IsConflicted;
-
         public void Remove()
         {
             if (index < owner.Events.Count)

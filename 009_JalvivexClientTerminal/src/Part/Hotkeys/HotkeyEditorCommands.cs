@@ -15,8 +15,7 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
     public abstract class HotkeyEditorCommandBase : Freezable, ICommand, IDisposable
     {
         public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register(
-            nameof(ViewModel), typeof(HotkeyEditorViewModel), typeof(HotkeyEditorCommandBase),
-            new PropertyMetadata(null, (d, e) => ((HotkeyEditorCommandBase)d).OnViewModelChanged((HotkeyEditorViewModel)e.OldValue, (HotkeyEditorViewModel)e.NewValue)));
+            nameof(ViewModel), typeof(HotkeyEditorViewModel), typeof(HotkeyEditorCommandBase));
 
         public HotkeyEditorViewModel ViewModel
         {
@@ -33,10 +32,6 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
         public virtual bool CanExecute(object parameter) => ViewModel != null;
 
         public abstract void Execute(object parameter);
-
-        protected virtual void OnViewModelChanged(HotkeyEditorViewModel oldViewModel, HotkeyEditorViewModel newViewModel)
-        {
-        }
 
         protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
 

@@ -1,12 +1,9 @@
 namespace Jalvivex.ClientTerminal.Part.ReplaceOrderForm
 {
     /// <summary>
-    /// The replace order window's presenter: shows the window and releases the control when it
-    /// closes.
+    /// The replace order window's presenter, as its view sees it; the view calls nothing back yet.
     /// </summary>
     public interface IReplaceOrderFormObserver
     {
-        void ActivateView();
-        void HandleViewDestroyed();
     }
 }

@@ -24,7 +24,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesForm
 		{
 			// A null persist id under the TimeSales group stands for all windows.
 			settings.SetGroupName(Strings.T("Time & Sales"))
-				.ShowGroupItemId("TimeSales", null)
+				.ShowGroupItemId("TimeSales")
 				.ShowPersistId("TimeSales", null, Strings.T("All windows"))
 				.ShowOpenWindows(true);
 		}

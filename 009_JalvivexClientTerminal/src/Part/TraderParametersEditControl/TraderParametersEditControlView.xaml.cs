@@ -79,13 +79,13 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
                 1, tradingParametersModel.PctAutoFlatMaximum, 0.1);
 
             this.TradingParametersPane
-                .AddCustomEditor(dayBp, false)
-                .AddCustomEditor(nightBp, false)
-                .AddCustomEditor(orderLimit, false)
-                .AddCustomEditor(positionLimit, false)
-                .AddCustomEditor(stopLoss, false)
-                .AddCustomEditor(maxOpenPositions, false)
-                .AddCustomEditor(pctAutoFlat, false)
+                .AddCustomEditor(dayBp)
+                .AddCustomEditor(nightBp)
+                .AddCustomEditor(orderLimit)
+                .AddCustomEditor(positionLimit)
+                .AddCustomEditor(stopLoss)
+                .AddCustomEditor(maxOpenPositions)
+                .AddCustomEditor(pctAutoFlat)
                 .AddEnumEditor(
                     label: "Risk management style",
                     obj: tradingParametersModel,
@@ -118,7 +118,7 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
             else
             {
                 // Other managers are capped by their own limits, so each capped editor shows its
-                // "maximum: N" label.
+                // "max: N" label.
                 var integerTemplate = (ControlTemplate)this.Resources["IntegerUpDownWithMaxLabel"];
                 var doubleTemplate = (ControlTemplate)this.Resources["DoubleUpDownWithMaxLabel"];
 

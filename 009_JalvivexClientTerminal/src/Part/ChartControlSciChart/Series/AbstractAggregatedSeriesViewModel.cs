@@ -214,7 +214,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
         protected override void SubscribeForDataInternal()
         {
             // Without a known market the instrument time zone cannot be resolved, so no data is
-            // requested and the result is marked as having no instrument definition.
+            // requested and the result is marked as an error.
             if (this.market == MajorMarkets.Unknown)
             {
                 SetResultType(DataResultType.Error);

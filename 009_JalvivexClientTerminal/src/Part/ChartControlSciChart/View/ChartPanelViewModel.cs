@@ -14,9 +14,11 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.CoordinateMgmt;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.LastValueMarkers;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Orders;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Positions;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.YesterdayCloseAnnotation;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Models;
@@ -36,7 +38,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
     /// one coordinate manager, so bar i is the same time on every panel. UI work goes through
     /// the UI resolver; Dispose releases the series and the annotation blocks.
     /// </summary>
-    public partial class ChartPanelViewModel : AutoNotifyBaseClass, IChartPanelViewModelUI, IDisposable
+    public class ChartPanelViewModel : AutoNotifyBaseClass, IChartPanelViewModelUI, IDisposable
     {
         private const int LastValueMarkersZIndex = 100;
         private const int UserAnnotationsZIndex = 1000;
@@ -52,9 +54,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
         private readonly SeriesAnnotationBlock lastValueMarkers = new SeriesAnnotationBlock(LastValueMarkersZIndex);
         private readonly DayFramesAnnotationBlock dayFrames = new DayFramesAnnotationBlock();
         private readonly List<ISeriesViewModel> series = new List<ISeriesViewModel>();
+        /// <summary>
+        /// The series' chart models in series order, as the surface shows them.
+        /// </summary>
+        private readonly List<IChartSeriesViewModel> seriesSource = new List<IChartSeriesViewModel>();
         private readonly List<IDisposable> blocks = new List<IDisposable>();
         private readonly OrdersAnnotationBlock orders;
         private readonly YesterdayCloseAnnotationBlock yesterdayClose;
+        private readonly PositionsAnnotationBlock positions;
         private readonly IDisposable pointsRemovedSubscription;
         private ObservableCollection<ISeriesSettings> seriesSettings;
         private SciChartSurface surface;
@@ -74,7 +81,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
                 new PanelCoordinateValueProvider(this, coordinateManager), Context, UserAnnotationsZIndex));
             AddBlock(yesterdayClose = YesterdayCloseAnnotationBlock.Create(uiDispatcher, Context, YesterdayCloseZIndex));
             AddBlock(orders = OrdersAnnotationBlock.Create(uiDispatcher, Context, OrdersZIndex));
-            AddPositionsAndAlerts(uiDispatcher);
+            AddBlock(positions = PositionsAnnotationBlock.Create(uiDispatcher, Context, PositionsZIndex));
+            AddBlock(AlertsAnnotationBlock.Create(uiDispatcher, Context, AlertsZIndex));
 
             // Removals come in bursts when a series is reloaded, so the day frames are rebuilt once
             // the burst is over.
@@ -86,13 +94,6 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             SetSeriesSettingsCollection(settings.Series);
         }
 
-        /// <summary>
-        /// Positions and alerts on the panel; they come with the positions and alerts windows.
-        /// </summary>
-        partial void AddPositionsAndAlerts(IDispatcherProvider uiDispatcher);
-
-        partial void SetPositionsLotSize(double lotSize);
-
         private void AddBlock<TBlock>(TBlock block) where TBlock : IItemBlock<IAnnotationViewModel>, IDisposable
         {
             annotationManager.AddItemBlock(block);
@@ -102,13 +103,6 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
         public PanelSettings Settings { get; }
 
         public PanelLayerContext Context { get; }
-
-        /// <summary>
-        /// The series' chart models in series order, as the surface shows them.
-        /// </summary>
-        public ObservableCollection<IChartSeriesViewModel> SeriesSource { get; } = new ObservableCollection<IChartSeriesViewModel>();
-
-        public AnnotationCollection Annotations => annotationManager.Annotations;
 
         /// <summary>
         /// Values under the cursor, shared with the panel's cursor modifier.
@@ -130,7 +124,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             {
                 orders.LotSize = value;
                 yesterdayClose.LotSize = value;
-                SetPositionsLotSize(value);
+                positions.LotSize = value;
             }
         }
 
@@ -162,7 +156,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             if (surface == null)
                 return;
             surface.RenderableSeries.Clear();
-            foreach (var chartSeries in SeriesSource)
+            foreach (var chartSeries in seriesSource)
                 surface.RenderableSeries.Add(chartSeries.RenderSeries);
         }
 
@@ -201,7 +195,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
                     annotationManager.AddItemBlock(block);
             }
             viewModel.ChartSeriesViewModel.PropertyChanged += OnChartSeriesPropertyChanged;
-            SeriesSource.Insert(seriesIndex, viewModel.ChartSeriesViewModel);
+            seriesSource.Insert(seriesIndex, viewModel.ChartSeriesViewModel);
             SyncRenderableSeries();
             viewModel.Start();
         }
@@ -227,7 +221,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             }
             coordinateManager.Unregister(viewModel);
             series.RemoveAt(seriesIndex);
-            SeriesSource.RemoveAt(seriesIndex);
+            seriesSource.RemoveAt(seriesIndex);
             SyncRenderableSeries();
             viewModel.Dispose();
             SeriesRemoved?.Invoke(viewModel);

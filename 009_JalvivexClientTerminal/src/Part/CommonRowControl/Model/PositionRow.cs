@@ -61,7 +61,6 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
         public virtual string ExecutionServer { get; protected set; }
         public virtual string NativeAccountId { get; protected set; }
         public virtual PositionSide PosSide { get; protected set; }
-        public virtual double AvgPrice { get; protected set; }
         public Currencies Currency => Market.GetCurrency();
 
         public virtual long Qnty
@@ -131,7 +130,6 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
             PosSide = position.PositionSide;
             Qnty = position.Qnty;
             TotalQnty = position.TotalQty;
-            AvgPrice = position.AvgPrice;
             RealizedGross = position.RealizedGross;
             Fees = position.Fees;
             UsedBuyingPower = position.UsedBuyingPower;
@@ -157,7 +155,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
         {
             PosSide = PositionSide.Flat;
             Qnty = TotalQnty = 0;
-            AvgPrice = RealizedGross = Fees = UsedBuyingPower = 0;
+            RealizedGross = Fees = UsedBuyingPower = 0;
             Unreal = Gross = Net = GrossInTicks = LossFromTop = Best = 0;
         }
 

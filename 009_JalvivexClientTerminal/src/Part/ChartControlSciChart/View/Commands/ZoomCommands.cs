@@ -1,8 +1,7 @@
-using System;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
 using Jalvivex.ClientTerminal.Framework.Wpf;
+using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
 using SciChart.Charting.Visuals;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Commands
@@ -11,24 +10,13 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Commands
     /// Zooms the chart whose template holds the items panel. The panels share one X range, so
     /// zooming the first panel's X axis zooms them all.
     /// </summary>
-    public abstract class ChartZoomCommand : ICommand
+    public abstract class ChartZoomCommand : SimpleDelegateCommand
     {
-        protected ChartZoomCommand(FrameworkElement itemsPanel)
+        protected ChartZoomCommand(CommandExecuteHandler execute) : base(execute) { }
+
+        protected static void ZoomXBy(FrameworkElement itemsPanel, double fraction)
         {
-            ItemsPanel = itemsPanel;
-        }
-
-        protected FrameworkElement ItemsPanel { get; }
-
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public bool CanExecute(object parameter) => true;
-
-        public abstract void Execute(object parameter);
-
-        protected void ZoomXBy(double fraction)
-        {
-            var surface = ItemsPanel.FindChild<SciChartSurface>();
+            var surface = itemsPanel.FindChild<SciChartSurface>();
             surface?.XAxes.FirstOrDefault()?.ZoomBy(fraction, fraction);
         }
     }
@@ -36,24 +24,18 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Commands
     /// <summary>Shows a tenth less at each end.</summary>
     public class ZoomInCommand : ChartZoomCommand
     {
-        public ZoomInCommand(FrameworkElement itemsPanel) : base(itemsPanel) { }
-
-        public override void Execute(object parameter) => ZoomXBy(-0.1);
+        public ZoomInCommand(FrameworkElement itemsPanel) : base((sender, parameter) => ZoomXBy(itemsPanel, -0.1)) { }
     }
 
     /// <summary>Shows a tenth more at each end.</summary>
     public class ZoomOutCommand : ChartZoomCommand
     {
-        public ZoomOutCommand(FrameworkElement itemsPanel) : base(itemsPanel) { }
-
-        public override void Execute(object parameter) => ZoomXBy(0.1);
+        public ZoomOutCommand(FrameworkElement itemsPanel) : base((sender, parameter) => ZoomXBy(itemsPanel, 0.1)) { }
     }
 
     /// <summary>Returns the chart to the zoom its settings ask for.</summary>
     public class ResetZoomCommand : ChartZoomCommand
     {
-        public ResetZoomCommand(FrameworkElement itemsPanel) : base(itemsPanel) { }
-
-        public override void Execute(object parameter) => ((SciChartView)ItemsPanel.TemplatedParent)?.ViewModel.AutoZoom();
+        public ResetZoomCommand(FrameworkElement itemsPanel) : base((sender, parameter) => ((SciChartView)itemsPanel.TemplatedParent)?.ViewModel.AutoZoom()) { }
     }
 }

@@ -294,7 +294,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 				_logger.Error("Ticker {0} has no borrow state", order.Symbol);
 				return false;
 			}
-			// Both sides count, together with a ConfirmedAvailable borrow state. A missing state
+			// Both sides count, together with an ETB borrow state. A missing state
 			// yields false, so the replacement is sent without waiting.
 			return ((order.Side == Side.Buy) || (order.Side == Side.Sell)) && (state == BorrowState.ETB);
 		}

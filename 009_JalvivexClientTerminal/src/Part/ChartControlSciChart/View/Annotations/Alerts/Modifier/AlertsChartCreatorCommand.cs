@@ -1,5 +1,4 @@
-using System;
-using System.Windows.Input;
+using Jalvivex.ClientTerminal.Framework.Wpf.Commands;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts.Modifier
@@ -8,19 +7,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
     /// Creates an alert at the level under the pointer: above the last price it is blue, below it
     /// red.
     /// </summary>
-    public class AlertsChartCreatorCommand : ICommand
+    public class AlertsChartCreatorCommand : SimpleDelegateCommand
     {
-        private readonly AlertsChartCreatorViewModel viewModel;
-
         public AlertsChartCreatorCommand(AlertsChartCreatorViewModel viewModel)
+            : base((sender, parameter) => viewModel.CreateAlert(viewModel.IsBlue ? AlertCategory.Blue : AlertCategory.Red))
         {
-            this.viewModel = viewModel;
         }
-
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public bool CanExecute(object parameter) => true;
-
-        public void Execute(object parameter) => viewModel.CreateAlert(viewModel.IsBlue ? AlertCategory.Blue : AlertCategory.Red);
     }
 }
