@@ -3,8 +3,8 @@
 // server we can't have, so this client plays it: a non-empty login and password get tokens naming
 // the login, anything else is refused with UnauthorizedAccessException (the callers log the error
 // and treat it as a reject). Tokens are unsigned JWTs ("alg":"none", "header.payload.") whose
-// payload carries sub = login, typ ("Bearer" or "Refresh") and exp; the stand-in servers read the
-// login from it. No keys. It never asks for a second factor.
+// payload carries sub = login, typ ("Bearer" or "Refresh") and exp; the stand-in servers take the
+// login of an unexpired Bearer token. No keys. It never asks for a second factor.
 using System;
 using System.Collections.Generic;
 using System.Text;

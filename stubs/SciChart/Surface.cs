@@ -78,13 +78,16 @@ namespace SciChart.Charting.Visuals
             var grid = new Grid();
             grid.Children.Add(renderSurface);
             grid.Children.Add(ModifierSurface);
+            // No key is ever accepted, so every surface is unlicensed and says so.
+            grid.Children.Add(new TextBlock { Text = "Unlicensed", Opacity = 0.5, IsHitTestVisible = false });
             RootGrid = grid;
             Content = grid;
             Annotations = new AnnotationCollection();
         }
 
-        /// <summary>Takes any key and checks nothing: the stand-in has no licensing.</summary>
-        public static void SetRuntimeLicenseKey(string key) { }
+        /// <summary>Refuses every key, as the real one refuses a key it doesn't accept: the surfaces stay unlicensed.</summary>
+        public static void SetRuntimeLicenseKey(string key) =>
+            System.Diagnostics.Trace.TraceWarning("SciChart stand-in: the runtime licence key is refused; charts stay unlicensed.");
 
         public AxisCollection XAxes { get; }
         public AxisCollection YAxes { get; }

@@ -39,10 +39,15 @@ namespace Jalvivex.TradingServers
 				RequestId = m.RequestId, UploadDateTime = market.StartedUtc,
 				EasyToBorrow = market.Symbols.Where(x => market.Data(x).EasyToBorrow).ToList()
 			}, ch)));
-			On<PrepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(m.ReturnSuccessfulResponse(), ch)));
+			On<PrepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(market.IsKnown(m.Symbol)
+				? m.ReturnSuccessfulResponse() : m.ReturnFailedResponse(Strings.T("Unknown symbol {0}", m.Symbol)), ch)));
 			On<UnprepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(m.ReturnSuccessfulResponse(), ch)));
 			On<BatchPrepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s =>
-				Send(new BatchPrepareToTradeResponse(m, new Dictionary<string, PrepareToTradeResponse>()), ch)));
+			{
+				var unknown = m.L1List?.FirstOrDefault(symbol => !market.IsKnown(symbol));
+				Send(unknown == null ? new BatchPrepareToTradeResponse(m, new Dictionary<string, PrepareToTradeResponse>())
+					: new BatchPrepareToTradeResponse(m, Strings.T("Unknown symbol {0}", unknown)), ch);
+			}));
 			On<Order>((m, ch) => Locked(ch, s => NewOrder(s, m, ch)));
 			On<CancelOrder>((m, ch) => Locked(ch, s =>
 			{

@@ -66,10 +66,7 @@ namespace Jalvivex.TradingServers
 		{
 			var token = password != null && password.StartsWith("Bearer ") ? password.Substring(7) : password;
 			var login = Token.Login(token);
-			var payload = Token.Payload(token);
-			var expired = payload != null && payload.Value.TryGetProperty("exp", out var exp) && exp.TryGetInt64(out var seconds)
-			              && seconds < DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-			return login != null && !expired && string.Equals(login, user, StringComparison.OrdinalIgnoreCase) ? login : null;
+			return login != null && string.Equals(login, user, StringComparison.OrdinalIgnoreCase) ? login : null;
 		}
 
 		private async Task Serve(TcpClient client)

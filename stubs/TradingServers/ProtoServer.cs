@@ -37,11 +37,13 @@ namespace Jalvivex.TradingServers
 	/// <summary>The token rule: the sign-in stand-in's token is "header.payload." with a base64url JSON payload; no signature is checked.</summary>
 	public static class Token
 	{
-		/// <summary>The lower-cased login the payload names (sub), or null when there is none.</summary>
+		/// <summary>The lower-cased login an access token names (sub), or null when there is none, it is not an access token (typ) or has expired (exp).</summary>
 		public static string Login(string jwt)
 		{
 			var payload = Payload(jwt);
-			return payload != null && payload.Value.TryGetProperty("sub", out var value) && value.ValueKind == JsonValueKind.String && value.GetString().Trim().Length > 0
+			var valid = payload != null && payload.Value.TryGetProperty("typ", out var type) && type.ValueKind == JsonValueKind.String && type.GetString() == "Bearer"
+			            && payload.Value.TryGetProperty("exp", out var exp) && exp.TryGetInt64(out var seconds) && seconds >= DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			return valid && payload.Value.TryGetProperty("sub", out var value) && value.ValueKind == JsonValueKind.String && value.GetString().Trim().Length > 0
 				? value.GetString().Trim().ToLowerInvariant() : null;
 		}
 
@@ -132,7 +134,7 @@ namespace Jalvivex.TradingServers
 			Bus.SendTo(message, channel);
 		}
 
-		/// <summary>Token login (DS, ES, filter, metrics): a token naming a user is permitted, anything else refused.</summary>
+		/// <summary>Token login (DS, ES, filter, metrics): an unexpired access token naming a user is permitted, anything else refused.</summary>
 		protected void AcceptTokenLogins()
 		{
 			On<TokenLoginMessage>((m, ch) =>

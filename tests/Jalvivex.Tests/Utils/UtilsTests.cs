@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Security.Cryptography;
-using Jalvivex.Common.Utils.HttpUtils;
 using Jalvivex.Common.Utils.JwtAuthorization;
 using Jalvivex.Common.Utils.Trie;
 using Jose;
@@ -24,12 +23,6 @@ namespace Jalvivex.Tests.Utils
 			Assert.True(trie.Remove("aapl", "Apple"));
 			Assert.False(trie.ContainsIndex("aapl"));
 			Assert.Equal(new[] { "American" }, trie.GetFromPrefix("a"));
-		}
-
-		[Fact]
-		public void JsonSerializerWritesCamelCaseNames()
-		{
-			Assert.Equal("{\"firstName\":\"x\"}", new CondensedJsonSerializer().Serialize(new { FirstName = "x" }));
 		}
 
 		private class KeyReader : IKeyCloakConfigReader

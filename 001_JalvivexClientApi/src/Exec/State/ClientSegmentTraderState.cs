@@ -99,12 +99,16 @@ namespace Jalvivex.ClientApi.Exec.State
                     RaisePositionUnrealizedUpdated,
                     Level1Provider);
 
+                // A new position is filled before it is stored, so no reader sees it empty.
+                pos.Update(position);
                 InternalPositions.TryAdd(position.Symbol, pos);
             }
+            else
+            {
+                // The update is applied to the stored position. Listeners get the updated position.
+                pos.Update(position);
+            }
 
-            // The update is applied to the stored position, both for a new one and an existing
-            // one. Listeners get the updated position.
-            pos.Update(position);
             RaisePositionChanged(pos);
         }
 
