@@ -11,8 +11,9 @@ using Jalvivex.ClientTerminal.Part.TickerPanel;
 namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
 {
     /// <summary>
-    /// The chart window: linker and ticker on top, the chart structure on the left, order entry on
-    /// the right, the order line settings below and the chart in the middle.
+    /// The chart window: linker, ticker, interval and bar style on top, the chart structure and the
+    /// drawing tools on the left, order entry on the right, the order line settings below and the
+    /// chart in the middle.
     /// </summary>
     public partial class ChartFormWpfView : SettingsAwareWpfWindow, IChartFormView
     {
@@ -22,6 +23,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
         }
 
         public event EventHandler TopUpAccount;
+
+        /// <summary>
+        /// The intervals the interval box offers.
+        /// </summary>
+        public ChartFormWpfViewModel ViewModel { get; } = ChartFormWpfViewModel.Create();
 
         public TickerPanelWpfView TickerPanelView => TickerPanel;
 
