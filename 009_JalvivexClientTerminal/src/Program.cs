@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Castle.MicroKernel;
 using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.Windsor;
 using Castle.Windsor.Proxy;
@@ -64,6 +65,8 @@ namespace Jalvivex.ClientTerminal
 			container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
 			container.Kernel.ProxyFactory = new DefaultProxyFactory(AutoNotifyUtils.PersistentProxyGenerator);
 			var resolver = new WindsorObjectResolver(container);
+			// The startable components read their settings when this batch ends, after the layout is imported.
+			var registration = ((IKernelInternal)container.Kernel).OptimizeDependencyResolution();
 			container.Install(
 				new ClientApiInstaller(Product.Terminal),
 				new DefaultInstaller(),
@@ -73,6 +76,7 @@ namespace Jalvivex.ClientTerminal
 			var storage = container.Resolve<ISettingsStorage>();
 			if (layoutPath != null)
 				storage.Import(layoutPath);
+			registration.Dispose();
 			var settingsManager = container.Resolve<ISettingsManager>();
 			container.Resolve<IWindowCrashDialogService>();
 			WpfApplicationMaintainer.Instance.Start(settingsManager);
@@ -97,7 +101,7 @@ namespace Jalvivex.ClientTerminal
 			{
 				new DefaultLayoutFactory(container, container.Resolve<ILayoutManager>(), container.Resolve<IAuthenticationService>(),
 					settingsManager, noLayout).ProduceDefaultLayoutIfNecessary();
-				container.Resolve<IWindowSettingsManager>().CreateWindowWithSettings(typeof(CommonMainFormPresenter), null, null, "Main");
+				container.Resolve<IWindowSettingsManager>().CreateWindowWithSettings(typeof(CommonMainFormPresenter), null, null, "Main").ActivateView();
 				windowManager.Get<TrayPresenter>();
 				container.Resolve<ICloseMinimizeManager>().MainWindow?.UIThread.Thread.Join();
 			}

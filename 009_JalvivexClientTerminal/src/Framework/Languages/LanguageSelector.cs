@@ -52,8 +52,17 @@ namespace Jalvivex.ClientTerminal.Framework.Languages
 		}
 	}
 
+	/// <summary>
+	/// The languages to choose from, bound to the Language of its data context, the view model.
+	/// </summary>
 	public class LanguageSelectorView : WpfMessageBoxMessageViewBase
 	{
+		public LanguageSelectorView()
+		{
+			var editor = new EnumEditor(null);
+			editor.SetValueBinding(new System.Windows.Data.Binding(nameof(LanguageSelectorViewModel.Language)));
+			Content = editor;
+		}
 	}
 
 	[Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]

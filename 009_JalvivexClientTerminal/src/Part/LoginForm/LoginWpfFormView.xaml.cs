@@ -31,6 +31,8 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
             registerCommand = new SimpleDelegateCommand(ExecuteRegisterCommand, null);
             InitializeComponent();
             RemoveIcon();
+            Pane.LoginClicked += OnLoggedIn;
+            Pane.CancelClicked += OnCancelClicked;
         }
 
         public SimpleDelegateCommand RegisterCommand => registerCommand;

@@ -7,6 +7,7 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Standalone;
+using Jalvivex.ClientTerminal.Framework.Wpf;
 using WinFormsDialogResult = System.Windows.Forms.DialogResult;
 using FormWindowState = System.Windows.Forms.FormWindowState;
 using IWin32Window = System.Windows.Forms.IWin32Window;
@@ -181,7 +182,8 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         public void ActivateView() => this.ActivateView(true);
 
         /// <summary>
-        /// Shows and restores the window; without stealFocus it is only brought to the front.
+        /// Shows and restores the window; without stealFocus it is only brought to the front. The first show, made
+        /// outside a dispatcher loop, runs this thread's dispatcher until the window closes or the dispatcher shuts down.
         /// </summary>
         public void ActivateView(bool stealFocus)
         {
@@ -196,6 +198,11 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
                 this.Activate();
             else
                 this.BringToFrontWithoutFocus();
+            if (WpfDispatcherUtils.IsInsideDispatcher())
+                return;
+            var frame = new DispatcherFrame();
+            this.Closed += (s, e) => frame.Continue = false;
+            Dispatcher.PushFrame(frame);
         }
 
         WinFormsDialogResult IActivatableView.ShowDialog() => ((IActivatableView)this).ShowDialog(null);
