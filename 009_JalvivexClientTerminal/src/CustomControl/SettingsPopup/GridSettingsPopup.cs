@@ -12,6 +12,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.SettingsPopup
         public void ApplySettings(IDataGridSettingsFrontend settings)
         {
             GridSettings = settings;
+            Tag = settings.ColumnSettings;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.SettingsPopup
     /// Interaction logic for SettingsPopup.xaml
     /// </summary>
     [TemplatePart(Name = "PART_OpenSettingsButtonBase", Type = typeof(ButtonBase))]
-    [TemplatePart(Name = "PART_Popup", Type = typeof(ButtonBase))]
+    [TemplatePart(Name = "PART_Popup", Type = typeof(Popup))]
     public partial class SettingsPopup : ContentControl
     {
         public SettingsPopup()

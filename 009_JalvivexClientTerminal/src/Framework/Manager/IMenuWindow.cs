@@ -8,9 +8,10 @@ namespace Jalvivex.ClientTerminal.Framework.Menu
     }
 
     /// <summary>
-    /// A presenter listed under the window menu's open windows while it lives.
+    /// A presenter listed under the window menu's open windows while it lives; being IMenuAware, its MenuWindow
+    /// attributes give it its menu entry too.
     /// </summary>
-    public interface IMenuWindow : Manager.IManagedPresenter
+    public interface IMenuWindow : Manager.IManagedPresenter, IMenuAware
     {
     }
 }

@@ -32,7 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.ActivityLog
         PresetInstaller = typeof(ActivityLogPresetInstaller))]
     [SettingsInstallerType(typeof(ActivityLogSettingsInterfaceInstaller))]
     [SettingsInterfaceInstallerType(typeof(ActivityLogSettingsInterfaceInstaller))]
-    public class ActivityLogPresenter : ManagedPresenterBase, IActivityLogObserver, ISettingsAwareWindow<ActivityLogSettings>
+    public class ActivityLogPresenter : ManagedPresenterBase, IActivityLogObserver, ISettingsAwareWindow<ActivityLogSettings>, IMenuWindow
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         public const string ActivityLogPersistentId = "ActivityLog";

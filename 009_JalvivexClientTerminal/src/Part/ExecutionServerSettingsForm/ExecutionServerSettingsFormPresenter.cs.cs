@@ -28,7 +28,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsForm
 		AutomationId = "NewExecutionServerSettingsMenuItem")]
 	[IsRestrictedTo(RestrictionRules.IsManager)]
 	[SettingsInstallerType(typeof (ExecutionServerSettingsFormSettingsInstaller))]
-	public sealed class ExecutionServerSettingsFormPresenter : ManagedPresenterBase, ISettingsAwareWindow<ExecutionServerSettingsFormSettings>
+	public sealed class ExecutionServerSettingsFormPresenter : ManagedPresenterBase, ISettingsAwareWindow<ExecutionServerSettingsFormSettings>, IMenuWindow
 	{
 		public const string ExecutionServerSettingsCategoryId = "ExecutionServerSettings";
 		private readonly ExtendedSettingsApplier<ExecutionServerSettingsFormSettings> settingsApplier;

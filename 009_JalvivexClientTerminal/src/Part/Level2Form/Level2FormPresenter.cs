@@ -43,7 +43,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
         AutomationId = "NewLevel2MenuItem")]
     [SettingsInstallerType(typeof (Level2FormSettingsInstaller))]
     [SettingsInterfaceInstallerType(typeof (Level2FormSettingsInterfaceInstaller))]
-    public sealed class Level2FormPresenter : LinkableWindowPresenterBase<Level2FormSettings>, ILevel2FormObserver, IDefaultQuantityCalculator
+    public sealed class Level2FormPresenter : LinkableWindowPresenterBase<Level2FormSettings>, ILevel2FormObserver, IDefaultQuantityCalculator, IMenuWindow
     {
         public const string Level2CategoryId = "AllLevel2";
         public const string TickerParameterKey = "Ticker";

@@ -26,7 +26,7 @@ namespace Jalvivex.ClientTerminal.Part.NewHighNewLowForm
     [IsRestrictedTo(RestrictionRules.IsCommonTerminal)]
     [SettingsInstallerType(typeof(NewHighNewLowFormSettingsInstaller))]
     [Jalvivex.ClientTerminal.Part.Settings.SettingsInterfaceInstallerType(typeof(NewHighNewLowFormSettingsInterfaceInstaller))]
-    public class NewHighNewLowFormPresenter : LinkableWindowPresenterBase<NewHighNewLowFormSettings>, INewHighNewLowFormObserver
+    public class NewHighNewLowFormPresenter : LinkableWindowPresenterBase<NewHighNewLowFormSettings>, INewHighNewLowFormObserver, IMenuWindow
     {
         #region Static
 

@@ -13,6 +13,13 @@ namespace Jalvivex.ClientTerminal.Part.NotifyIcon
             // it already in place.
             viewModel = NotifyIconViewModel.Create(new WpfDispatcherProvider(this.Dispatcher));
             InitializeComponent();
+
+            // The tray icon opens TrayMenu on a right click; it is removed when this view's thread ends.
+            var trayMenu = (ContextMenu)Resources["TrayMenu"];
+            trayMenu.DataContext = viewModel;
+            var trayIcon = new System.Windows.Forms.NotifyIcon { Icon = System.Drawing.SystemIcons.Application, Text = "Jalvivex", Visible = true };
+            trayIcon.MouseUp += (s, e) => trayMenu.IsOpen = e.Button == System.Windows.Forms.MouseButtons.Right;
+            Dispatcher.ShutdownStarted += (s, e) => trayIcon.Dispose();
         }
 
         public NotifyIconViewModel ViewModel

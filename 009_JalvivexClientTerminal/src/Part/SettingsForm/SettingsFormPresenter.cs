@@ -16,7 +16,7 @@ namespace Jalvivex.ClientTerminal.Part.SettingsForm
 	/// </summary>
 	[MenuWindow(AllowCreation = false, GroupCaption = "T(_Hotkeys)", MenuName = "T(_Windows)", MenuPosition = 3.0, GroupPosition = 4.5, ShowCreated = false, AutomationId = "HotkeysMenuItem", IsSettings = true)]
 	[SettingsInstallerType(typeof(SettingsFormSettingsInstaller))]
-	public class SettingsFormPresenter : ManagedPresenterBase, ISettingsAwareWindow<SettingsFormSettings>, ISettingsFormObserver
+	public class SettingsFormPresenter : ManagedPresenterBase, ISettingsAwareWindow<SettingsFormSettings>, ISettingsFormObserver, IMenuWindow
 	{
 		/// <summary>
 		/// This id ties the presenter to the defaults returned by SettingsFormSettingsInstaller;

@@ -19,7 +19,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
     GroupPosition = 10.0, ShowCreated = false, AutomationId = "NewAlertTablesMenuItem")]
   [SettingsInstallerType(typeof (AlertTablesFormSettingsInstaller))]
   [SettingsInterfaceInstallerType(typeof (AlertTablesFormSettingsInstaller))]
-  public class AlertTablesFormPresenter : ManagedPresenterBase, IAlertTablesFormObserver, ISettingsAwareWindow<AlertTablesFormSettings>
+  public class AlertTablesFormPresenter : ManagedPresenterBase, IAlertTablesFormObserver, ISettingsAwareWindow<AlertTablesFormSettings>, IMenuWindow
   {
     private readonly SimpleSettingsApplier<AlertTablesFormSettings> _settingsApplier;
     private readonly IAlertTablesFormView _view;

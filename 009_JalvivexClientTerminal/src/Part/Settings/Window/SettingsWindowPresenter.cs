@@ -144,6 +144,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window
 			// do not open editor pages during construction.
 			view.WindowPane.TreeViewSelected += OnWindowPaneTreeViewSelected;
 			view.WindowPane.RevertClicked += OnWindowPaneRevertClicked;
+			view.WindowPane.OkClicked += OnWindowPaneOkClicked;
 			view.WindowPane.CancelClicked += OnWindowPaneCancelClicked;
 		}
 
@@ -230,6 +231,14 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window
 				previousItem.ReloadRequired -= OnItemModelReloadRequired;
 			view.WindowPane.EditorPane.Clear();
 			base.HandleViewDestroyed();
+		}
+
+		/// <summary>
+		/// The editors write to the settings as they go, so OK keeps what they wrote and closes.
+		/// </summary>
+		private void OnWindowPaneOkClicked()
+		{
+			view.Close();
 		}
 
 		private void OnWindowPaneCancelClicked()
