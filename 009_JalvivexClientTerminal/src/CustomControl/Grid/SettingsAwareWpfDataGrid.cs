@@ -161,6 +161,12 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             return tag;
         }
 
+        /// <summary>
+        /// The column id kept in the settings: the Tag's hash, the same in every run (a string's GetHashCode changes from run to run).
+        /// </summary>
+        private static int ColumnId(object tag) =>
+            tag is string text ? BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text)), 0) : tag.GetHashCode();
+
         public static void SetTagProperty(DependencyObject dependencyObject, object value)
         {
             dependencyObject.SetValue(TagProperty, value);
@@ -241,7 +247,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     throw new InvalidOperationException(typeof(SettingsAwareWpfDataGrid).Name + " doesn't support columns without a Tag.");
                 }
 
-                int id = GetTagProperty(column).GetHashCode();
+                int id = ColumnId(GetTagProperty(column));
                 if (!columnHash.ContainsKey(id))
                 {
                     columnHash.Add(id, column);
@@ -283,7 +289,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
                 }
 
-                int id = GetTagProperty(column).GetHashCode();
+                int id = ColumnId(GetTagProperty(column));
                 if (!columnSettingHash.ContainsKey(id))
                 {
                     DataGridColumnSettings newColumnSettings = new DataGridColumnSettings
@@ -437,7 +443,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             {
                 throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
             }
-            int id = GetTagProperty(column).GetHashCode();
+            int id = ColumnId(GetTagProperty(column));
 
             IDataGridColumnSettings currentSettings;
             if (!columnSettingHash.TryGetValue(id, out currentSettings))
@@ -481,7 +487,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             {
                 throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
             }
-            int id = GetTagProperty(column).GetHashCode();
+            int id = ColumnId(GetTagProperty(column));
             RemoveColumnWidthChangedHandler(column);
             columnHash.Remove(id);
         }
@@ -502,7 +508,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             {
                 throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
             }
-            int id = GetTagProperty(column).GetHashCode();
+            int id = ColumnId(GetTagProperty(column));
             columnHash.Add(id, column);
 
             var sortDirection = GetInitialSort(column);
@@ -738,7 +744,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             {
                 throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
             }
-            int tag = tagProperty.GetHashCode();
+            int tag = ColumnId(tagProperty);
             UpdateSortedColumnId(column, tag);
         }
 
@@ -788,7 +794,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
                 }
 
-                var id = GetTagProperty(column).GetHashCode();
+                var id = ColumnId(GetTagProperty(column));
                 IDataGridColumnSettings currentColumnSettings;
                 if (!columnSettingHash.TryGetValue(id, out currentColumnSettings))
                 {
@@ -823,7 +829,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
                 }
 
-                int id = GetTagProperty(column).GetHashCode();
+                int id = ColumnId(GetTagProperty(column));
                 IDataGridColumnSettings currentSettings;
                 if (!columnSettingHash.TryGetValue(id, out currentSettings))
                 {
@@ -868,7 +874,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     throw new InvalidOperationException("SettingsAwareWpfDataGrid doesn't support columns without a Tag.");
                 }
 
-                int id = GetTagProperty(column).GetHashCode();
+                int id = ColumnId(GetTagProperty(column));
                 IDataGridColumnSettings currentColumnSettings;
                 if (!columnSettingHash.TryGetValue(id, out currentColumnSettings))
                 {
