@@ -121,7 +121,7 @@ namespace Jalvivex.ClientTerminal.Part.TwitterControl
 
 			// A fresh collection drops the previous ticker's posts.
 			tweetRows = new ObservableCollection<TweetRow>() { };
-			RaisePropertyChanged(() => tweetRows);
+			RaisePropertyChanged(() => TweetRows);
 
 			SubscribeOn(innerSymbolUpcase);
 
