@@ -474,6 +474,8 @@ namespace Jalvivex.ClientApi.Exec
                     catch (OrderFailedException e)
                     {
                         rejectReasons = e.Reason;
+                        // An order that was not sent gets no update to release its ticker.
+                        _coveringRegistry.TryUnblockByOrder(coveringOrder.Id);
                     }
                     // A null value means the covering order was handed to the sender; a non-null
                     // value is the reason it was rejected locally.
@@ -483,8 +485,8 @@ namespace Jalvivex.ClientApi.Exec
             }
             finally
             {
-                // Tickers that got a covering order sent, or failed with OrderFailedException, are
-                // in ret and stay blocked. Every other ticker, including one with no non-flat
+                // Tickers that got a covering order sent are in ret and stay blocked until its
+                // update. Every other ticker, including one with no non-flat
                 // position or one hit by a different exception, is unblocked here so it does not
                 // stay locked.
                 foreach (var unprocessedTicker in tickersNeedToBeCovered.Except(ret.Keys))

@@ -6,6 +6,7 @@ using Jalvivex.ClientApi.Exec;
 using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientTerminal.Framework;
+using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Filter;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
@@ -20,6 +21,7 @@ using Jalvivex.ClientApi.Users;
 using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Utils;
 using Jalvivex.Common.Utils.Extensions;
+using Castle.Core;
 using NLog;
 using Strings = Jalvivex.ClientTerminal.Framework.Strings;
 
@@ -30,6 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsControl
     /// dictionary keyed by account, segment and symbol, and every add or remove must update both so
     /// lookups stay in step with what is shown.
     /// </summary>
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public abstract class PositionsControlWpfViewModel : ThrottlingFilterableControlViewModel<PositionRow>, IPositionsControlWpfViewModelUI, IFilterableUI, IPositionsControlWpfViewModelBg
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using Jalvivex.ClientApi.Auth;
+using Jalvivex.ClientApi.Exec;
+using Jalvivex.ClientTerminal.Framework.AutoNotify;
+using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Part.Alerts.Models;
+using Jalvivex.ClientTerminal.Part.Alerts.Storage;
+using Jalvivex.ClientTerminal.Part.Alerts.View.Rules;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts.Modifier;
+using Jalvivex.ClientTerminal.Part.CoverPositionsPanel;
+using Jalvivex.ClientTerminal.Part.PositionsControl;
+using Terminal.Tests.Shell;
+using Xunit;
+using static Terminal.Tests.Positions.AlertsServiceTests;
+
+namespace Terminal.Tests.Positions
+{
+    public class PositionWindowsTests
+    {
+        private static readonly Guid Segment = new Guid("00000000-0000-0000-0000-000000000001");
+
+        [Fact]
+        public void CoverSelectedCoversEachSelectedPositionAndAManagerGetsNoBulkCoverButtons()
+        {
+            // the panel's message box of refusals names Windows Forms types, so the body runs where they load
+            Assert.Equal(new[] { $"CoverPositionForTicker t1 {Segment} AAA~US", $"CoverPositionForTicker t2 {Segment} BBB~US", "True False" },
+                (string[])DesktopContext.Run(typeof(PositionWindowsTests), nameof(CoverSelectedForAManager)));
+        }
+
+        public static string[] CoverSelectedForAManager()
+        {
+            var calls = new List<string>();
+            var commands = Fake<IExecutionCommandService>(i => { calls.Add(i.Method.Name + " " + string.Join(" ", i.Arguments)); return null; });
+            var viewModel = AutoNotifyPropertyChangedProxyCreator.Instance.Create<CoverPositionPanelViewModel>();
+            // the rows selected in the table, as the positions view passes them on
+            var selected = new List<PositionKey> { new PositionKey("t1", Segment, "AAA~US"), new PositionKey("t2", Segment, "BBB~US") };
+            var presenter = new CoverPositionsPanelPresenter(Fake<ICoverPositionsPanelView>(i => viewModel), Fake<ICurrentUserService>(i => true), commands, () => selected, null);
+            presenter.ApplySettings((CoverPositionsPanelSettings)new CoverPositionsPanelSettingsBackend { PersistId = "Cover" }.WrapBackend());
+            calls.Clear();
+
+            viewModel.CoverSelectedPositions.Execute(null);
+            calls.Add(viewModel.IsCoverSelectedButtonVisible + " " + viewModel.IsCoverAllButtonVisible);
+            return calls.ToArray();
+        }
+
+        [Fact]
+        public void ANewRuleRowIsSavedOnlyWithATargetAndANotificationAndComesBackAsTheStoredRule()
+        {
+            var storage = new AlertRulesStorage(new SettingsManager(Fake<ISettingsStorage>()));
+            AlertRule added = null;
+            storage.AlertRuleAdded += r => added = r;
+            var row = AlertRuleRow.CreateRowForNewlyCreatedRule();
+            Assert.False(row.CanSave);
+            row.TargetValue = 150;
+            row.MessageBoxEnabled = false;
+            row.SoundEnabled = false;
+            Assert.False(row.CanSave);
+            row.SoundEnabled = true;
+
+            storage.AddRule(row.ToRule());
+            var stored = AlertRuleRow.CreateRowForExistingRule(added);
+            Assert.Equal(("AAPL~US", AlertTrigger.Bid, 150.0, AlertNotificationType.Sound), (stored.Ticker, stored.Trigger, stored.TargetValue.Value, added.NotificationType));
+            Assert.Equal(added.Id, stored.ToRule().Id);
+        }
+
+        [Fact]
+        public void AChartAlertBelowTheLastPriceIsStoredAsARedRuleForTheLastPriceFallingToIt()
+        {
+            var storage = new AlertRulesStorage(new SettingsManager(Fake<ISettingsStorage>()));
+            var creator = new AlertsChartCreatorViewModel(null, storage) { Ticker = "AAA~US", TriggeredValue = 9.5, IsBlue = false };
+            creator.CreateCommand.Execute(null);
+            var rule = Assert.Single(storage.GetAllAlertRules());
+            Assert.Equal((AlertTrigger.LastPrice, AlertCondition.LessOrEquals, 9.5, AlertCategory.Red), (rule.Trigger, rule.Condition, rule.TargetValue, rule.Category));
+        }
+    }
+}
