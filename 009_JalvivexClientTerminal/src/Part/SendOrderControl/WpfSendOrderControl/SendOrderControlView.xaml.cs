@@ -5,6 +5,7 @@ using System.Windows.Input;
 
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Exec;
+using Jalvivex.ClientTerminal.Framework.Formatting;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Framework.Settings.Applier;
@@ -126,9 +127,15 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
         /// The display quantity counts as a quantity field, so the controller treats focus in
         /// either editor the same way.
         /// </summary>
-        public bool IsQtyFocused => QtyUpDown.IsKeyboardFocusWithin || DisplayQtyUpDown.IsKeyboardFocusWithin;
+        public bool IsQtyFocused => QtyUpDown.IsKeyboardFocusWithin || DisplayQtyUpDown.IsKeyboardFocusWithin
+            || DecimalQtyUpDown.IsKeyboardFocusWithin || DecimalDisplayQtyUpDown.IsKeyboardFocusWithin;
 
         public bool IsAccountFocused => AccountComboBox.IsKeyboardFocusWithin;
+
+        /// <summary>
+        /// The view shows the lots editors instead of the shares ones when the size unit is lots.
+        /// </summary>
+        private bool IsLots => ViewModel.CurrentSizeUnit == SizeUnits.Lots;
 
         public void FocusElement(OrderFormElement element)
         {
@@ -141,14 +148,13 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
                     SideComboBox.Focus();
                     break;
                 case OrderFormElement.QtyField:
-                // The lots fields have no editor of their own. They share the quantity and
-                // display-quantity editors.
+                // Either field goes to the editor the view model's size unit shows.
                 case OrderFormElement.LotsQtyField:
-                    QtyUpDown.Focus();
+                    (IsLots ? DecimalQtyUpDown : (Control)QtyUpDown).Focus();
                     break;
                 case OrderFormElement.DisplayQtyField:
                 case OrderFormElement.DisplayLotsQtyField:
-                    DisplayQtyUpDown.Focus();
+                    (IsLots ? DecimalDisplayQtyUpDown : (Control)DisplayQtyUpDown).Focus();
                     break;
                 case OrderFormElement.LimitPriceField:
                     LimitPriceUpDown.Focus();
@@ -169,7 +175,9 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
         /// </summary>
         public void SetQtyFocus(bool focus, bool selectAll)
         {
+            var qtyUpDown = IsLots ? DecimalQtyUpDown : (Control)QtyUpDown;
             bool oldValueForSelectAllOnGotFocus = false;
+            bool oldValueForDecimalSelectAllOnGotFocus = false;
             if (!selectAll)
             {
                 // For integer up down
@@ -178,11 +186,17 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
                     QtyUpDown.SelectAllOnGotFocus = false;
                     oldValueForSelectAllOnGotFocus = true;
                 }
+                // For decimal up down
+                if (DecimalQtyUpDown.SelectAllOnGotFocus)
+                {
+                    DecimalQtyUpDown.SelectAllOnGotFocus = false;
+                    oldValueForDecimalSelectAllOnGotFocus = true;
+                }
             }
 
             if (focus)
             {
-                QtyUpDown.Focus();
+                qtyUpDown.Focus();
             }
             
             if (selectAll || focus)
@@ -190,10 +204,10 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
                 // The selection has to be set on the template's inner text box, because the
                 // up-down control exposes no selection API of its own. The template must already
                 // be applied for this lookup to succeed.
-                var watermarkTextBox = QtyUpDown.FindChild<WatermarkTextBox>();
+                var watermarkTextBox = qtyUpDown.FindChild<WatermarkTextBox>();
                 if (watermarkTextBox == null)
                 {
-                    throw new InvalidOperationException($"{QtyUpDown.GetType().Name} template should contain {nameof(WatermarkTextBox)}");
+                    throw new InvalidOperationException($"{qtyUpDown.GetType().Name} template should contain {nameof(WatermarkTextBox)}");
                 }
 
                 if (selectAll)
@@ -210,6 +224,10 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
             if (oldValueForSelectAllOnGotFocus)
             {
                 QtyUpDown.SelectAllOnGotFocus = true;
+            }
+            if (oldValueForDecimalSelectAllOnGotFocus)
+            {
+                DecimalQtyUpDown.SelectAllOnGotFocus = true;
             }
         }
 
