@@ -102,7 +102,8 @@ namespace Jalvivex.ClientTerminal
 				new DefaultLayoutFactory(container, container.Resolve<ILayoutManager>(), container.Resolve<IAuthenticationService>(),
 					settingsManager, noLayout).ProduceDefaultLayoutIfNecessary();
 				container.Resolve<IWindowSettingsManager>().CreateWindowWithSettings(typeof(CommonMainFormPresenter), null, null, "Main").ActivateView();
-				windowManager.Get<TrayPresenter>();
+				// The tray window stays hidden until a content shows it, but its thread runs its dispatcher from the start.
+				windowManager.Get<TrayPresenter>().UIThread.BeginInvoke(new Action(System.Windows.Threading.Dispatcher.Run));
 				container.Resolve<ICloseMinimizeManager>().MainWindow?.UIThread.Thread.Join();
 			}
 			else

@@ -17,7 +17,7 @@ namespace Jalvivex.ClientTerminal.Part.NotifyIcon
             // The tray icon opens TrayMenu on a right click; it is removed when this view's thread ends.
             var trayMenu = (ContextMenu)Resources["TrayMenu"];
             trayMenu.DataContext = viewModel;
-            var trayIcon = new System.Windows.Forms.NotifyIcon { Icon = System.Drawing.SystemIcons.Application, Text = "Jalvivex", Visible = true };
+            var trayIcon = new System.Windows.Forms.NotifyIcon { Icon = Properties.Resources.Jalvivex, Text = "Jalvivex", Visible = true };
             trayIcon.MouseUp += (s, e) => trayMenu.IsOpen = e.Button == System.Windows.Forms.MouseButtons.Right;
             Dispatcher.ShutdownStarted += (s, e) => trayIcon.Dispose();
         }

@@ -27,16 +27,17 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         private readonly SynchronizedDispatcherThreadEx bgThread;
         private IntPtr cachedHandle;
         private WpfWindowState lastState;
+        private bool shown;
 
         public ManagedWpfViewBase()
         {
             // The view is created on its window's UI thread, where the presenter threads are registered.
             this.bgThread = ThreadPresenterService.GetCurrentBackgroundThread();
-            this.Loaded += (s, e) => this.OnLoad();
+            this.Loaded += (s, e) => { this.WasShownBefore = true; this.OnLoad(); };
             this.ContentRendered += (s, e) =>
             {
-                if (this.WasShownBefore) return;
-                this.WasShownBefore = true;
+                if (this.shown) return;
+                this.shown = true;
                 this.OnShown();
             };
             this.IsVisibleChanged += (s, e) => this.VisibleChanged?.Invoke(this, EventArgs.Empty);
@@ -45,13 +46,13 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         public SynchronizedDispatcherThreadEx BgThread => this.bgThread;
 
         /// <summary>
-        /// Becomes true when the window has been rendered for the first time.
+        /// Becomes true when the window first loads, so the load applies its saved position, size and state.
         /// </summary>
         public bool WasShownBefore { get; private set; }
 
         public bool HasCustomChrome => WindowChrome.GetWindowChrome(this) != null;
 
-        public IntPtr Handle => new WindowInteropHelper(this).Handle;
+        public IntPtr Handle => this.InvokeRequired ? this.cachedHandle : new WindowInteropHelper(this).Handle;
 
         public IntPtr CachedHandle => this.cachedHandle;
 
@@ -61,8 +62,8 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
 
         public bool Visible
         {
-            get { return this.IsVisible; }
-            set { if (value) this.Show(); else this.Hide(); }
+            get { return this.Dispatcher.Invoke(() => this.IsVisible); }
+            set { if (this.InvokeRequired) this.BeginInvoke(new Action(() => this.Visible = value)); else if (value) this.Show(); else this.Hide(); }
         }
 
         /// <summary>
@@ -70,8 +71,8 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         /// </summary>
         public new FormWindowState WindowState
         {
-            get { return base.WindowState == WpfWindowState.Minimized ? FormWindowState.Minimized : base.WindowState == WpfWindowState.Maximized ? FormWindowState.Maximized : FormWindowState.Normal; }
-            set { base.WindowState = value == FormWindowState.Minimized ? WpfWindowState.Minimized : value == FormWindowState.Maximized ? WpfWindowState.Maximized : WpfWindowState.Normal; }
+            get { return this.Dispatcher.Invoke(() => base.WindowState == WpfWindowState.Minimized ? FormWindowState.Minimized : base.WindowState == WpfWindowState.Maximized ? FormWindowState.Maximized : FormWindowState.Normal); }
+            set { if (this.InvokeRequired) this.BeginInvoke(new Action(() => this.WindowState = value)); else base.WindowState = value == FormWindowState.Minimized ? WpfWindowState.Minimized : value == FormWindowState.Maximized ? WpfWindowState.Maximized : WpfWindowState.Normal; }
         }
 
         public event EventHandler HandleCreated;
@@ -158,7 +159,10 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
 
         public void SetOwnerHandle(IntPtr ownerHandle)
         {
-            new WindowInteropHelper(this).Owner = ownerHandle;
+            if (this.InvokeRequired)
+                this.BeginInvoke(new Action<IntPtr>(this.SetOwnerHandle), ownerHandle);
+            else
+                new WindowInteropHelper(this).Owner = ownerHandle;
         }
 
         public void Minimize() => base.WindowState = WpfWindowState.Minimized;
@@ -184,9 +188,15 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         /// <summary>
         /// Shows and restores the window; without stealFocus it is only brought to the front. The first show, made
         /// outside a dispatcher loop, runs this thread's dispatcher until the window closes or the dispatcher shuts down.
+        /// Called from another thread, it is queued on the window's dispatcher.
         /// </summary>
         public void ActivateView(bool stealFocus)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new Action<bool>(this.ActivateView), stealFocus);
+                return;
+            }
             if (!this.IsVisible)
             {
                 this.ShowActivated = stealFocus;
