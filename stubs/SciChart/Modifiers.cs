@@ -116,6 +116,26 @@ namespace SciChart.Charting.ChartModifiers
         }
     }
 
+    /// <summary>Holds its child modifiers and attaches them to the surface it is attached to.</summary>
+    public class ModifierGroup : ChartModifierBase
+    {
+        private readonly ChartModifierBase[] childModifiers;
+
+        public ModifierGroup(params ChartModifierBase[] childModifiers) => this.childModifiers = childModifiers;
+
+        public override void OnAttached()
+        {
+            foreach (var modifier in childModifiers)
+                modifier.ParentSurface = ParentSurface;
+        }
+
+        public override void OnDetached()
+        {
+            foreach (var modifier in childModifiers)
+                modifier.ParentSurface = null;
+        }
+    }
+
     /// <summary>Base of cursor-like modifiers: routes moves to the master or slave handler and keeps axis labels.</summary>
     public abstract class TooltipModifierBase : ChartModifierBase
     {

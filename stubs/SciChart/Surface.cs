@@ -1,9 +1,10 @@
 // Stand-in for SciChart, which no registry serves: written from this repository's calls only.
-// The surface holds its axes, series, annotations and modifier canvas; drawing does nothing.
+// The surface holds its axes, series, annotations, modifiers and modifier canvas; drawing does nothing.
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using SciChart.Charting.ChartModifiers;
 using SciChart.Charting.HistoryManagers;
 using SciChart.Charting.Visuals.Annotations;
 using SciChart.Charting.Visuals.Axes;
@@ -61,6 +62,8 @@ namespace SciChart.Charting.Visuals
 
     public class SciChartSurface : ContentControl, ISciChartSurface
     {
+        private ChartModifierBase chartModifier;
+
         public static readonly DependencyProperty AnnotationsProperty = Dp.Register<SciChartSurface, AnnotationCollection>(nameof(Annotations), null,
             (d, e) =>
             {
@@ -101,6 +104,18 @@ namespace SciChart.Charting.Visuals
         {
             get => (AnnotationCollection)GetValue(AnnotationsProperty);
             set => SetValue(AnnotationsProperty, value);
+        }
+
+        /// <summary>The surface's modifier, attached to it when set (the previous one is detached); no mouse input is routed to it.</summary>
+        public ChartModifierBase ChartModifier
+        {
+            get => chartModifier;
+            set
+            {
+                if (chartModifier != null) chartModifier.ParentSurface = null;
+                chartModifier = value;
+                if (value != null) value.ParentSurface = this;
+            }
         }
     }
 

@@ -6,28 +6,35 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Windows;
+using System.Windows.Data;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Settings.Utils.Segmenting;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.CoordinateMgmt;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts.Modifier;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Block;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.LastValueMarkers;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Orders;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Positions;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.UserCreated.Creation;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.YesterdayCloseAnnotation;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Models;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils;
 using Jalvivex.Common.Data.Generic.Points;
+using SciChart.Charting.ChartModifiers;
 using SciChart.Charting.Model;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Visuals;
 using SciChart.Charting.Visuals.Annotations;
+using SciChart.Charting.Visuals.Axes;
 
 namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
 {
@@ -57,8 +64,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
         /// <summary>
         /// The series' chart models in series order, as the surface shows them.
         /// </summary>
-        private readonly List<IChartSeriesViewModel> seriesSource = new List<IChartSeriesViewModel>();
+        private readonly ObservableCollection<IChartSeriesViewModel> seriesSource = new ObservableCollection<IChartSeriesViewModel>();
         private readonly List<IDisposable> blocks = new List<IDisposable>();
+        private readonly UserCreatedAnnotationBlock userAnnotations;
         private readonly OrdersAnnotationBlock orders;
         private readonly YesterdayCloseAnnotationBlock yesterdayClose;
         private readonly PositionsAnnotationBlock positions;
@@ -77,7 +85,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
 
             annotationManager.AddItemBlock(dayFrames);
             annotationManager.AddItemBlock(lastValueMarkers);
-            AddBlock(UserCreatedAnnotationBlock.Create(uiDispatcher, settings, presenter.AnnotationProvider,
+            AddBlock(userAnnotations = UserCreatedAnnotationBlock.Create(uiDispatcher, settings, presenter.AnnotationProvider,
                 new PanelCoordinateValueProvider(this, coordinateManager), Context, UserAnnotationsZIndex));
             AddBlock(yesterdayClose = YesterdayCloseAnnotationBlock.Create(uiDispatcher, Context, YesterdayCloseZIndex));
             AddBlock(orders = OrdersAnnotationBlock.Create(uiDispatcher, Context, OrdersZIndex));
@@ -137,7 +145,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
         private event EventHandler PointsRemoved;
 
         /// <summary>
-        /// Shows the panel on a surface: its axes, series and annotations.
+        /// Shows the panel on a surface: its axes, series, annotations and modifiers, each modifier
+        /// enabled in the mouse modes it acts in; the cursor, rollover and alerts creator act in all.
         /// </summary>
         public void Attach(SciChartSurface newSurface)
         {
@@ -146,9 +155,32 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
             {
                 surface.XAxes.Add(new CustomLabelsCategoryDateTimeAxis { MinorsPerMajor = 2 });
                 surface.YAxes.Add(new CustomNumericAxis());
+                var pan = new PanModifier();
+                BindingOperations.SetBinding(pan, PanModifier.VisibleRangeProperty,
+                    new Binding(nameof(AxisBase.VisibleRange)) { Source = surface.XAxes[0], Mode = BindingMode.TwoWay });
+                var annotationCreation = new CustomCollectionAnnotationCreationModifier { AnnotationCreator = userAnnotations };
+                BindingOperations.SetBinding(annotationCreation, CustomCollectionAnnotationCreationModifier.BindableAnnotationTypeProperty,
+                    new Binding("ChartSettings.AnnotationType") { Source = Context });
+                var alertsCreator = new AlertsCreatorModifier { ChartSeries = seriesSource };
+                BindingOperations.SetBinding(alertsCreator, AlertsCreatorModifier.TickerProperty, new Binding("ChartSettings.Ticker") { Source = Context });
+                surface.ChartModifier = new ModifierGroup(
+                    EnabledIn(pan, ChartMouseInteractionMode.Pan),
+                    EnabledIn(new SmartMouseWheelZoomModifier(), ChartMouseInteractionMode.Zoom),
+                    EnabledIn(new XAxisMasterDragModifier(), ChartMouseInteractionMode.Zoom),
+                    // A click that is no drag selects while panning too.
+                    EnabledIn(new SmartSeriesSelectionModifier(), ChartMouseInteractionMode.Select, ChartMouseInteractionMode.Pan),
+                    EnabledIn(annotationCreation, ChartMouseInteractionMode.Annotation),
+                    new SafeLabelsAllOverCursorModifier(), new SafeRolloverModifier(), alertsCreator);
             }
             surface.Annotations = annotationManager.Annotations;
             SubscribeSurface(Settings.RenderHQ);
+        }
+
+        private ChartModifierBase EnabledIn(ChartModifierBase modifier, params ChartMouseInteractionMode[] modes)
+        {
+            BindingOperations.SetBinding(modifier, UIElement.IsEnabledProperty, new Binding(nameof(PanelLayerContext.MouseInteractionMode))
+                { Source = Context, Converter = new FunctionMappedConverter(mode => modes.Contains((ChartMouseInteractionMode)mode)) });
+            return modifier;
         }
 
         private void SyncRenderableSeries()
