@@ -20,6 +20,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
         public ChartFormWpfView()
         {
             InitializeComponent();
+            // The zoom commands exist once the chart's template is applied; the zoom buttons bind them after this.
+            ChartControl.ApplyTemplate();
         }
 
         public event EventHandler TopUpAccount;
