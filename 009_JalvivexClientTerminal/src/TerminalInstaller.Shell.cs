@@ -19,6 +19,7 @@ using Jalvivex.ClientTerminal.Framework.Shtirlitz;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
 using Jalvivex.ClientTerminal.Framework.Tickers;
 using Jalvivex.ClientTerminal.Framework.Updates;
+using Jalvivex.ClientTerminal.Framework.Wpf.Controls;
 using Jalvivex.ClientTerminal.Part.ActivityLog;
 using Jalvivex.ClientTerminal.Part.Clock;
 using Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel;
@@ -86,6 +87,7 @@ namespace Jalvivex.ClientTerminal
 				Component.For<IHotkeyConflictService>().ImplementedBy<HotkeyConflictService>(),
 				Component.For<HotkeyManagerSettingsInterfaceInstaller>().LifestyleTransient(),
 				Component.For<ConflictServiceStarter>().Start(),
+				Component.For<CustomEditorControlWindsorFactoryInitializer>().Start(),
 				Component.For<IParentLinkDataServiceFactory>().ImplementedBy<ParentLinkDataServiceFactory>(),
 				Component.For<ILinkManager>().ImplementedBy<LinkManager>(),
 				Component.For<ILinkableExecutionQueryService>().ImplementedBy<LinkableExecutionQueryService>().LifestyleTransient(),
@@ -174,7 +176,8 @@ namespace Jalvivex.ClientTerminal
 				Component.For<Level2CommandsProvider>().Start(),
 				Component.For<Level2CenteringCommand>(),
 				Component.For<OrderCommandsProvider>().Start(),
-				Component.For<SendOrderCommand>());
+				Component.For<SendOrderCommand>(),
+				Component.For<OrderCommandParametersEditor>().LifestyleTransient());
 		}
 	}
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Windows.Input;
+using Castle.Core;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.Events;
@@ -39,6 +40,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
     /// View model for the chart order panel. It is built through a context-checking proxy, so
     /// members of the Ui and Bg interfaces are routed to their own threads.
     /// </summary>
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public class ChartOrderEntryViewModel : AutoNotifyBaseClass, IDisposable, IChartOrderEntryViewModelUi, IChartOrderEntryViewModelBg
     {
         private readonly IChartOrderEntryViewModelUi uiResolver;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Windows.Input;
+using Castle.Core;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
@@ -21,6 +22,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 	/// Calls that need the background thread go through backgroundResolver, and UI-bound calls go
 	/// through uiResolver.
 	/// </summary>
+	[Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
 	public abstract class ExecutionServerSettingsControlViewModel : AutoNotifyBaseClass, IExecutionServerSettingsControlViewModelUI, IExecutionServerSettingsControlViewModelBg
 	{
 		private readonly IExecutionServerSettingsControlViewModelUI uiResolver;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using Castle.Core;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
@@ -30,6 +31,7 @@ namespace Jalvivex.ClientTerminal.Part.ManualTradeControl
     /// IManualTradeControlViewModelUI calls to the UI dispatcher and the Bg interface to background
     /// context.
     /// </summary>
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public abstract class ManualTradeControlViewModel : AutoNotifyBaseClass, IManualTradeControlViewModelUI, IManualTradeControlViewModelBg, IDisposable
     {
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();

@@ -262,12 +262,13 @@ namespace Jalvivex.ClientTerminal.Part.OrderTableControl
         }
 
         /// <summary>
-        /// Only active orders can be replaced, and stop loss, take profit and trailing stop orders
-        /// are excluded. Returns silently for a null row.
+        /// Only New (resting) orders can be replaced, as the execution service replaces only those,
+        /// and stop loss, take profit and trailing stop orders are excluded. Returns silently for a
+        /// null row.
         /// </summary>
         void IOrderTableControlWpfViewModelUI.ShowReplaceOrderFormImpl(OrdersRow orderRow)
         {
-            if (orderRow == null || orderRow.Status != OrderStatus.Active || orderRow.OrderType == OrderType.StopLoss || 
+            if (orderRow == null || orderRow.Status != OrderStatus.New || orderRow.OrderType == OrderType.StopLoss || 
                 orderRow.OrderType == OrderType.TakeProfit || orderRow.OrderType == OrderType.TrailingStop)
                 return;
 

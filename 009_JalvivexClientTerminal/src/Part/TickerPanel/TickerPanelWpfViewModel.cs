@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Castle.Core;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Enums;
@@ -26,6 +27,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 	/// Abstract view model for the symbol box. Instances come from Create, which wraps it behind
 	/// the UI and background interfaces.
 	/// </summary>
+	[Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
 	public abstract class TickerPanelWpfViewModel : AutoNotifyBaseClass, ITickerPanelWpfViewModelUI, ITickerPanelWpfViewModelBg
 	{
 		/// <summary>

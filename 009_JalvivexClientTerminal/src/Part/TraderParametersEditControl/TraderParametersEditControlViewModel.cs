@@ -1,5 +1,6 @@
 namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
 {
+    using Castle.Core;
     using Jalvivex.ClientApi.Auth;
     using Jalvivex.ClientApi.Users;
     using Jalvivex.ClientTerminal.Framework.AutoNotify;
@@ -18,6 +19,7 @@ namespace Jalvivex.ClientTerminal.Part.TraderParametersEditControl
     using System;
     using System.Windows.Input;
 
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public abstract class TraderParametersEditControlViewModel : AutoNotifyBaseClass, ITraderParametersEditControlViewModelUI,
         ITraderParametersEditControlViewModelBg, IDisposable
     {

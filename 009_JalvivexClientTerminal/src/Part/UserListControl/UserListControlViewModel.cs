@@ -378,6 +378,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 			{
 				_showCloseOnly = value;
 				FilterUsers();
+				RaisePropertyChanged(nameof(ShowCloseOnly));
 			}
 		}
 
@@ -388,6 +389,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 			{
 				_showBadRiskRatioOnly = value;
 				FilterUsers();
+				RaisePropertyChanged(nameof(ShowBadRiskRatioOnly));
 			}
 		}
 
@@ -398,6 +400,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 			{
 				_showAutoflatProblemsOnly = value;
 				FilterUsers();
+				RaisePropertyChanged(nameof(ShowAutoflatProblemsOnly));
 			}
 		}
 

@@ -29,8 +29,8 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
                 else if (arg != null)
                     parameters[constructorParameters.First(p => !parameters.ContainsKey(p.Name) && p.ParameterType.IsInstanceOfType(arg)).Name] = arg;
 
-            var interceptorTypes = new[] { typeof(ContextCheckingInterceptor<TUIInterface>), typeof(ContextCheckingInterceptor<TBackgroundInterface>) }
-                .Concat(ContextCheckingProxyCreator.GetAttributeInterceptorTypes(typeof(TObject))).ToArray();
+            // The container itself adds the interceptors that the class's Interceptor attributes name.
+            var interceptorTypes = new[] { typeof(ContextCheckingInterceptor<TUIInterface>), typeof(ContextCheckingInterceptor<TBackgroundInterface>) };
             return ObjectResolver.Instance.ResolveViewModelClassProxy<TObject>(new[] { typeof(TUIInterface), typeof(TBackgroundInterface) },
                 new AllMethodsHook(), parameters, interceptorTypes);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Media;
 using System.Windows.Input;
+using Castle.Core;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Manager;
 using Jalvivex.ClientTerminal.Framework.Threading;
@@ -20,6 +21,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Tray
     /// Tray pop-up showing one unseen alert at a time, chosen from alerts whose notification type
     /// includes MessageBox.
     /// </summary>
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public class AlertsTrayViewModel : AutoNotifyBaseClass, IDisposable, IAlertsTrayViewModelBg, IAlertsTrayViewModelUi
     {
         private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
