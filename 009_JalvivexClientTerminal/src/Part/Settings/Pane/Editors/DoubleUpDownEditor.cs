@@ -8,10 +8,10 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
     /// <summary>
     /// A spinner for a double between minimum and maximum, stepping by increment.
     /// </summary>
-    public class DoubleUpDownEditor : EditorItemBase
+    public class DoubleUpDownEditor : UpDownEditorBase<double>
     {
         public DoubleUpDownEditor(string label, double minimum, double maximum, double increment)
-            : base(label, new DoubleUpDown { Minimum = minimum, Maximum = maximum, Increment = increment }, DoubleUpDown.ValueProperty)
+            : base(label, new DoubleUpDown(), minimum, maximum, increment)
         {
         }
 

@@ -8,10 +8,10 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
     /// <summary>
     /// A spinner for an integer between minimum and maximum, stepping by increment.
     /// </summary>
-    public class IntegerUpDownEditor : EditorItemBase
+    public class IntegerUpDownEditor : UpDownEditorBase<int>
     {
         public IntegerUpDownEditor(string label, int minimum, int maximum, int increment)
-            : base(label, new IntegerUpDown { Minimum = minimum, Maximum = maximum, Increment = increment }, IntegerUpDown.ValueProperty)
+            : base(label, new IntegerUpDown(), minimum, maximum, increment)
         {
         }
 
