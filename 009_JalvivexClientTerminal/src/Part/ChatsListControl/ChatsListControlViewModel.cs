@@ -141,6 +141,8 @@ namespace Jalvivex.ClientTerminal.Part.ChatsListControl
                 return;
             rows.Add(new ChatListRow(title, unreadCount));
             ApplyFilter();
+            // The settings' conversation may be the row just added (it comes after the settings).
+            RaisePropertyChanged(nameof(SelectedRow));
         }
 
         /// <summary>
