@@ -24,6 +24,10 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
         private readonly Action<bool> hasValueSetter;
         private readonly ISettings owner;
         private readonly Dictionary<T, T> proxies = new Dictionary<T, T>(ReferenceEqualityComparer.Instance);
+        /// <summary>
+        /// Equals too goes through the item proxies' interceptor, which compares the items they point at.
+        /// </summary>
+        private static readonly ProxyGenerationOptions ProxyOptions = new ProxyGenerationOptions(new EqualsInterceptingHook());
         private ISettingsBindingList<T> parent;
 
         public SettingsBindingList(IList<T> items, Func<bool> hasValueGetter, Action<bool> hasValueSetter, ISettings owner)
@@ -200,7 +204,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
             if (item == null)
                 return null;
             if (!proxies.TryGetValue(item, out var proxy))
-                proxies[item] = proxy = (T)AutoNotifyUtils.PersistentProxyGenerator.CreateClassProxyWithTarget(typeof(T), item,
+                proxies[item] = proxy = (T)AutoNotifyUtils.PersistentProxyGenerator.CreateClassProxyWithTarget(typeof(T), item, ProxyOptions,
                     new InstancePointingInterceptor<T>(this, item));
             return proxy;
         }
@@ -219,7 +223,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
 
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, items.IndexOf((T)sender)));
+            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, items.IndexOf((T)sender), TypeDescriptor.GetProperties(sender)[e.PropertyName]));
             Save();
         }
 
@@ -281,6 +285,14 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
         }
 
         #endregion
+
+        private class EqualsInterceptingHook : AllMethodsHook
+        {
+            public override bool ShouldInterceptMethod(Type type, System.Reflection.MethodInfo methodInfo)
+            {
+                return methodInfo.Name == nameof(Equals) || base.ShouldInterceptMethod(type, methodInfo);
+            }
+        }
 
         /// <summary>
         /// The items as Collection&lt;T&gt; sees them: proxies of the current items on reading,
