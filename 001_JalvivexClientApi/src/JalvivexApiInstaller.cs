@@ -41,7 +41,7 @@ namespace Jalvivex.ClientApi
                 Component.For<IServerRelatedUsersProvider, IExecutionServerNamesProvider, JalvivexExecutionServerNameProvider>().ImplementedBy<JalvivexExecutionServerNameProvider>(),
                 Component.For<IJsonSerializer>().ImplementedBy<CondensedJsonSerializer>(),
                 Component.For<ICurrentUserParametersProvider<ImmutableTradingParameters>>().ImplementedBy<CurrentUserParametersProvider<ImmutableTradingParameters>>(),
-                Component.For<NativeAccountIdParametersProvider, IParametersProvider<NativeAccountIdParameters>, INativeAccountIdProvider>().ImplementedBy<NativeAccountIdParametersProvider>(),
+                Component.For<NativeAccountIdParametersProvider, IParametersProvider<NativeAccountIdParameters>, INativeAccountIdProvider>().ImplementedBy<NativeAccountIdParametersProvider>().Start(),
                 Component.For<IRiskStatusProvider>().ImplementedBy<RiskStatusProvider>()
             );
             // Kept in a separate virtual method so a derived installer can swap the HTTP and
