@@ -27,7 +27,7 @@ namespace Jalvivex.ClientTerminal
 				// the row controls' cell activator, which the level 1 control shares
 				Component.For<IActivator>().ImplementedBy<MemoizedActivator>().DependsOn(Dependency.OnValue("threadsafe", true)),
 				Component.For<IAlertRulesStorage, IAlertRulesProvider>().ImplementedBy<AlertRulesStorage>(),
-				Component.For<IAlertsHistoryStorage>().ImplementedBy<AlertsHistoryStorage>(),
+				Component.For<IAlertsHistoryStorage>().ImplementedBy<AlertsHistoryStorage>().Start(),
 				Component.For<IAlertsService, IAlertEventsProvider, IAlertRulesInspector>().ImplementedBy<AlertsService>()
 					.StartUsingMethod(s => s.Start()).StopUsingMethod(s => s.Stop()));
 
