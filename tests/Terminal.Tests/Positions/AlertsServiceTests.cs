@@ -6,6 +6,7 @@ using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.ClientApi.Service;
+using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Service;
 using Jalvivex.Common.Time;
@@ -39,7 +40,17 @@ namespace Terminal.Tests.Positions
             public void Add(AlertRule rule) { List.Add(rule); AlertRuleAdded?.Invoke(rule); }
         }
 
+        private class DataParameters : IParametersProvider<ImmutableDataParameters>
+        {
+            public readonly List<ImmutableDataParameters> List = new List<ImmutableDataParameters>();
+            public event EventHandler<ParametersChangedEventArgs<ImmutableDataParameters>> ParametersChanged;
+            public ImmutableDataParameters FindParameters(string login, Guid segmentId) => null;
+            public List<ImmutableDataParameters> GetAllParameters(string login) => List;
+            public void Arrive(string login) => ParametersChanged?.Invoke(this, new ParametersChangedEventArgs<ImmutableDataParameters>(Guid.Empty, default, login, null));
+        }
+
         private readonly Rules rules = new Rules();
+        private readonly DataParameters parameters = new DataParameters { List = { null } };
         private readonly Dictionary<string, Delegate> handlers = new Dictionary<string, Delegate>();
         private readonly List<string> events = new List<string>();
         private string refused;
@@ -54,9 +65,9 @@ namespace Terminal.Tests.Positions
                     handlers[i.Method.Name] = (Delegate)i.Arguments[1];
                 return null;
             });
-            var user = Fake<ICurrentUserService>(i => Task.FromResult<ImmutableUserInfo>(null));
+            var user = Fake<ICurrentUserService>(i => i.Method.Name == "FindLoginSync" ? "alice" : Task.FromResult<ImmutableUserInfo>(null));
             var time = Fake<ITimeService>(i => new DateTime(2024, 1, 2, 10, 0, 0));
-            var service = new AlertsService(rules, dataService, user, time, new AlertsCountMetricSender(Fake<IMetricsSender>()));
+            var service = new AlertsService(rules, dataService, user, parameters, time, new AlertsCountMetricSender(Fake<IMetricsSender>()));
             service.AlertTriggered += (s, e) => events.Add("triggered " + e.AlertRule.Description);
             service.AlertSubscriptionFailed += (s, e) => events.Add("failed " + e.AlertRule.Description);
             service.TooManyRulesDetected += (s, e) => events.Add("too many");
@@ -90,6 +101,20 @@ namespace Terminal.Tests.Positions
             Bid(9.5);
             Bid(10.2);
             Assert.Equal(new[] { "triggered bid", "triggered bid" }, events);
+        }
+
+        [Fact]
+        public void StoredRulesAreFollowedOnceTheUsersDataParametersArrive()
+        {
+            parameters.List.Clear();
+            rules.List.Add(Rule("AAA~US", AlertTrigger.Bid, AlertCondition.MoreOrEquals, 10, "bid"));
+            Start();
+            parameters.Arrive("bob");
+            Assert.Empty(handlers);
+
+            parameters.Arrive("ALICE");
+            Bid(10);
+            Assert.Equal(new[] { "triggered bid" }, events);
         }
 
         [Fact]

@@ -6,8 +6,10 @@ using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Data.Events;
 using Jalvivex.ClientApi.Service;
+using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.Common.Time;
+using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using NLog;
 
 namespace Jalvivex.ClientTerminal.Part.Alerts.Service
@@ -16,7 +18,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Service
     /// Follows every stored rule on the level 1 data of its ticker (quotes for bid and ask, prints
     /// for the last price) and raises AlertTriggered when the price crosses the rule's level: the
     /// condition holds where it did not on the price before (or there was none). The rule stays and
-    /// fires again on the next crossing. Subscriptions start once the user has logged in.
+    /// fires again on the next crossing. Subscriptions start once the user has logged in and the user's data
+    /// parameters, which follow the login and without which every data subscription is refused, are known.
     /// </summary>
     public class AlertsService : IAlertsService, IAlertEventsProvider, IAlertRulesInspector
     {
@@ -30,6 +33,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Service
         private readonly IAlertRulesProvider rulesProvider;
         private readonly IDataService dataService;
         private readonly ICurrentUserService currentUserService;
+        private readonly IParametersProvider<ImmutableDataParameters> dataParametersProvider;
         private readonly ITimeService timeService;
         private readonly AlertsCountMetricSender metricSender;
         private readonly object sync = new object();
@@ -41,8 +45,9 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Service
         private bool isRunning;
 
         public AlertsService(IAlertRulesProvider rulesProvider, IDataService dataService, ICurrentUserService currentUserService,
-            ITimeService timeService, AlertsCountMetricSender metricSender)
+            IParametersProvider<ImmutableDataParameters> dataParametersProvider, ITimeService timeService, AlertsCountMetricSender metricSender)
         {
+            this.dataParametersProvider = dataParametersProvider;
             this.rulesProvider = rulesProvider;
             this.dataService = dataService;
             this.currentUserService = currentUserService;
@@ -63,23 +68,40 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Service
         {
             currentUserService.GetUserAsync().ContinueWith(t =>
             {
-                lock (sync)
-                {
-                    isRunning = true;
-                }
-                rulesProvider.AlertRuleAdded += OnRuleAdded;
-                rulesProvider.AlertRuleChanged += OnRuleChanged;
-                rulesProvider.AlertRuleRemoved += OnRuleRemoved;
-                foreach (var rule in rulesProvider.GetAllAlertRules())
-                {
-                    AddRule(rule);
-                }
-                UpdateRulesCount();
+                dataParametersProvider.ParametersChanged += OnDataParametersChanged;
+                if (dataParametersProvider.GetAllParameters(currentUserService.FindLoginSync()).Count > 0)
+                    Follow();
             }, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously);
+        }
+
+        private void OnDataParametersChanged(object sender, ParametersChangedEventArgs<ImmutableDataParameters> e)
+        {
+            if (string.Equals(e.Key.Login, currentUserService.FindLoginSync(), StringComparison.OrdinalIgnoreCase))
+                Follow();
+        }
+
+        private void Follow()
+        {
+            lock (sync)
+            {
+                if (isRunning)
+                    return;
+                isRunning = true;
+            }
+            dataParametersProvider.ParametersChanged -= OnDataParametersChanged;
+            rulesProvider.AlertRuleAdded += OnRuleAdded;
+            rulesProvider.AlertRuleChanged += OnRuleChanged;
+            rulesProvider.AlertRuleRemoved += OnRuleRemoved;
+            foreach (var rule in rulesProvider.GetAllAlertRules())
+            {
+                AddRule(rule);
+            }
+            UpdateRulesCount();
         }
 
         public void Stop()
         {
+            dataParametersProvider.ParametersChanged -= OnDataParametersChanged;
             rulesProvider.AlertRuleAdded -= OnRuleAdded;
             rulesProvider.AlertRuleChanged -= OnRuleChanged;
             rulesProvider.AlertRuleRemoved -= OnRuleRemoved;
