@@ -490,12 +490,13 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
             }
 
             // Any per-market unit change recomputes the effective SizeUnits for the current
-            // ticker. Only US and UTEX/UTEXEXT are read in GetSizeUnitsSetting; every other market
+            // ticker. Only US and UTEX/UTEXUSDT are read in GetSizeUnitsSetting; every other market
             // falls back to Shares.
             if (propertyName == nameof(Level2FormSettings.MicexSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.RtsSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.UsSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.HitBtcSizeUnits) ||
+                propertyName == nameof(Level2FormSettings.UtexSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.UxSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.OpraSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.CmeSizeUnits) ||

@@ -60,12 +60,14 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Data
 
         /// <summary>
         /// Fields left null in the partial info keep their current values, e.g. {Ticker=null,
-        /// Segment=Nasdaq} applied to {JNJ~US, X} gives {JNJ~US, Nasdaq}.
+        /// Segment=Nasdaq} applied to {JNJ~US, X} gives {JNJ~US, Nasdaq}. A ticker of a known market
+        /// other than the current segment's comes with its own market, so the link stays valid.
         /// </summary>
         public LinkInfo GetMergedInfo(PartialLinkInfo newLinkInfo)
         {
             var ticker = newLinkInfo.Ticker ?? Ticker;
-            var segment = newLinkInfo.SegmentOrMarket ?? SegmentOrMarket;
+            var market = newLinkInfo.Ticker.GetMarket();
+            var segment = newLinkInfo.SegmentOrMarket ?? (market == MajorMarkets.Unknown || market == (MajorMarkets) SegmentOrMarket ? SegmentOrMarket : market.ToSegmentOrMarket());
 
             return new LinkInfo(ticker, segment);
         }
