@@ -32,7 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Day
                     baseColor.Value.B)),
             StrokeThickness = 1,
             SnapsToDevicePixels = true,
-            CoordinateMode = AnnotationCoordinateMode.RelativeX,
+            CoordinateMode = AnnotationCoordinateMode.RelativeY,
             Y1 = 0.0,
             Y2 = 1.0,
             VerticalAlignment = VerticalAlignment.Center
