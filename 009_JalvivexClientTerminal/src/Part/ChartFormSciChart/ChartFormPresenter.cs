@@ -183,12 +183,12 @@ namespace Jalvivex.ClientTerminal.Part.ChartFormSciChart
             this.AddDisposablePresenter(this.chartOrderPresenter);
             this.AddDisposablePresenter(this.chartOrderSettingsPresenter);
 
-            // A ticker passed on creation goes through the normal link path; settings usually do
+            // A ticker passed on creation goes through the link handler; settings usually do
             // not exist yet, so it is parked in preSettingsLinkInfo.
             var parameterTicker = this.GetParameter<string>(TickerParameterKey);
             if (!string.IsNullOrWhiteSpace(parameterTicker))
             {
-                this.RaiseLinkChanged(parameterTicker);
+                this.HandleLinkChanged(new PartialLinkInfo(parameterTicker));
             }
         }
 

@@ -138,12 +138,12 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
             // of its own.
             level1BidAskControlPresenter.SetModel(level1ControlPresenter.Model);
 
-            // A ticker passed at creation is raised as a link change. Because settings do not
-            // exist yet, it is stored for ApplySettings to merge.
+            // A ticker passed at creation is stored for ApplySettings to merge: settings do not exist
+            // yet, and nothing listens to this window's link changes before it is created.
             string ticker = GetParameter(TickerParameterKey, (string) null);
             if (ticker != null)
             {
-                ConvertToComlementaryLinkAndRaiseLinkChanged(ticker);
+                preSettingsLinkInfo = new PartialLinkInfo(ticker);
             }
 
             AddDisposablePresenter(tickerPanelPresenter);

@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesForm {
             // yet, so HandleLinkChanged parks it.
             string ticker = GetParameter(TickerParameterKey, (string) null);
             if (ticker != null)
-                RaiseLinkChanged(ticker);
+                HandleLinkChanged(new PartialLinkInfo(ticker));
 
             AddDisposablePresenter(timeSalesControlPresenter);
             AddDisposablePresenter(tickerPanelPresenter);

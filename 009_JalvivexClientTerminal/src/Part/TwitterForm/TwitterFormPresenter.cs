@@ -66,11 +66,11 @@ namespace Jalvivex.ClientTerminal.Part.TwitterForm {
             AddDisposablePresenter(linkerControlPresenter);
             AddDisposablePresenter(twitterControlPresenter);
 
-            // A ticker passed at creation is announced as a link change; if settings are not yet
-            // applied it is parked in preSettingsLinkInfo by HandleLinkChanged.
+            // A ticker passed at creation goes to HandleLinkChanged; if settings are not yet
+            // applied it is parked in preSettingsLinkInfo there.
             string ticker = GetParameter(TickerParameterKey, (string) null);
             if (!string.IsNullOrEmpty(ticker)) {
-                RaiseLinkChanged(ticker);
+                HandleLinkChanged(new PartialLinkInfo(ticker));
             }
         }
 
