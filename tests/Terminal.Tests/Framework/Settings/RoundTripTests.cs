@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.IO;
+using Jalvivex.ClientTerminal.Framework.Linkage;
+using Jalvivex.ClientTerminal.Framework.Linkage.Data;
+using Jalvivex.ClientTerminal.Framework.Settings;
+using Jalvivex.ClientTerminal.Framework.Tickers;
+using Jalvivex.Config.Enums;
+using Xunit;
+
+namespace Terminal.Tests.Framework.Settings
+{
+    public class RoundTripTests
+    {
+        /// <summary>
+        /// The default layout links its windows to a group showing AAPL~US on the US market; after a restart the
+        /// group's link is still valid, so the linked windows subscribe to its data again.
+        /// </summary>
+        [Fact]
+        public void ALinkGroupKeepsItsMarketAcrossARestart()
+        {
+            var links = new LinkManagerSettingsBackend { PersistId = LinkManager.LinkManagerPersistId, LinkGroupsHasValue = true };
+            links.LinkGroups[0].LinkInfo = new LinkInfo("AAPL~US", MajorMarkets.USMARKET.ToSegmentOrMarket());
+            var stream = new MemoryStream();
+            XmlSettingsStorage.DoSaveToStream(new Dictionary<string, ISettingsBackend> { { links.PersistId, links } }, stream);
+            stream.Position = 0;
+
+            var read = (LinkManagerSettingsBackend)ReadingStorage.Read(stream)[LinkManager.LinkManagerPersistId];
+
+            LinkInfo link = read.LinkGroups[0].LinkInfo;
+            Assert.Equal("AAPL~US", link.Ticker);
+            Assert.True(link.IsValid());
+        }
+    }
+}
