@@ -610,7 +610,7 @@ namespace Jalvivex.ClientTerminal.Part.WindowMenu
 
             // The whole argument is quoted so a path with spaces stays one argument.
             ProgramManager.AfterShutdown += 
-                (s, e) => Process.Start(Assembly.GetEntryAssembly().Location,
+                (s, e) => Process.Start(Environment.ProcessPath,
                     "\"--layout=" + layoutFilename + "\"");
             closeMinimizeManager.ExitApplication(true);
         }

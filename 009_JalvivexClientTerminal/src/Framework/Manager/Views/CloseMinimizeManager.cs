@@ -410,8 +410,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
         // run side by side.
         ProgramManager.AfterShutdown += (s, a) =>
                                         System.Diagnostics.Process.Start(
-                                                                         System.Reflection.Assembly.GetEntryAssembly()
-                                                                               .Location,
+                                                                         System.Environment.ProcessPath,
                                                                          currentParameters);
 
         // Passing true suppresses the exit confirmation, because the user already agreed to
