@@ -388,10 +388,10 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
                                             MessageBoxDefaultButton.Button1, null);
       if (dialogResult == DialogResult.Yes)
       {
-        // Rebuilds the command line for the restarted process. It adds --noupdate and the
-        // encrypted password parameter when they are not already present, so each is appended at
-        // most once.
-        var currentParameters = System.Diagnostics.Process.GetCurrentProcess().StartInfo.Arguments;
+        // The restarted process gets --noupdate and the encrypted password only: the start's own
+        // arguments (--layout=, --nolayout) would replace the setting just changed, and on .NET the
+        // current process's StartInfo can't be read (it throws).
+        var currentParameters = string.Empty;
         var noupdateParam = "--noupdate";
 
         if (!currentParameters.Contains(noupdateParam))
