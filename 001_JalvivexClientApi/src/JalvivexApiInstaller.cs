@@ -42,7 +42,7 @@ namespace Jalvivex.ClientApi
                 Component.For<IJsonSerializer>().ImplementedBy<CondensedJsonSerializer>(),
                 Component.For<ICurrentUserParametersProvider<ImmutableTradingParameters>>().ImplementedBy<CurrentUserParametersProvider<ImmutableTradingParameters>>(),
                 Component.For<NativeAccountIdParametersProvider, IParametersProvider<NativeAccountIdParameters>, INativeAccountIdProvider>().ImplementedBy<NativeAccountIdParametersProvider>().Start(),
-                Component.For<IRiskStatusProvider>().ImplementedBy<RiskStatusProvider>()
+                Component.For<IRiskStatusProvider>().ImplementedBy<RiskStatusProvider>().LifestyleTransient()
             );
             // Kept in a separate virtual method so a derived installer can swap the HTTP and
             // sign-on clients.

@@ -84,7 +84,7 @@ namespace Jalvivex.TradingServers
 			On<UserLoginMessage>(Login);
 			On<UsersDatabaseRequest>((m, ch) => IfLoggedIn(ch, s =>
 				Send(new UsersDatabaseResponse(m.RequestId, m.Restart ? accounts.Users.Where(u => u.Login != s.Login) : Enumerable.Empty<ImmutableUserInfo>()), ch)));
-			On<UserInfoRequest>((m, ch) => IfLoggedIn(ch, s => Send(new UserInfoResponse(m.RequestId, accounts.User(m.Login)), ch)));
+			On<UserInfoRequest>((m, ch) => IfLoggedIn(ch, s => Send(new UserInfoResponse(m.RequestId, accounts.Users.FirstOrDefault(u => u.Login == m.Login?.ToLowerInvariant())), ch)));
 			On<TradingParametersDatabaseRequest>((m, ch) => IfLoggedIn(ch, s => Send(accounts.Trading(m), ch)));
 			On<DataParametersDatabaseRequest>((m, ch) => IfLoggedIn(ch, s =>
 				Send(new DataParametersDatabaseResponse(m.RequestId, (m.Logins ?? (IList<string>)new string[0]).Select(l => accounts.Data(l.ToLowerInvariant(), m.Mode))), ch)));
