@@ -50,11 +50,12 @@ namespace Jalvivex.ClientApi.Data
 
         private void OnServerStatusChanged(object sender, ServerStatusChangedArgs e)
         {
-            // On every execution server login, all tickers counted for that channel are sent again
-            // in one batch.
+            // On every execution server login, all tickers counted for that server are sent again
+            // in one batch; they are counted under the server's login, the status names its channel.
             if (e.ServerName == "ExecutionServer" && e.Status == (Common.Auth.ServerConnectionStatus)ClientConnectionStatus.Log_In)
             {
-                ResubscribeLevel1(e.ServerChannelName);
+                var server = _serversMultiplexor.ExecutionServerInfos.FirstOrDefault(s => ChannelNames.GenerateSpecificChannelName(e.ServerName, s.Address, s.Port) == e.ServerChannelName);
+                if (server != null) ResubscribeLevel1(server.ServerLogin);
             }
         }
 
