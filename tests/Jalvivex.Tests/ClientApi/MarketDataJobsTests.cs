@@ -17,7 +17,9 @@ using Xunit;
 
 namespace Jalvivex.Tests.ClientApi
 {
-	/// <summary>Market data jobs across a reconnect to the stand-in servers.</summary>
+	/// <summary>Market data jobs across a reconnect to the stand-in servers; run alone, as the servers give up their ports and take them again.</summary>
+	[CollectionDefinition(nameof(MarketDataJobsTests), DisableParallelization = true)]
+	[Collection(nameof(MarketDataJobsTests))]
 	public class MarketDataJobsTests
 	{
 		private class Client : DefaultClient
