@@ -975,11 +975,11 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
         protected override void OnSorting(DataGridSortingEventArgs e)
         {
             // base.OnSorting raises the Sorting event, which the handler below can mark as
-            // handled, and then applies the default sort. Afterwards column.SortDirection holds
-            // the final state that is saved.
+            // handled (it then saves the sort it chose itself), and then applies the default sort.
+            // Afterwards column.SortDirection holds the final state that is saved.
             base.OnSorting(e);
 
-            if ((ignoreControlChange) || (!SettingsApplied))
+            if ((ignoreControlChange) || (!SettingsApplied) || e.Handled)
             {
                 return;
             }
@@ -1002,17 +1002,17 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             {
                 if (column.SortDirection.Value == ListSortDirection.Descending)
                 {
+                    column.SortDirection = null;
                     if (defaultSortedColumn != null)
                     {
                         SortColumn(defaultSortedColumn.Item1, defaultSortedColumn.Item2);
                         using (new IgnoreSettingsChange(this))
                         {
-                            UpdateSortedColumnId(e.Column);
+                            UpdateSortedColumnId(FindColumnById(defaultSortedColumn.Item1));
                         }
                     }
                     else
                     {
-                        column.SortDirection = null;
                         ClearSorting();
 
                         using (new IgnoreSettingsChange(this))
