@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Controls;
+using Jalvivex.ClientTerminal.Part.TickerPanel;
 
 namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows
 {
@@ -8,17 +9,22 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Windows
     /// </summary>
     public partial class OpenWindowParametersEditor : UserControl, IDisposable
     {
+        private readonly TickerPanelPresenter tickerPanelPresenter;
+
         public OpenWindowParametersEditor()
         {
             InitializeComponent();
+            // The ticker picked in the box is the one the hotkey opens its window with.
+            tickerPanelPresenter = new TickerPanelPresenter(TickerComboBox.TickerPanelView);
+            tickerPanelPresenter.TickerChanged += ticker => { if (Parameters != null) Parameters.Ticker = ticker; };
         }
 
         /// <summary>
-        /// Defaults to null with no change callback, so setting it does not update the picker by
-        /// itself.
+        /// Defaults to null; the picker shows the ticker of the parameters set here.
         /// </summary>
         public static readonly System.Windows.DependencyProperty ParametersProperty =
-            System.Windows.DependencyProperty.Register(nameof(Parameters), typeof(OpenWindowWithSpecifiedTickerCommandParameters), typeof(OpenWindowParametersEditor), new System.Windows.PropertyMetadata(null, null));
+            System.Windows.DependencyProperty.Register(nameof(Parameters), typeof(OpenWindowWithSpecifiedTickerCommandParameters), typeof(OpenWindowParametersEditor),
+                new System.Windows.PropertyMetadata(null, (d, e) => ((OpenWindowParametersEditor)d).tickerPanelPresenter.SetTicker(((OpenWindowWithSpecifiedTickerCommandParameters)e.NewValue)?.Ticker)));
 
         public OpenWindowWithSpecifiedTickerCommandParameters Parameters
         {
