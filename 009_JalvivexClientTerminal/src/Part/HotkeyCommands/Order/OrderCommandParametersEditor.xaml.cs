@@ -21,6 +21,9 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 			ViewModel = AutoNotifyPropertyChangedProxyCreator.Instance.Create<OrderCommandParametersEditorViewModel>(this);
 			this.destinationsProvider = destinationsProvider;
 			InitializeComponent();
+			OrderTypeCombo.ItemsSource = Enum.GetValues(typeof(OrderCommandType));
+			LimitPriceSourceCombo.ItemsSource = Enum.GetValues(typeof(PriceSource));
+			StopPriceSourceCombo.ItemsSource = Enum.GetValues(typeof(PriceSource));
 		}
 
 		public OrderCommandParametersEditorViewModel ViewModel { get; set; }

@@ -23,6 +23,9 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order.DesignOrderCommandPa
             // raises no change notification, so XAML bindings to it must find it already set.
             this.ViewModel = AutoNotifyPropertyChangedProxyCreator.Instance.Create<OrderCommandParametersEditorViewModel>(this);
             this.InitializeComponent();
+            this.OrderTypeCombo.ItemsSource = Enum.GetValues(typeof(OrderCommandType));
+            this.LimitPriceSourceCombo.ItemsSource = Enum.GetValues(typeof(PriceSource));
+            this.StopPriceSourceCombo.ItemsSource = Enum.GetValues(typeof(PriceSource));
         }
 
         public OrderCommandParametersEditorViewModel ViewModel { get; set; }
