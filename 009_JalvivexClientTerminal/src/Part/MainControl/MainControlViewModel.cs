@@ -139,7 +139,15 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
             get => selectorViewModel;
         }
 
-        public virtual bool IsPnLMode { get; set; }
+        public virtual bool IsPnLMode
+        {
+            get => isPnLMode;
+            set
+            {
+                isPnLMode = value;
+                this.RaisePropertyChanged(() => IsPnLMode);
+            }
+        }
 
         void IMainControlViewModelUI.UpdateMarketState(MarketTraderStateModel model)
         {
@@ -237,6 +245,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 
         private bool isLoaded;
         private bool isDisposed;
+        private bool isPnLMode;
 
         private readonly ObservableCollection<MarketSummaryViewModel> marketSummaries = new ObservableCollection<MarketSummaryViewModel>();
 
