@@ -37,6 +37,8 @@ namespace Jalvivex.ClientTerminal.Part.Tray
             _trayView.CurrentContent = content;
             var size = Screen.PrimaryScreen.WorkingArea;
             _trayView.TopLeft = new Point(size.Right - content.Width - Margin, size.Bottom - content.Height - Margin);
+            // Hide all minimizes the hidden tray too; a content shown later opens it in its normal state.
+            _trayView.WindowState = FormWindowState.Normal;
             _trayView.Visible = true;
         }
 
