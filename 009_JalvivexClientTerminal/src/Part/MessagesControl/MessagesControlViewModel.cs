@@ -42,16 +42,16 @@ namespace Jalvivex.ClientTerminal.Part.MessagesControl
                 ((INotifyPropertyChanged)settings).PropertyChanged -= OnSettingsPropertyChanged;
             settings = newSettings;
             ((INotifyPropertyChanged)settings).PropertyChanged += OnSettingsPropertyChanged;
-            ShowConversation();
+            uiResolver.ShowConversation();
         }
 
         private void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(MessagesFormSettings.CurrentConversation))
-                ShowConversation();
+                uiResolver.ShowConversation();
         }
 
-        private void ShowConversation()
+        void IMessagesControlViewModelUI.ShowConversation()
         {
             messages.Clear();
             var conversation = settings.CurrentConversation;
