@@ -92,8 +92,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View
                 settings.Panels.CollectionChanged += uiResolver.PanelsOnCollectionChanged;
                 foreach (var name in new[] { nameof(AnnotationType), nameof(ChartOverviewTogglerHeight), nameof(MouseInteractionMode), nameof(ShowToolbox) })
                     RaisePropertyChanged(name);
-                RebuildPanelList(true);
-                IsOverviewShownUpdated();
+                uiResolver.RebuildPanelList(true);
+                uiResolver.IsOverviewShownUpdated();
             }
         }
 
