@@ -100,7 +100,7 @@ namespace Jalvivex.ClientTerminal.Part.ChatsListControl
                 ((INotifyPropertyChanged)settings).PropertyChanged -= OnSettingsPropertyChanged;
             settings = newSettings;
             ((INotifyPropertyChanged)settings).PropertyChanged += OnSettingsPropertyChanged;
-            ApplyFilter();
+            uiResolver.ApplyFilter();
             RaisePropertyChanged(nameof(SelectedRow));
             RaisePropertyChanged(nameof(Filter));
         }
@@ -108,8 +108,10 @@ namespace Jalvivex.ClientTerminal.Part.ChatsListControl
         private void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(MessagesFormSettings.Filter))
-                ApplyFilter();
+                uiResolver.ApplyFilter();
         }
+
+        void IChatsListControlViewModelUI.ApplyFilter() => ApplyFilter();
 
         private void ApplyFilter()
         {

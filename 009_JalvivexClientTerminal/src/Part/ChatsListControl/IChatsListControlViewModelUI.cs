@@ -12,5 +12,8 @@ namespace Jalvivex.ClientTerminal.Part.ChatsListControl
 
         [IsAsync]
         void UpdateRow(ChatListRow conversation);
+
+        [IsAsync]
+        void ApplyFilter();
     }
 }
