@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
@@ -27,6 +28,11 @@ namespace Jalvivex.ClientTerminal.Part.WindowDispatcher
 
         public void ApplySettings(WindowDispatcherFormSettings newSettings)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<WindowDispatcherFormSettings>(ApplySettings), newSettings);
+                return;
+            }
             settings = newSettings;
             ApplySettings(newSettings.WindowSettings);
             ViewModel.CpuRefreshDelay = newSettings.CpuRefreshDelay;
