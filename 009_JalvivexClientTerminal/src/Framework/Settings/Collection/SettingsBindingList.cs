@@ -223,7 +223,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Collection
 
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, items.IndexOf((T)sender), TypeDescriptor.GetProperties(sender)[e.PropertyName]));
+            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, items.IndexOf((T)sender), e.PropertyName == null ? null : TypeDescriptor.GetProperties(sender)[e.PropertyName]));
             Save();
         }
 

@@ -69,7 +69,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Service
             currentUserService.GetUserAsync().ContinueWith(t =>
             {
                 dataParametersProvider.ParametersChanged += OnDataParametersChanged;
-                if (dataParametersProvider.GetAllParameters(currentUserService.FindLoginSync()).Count > 0)
+                var login = currentUserService.FindLoginSync();
+                if (login != null && dataParametersProvider.GetAllParameters(login).Count > 0)
                     Follow();
             }, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously);
         }

@@ -22,6 +22,8 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys.EventEditors
         public MouseClickEditor()
         {
             ViewModel = AutoNotifyPropertyChangedProxyCreator.Instance.Create<MouseClickEditorViewModel>();
+            // A binding without a click yet starts from a plain one, which the view model's accessors need.
+            ViewModel.MouseClickEvent = new MouseClickEvent();
             ViewModel.PropertyChanged += OnViewModelPropertyChanged;
             InitializeComponent();
             ButtonsCombo.ItemsSource = Enum.GetValues(typeof(MyMouseButtons));

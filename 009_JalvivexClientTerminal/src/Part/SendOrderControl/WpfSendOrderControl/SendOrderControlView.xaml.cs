@@ -202,8 +202,9 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
             if (selectAll || focus)
             {
                 // The selection has to be set on the template's inner text box, because the
-                // up-down control exposes no selection API of its own. The template must already
-                // be applied for this lookup to succeed.
+                // up-down control exposes no selection API of its own. The template is applied first:
+                // the editor of the unit just switched to may not have been shown yet.
+                qtyUpDown.ApplyTemplate();
                 var watermarkTextBox = qtyUpDown.FindChild<WatermarkTextBox>();
                 if (watermarkTextBox == null)
                 {

@@ -28,6 +28,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         private IntPtr cachedHandle;
         private WpfWindowState lastState;
         private bool shown;
+        private bool visible;
 
         public ManagedWpfViewBase()
         {
@@ -40,7 +41,7 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
                 this.shown = true;
                 this.OnShown();
             };
-            this.IsVisibleChanged += (s, e) => this.VisibleChanged?.Invoke(this, EventArgs.Empty);
+            this.IsVisibleChanged += (s, e) => { this.visible = (bool)e.NewValue; this.VisibleChanged?.Invoke(this, EventArgs.Empty); };
         }
 
         public SynchronizedDispatcherThreadEx BgThread => this.bgThread;
@@ -62,7 +63,8 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
 
         public bool Visible
         {
-            get { return this.Dispatcher.Invoke(() => this.IsVisible); }
+            // Off the window's thread the visibility last seen there is answered, as the handle is.
+            get { return this.InvokeRequired ? this.visible : this.IsVisible; }
             set { if (this.InvokeRequired) this.BeginInvoke(new Action(() => this.Visible = value)); else if (value) this.Show(); else this.Hide(); }
         }
 
@@ -71,7 +73,12 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Wpf
         /// </summary>
         public new FormWindowState WindowState
         {
-            get { return this.Dispatcher.Invoke(() => base.WindowState == WpfWindowState.Minimized ? FormWindowState.Minimized : base.WindowState == WpfWindowState.Maximized ? FormWindowState.Maximized : FormWindowState.Normal); }
+            get
+            {
+                // Off the window's thread the state last seen there is answered.
+                var state = this.InvokeRequired ? this.lastState : base.WindowState;
+                return state == WpfWindowState.Minimized ? FormWindowState.Minimized : state == WpfWindowState.Maximized ? FormWindowState.Maximized : FormWindowState.Normal;
+            }
             set { if (this.InvokeRequired) this.BeginInvoke(new Action(() => this.WindowState = value)); else base.WindowState = value == FormWindowState.Minimized ? WpfWindowState.Minimized : value == FormWindowState.Maximized ? WpfWindowState.Maximized : WpfWindowState.Normal; }
         }
 
