@@ -194,6 +194,9 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
                 }
             }
 
+            // The template is applied first: the editor of the unit just switched to may not have been
+            // shown yet, and focus and the selection go to the template's inner text box.
+            qtyUpDown.ApplyTemplate();
             if (focus)
             {
                 qtyUpDown.Focus();
@@ -202,9 +205,7 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
             if (selectAll || focus)
             {
                 // The selection has to be set on the template's inner text box, because the
-                // up-down control exposes no selection API of its own. The template is applied first:
-                // the editor of the unit just switched to may not have been shown yet.
-                qtyUpDown.ApplyTemplate();
+                // up-down control exposes no selection API of its own.
                 var watermarkTextBox = qtyUpDown.FindChild<WatermarkTextBox>();
                 if (watermarkTextBox == null)
                 {
