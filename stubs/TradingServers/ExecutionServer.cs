@@ -166,11 +166,15 @@ namespace Jalvivex.TradingServers
 			Deliver(order, order.TraderId, order.SegmentId);
 		}
 
-		/// <summary>Fills an active order when the quote allows it: buy at the ask, sell at the bid.</summary>
+		/// <summary>
+		/// Fills an active order when the quote allows it: buy at the ask, sell at the bid. A back order waits until
+		/// the order that names it (BackOrderActivation) has filled.
+		/// </summary>
 		private void TryFill(Order order)
 		{
 			var quote = market.Quote(order.Symbol);
-			if (quote == null || !order.IsActive) return;
+			if (quote == null || !order.IsActive || orders.Values.Any(parent => parent.Status != OrderStatus.Filled && parent.OrderDependencies != null
+				&& parent.OrderDependencies.Any(d => d.DependentOrderId == order.Id && d.OrderDependencyType == OrderDependencyType.BackOrderActivation))) return;
 			var (bid, ask, last) = quote.Value;
 			var buy = order.Side == Side.Buy;
 			var price = buy ? ask : bid;
