@@ -22,6 +22,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
     /// IMainControlViewModelUI members touch marketSummaries and IMainControlViewModelBg members
     /// build models.
     /// </summary>
+    [Interceptor(typeof(AutoNotifyPropertyChangedInterceptor))]
     public abstract class MainControlViewModel : AutoNotifyBaseClass, IDisposable, IMainControlViewModelUI, IMainControlViewModelBg
     {
         public MainControlViewModel(IDispatcherProvider uiDispatcher, ITradingModeIdentity tradingModeIdentity, ISegmentTraderStateSubscriptionManager stsSubscriptionManager, ICurrentUserService currentUserService, IExecutionServerNamesProvider executionServerNamesProvider, ICurrentUserParametersProvider<ImmutableTradingParameters> traderParametersProvider, ICashBalancesProvider balancesProvider)
@@ -139,15 +140,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
             get => selectorViewModel;
         }
 
-        public virtual bool IsPnLMode
-        {
-            get => isPnLMode;
-            set
-            {
-                isPnLMode = value;
-                this.RaisePropertyChanged(() => IsPnLMode);
-            }
-        }
+        public virtual bool IsPnLMode { get; set; }
 
         void IMainControlViewModelUI.UpdateMarketState(MarketTraderStateModel model)
         {
@@ -245,7 +238,6 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 
         private bool isLoaded;
         private bool isDisposed;
-        private bool isPnLMode;
 
         private readonly ObservableCollection<MarketSummaryViewModel> marketSummaries = new ObservableCollection<MarketSummaryViewModel>();
 
