@@ -160,7 +160,7 @@ namespace Jalvivex.Tests.ClientApi
 			var due = schedule.AddJob(now.AddHours(1), () => ran.Add("due"));
 			var removed = schedule.AddJob(now.AddHours(1), () => ran.Add("removed"));
 			schedule.AddJob(now.AddHours(-1), () => ran.Add("late"));
-			Assert.True(ran.TryTake(out var late, 5000));
+			Assert.True(ran.TryTake(out var late, 20000)); // jobs run on the thread pool, which other tests keep busy
 			Assert.Equal("late", late);
 
 			// The tick leaves the jobs of the next hour in the schedule.
@@ -169,7 +169,7 @@ namespace Jalvivex.Tests.ClientApi
 			// The server clock is two hours ahead of this machine's.
 			time.UpdateDiff(DateTime.UtcNow.AddHours(2));
 			timer.Tick(timer, EventArgs.Empty);
-			Assert.True(ran.TryTake(out var first, 5000));
+			Assert.True(ran.TryTake(out var first, 20000));
 			Assert.Equal("due", first);
 			Assert.False(schedule.TryRemoveJob(due));
 		}
