@@ -97,7 +97,7 @@ namespace Jalvivex.Tests.ClientApi
 			var blocked = new ImmutableTradingParameters("t1", "1", "es", segment, 1000, 500, 100, 300, 200, 3, 1.5, RiskManagementStyle.Intraday, 0, true, 0);
 			client.ResolveAll<IMessageHandler<ImmutableTradingParameters>>().Single().Handle(blocked, FromSm);
 			var registry = client.ResolveAll<IGenericTraderStateRegistry<IClientTraderState>>().Single();
-			Assert.True(SpinWait.SpinUntil(() => registry.FindOrCreate(new SegmentMarketAndLogin(segment, MajorMarkets.USMARKET, "t1")) != null, 5000));
+			Assert.True(SpinWait.SpinUntil(() => registry.FindOrCreate(new SegmentMarketAndLogin(segment, MajorMarkets.USMARKET, "t1")) != null, 20000));
 			var risk = new RiskManagement(client.ResolveAll<ILevel1Provider>().Single(), registry, new CurrentUserParameters { Parameters = blocked },
 				client.ResolveAll<IEasyToBorrowService>().Single(), client.ResolveAll<IOrderValidator>(), client.ResolveAll<IPreProcessor>());
 

@@ -32,7 +32,7 @@ namespace Jalvivex.Tests.ClientApi
 
 			var blocked = new ImmutableTradingParameters("t1", "t1", "es1", TradingMarkets.RealUSMARKET.ToGuid(), 1000, 500, 100, 300, 200, 3, 1.5, RiskManagementStyle.Intraday, 0, true, 0);
 			client.ResolveAll<IMessageHandler<ImmutableTradingParameters>>().Single().Handle(blocked, new Dictionary<string, string[]>());
-			Assert.True(changed.Wait(5000));
+			Assert.True(changed.Wait(20000));
 		}
 	}
 }

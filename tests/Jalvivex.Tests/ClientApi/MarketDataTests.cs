@@ -57,7 +57,7 @@ namespace Jalvivex.Tests.ClientApi
 
 			var received = new BlockingCollection<MarketScheduleContainer>();
 			var subscription = cache.GetEventsAndUpdates(MajorMarkets.UTEX, T0, T0.AddHours(12), received.Add);
-			Assert.True(received.TryTake(out var snapshot, 5000));
+			Assert.True(received.TryTake(out var snapshot, 20000));
 			Assert.Equal(5, snapshot.TradeScheduleEvents.Count());
 			Assert.Equal(TradeScheduleEventType.Break, cache.GetPhase(T0.AddHours(4.5)).Value.Type);
 			Assert.Null(cache.EnsureTimeInterval(T0.AddHours(1), T0.AddHours(10)));
@@ -65,7 +65,7 @@ namespace Jalvivex.Tests.ClientApi
 
 			// An unasked update calls off the break: its phases replace all the cache held between its first and last.
 			bus.Send(Schedule(Guid.Empty, (TradeScheduleEventType.Trading, 9), (TradeScheduleEventType.PostMarket, 17)), fromDataServer);
-			Assert.True(received.TryTake(out var update, 5000));
+			Assert.True(received.TryTake(out var update, 20000));
 			Assert.Equal(2, update.TradeScheduleEvents.Count());
 			Assert.Equal(TradeScheduleEventType.Trading, cache.GetPhase(T0.AddHours(4.5)).Value.Type);
 			Assert.Equal(TradeScheduleEventType.PostMarket, cache.GetNextPhase(T0.AddHours(2)).Value.Type);

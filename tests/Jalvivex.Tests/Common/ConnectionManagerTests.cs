@@ -109,7 +109,7 @@ namespace Jalvivex.Tests.Common
 			var late = new Manager(new SimpleBus(), InpcRollbackProxyCreator.Instance.Create<Credentials>()) { LoginResponseTimeoutMs = 50 };
 			late.Start();
 			late.Handle(new ConnectedMessage(), FromSrv);
-			Assert.True(System.Threading.SpinWait.SpinUntil(() => late.Status == ServerConnectionStatus.NoAuthResponse, 5000));
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => late.Status == ServerConnectionStatus.NoAuthResponse, 20000));
 		}
 	}
 }

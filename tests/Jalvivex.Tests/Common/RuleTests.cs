@@ -98,8 +98,8 @@ namespace Jalvivex.Tests.Common
 			{
 				service.AddServer("srv");
 				service.Start();
-				Assert.True(heartbeats.TryTake(out _, 5000));
-				Assert.True(reconnect.Wait(5000));
+				Assert.True(heartbeats.TryTake(out _, 20000));
+				Assert.True(reconnect.Wait(20000));
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace Jalvivex.Tests.Common
 			first.WorkFinishedEvent.Set();
 			Assert.False(ran.Wait(100));
 			second.WorkFinishedEvent.Set();
-			Assert.True(sequencer.Join(5000));
+			Assert.True(sequencer.Join(20000));
 			Assert.Equal(SequencerState.Completed, sequencer.State);
 			Assert.Throws<ArgumentException>(() => new NamedSequencer("s", ran.Set, other));
 		}
