@@ -68,11 +68,11 @@ namespace Jalvivex.Tests.EndToEnd
 			this.servers = servers;
 		}
 
-		private DefaultClient Connect(string login, string password, out AuthenticationResult result)
+		private DefaultClient Connect(string login, string password, out AuthenticationResult result, TradingMode mode = TradingMode.Simulation)
 		{
 			var client = new DefaultClient();
 			Assert.Null(client.ServersMultiplexor.SetAuthenticationServer("127.0.0.1", servers.Settings.Port("ServerManager")));
-			result = client.AuthService.Authorize(login, password, TradingMode.Simulation);
+			result = client.AuthService.Authorize(login, password, mode);
 			return client;
 		}
 
@@ -301,6 +301,20 @@ namespace Jalvivex.Tests.EndToEnd
 			var tweet = Await(tweets.Added.Task);
 			Assert.Contains(Aapl, tweet.Symbols);
 			Assert.Contains("Apple", tweet.Text);
+		}
+
+		[Fact]
+		public void AManagersTradersNativeAccountsAskedForAtTheLoginAreKnownToAWindowOpenedLater()
+		{
+			using var client = Connect("manager", "secret", out var result, TradingMode.RealMoney);
+			Assert.Equal(AuthenticationResult.Success, result);
+			// the manager's traders have arrived, as before the orders, executions and positions windows open
+			Until(() => client.ResolveAll<MultipleUsersProvider>().Single().ContainedUsers.Any(u => u.Login == "alice"));
+
+			var accounts = client.ResolveAll<INativeAccountIdProvider>().Single();
+			var segment = MajorMarkets.USMARKET.ToTradingMarket(TradingMode.RealMoney).ToGuid();
+			string account = null;
+			Until(() => accounts.TryGetNativeAccountId("alice", segment, out account) && account == "ACC-ALICE");
 		}
 	}
 }
