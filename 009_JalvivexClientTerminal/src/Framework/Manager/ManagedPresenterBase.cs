@@ -324,6 +324,12 @@ namespace Jalvivex.ClientTerminal.Framework.Manager {
 		protected virtual void OnLoad() { if (Load != null) Load(this, EventArgs.Empty); }
 
 		public void SetOwnerHandle(IntPtr ownerHandle) {
+			// Without a handle the view has not been shown yet, so the owner is set on its UI thread,
+			// ahead of the queued activation that first shows it.
+			if (!_view.IsHandleCreated) {
+				_uiThread.BeginInvoke(new Action<IWindowView>(v => v.SetOwnerHandle(ownerHandle)), _view);
+				return;
+			}
 			_view.SetOwnerHandle(ownerHandle);
 		}
 

@@ -227,9 +227,6 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
                     "Error occurred while creating window's presenter (" + type.Name + "#" + serial + "), see previous log entries for an exception.");
             }
 
-            // The presenter is its thread's own, which the thread's message boxes take as their owner.
-            uiThread.BeginInvoke(new Action(newForm.RegisterCurrentThreadPresenter));
-
             // Subscribed before PresenterCreated fires, so handlers that close the window still
             // remove it from the caches.
             newForm.PresenterDisposing += this.OnPresenterDisposing;

@@ -490,7 +490,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
             }
 
             // Any per-market unit change recomputes the effective SizeUnits for the current
-            // ticker. Only US and UTEX/UTEXUSDT are read in GetSizeUnitsSetting; every other market
+            // ticker. Only US and UTEX/UTEXEXT are read in GetSizeUnitsSetting; every other market
             // falls back to Shares.
             if (propertyName == nameof(Level2FormSettings.MicexSizeUnits) ||
                 propertyName == nameof(Level2FormSettings.RtsSizeUnits) ||

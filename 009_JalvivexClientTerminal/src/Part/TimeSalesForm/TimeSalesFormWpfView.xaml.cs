@@ -43,10 +43,10 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesForm
             // The link settings view is fixed to the "TimeSales" category for this window type.
             LinkSettingsView.ViewModel.SelectedCategoryId = "TimeSales";
 
-            // Blocks for up to 5000 ms until the grid settings are applied on this window's
-            // dispatcher, so the column settings are in place before ApplySettings returns.
+            // Runs on this window's dispatcher; called from another thread (the opening one, before
+            // the window's dispatcher runs) it is queued there without waiting.
             dispatcherProvider.RunOnDispatcher(() => GridSettingsPopupApplySettings(settings.DisplaySettings.GridSettings),
-                AsyncInvocationType.Synchronous, 5000, DispatcherPriority.Normal);
+                AsyncInvocationType.AsyncIfRequired, 5000, DispatcherPriority.Normal);
         }
 
         private void GridSettingsPopupApplySettings(IDataGridSettingsFrontend newSettings)

@@ -110,7 +110,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
             {
                 _role = value;
                 // IsStatements is null when the role is unknown, otherwise true only for
-                // StatementsTrader.
+                // BackOffice.
                 IsStatements = _role.HasValue ? Role == UserRole.StatementsTrader : (bool?)null;
                 RaisePropertyChanged("Role");
                 RaisePropertyChanged("IsStatements");
