@@ -4,8 +4,7 @@
 // <Properties><Simple name="P" value="1"/></Properties></Complex></Item></Items></Dictionary>,
 // and reads it back. An object met again is written as <Reference name=".." id="N"/>, its first
 // element carrying id="N". The type attribute is written where the value's type differs from the
-// declared one. A Type is a simple value: its type name. A struct without read-write properties
-// (SegmentOrMarket) is written by its fields, under <Fields>.
+// declared one. A Type is a simple value: its type name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -98,11 +97,6 @@ namespace Polenter.Serialization
                 .Select(g => g.Aggregate((a, b) => a.DeclaringType.IsSubclassOf(b.DeclaringType) ? a : b));
         }
 
-        public static FieldInfo[] Fields(Type type)
-        {
-            return type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-        }
-
         public static string Format(object value)
         {
             switch (value)
@@ -179,8 +173,6 @@ namespace Polenter.Serialization
         private XElement Properties(object value, Type type, bool collection)
         {
             var properties = Graph.Properties(type, collection).Select(p => Write(p.GetValue(value), p.PropertyType, p.Name)).ToList();
-            if (properties.Count == 0 && type.IsValueType)
-                return new XElement("Fields", Graph.Fields(type).Select(f => Write(f.GetValue(value), f.FieldType, f.Name)).ToList());
             return properties.Count == 0 ? null : new XElement("Properties", properties);
         }
 
@@ -252,11 +244,6 @@ namespace Polenter.Serialization
                 // A property the class no longer has is skipped.
                 if (properties.TryGetValue((string)property.Attribute("name") ?? "", out PropertyInfo info))
                     info.SetValue(result, Read(property, info.PropertyType));
-            }
-            foreach (XElement field in element.Element("Fields")?.Elements() ?? Enumerable.Empty<XElement>())
-            {
-                FieldInfo info = Graph.Fields(type).FirstOrDefault(f => f.Name == (string)field.Attribute("name"));
-                info?.SetValue(result, Read(field, info.FieldType));
             }
 
             if (result is Array array)

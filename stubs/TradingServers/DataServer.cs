@@ -1,7 +1,7 @@
 // Stand-in for the trading servers, which this repository doesn't hold: the data server (DS).
 // After a token login it answers subscriptions (level 1 / bid-ask / prints, level 2 snapshot and
 // updates, imbalances) and keeps sending while a subscription lasts, and answers symbol lists,
-// level 1 snapshots, print history, history bars, the market schedule and news subscriptions.
+// level 1 snapshots, print history, history bars, the market schedule and news subscriptions (by inner symbol).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -74,7 +74,8 @@ namespace Jalvivex.TradingServers
 			}));
 			On<TwitterSubscriptionRequest>((m, ch) => IfLoggedIn(ch, _ =>
 			{
-				var data = market.Data(m.Symbol);
+				// The news window subscribes by the ticker's inner symbol in upper case (AAPL for AAPL~US).
+				var data = market.Symbols.Select(market.Data).FirstOrDefault(d => string.Equals(d.Symbol, m.Symbol, StringComparison.OrdinalIgnoreCase));
 				if (data == null || !Change(ch, x => x.News, m.Symbol, m.Subscribe) || !m.Subscribe) return;
 				for (var i = 0; i < data.News.Length; i++)
 					Send(new TweetAdded

@@ -23,7 +23,7 @@ namespace Jalvivex.TradingServers
 	/// <summary>Users and their parameters. Logins are lower-case; an unknown login becomes a trader when it first signs in.</summary>
 	public class Accounts
 	{
-		public const string DataServerLogin = "DS1", ExecutionServerLogin = "ES1";
+		public const string DataServerLogin = "DS1", ExecutionServerLogin = "es1";
 		private readonly Settings settings;
 		private readonly ConcurrentDictionary<string, ImmutableUserInfo> users = new ConcurrentDictionary<string, ImmutableUserInfo>();
 		private readonly ConcurrentDictionary<(string, Guid), ImmutableTradingParameters> trading = new ConcurrentDictionary<(string, Guid), ImmutableTradingParameters>();

@@ -297,9 +297,10 @@ namespace Jalvivex.Tests.EndToEnd
 		{
 			using var client = LogIn("alice");
 			var tweets = new Tweets();
-			client.NewsService.SubscribeToTwitter(Aapl, tweets);
+			// as the news window subscribes: by the ticker's inner symbol in upper case
+			client.NewsService.SubscribeToTwitter("AAPL", tweets);
 			var tweet = Await(tweets.Added.Task);
-			Assert.Contains(Aapl, tweet.Symbols);
+			Assert.Contains("AAPL", tweet.Symbols);
 			Assert.Contains("Apple", tweet.Text);
 		}
 

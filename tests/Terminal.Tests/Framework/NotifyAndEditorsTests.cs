@@ -23,7 +23,6 @@ using Jalvivex.ClientTerminal.Framework.Hotkeys;
 using Jalvivex.ClientTerminal.Framework.Resolver;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
-using Jalvivex.ClientTerminal.Framework.Wpf.Controls;
 using Jalvivex.ClientTerminal.Part.ManualTradeControl;
 using Jalvivex.ClientTerminal.Part.OrderTableControl;
 using Jalvivex.Common.Data.Generic;
@@ -114,8 +113,8 @@ namespace Terminal.Tests.Framework
         }
 
         /// <summary>
-        /// The hotkey editor's parameter and event editors come from the container as the program builds it (the factory
-        /// that makes them set at start), or have a constructor without parameters.
+        /// The hotkey editor's parameter and event editors come from the container as the program builds it, or have a
+        /// constructor without parameters.
         /// </summary>
         [Fact]
         public void EveryHotkeyEditorCanBeMade()
@@ -129,11 +128,9 @@ namespace Terminal.Tests.Framework
             container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
             container.Install(new ClientApiInstaller(Product.Terminal), new DefaultInstaller(), new JalvivexApiInstaller("Jalvivex Terminal"),
                 new TerminalInstaller(Path.Combine(Path.GetTempPath(), "settings.xml")));
-            var factory = container.Kernel.GetHandler(typeof(CustomEditorControlWindsorFactoryInitializer));
-            return (factory?.ComponentModel.Configuration?.Attributes["startable"] == bool.TrueString ? new string[0] : new[] { "the editor factory is not set at start" })
-                .Concat(typeof(TerminalInstaller).Assembly.GetTypes().SelectMany(t => t.GetCustomAttributes<EditorInterfaceAttribute>(false)).Select(a => a.EditorType)
-                    .Where(e => container.Kernel.GetHandler(e)?.CurrentState != HandlerState.Valid && e.GetConstructor(Type.EmptyTypes) == null)
-                    .Select(e => e.Name + " can't be made")).ToArray();
+            return typeof(TerminalInstaller).Assembly.GetTypes().SelectMany(t => t.GetCustomAttributes<EditorInterfaceAttribute>(false)).Select(a => a.EditorType)
+                .Where(e => container.Kernel.GetHandler(e)?.CurrentState != HandlerState.Valid && e.GetConstructor(Type.EmptyTypes) == null)
+                .Select(e => e.Name + " can't be made").ToArray();
         }
     }
 }

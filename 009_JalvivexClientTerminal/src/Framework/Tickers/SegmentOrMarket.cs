@@ -12,8 +12,8 @@ namespace Jalvivex.ClientTerminal.Framework.Tickers
     {
         public static readonly SegmentOrMarket Empty = default(SegmentOrMarket);
 
-        private readonly Guid segmentId;
-        private readonly MajorMarkets market;
+        private Guid segmentId;
+        private MajorMarkets market;
 
         private SegmentOrMarket(Guid segmentId, MajorMarkets market)
         {
@@ -24,6 +24,18 @@ namespace Jalvivex.ClientTerminal.Framework.Tickers
         public static SegmentOrMarket FromSegment(Guid segmentId) => new SegmentOrMarket(segmentId, MajorMarkets.Unknown);
 
         public static SegmentOrMarket FromMarket(MajorMarkets market) => new SegmentOrMarket(Guid.Empty, market);
+
+        public Guid SegmentId
+        {
+            get { return segmentId; }
+            set { segmentId = value; }
+        }
+
+        public MajorMarkets Market
+        {
+            get { return market; }
+            set { market = value; }
+        }
 
         public bool IsSegment => segmentId != Guid.Empty;
 

@@ -28,6 +28,7 @@ namespace Terminal.Tests.Framework.Settings
 
             LinkInfo link = read.LinkGroups[0].LinkInfo;
             Assert.Equal("AAPL~US", link.Ticker);
+            Assert.Equal(MajorMarkets.USMARKET, (MajorMarkets)link.SegmentOrMarket);
             Assert.True(link.IsValid());
         }
     }
