@@ -129,7 +129,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
         }
 
         public ObservableCollection<TimeSalesRecordViewModel> Records { get; private set; }
-        public TimeSalesSettingsViewModel SettingsView { get; private set; }
+        public virtual TimeSalesSettingsViewModel SettingsView { get; protected set; }
 
         public void Attach(TimeSalesControlModel model)
         {

@@ -412,12 +412,14 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 
 		public UserListCollectionView UserListView { get; }
 
+		public void ApplySettings(IUserListSettingsFrontend settings) => SettingsApplier.ApplySettings(settings);
+
 		/// <summary>
 		/// _settings must be assigned first, because the property setters and OnFilterRequired
 		/// below read it. The market is applied before the filter so rows are rebuilt for the right
 		/// market.
 		/// </summary>
-		public void ApplySettings(IUserListSettingsFrontend settings)
+		protected override void ApplySettings(IUserListSettingsFrontend oldSettings, IUserListSettingsFrontend settings)
 		{
 			_settings = settings;
 			UpdateMarketFromSettings(settings);

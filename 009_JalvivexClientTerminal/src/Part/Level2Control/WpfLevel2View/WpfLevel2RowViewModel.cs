@@ -90,7 +90,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control.WpfLevel2View
 
         public virtual Brush FontBrush { get; protected set; }
 
-        public virtual Typeface BasicFont { get; private set; }
+        public virtual Typeface BasicFont { get; protected set; }
 
         public virtual FontStyle BasicFontStyle { get; protected set; }
 
