@@ -1,11 +1,12 @@
 // Stand-in for SciChart, which no registry serves: written from this repository's calls only.
-// The surface holds its axes, series, annotations, modifiers and modifier canvas; drawing does nothing.
+// The surface holds its axes, series, annotations, modifiers and modifier canvas, the overview the surface and series it shows; drawing does nothing.
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using SciChart.Charting.ChartModifiers;
 using SciChart.Charting.HistoryManagers;
+using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Visuals.Annotations;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.RenderableSeries;
@@ -119,6 +120,22 @@ namespace SciChart.Charting.Visuals
         }
     }
 
-    /// <summary>Overview strip under the main chart.</summary>
-    public class SciChartOverview : Control { }
+    /// <summary>Overview strip under the main chart: holds the surface it overviews and the series it shows; drawing does nothing.</summary>
+    public class SciChartOverview : Control
+    {
+        public static readonly DependencyProperty ParentSurfaceProperty = Dp.Register<SciChartOverview, ISciChartSurface>(nameof(ParentSurface));
+        public static readonly DependencyProperty DataSeriesProperty = Dp.Register<SciChartOverview, IDataSeries>(nameof(DataSeries));
+
+        public ISciChartSurface ParentSurface
+        {
+            get => (ISciChartSurface)GetValue(ParentSurfaceProperty);
+            set => SetValue(ParentSurfaceProperty, value);
+        }
+
+        public IDataSeries DataSeries
+        {
+            get => (IDataSeries)GetValue(DataSeriesProperty);
+            set => SetValue(DataSeriesProperty, value);
+        }
+    }
 }
