@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
@@ -8,6 +9,7 @@ using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Framework;
 using Jalvivex.ClientTerminal.Framework.Filter;
 using Jalvivex.ClientTerminal.Framework.Wpf;
+using Jalvivex.ClientTerminal.Framework.Wpf.Converters;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.ClientTerminal.Framework.Threading;
@@ -114,6 +116,11 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
 
         public IExecutionsControlSettingsFrontend Settings => settings;
 
+        /// <summary>
+        /// The settings' font size in the grid's units (the font keeps it in points), announced on every settings change.
+        /// </summary>
+        public float? FontSize => settings == null ? null : FontSizeConverter.ConvertFromPoints(settings.Font.SizeInPoints);
+
         public ObservableCollection<ExecutionRow> Executions => executions;
 
         public ExecutionsCollectionView ExecutionsView => executionsCollectionView;
@@ -125,8 +132,17 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
 
         void IExecutionsControlWpfViewModelBg.ApplySettingsImpl(IExecutionsControlSettingsFrontend newsettings)
         {
+            if (settings != null)
+                settings.PropertyChanged -= OnSettingsPropertyChanged;
             settings = newsettings;
+            settings.PropertyChanged += OnSettingsPropertyChanged;
             RaisePropertyChanged(() => Settings);
+            RaisePropertyChanged(() => FontSize);
+        }
+
+        private void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged(() => FontSize);
         }
 
         public override void Dispose()
@@ -135,6 +151,8 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
             executionQueryService.OrderExecutionArrived -= backgroundResolver.OnExecutionQueryServiceOrderExecutionArrived;
             resetExecutionService.ExecutionReset -= backgroundResolver.OnResetExecutionServiceExecutionReset;
             executionsCollectionView.Dispose();
+            if (settings != null)
+                settings.PropertyChanged -= OnSettingsPropertyChanged;
             contextResolverHandle.Dispose();
             base.Dispose();
         }

@@ -10,6 +10,7 @@ using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientApi.Exec.State;
 using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Framework;
+using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Filter;
 using Jalvivex.ClientTerminal.Framework.Threading;
 using Jalvivex.ClientTerminal.Framework.Threading.Resolution;
@@ -139,6 +140,11 @@ namespace Jalvivex.ClientTerminal.Part.OrderTableControl
             get { return settings; }
         }
 
+        /// <summary>
+        /// The settings' colours and font as the grid binds them, made anew for each settings object.
+        /// </summary>
+        public OrderTableControlSettings SettingsView { get; private set; }
+
         #region Commands
         private readonly ICommand cancelAllCommand;
 
@@ -227,7 +233,11 @@ namespace Jalvivex.ClientTerminal.Part.OrderTableControl
         void IOrderTableControlWpfViewModelBg.ApplySettingsImpl(IOrdersControlSettingsFrontend newsettings)
         {
             settings = newsettings;
+            // The old settings view is released, or its settings would keep announcing to it.
+            SettingsView?.Unsubscribe();
+            SettingsView = AutoNotifyPropertyChangedProxyCreator.Instance.Create<OrderTableControlSettings>((OrdersControlSettings)newsettings);
             RaisePropertyChanged(() => Settings);
+            RaisePropertyChanged(() => SettingsView);
         }
 
         public virtual void ApplySettings(IOrdersControlSettingsFrontend newsettings)
@@ -250,6 +260,7 @@ namespace Jalvivex.ClientTerminal.Part.OrderTableControl
             resetExecutionService.ExecutionReset -= backgroundResolver.OnResetExecutionServiceExecutionReset;
 
             ordersCollectionView.Dispose();
+            SettingsView?.Unsubscribe();
 
             contextResolverHandle.Dispose();
 
