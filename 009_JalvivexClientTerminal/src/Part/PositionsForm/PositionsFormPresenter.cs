@@ -107,12 +107,11 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
                 openPositionsControlView, resetExecutionService, traderParametersProvider,
                 currentUserService,nativeAccountIdProvider, tickerInfoProvider, executionWarmUpService);
 
-            // Both totals rows read the all-positions view, so the open tab's totals are computed
-            // from all positions.
+            // Each totals row sums the positions of its own tab.
             allTotalsRowControlPresenter = new TotalsRowControlPresenter(view.GetAllTotalsRowControlView(),
                 allPositionsControlView.ViewModel.PositionsView, activator);
             openTotalsRowControlPresenter = new TotalsRowControlPresenter(view.GetOpenTotalsRowControlView(),
-                allPositionsControlView.ViewModel.PositionsView, activator);
+                openPositionsControlView.ViewModel.PositionsView, activator);
 
             coverPositionsPanelPresenter = new CoverPositionsPanelPresenter(view.GetCoverPositionsView(),
                 currentUserService, executionCommandService, () => view.ViewModel.SelectedPositions, manualTradeFormService);
