@@ -30,7 +30,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata.Data.Multiple.F
         /// </summary>
         public StochIndicatorMetadata()
             : base("Stoch", "Stochastic",
-                new TransformProviderList { { typeof(StochSlowKDataProvider), DestinationPanelType.SeparatePanel }, { typeof(StochSlowDDataProvider), DestinationPanelType.SeparatePanel } },
+                new TransformProviderList { { typeof(StochSlowKDataProvider), DestinationPanelType.SeparatePanel }, { typeof(StochSlowDDataProvider), DestinationPanelType.SameAsPreviousTransformer } },
                 new[] { PathOsc }, new ParameterMetadataList { { FastKPeriodsKey, FastKPeriodsText, 1, 100000, 5 }, { SlowKPeriodsKey, SlowKPeriodsText, 1, 100000, 3 }, { SlowKMaTypeKey, SlowKMaTypeText, typeof(Core.MAType), Core.MAType.Sma },
                     { SlowDPeriodsKey, SlowDPeriodsText, 1, 100000, 3 }, { SlowDMaTypeKey, SlowDMaTypeText, typeof(Core.MAType), Core.MAType.Sma } })
         {
