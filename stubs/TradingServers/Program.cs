@@ -37,6 +37,7 @@ namespace Jalvivex.TradingServers
 		public long OrderShareLimit { get; set; } = 10000;
 		public long PositionShareLimit { get; set; } = 50000;
 		public double StopLoss { get; set; } = 20000;
+		public double PctAutoFlat { get; set; } = 1.5;
 		public int MaxOpenPositions { get; set; } = 50;
 		public int Level1Limit { get; set; } = 200;
 		public int Level2Limit { get; set; } = 20;

@@ -54,7 +54,7 @@ namespace Jalvivex.TradingServers
 
 		public ImmutableTradingParameters Trading(string login, TradingMode mode) =>
 			trading.GetOrAdd((login, Segment(mode)), key => new ImmutableTradingParameters(login, login, ExecutionServerLogin, key.Item2, settings.DayBuyingPower,
-				settings.NightBuyingPower, settings.OrderShareLimit, settings.PositionShareLimit, settings.StopLoss, settings.MaxOpenPositions, 0,
+				settings.NightBuyingPower, settings.OrderShareLimit, settings.PositionShareLimit, settings.StopLoss, settings.MaxOpenPositions, settings.PctAutoFlat,
 				RiskManagementStyle.Intraday, 0, false, 0));
 
 		public TradingParametersDatabaseResponse Trading(TradingParametersDatabaseRequest request) =>

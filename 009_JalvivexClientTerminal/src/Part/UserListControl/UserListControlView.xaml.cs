@@ -98,12 +98,13 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 
 		/// <summary>
 		/// Unsubscribing here stops the settings object from keeping this view alive after
-		/// disposal.
+		/// disposal; the view model then leaves the services and its risk status provider.
 		/// </summary>
 		public void Dispose()
 		{
 			this.UserListDataGrid.Dispose();
 			UnsubscribeSettings();
+			this.viewModel.Dispose();
 		}
 
 		#endregion
