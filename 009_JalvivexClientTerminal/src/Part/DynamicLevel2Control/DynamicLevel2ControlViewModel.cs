@@ -213,6 +213,11 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
             }
 
             var snapshots = level2Provider.GetLevel2QuoteSnapshotList(dataService.LinkInfo.Ticker);
+            // None while the ticker's level 2 is not subscribed (its subscription limit reached).
+            if (snapshots == null)
+            {
+                return null;
+            }
             IsSingleEcn = snapshots.Count == 1;
             return snapshots.FirstOrDefault(snapshot => snapshot.Feed == feed) ?? snapshots.FirstOrDefault();
         }

@@ -396,6 +396,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
             contextResolverHandle.Dispose();
             if (dataService != null)
                 dataService.SubscriptionError -= OnDataServiceSubscriptionError;
+            filterService?.RemoveListener(this);
             base.Dispose();
         }
 
