@@ -80,7 +80,7 @@ namespace Jalvivex.TradingServers
 				for (var i = 0; i < data.News.Length; i++)
 					Send(new TweetAdded
 					{
-						Id = $"{m.Symbol}-{i}", Symbols = new[] { m.Symbol }, Text = data.News[i], UserName = "Market wire", UserLogin = "wire",
+						Id = $"{m.Symbol}-{i}", Symbols = new[] { m.Symbol }, Text = data.News[i], UserName = "Market wire", UserLogin = "wire", UserAvatar = string.Empty,
 						CreationDate = market.StartedUtc.AddMinutes(-7 * (data.News.Length - i))
 					}, ch);
 			}));

@@ -181,8 +181,8 @@ namespace Jalvivex.ClientTerminal.Part.TwitterControl
 			newNewsRow.UserName = data.UserName;
 			// Login gets an @ prefix, except when empty.
 			newNewsRow.UserLogin = data.UserLogin == string.Empty ? string.Empty : "@" + data.UserLogin;
-			// No avatar when the string is empty or absent (a tweet sent without one); a malformed address throws.
-			newNewsRow.UserAvatar = string.IsNullOrEmpty(data.UserAvatar) ? null : new Uri(data.UserAvatar);
+			// No avatar when the string is empty; a malformed address throws.
+			newNewsRow.UserAvatar = data.UserAvatar == string.Empty ? null : new Uri(data.UserAvatar);
 			newNewsRow.CreationDate = data.CreationDate;
 
 			uiResolver.AddTweetRow(newNewsRow);
