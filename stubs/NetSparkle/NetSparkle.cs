@@ -1,10 +1,13 @@
 // Stand-in for the NetSparkle updater library, which no registry serves: written from the calls in
-// this repository. It would download and install Windows packages; this stand-in never does: every
-// check reports that no update is available.
+// this repository. It reads the update feed (an appcast: items whose version is an attribute named
+// "version") and shows the caller's update window for newer versions; it downloads and installs nothing.
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Xml.Linq;
 using NetSparkle.Interfaces;
 
 namespace NetSparkle.Interfaces
@@ -12,6 +15,7 @@ namespace NetSparkle.Interfaces
     /// <summary>The update window.</summary>
     public interface INetSparkleForm
     {
+        bool? ShowDialog();
     }
 
     /// <summary>The download progress window.</summary>
@@ -94,10 +98,14 @@ namespace NetSparkle
             CouldNotDetermine
         }
 
+        private readonly string appcastUrl;
+        private readonly Icon applicationIcon;
         private readonly INetSparkleUIFactory factory;
 
         public Sparkle(string appcastUrl, Icon applicationIcon, string referenceAssembly, INetSparkleUIFactory factory)
         {
+            this.appcastUrl = appcastUrl;
+            this.applicationIcon = applicationIcon;
             this.factory = factory;
             Configuration = new NetSparkleRegistryConfiguration(referenceAssembly);
         }
@@ -115,13 +123,40 @@ namespace NetSparkle
         public UpdateStatus GetUpdateStatus(NetSparkleConfiguration config, out NetSparkleAppCastItem[] latestVersions)
         {
             latestVersions = new NetSparkleAppCastItem[0];
-            factory?.ShowVersionIsUpToDate();
-            return UpdateStatus.UpdateNotAvailable;
+            XDocument feed;
+            try
+            {
+                using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+                    feed = XDocument.Parse(http.GetStringAsync(appcastUrl).GetAwaiter().GetResult());
+            }
+            catch (Exception)
+            {
+                factory?.ShowCannotDownloadAppcast(appcastUrl);
+                return UpdateStatus.CouldNotDetermine;
+            }
+            // The versions newer than the installed one, newest first.
+            var installed = new Version(config.InstalledVersion);
+            latestVersions = feed.Descendants().Where(e => e.Name.LocalName == "item")
+                .Select(item => item.DescendantsAndSelf().Attributes().FirstOrDefault(a => a.Name.LocalName == "version")?.Value)
+                .Where(v => Version.TryParse(v, out var version) && version > installed)
+                .OrderByDescending(v => new Version(v)).Select(v => new NetSparkleAppCastItem { Version = v }).ToArray();
+            if (latestVersions.Length == 0)
+            {
+                factory?.ShowVersionIsUpToDate();
+                return UpdateStatus.UpdateNotAvailable;
+            }
+            if (latestVersions[0].Version == config.SkipThisVersion)
+            {
+                factory?.ShowVersionIsSkippedByUserRequest();
+                return UpdateStatus.UserSkipped;
+            }
+            return UpdateStatus.UpdateAvailable;
         }
 
-        // No update is ever offered here, so there is nothing to show.
+        /// <summary>Shows the caller's update window; the stand-in downloads nothing.</summary>
         public void ShowUpdateNeededUI(NetSparkleAppCastItem[] updates, bool isUpdateAlreadyDownloaded)
         {
+            factory?.CreateSparkleForm(updates, applicationIcon)?.ShowDialog();
         }
 
         protected virtual string GetInstallerCommand(string downloadFileName)
