@@ -41,7 +41,8 @@ namespace Jalvivex.TradingServers
 			}, ch)));
 			On<PrepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(market.IsKnown(m.Symbol)
 				? m.ReturnSuccessfulResponse() : m.ReturnFailedResponse(Strings.T("Unknown symbol {0}", m.Symbol)), ch)));
-			On<UnprepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(m.ReturnSuccessfulResponse(), ch)));
+			On<UnprepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s => Send(market.IsKnown(m.Symbol)
+				? m.ReturnSuccessfulResponse() : m.ReturnFailedResponse(Strings.T("Unknown symbol {0}", m.Symbol)), ch)));
 			On<BatchPrepareToTradeRequest>((m, ch) => IfLoggedIn(ch, s =>
 			{
 				var unknown = m.L1List?.FirstOrDefault(symbol => !market.IsKnown(symbol));

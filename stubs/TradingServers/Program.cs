@@ -15,6 +15,11 @@ namespace Jalvivex.TradingServers
 	{
 		public string Login { get; set; }
 		public string Role { get; set; }
+		public string Email { get; set; }
+		public string FirstName { get; set; }
+		public string LastName { get; set; }
+		public string City { get; set; }
+		public string Country { get; set; }
 	}
 
 	public class Settings

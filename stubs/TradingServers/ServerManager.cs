@@ -38,8 +38,9 @@ namespace Jalvivex.TradingServers
 		public ImmutableUserInfo User(string login, UserRole role = UserRole.Trader)
 		{
 			login = login.ToLowerInvariant();
+			var known = settings.Users.FirstOrDefault(u => string.Equals(u.Login, login, StringComparison.OrdinalIgnoreCase));
 			return users.GetOrAdd(login, l => new ImmutableUserInfo(l, l, role, DateTime.UtcNow.AddYears(-1), DateTime.UtcNow.AddYears(1),
-				l + "@example.com", char.ToUpperInvariant(l[0]) + l.Substring(1), "Demo", "stand-in account", "New York", "US"));
+				known?.Email, known?.FirstName, known?.LastName, null, known?.City, known?.Country));
 		}
 
 		public bool IsManager(string login) => users.TryGetValue(login, out var u) && (u.Role == UserRole.Manager || u.Role == UserRole.SuperManager);
