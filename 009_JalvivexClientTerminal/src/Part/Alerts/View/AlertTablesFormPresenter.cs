@@ -141,7 +141,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
 
     public string CategoryId
     {
-      get { return null; }
+      get { return AlertTablesCategoryId; }
     }
 
     public event EventHandler<SettingsIdChangedEventArgs> CategoryChanged;

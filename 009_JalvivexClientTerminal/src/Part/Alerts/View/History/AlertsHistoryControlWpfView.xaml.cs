@@ -31,11 +31,11 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View.History
 		{
 			_viewModel.Dispose();
 
-			// Assumes the template contains a SettingsAwareWpfDataGrid; if none is found this call
-			// fails.
+			// The grid is in the visual tree only once its tab has been shown; a grid never shown
+			// was never loaded, so it has nothing to release.
 			var grid = this.FindDescendantByType<SettingsAwareWpfDataGrid>();
 			{
-				grid.Dispose();
+				grid?.Dispose();
 			}
 
 			base.Dispose();

@@ -93,6 +93,11 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View.History
         
         public override void Dispose()
         {
+            // The storage outlives the window; left subscribed it would keep this view model and
+            // call into the closed window's dispatcher on every fired alert.
+            _historyStorage.RecordAdded -= OnHistoryProviderRecordAdded;
+            _historyStorage.RecordRemoved -= OnHistoryProviderRecordRemoved;
+            _historyStorage.AcknowledgeChanged -= OnHistoryProviderRecordAcknowledgeChanged;
             // The collection view wraps Rows, so it is released before the context handle and base
             // teardown.
             _alertsCollectionView.Dispose();

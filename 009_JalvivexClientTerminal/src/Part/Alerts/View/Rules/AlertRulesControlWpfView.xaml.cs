@@ -23,10 +23,10 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View.Rules
         public override void Dispose()
         {
             _viewModel.Dispose();
-            // The grid is looked up in the visual tree, so this expects one to be present; a
-            // missing grid makes the Dispose call fail.
+            // The grid is looked up in the visual tree, which holds it only once its tab has been
+            // shown; a grid never shown was never loaded, so it has nothing to release.
             var dataGrid = VisualTreeHelperEx.FindDescendantByType<SettingsAwareWpfDataGrid>(this);
-            dataGrid.Dispose();
+            dataGrid?.Dispose();
             base.Dispose();
         }
 

@@ -124,6 +124,13 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View.Rules
 
 		public override void Dispose()
 		{
+			// The providers outlive the window; left subscribed they would keep this view model and
+			// call into the closed window's dispatcher on every rule event.
+			_eventsProvider.AlertSubscriptionFailed -= OnAlertSubscriptionFailed;
+			_eventsProvider.AlertSubscriptionSucceeded -= OnAlertSubscriptionSucceeded;
+			_rulesProvider.AlertRuleAdded -= OnRulesProviderRuleAdded;
+			_rulesProvider.AlertRuleChanged -= OnRulesProviderRuleChanged;
+			_rulesProvider.AlertRuleRemoved -= OnRulesProviderRuleRemoved;
 			_rulesCollectionView.Dispose();
 			_contextResolverHandle.Dispose();
 

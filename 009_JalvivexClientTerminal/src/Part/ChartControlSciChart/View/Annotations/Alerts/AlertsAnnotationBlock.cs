@@ -256,16 +256,28 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
             }
         }
 
+        /// <summary>
+        /// A rule whose ticker was changed leaves the chart of its old ticker and joins the chart
+        /// of its new one.
+        /// </summary>
         private void OnStorageAlertRuleChanged(AlertRule alertRule)
         {
             if (alertRule.Ticker != _context.ChartSettings.Ticker)
             {
+                if (_alertsAnnotationDictionary.TryGetValue(alertRule.Id, out var movedViewModel))
+                {
+                    _uiResolver.RemoveAnnotation(movedViewModel);
+                }
                 return;
             }
 
             if (_alertsAnnotationDictionary.TryGetValue(alertRule.Id, out var viewModel))
             {
                 _uiResolver.UpdateAnnotation(viewModel, alertRule);
+            }
+            else
+            {
+                _uiResolver.AddAnnotation(alertRule);
             }
         }
 
