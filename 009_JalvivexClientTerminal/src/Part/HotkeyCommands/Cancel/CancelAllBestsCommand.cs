@@ -8,7 +8,8 @@ using Jalvivex.Common.Transport.Tcp.Messages.Data;
 namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
 {
     /// <summary>
-    /// Cancels the best active orders on both the buy and the sell side for the linked ticker.
+    /// Cancels the best active orders on both the buy and the sell side for the linked ticker; the
+    /// sell side counts short sells, as in CancelBestSellsCommand.
     /// </summary>
     public class CancelAllBestsCommand
         : CancelCommand
@@ -30,7 +31,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
             executionService.CancelBestActiveOrders(
                 linkInfo.Ticker,
                 linkInfo.GetSegmentId(tradingModeIdentity.TradingMode),
-                Side.Buy, Side.Sell);
+                Side.Buy, Side.Sell, Side.SellShort);
         }
 
         /// <summary>
