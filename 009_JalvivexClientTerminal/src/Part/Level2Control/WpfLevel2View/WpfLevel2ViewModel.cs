@@ -150,6 +150,10 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control.WpfLevel2View
 
         protected override void ApplySettings(ILevel2ControlSettingsFrontend oldSettings, ILevel2ControlSettingsFrontend newSettings)
         {
+            // The book is loaded after the window has set these, so their changes never reached it.
+            formatter.SizeUnits = newSettings.SizeUnits;
+            formatter.ShowFractionalLots = newSettings.ShowFractionalLots;
+            formatter.ShowLotPrice = newSettings.ShowLotPrice;
             CalculateHeight(newSettings);
             backgroundResolver.RereadRowsFromModel();
         }
