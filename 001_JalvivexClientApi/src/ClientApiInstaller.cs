@@ -212,7 +212,7 @@ namespace Jalvivex.ClientApi {
 					ImplementedBy<TrivialMarketStateRegistrySettingsStorage>(),
 
 				Component.For<MultipleUsersProvider, IUsersProvider>().ImplementedBy<MultipleUsersProvider>().Start(),
-				Component.For<DataParametersProvider, IParametersProvider<ImmutableDataParameters>, IServerRelatedUsersProvider>().
+				Component.For<DataParametersProvider, IParametersProvider<ImmutableDataParameters>>().
 					ImplementedBy<DataParametersProvider>().Start(),
 
 				Component.For<IGenericTraderStateProvider<IClientTraderState>, ISegmentTraderStateSubscriptionManager, IGenericTraderStateRegistry<IClientTraderState>>()

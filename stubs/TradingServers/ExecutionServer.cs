@@ -1,6 +1,6 @@
 // Stand-in for the trading servers, which this repository doesn't hold: the execution server (ES).
-// After a token login it sends the trader's settings (destinations), trading parameters, the day's
-// orders, executions and positions and the cash balance. Orders are acknowledged; a marketable
+// After a token login it sends the trader's settings (destinations), trading parameters, a reset
+// of the trader's state, the day's orders, executions and positions and the cash balance. Orders are acknowledged; a marketable
 // order fills at once at the quote (buy at the ask, sell at the bid), a limit or stop order rests
 // until the moving price makes it marketable, or until it is cancelled or replaced. Each fill gives
 // the order, an execution, the position and the cash balance. A manager's connection gets the
@@ -99,6 +99,8 @@ namespace Jalvivex.TradingServers
 				Send(new InitialTraderSettings { TraderId = trader, DestinationList = new Dictionary<TradingMarkets, string[]> { [tradingMarket] = settings.Destinations } }, channel);
 				Send(accounts.Trading(trader, session.Mode), channel);
 			}
+			// The client adds every execution it is sent, so its trader state is reset before the day's state is sent again.
+			Send(new ResetExecution { Market = MajorMarkets.USMARKET }, channel);
 			lock (sync)
 			{
 				foreach (var trader in traders)
