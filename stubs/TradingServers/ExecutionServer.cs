@@ -216,16 +216,17 @@ namespace Jalvivex.TradingServers
 			var signed = order.Side == Side.Buy ? order.Qty : -order.Qty;
 			if (position.Qnty != 0 && Math.Sign(position.Qnty) != Math.Sign(signed))
 			{
-				var average = position.AggregatedExecutions / position.Qnty;
+				var average = position.AvgPrice;
 				var closed = Math.Min(Math.Abs(signed), Math.Abs(position.Qnty));
 				position.RealizedGross += closed * (price - average) * Math.Sign(position.Qnty);
 				var remaining = position.Qnty + signed;
-				position.AggregatedExecutions = Math.Sign(remaining) == Math.Sign(position.Qnty) ? remaining * average : remaining * price;
+				position.AggregatedExecutions = Math.Abs(remaining) * (Math.Sign(remaining) == Math.Sign(position.Qnty) ? average : price);
 				position.Qnty = remaining;
 			}
 			else
 			{
-				position.AggregatedExecutions += signed * price;
+				// Aggregated executions are the position's unsigned cost, as Position.AvgPrice and the client's unrealized read them.
+				position.AggregatedExecutions += order.Qty * price;
 				position.Qnty += signed;
 			}
 			position.TotalQty += order.Qty;

@@ -35,7 +35,8 @@ namespace Jalvivex.ClientApi.Exec
         public bool IsClosingOrder => traderState.IsClosingOrder(order);
         public bool IsRevertingOrder => traderState.IsRevertingOrder(order);
         public ITradingParameters TraderParams { get; }
-        public ITradingParameters SubordinateTraderParams => TraderParams;
+        // The order's trader's own parameters; TraderParams are the signed-in user's (a manager's when a manager sends).
+        public ITradingParameters SubordinateTraderParams => traderState.TradingParameters;
         public bool HasOwnAccount => false;
         public BorrowState? BorrowState { get; }
         public bool LowAverageDayVolume => false;
