@@ -72,8 +72,10 @@ namespace Jalvivex.ClientTerminal.Part.ActivityLog
         private void OnLogRecordAdded(ActivityLogMessage activityLogMessage)
         {
             logger.Info("Writing log message '{0}' with type {1}", activityLogMessage.Text, activityLogMessage.Type);
-            // Index 0 keeps the list ordered newest first.
-            model.LogMessages.Insert(0, activityLogMessage);
+            // Raised on the writer's thread, so the message is handed to the poller under the
+            // lock it drains with, instead of changing the bound collection here.
+            lock (model.LogMessages)
+                queueMessages.Add(activityLogMessage);
         }
 
         private void CheckMessageQueue()
