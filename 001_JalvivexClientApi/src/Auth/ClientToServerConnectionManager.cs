@@ -174,6 +174,7 @@ namespace Jalvivex.ClientApi.Auth
 		private void StartAuthServerSequense()
 		{
 			logger.Info("Request auth server address because of status Connected");
+			addressSequenceEnded.Reset();
 			Bus.SendTo(new AuthServerAddressRequest(), ServerChannelName);
 
 			// The thread is started before it is stored, so a thread that finishes very quickly
@@ -189,8 +190,8 @@ namespace Jalvivex.ClientApi.Auth
 			try
 			{
 				// This waits up to addressResponseTimeoutMs (20000 ms) for Handle to set the
-				// event. Because the event is manual-reset and is never reset in this class, later
-				// waits return at once after the first response.
+				// event. The event is reset before each request is sent, so every wait is for the
+				// response to its own request.
 				bool timeoutOver = !addressSequenceEnded.WaitOne(addressResponseTimeoutMs);
 				// The field is cleared so that a later replacement does not interrupt a thread
 				// that has already finished.
