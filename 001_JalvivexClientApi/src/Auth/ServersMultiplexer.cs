@@ -583,11 +583,12 @@ namespace Jalvivex.ClientApi.Auth
 			switch (generalChannelName)
 			{
 				case "DataServer":
-					// ReadCapabilities locks the values collection, not the dictionary that
-					// writers lock.
-					return ReadCapabilities(_dsLoginsToConnectionManagers.Values, channelName);
+					// The dictionary that writers lock is locked here around the read.
+					lock (_dsLoginsToConnectionManagers)
+						return ReadCapabilities(_dsLoginsToConnectionManagers.Values, channelName);
 				case "ExecutionServer":
-					return ReadCapabilities(_esLoginsToConnectionManagers.Values, channelName);
+					lock (_esLoginsToConnectionManagers)
+						return ReadCapabilities(_esLoginsToConnectionManagers.Values, channelName);
 				case "FilterServer":
 					return FilterServerInfo?.Capabilities;
 				case "MessagingServer":
@@ -628,13 +629,14 @@ namespace Jalvivex.ClientApi.Auth
 			// not awaited.
 			var task = _serversAreProvided.AsTask().ContinueWith(_ =>
 			{
-				// This holds only the data-server lock while it also reads the execution-server
-				// map.
+				// This holds the data-server lock, and the execution-server lock while it reads
+				// the execution-server map.
 				lock (_dsLoginsToConnectionManagers)
 				{
 					var tasks = new List<Task> {_authenticationService.ServerManagerConnectionManager.LoginWaitTask};
                     tasks.AddRange(_dsLoginsToConnectionManagers.Values.Select(s => s.ConnectionManager.LoginWaitTask));
-                    tasks.AddRange(_esLoginsToConnectionManagers.Values.Select(s => s.ConnectionManager.LoginWaitTask));
+                    lock (_esLoginsToConnectionManagers)
+                        tasks.AddRange(_esLoginsToConnectionManagers.Values.Select(s => s.ConnectionManager.LoginWaitTask));
 
                     if (FilterServerInfo != null)
                     {
