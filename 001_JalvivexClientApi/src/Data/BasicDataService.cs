@@ -284,7 +284,7 @@ namespace Jalvivex.ClientApi.Data
 
         public void HandlePrintsHistoryResponse(PrintsHistoryResponse message)
         {
-            // A timed-out history request arrives here as null.
+            // A null message is ignored; a timed-out request is handled by its continuation instead.
             if (message == null)
                 return;
 
@@ -714,12 +714,12 @@ namespace Jalvivex.ClientApi.Data
                         logger.Debug("Global level1 unsubscribe for symbol={0} stopped. Reason: \"still required\"", ticker);
                         return; // still required by some subscribers not covered by subscribedTickers caching
                     }
-                }
 
-                level1Cache.Disable(ticker);
-                // The ticker leaves the set before the request goes out, so a new subscription
-                // right after this sends a fresh subscribe.
-                subscribedLevel1Tickers.Remove(ticker);
+                    level1Cache.Disable(ticker);
+                    // The ticker leaves the set before the request goes out, so a new subscription
+                    // right after this sends a fresh subscribe.
+                    subscribedLevel1Tickers.Remove(ticker);
+                }
                 var request = new DataSubscriptionRequest
                 {
                     Symbol = ticker,
@@ -741,9 +741,16 @@ namespace Jalvivex.ClientApi.Data
                 Symbol = ticker,
                 RequestId = Guid.NewGuid()
             };
-            // The history reply is handled on the continuation thread. A timeout gives null, which
-            // HandlePrintsHistoryResponse ignores.
-            PrepareWaitForResponse<PrintsHistoryResponse>(request.RequestId).ContinueWith(t => HandlePrintsHistoryResponse(t.Result));
+            // The history reply is handled on the continuation thread. A timeout gives null, and
+            // the pending source is then dropped so a later request for the ticker is sent again.
+            PrepareWaitForResponse<PrintsHistoryResponse>(request.RequestId).ContinueWith(t =>
+            {
+                EventSource<PrintsHistoryResponseEventArgs> pending;
+                if (t.Result == null)
+                    tickerToHistoryResponseSource.TryRemove(ticker, out pending);
+                else
+                    HandlePrintsHistoryResponse(t.Result);
+            });
 
             bus.SendTo(request, ChannelNames.DataServerChannel);
 
