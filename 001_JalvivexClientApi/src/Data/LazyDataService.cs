@@ -66,7 +66,7 @@ namespace Jalvivex.ClientApi.Data
             {
                 return;
             }
-            // Reads the pending lists without the lock; Resubscribe takes the lock before it
+            // Reads the pending lists under the lock; Resubscribe takes the lock before it
             // changes them.
             if (!NotNeededSubscription(market))
             {
@@ -76,10 +76,13 @@ namespace Jalvivex.ClientApi.Data
 
         private bool NotNeededSubscription(Config.Enums.MajorMarkets market)
         {
-            return _bidaskDelayedSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
-                && _bidaskDelayedUnSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
-                && _printDelayedSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
-                && _printDelayedUnSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market);
+            lock (_subLock)
+            {
+                return _bidaskDelayedSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
+                    && _bidaskDelayedUnSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
+                    && _printDelayedSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market)
+                    && _printDelayedUnSubscriptionSymbols.All(s => s.Symbol.GetMarket() != market);
+            }
         }
 
         private void Resubscribe()
@@ -121,8 +124,8 @@ namespace Jalvivex.ClientApi.Data
             }
         }
         /// <summary>
-        /// Unsubscribe failures are always queued, whether or not parameters have arrived, so the
-        /// returned task stays pending until the market's first parameters event.
+        /// Unsubscribe failures are queued only while the market's parameters have not arrived, so
+        /// the returned task stays pending until the market's first parameters event.
         /// </summary>
         public Task UnsubscribePrint(string symbol, EventHandler<MarketPrintEventArgs> handler)
         {
@@ -134,10 +137,18 @@ namespace Jalvivex.ClientApi.Data
             }
             catch(DataSubscriptionError e)
             {
-                _logger.Info("Exception while UnsubscribeMarketPrint: {0}", e);
                 lock (_subLock)
                 {
-                    _printDelayedUnSubscriptionSymbols.Add(new DelayedSubscription<MarketPrintEventArgs>(symbol, handler, completionSource));
+                    if (_parametersArrived.Contains(symbol.GetMarket()))
+                    {
+                        completionSource.SetException(e);
+                        _logger.Warn("Exception while UnsubscribeMarketPrint with present DataParameters: {0}", e);
+                    }
+                    else
+                    {
+                        _logger.Info("Exception while UnsubscribeMarketPrint: {0}", e);
+                        _printDelayedUnSubscriptionSymbols.Add(new DelayedSubscription<MarketPrintEventArgs>(symbol, handler, completionSource));
+                    }
                 }
             }
             return completionSource.Task;            
@@ -155,16 +166,16 @@ namespace Jalvivex.ClientApi.Data
             {
                 // Once parameters for the market are known, a failure is real and is returned to
                 // the caller rather than queued.
-                if (_parametersArrived.Contains(symbol.GetMarket()))
+                lock (_subLock)
                 {
-                    completionSource.SetException(e);
-                    _logger.Warn("Exception while SubscribeBidAskQuote with present DataParameters: {0}", e);
-                }
-                else
-                {
-                    _logger.Info("Exception while SubscribeBidAskQuote without present DataParameters: {0}", e);
-                    lock (_subLock)
+                    if (_parametersArrived.Contains(symbol.GetMarket()))
                     {
+                        completionSource.SetException(e);
+                        _logger.Warn("Exception while SubscribeBidAskQuote with present DataParameters: {0}", e);
+                    }
+                    else
+                    {
+                        _logger.Info("Exception while SubscribeBidAskQuote without present DataParameters: {0}", e);
                         _bidaskDelayedSubscriptionSymbols.Add(new DelayedSubscription<BidAskQuoteEventArgs>(symbol, handler, completionSource));
                     }
                 }
@@ -182,11 +193,19 @@ namespace Jalvivex.ClientApi.Data
             }
             catch(DataSubscriptionError e)
             {
-                _logger.Info("Exception while UnsubscribeBidAskQuote: {0}", e);
                 lock (_subLock)
                 {
-                    _bidaskDelayedUnSubscriptionSymbols.Add(
-                        new DelayedSubscription<BidAskQuoteEventArgs>(symbol, handler, completionSource));
+                    if (_parametersArrived.Contains(symbol.GetMarket()))
+                    {
+                        completionSource.SetException(e);
+                        _logger.Warn("Exception while UnsubscribeBidAskQuote with present DataParameters: {0}", e);
+                    }
+                    else
+                    {
+                        _logger.Info("Exception while UnsubscribeBidAskQuote: {0}", e);
+                        _bidaskDelayedUnSubscriptionSymbols.Add(
+                            new DelayedSubscription<BidAskQuoteEventArgs>(symbol, handler, completionSource));
+                    }
                 }
             }
             return completionSource.Task;
@@ -201,16 +220,16 @@ namespace Jalvivex.ClientApi.Data
             }
             catch(DataSubscriptionError e)
             {
-                if (_parametersArrived.Contains(symbol.GetMarket()))
+                lock (_subLock)
                 {
-                    completionSource.SetException(e);
-                    _logger.Warn("Exception while SubscribeMarketPrint with present DataParameters: {0}", e);
-                }
-                else
-                {
-                    _logger.Info("Exception while SubscribeMarketPrint without present DataParameters: {0}", e);
-                    lock (_subLock)
+                    if (_parametersArrived.Contains(symbol.GetMarket()))
                     {
+                        completionSource.SetException(e);
+                        _logger.Warn("Exception while SubscribeMarketPrint with present DataParameters: {0}", e);
+                    }
+                    else
+                    {
+                        _logger.Info("Exception while SubscribeMarketPrint without present DataParameters: {0}", e);
                         _printDelayedSubscriptionSymbols.Add(new DelayedSubscription<MarketPrintEventArgs>(symbol, handler, completionSource));
                     }
                 }
