@@ -143,7 +143,7 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule
 					if (!events.ContainsKey(message.Market))
 					{
 						resultEvents = message.Events.ConvertAll(ConvertFromDto);
-						events[message.Market] = resultEvents;
+						events[message.Market] = new List<TradeScheduleEvent>(resultEvents);
 					}
 					else
 					{
