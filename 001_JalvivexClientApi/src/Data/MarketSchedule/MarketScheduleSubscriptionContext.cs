@@ -75,10 +75,15 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule
 
         private void OnRequestEnded(DateTime snapshotStart, DateTime? snapshotEnd)
         {
-            // An open end is read up to DateTime.MaxValue. GetPhases can return null, and ToList
-            // would then throw.
+            // An open end is read up to DateTime.MaxValue. GetPhases can return null, which is
+            // read as an empty collection.
             subscriptionHandle.HandleSnapshot(new MarketScheduleRequestResult(new Guid(),
-                scheduleCache.GetPhases(snapshotStart, snapshotEnd ?? DateTime.MaxValue).ToList()));
+                ToListOrEmpty(scheduleCache.GetPhases(snapshotStart, snapshotEnd ?? DateTime.MaxValue))));
+        }
+
+        private static List<T> ToListOrEmpty<T>(IEnumerable<T> source)
+        {
+            return source == null ? new List<T>() : source.ToList();
         }
 
         private void HandleSnapshot(MarketScheduleRequestResult marketSchedule)
