@@ -125,14 +125,14 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc.Multiple.FromOhlcv
             {
                 case VwapIntervals.WholeChart:
                     return false;
-                // Minute intervals reset on any bar whose minute is a multiple of the size, even
-                // if the previous bar was on the same mark.
+                // Minute intervals reset when a bar falls in a different clock-aligned block of
+                // the given size than the previous bar.
                 case VwapIntervals.Min5:
-                    return currentDateTime.Minute % 5 == 0;
+                    return currentDateTime.Ticks / (TimeSpan.TicksPerMinute * 5) != previousDateTime.Ticks / (TimeSpan.TicksPerMinute * 5);
                 case VwapIntervals.Min15:
-                    return currentDateTime.Minute % 15 == 0;
+                    return currentDateTime.Ticks / (TimeSpan.TicksPerMinute * 15) != previousDateTime.Ticks / (TimeSpan.TicksPerMinute * 15);
                 case VwapIntervals.Min30:
-                    return currentDateTime.Minute % 30 == 0;
+                    return currentDateTime.Ticks / (TimeSpan.TicksPerMinute * 30) != previousDateTime.Ticks / (TimeSpan.TicksPerMinute * 30);
                 case VwapIntervals.Hour:
                     return currentDateTime.Hour != previousDateTime.Hour;
                 // Compares day of month only, so two bars on the same day number in different
