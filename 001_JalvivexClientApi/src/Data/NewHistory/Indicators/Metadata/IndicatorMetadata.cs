@@ -232,7 +232,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Metadata
 		/// When a type can be transformed (<seealso cref="CanBeTransformed"/>===true) and there are transforms to other
 		/// metadata, this uses the first transform metadata and it's destination panel type.
 		/// </summary>
-		public DestinationPanelType DestinationPanel => CanBeTransformed ? transformProviders.First().DestinationPanel : destinationPanel;
+		public DestinationPanelType DestinationPanel => CanBeTransformed && transformProviders.Any() ? transformProviders.First().DestinationPanel : destinationPanel;
 
 		/// <summary>
 		/// Input type suggestion for this indicator type.
