@@ -84,7 +84,7 @@ namespace Jalvivex.ClientApi.Exec.CashBalances
 			// One message may carry several traders. Grouping by id isolates the current login's
 			// records.
 			Dictionary<string, CashBalanceRecord[]> balances = message.Balances
-				.GroupBy(b => b.TraderId)
+				.GroupBy(b => b.TraderId.ToLowerInvariant())
 				.ToDictionary(
 					g => g.Key,
 					g => g.Select(b => new CashBalanceRecord(b)).ToArray());
