@@ -185,8 +185,12 @@ namespace Jalvivex.ClientApi.Exec
             else
             {
                 // The message is captured in a closure and sent later by the drain in
-                // StartSendingFromQueue.
+                // StartSendingFromQueue, or here if that drain finished meanwhile.
                 queue.Enqueue(() => _bus.SendObject(message, BusHeadersBuilder.FromHeader("ExecutionServer")));
+                if (resetEvent.WaitOne(TimeSpan.Zero))
+                {
+                    SendExistingMessages(queue);
+                }
             }
         }
 
