@@ -125,6 +125,7 @@ namespace Jalvivex.ClientApi.Exec.RiskStatuses
                 {
                     @record = new RiskStatusRecord(key, sts);
                     _storage.Add(key, @record);
+                    SubscribeOnStsRiskStatusChanged(sts);
                 }
                 else
                 {
