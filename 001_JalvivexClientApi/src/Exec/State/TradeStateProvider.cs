@@ -97,7 +97,7 @@ namespace Jalvivex.ClientApi.Exec.State
                 return Enumerable.Empty<Order>();
             }
 
-            return sts.Orders;
+            return sts.Orders.Where(order => order.Symbol.Equals(ticker));
         }
         
         public IReadonlyOrder FindFirstPlacedActiveOrder(string traderId, string ticker, Guid segmentId)
