@@ -214,7 +214,7 @@ namespace Jalvivex.ClientApi.Users
 			});
 		}
 
-		public IEnumerable<ImmutableUserInfo> ContainedUsers => users;
+		public IEnumerable<ImmutableUserInfo> ContainedUsers => userInfoByLoweredLogin.Values;
 
 		// Returns true if a new object is added, otherwise, false.
 		private bool AddOrUpdateUser(ImmutableUserInfo user)
