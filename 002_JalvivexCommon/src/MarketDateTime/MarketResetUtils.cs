@@ -61,12 +61,12 @@ namespace Jalvivex.Common.MarketDateTime
 		}
 
 		/// <summary>
-		/// Adds 24 hours to the beginning without recomputing the offset, unlike
+		/// Adds one day to the reset in market time and applies that time's own offset, like
 		/// GetTradingDayInterval.
 		/// </summary>
 		public static DateTimeOffset GetLogicalDayEnd(MajorMarkets market, Date logicalTradingDate)
 		{
-			return GetLogicalDayBeginning(market, logicalTradingDate).AddDays(1.0);
+			return MarketTimeZones.AddMarketTimeOffset(logicalTradingDate.Add(GetResetTime(market)).AddDays(1.0), market);
 		}
 
 		public static DateTimeOffset GetNextMarketReset(MajorMarkets market, DateTimeOffset dateTime)
