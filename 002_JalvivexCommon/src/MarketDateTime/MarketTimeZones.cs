@@ -23,7 +23,7 @@ namespace Jalvivex.Common.MarketDateTime
         private static readonly TimeZoneInfo russianZoneLastFalbackForChina;
 
         public const string RussianTimeZoneWindowsId = "Russian Standard Time";
-        private const string EasternTimeZoneWindowsId = "Eastern Daylight Time";
+        private const string EasternTimeZoneWindowsId = "Eastern Standard Time";
 
         private const string GmtTimeZoneWindowsId = "GMT Standard Time";
         private const string RussianTimeZoneLinuxId = "Europe/Moscow";
@@ -160,7 +160,8 @@ namespace Jalvivex.Common.MarketDateTime
             var timeZone = GetMarketTimeZoneInfo(market);
             // The offset is taken for the UTC instant, not for the converted local time, so it
             // matches the converted time.
-            return new DateTimeOffset(TryConvertUtcToTimeZone(utcDateTime, timeZone), timeZone.GetUtcOffset(utcDateTime));
+            return new DateTimeOffset(TryConvertUtcToTimeZone(utcDateTime, timeZone),
+                Equals(timeZone, gmt) ? TimeSpan.Zero : timeZone.GetUtcOffset(utcDateTime));
         }
 
         public static DateTimeOffset ConvertUtcToMarketTime(DateTimeOffset utcDateTime, MajorMarkets market)
