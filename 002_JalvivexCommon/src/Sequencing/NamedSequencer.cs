@@ -18,7 +18,7 @@ namespace Jalvivex.Common.Sequencing
 
         /// <summary>
         /// Keeps only providers whose type, or a base type, carries PartOfSequence with exactly
-        /// this name. A type that carries the name twice is added twice.
+        /// this name. Each provider is added at most once.
         /// </summary>
         private static IWorkFinishedHandleProvider[] SelectProvidersBySequenceName(string name, params IWorkFinishedHandleProvider[] eventProviders)
         {
@@ -29,7 +29,7 @@ namespace Jalvivex.Common.Sequencing
                 if (attribs.Length == 0)
                     continue;
                 logger.Trace("Sequence {0} provider type: {1}", name, provider.GetType().Name);
-                foreach (var attrib in attribs.Cast<PartOfSequenceAttribute>().Where(attrib => attrib.SequenceName == name))
+                if (attribs.Cast<PartOfSequenceAttribute>().Any(attrib => attrib.SequenceName == name) && !providersList.Contains(provider))
                 {
                     providersList.Add(provider);
                 }
