@@ -1,3 +1,4 @@
+using System.Linq;
 using ProtoBuf;
 
 namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
@@ -28,7 +29,8 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
                 return true;
             }
 
-            return other.Type.Equals(this.Type) && Equals(other.Body, this.Body);
+            return other.Type.Equals(this.Type)
+                && (other.Body == this.Body || (other.Body != null && this.Body != null && other.Body.SequenceEqual(this.Body)));
         }
 
         public override bool Equals(object obj)
@@ -55,7 +57,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
         {
             unchecked
             {
-                return (this.Type.GetHashCode() * 397) ^ (this.Body != null ? this.Body.GetHashCode() : 0);
+                return (this.Type.GetHashCode() * 397) ^ (this.Body != null ? this.Body.Length : 0);
             }
         }
     }
