@@ -35,7 +35,7 @@ namespace Jalvivex.Common.Transport.Bus
 			// hasSubscribers is true whenever a super handler exists for the type, even after all
 			// its handlers have unsubscribed.
 			var hasSubscribers = superHandlers.TryGetValue(baseMessageType, out var val2);
-			var busSuperHandler = (BusSuperHandler<T>) val2;
+			var busSuperHandler = baseMessageType == typeof(object) ? null : (BusSuperHandler<T>) val2;
 			var hadHandler = busSuperHandler != null && busSuperHandler.HandleMessage(message, headers);
 
 			BroadcastAndCheckHandled(messageType, message, headers, hasSubscribers, hadHandler);
@@ -50,7 +50,7 @@ namespace Jalvivex.Common.Transport.Bus
 			// Unlike Send, lookup here uses the runtime type, so subscribers of a base type are
 			// not reached.
 			var hasSubscribers = superHandlers.TryGetValue(messageType, out var val2);
-			var busSuperHandler = (IBusSuperHandler) val2;
+			var busSuperHandler = messageType == typeof(object) ? null : (IBusSuperHandler) val2;
 			var hadHandler = busSuperHandler != null && busSuperHandler.HandleMessageObject(message, headers);
 
 			BroadcastAndCheckHandled(messageType, message, headers, hasSubscribers, hadHandler);
