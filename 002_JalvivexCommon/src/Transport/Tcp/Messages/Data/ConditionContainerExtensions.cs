@@ -20,8 +20,8 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         public static bool DoesUpdateLastPriceSometimes(this IConditionContainer print, MajorMarkets market)
         {
             return
-                !IsCheckSuccessful(print, market,
-                    condition => condition.Any(x => updatesLastPriceSometimes.Contains(x)));
+                IsCheckSuccessful(print, market,
+                    condition => !condition.Any(x => updatesLastPriceSometimes.Contains(x)));
         }
 
         /// <summary>
