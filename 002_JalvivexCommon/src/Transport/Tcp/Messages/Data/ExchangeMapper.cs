@@ -7,11 +7,13 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
     public class ExchangeMapper
     {
         /// <summary>
-        /// Returns the enum member name, so Exchange.USVB formats as "USVB", which Parse does not
-        /// recognise and turns into Exchange.None.
+        /// Returns the enum member name, except Exchange.USVB, which formats as its hyphenated
+        /// code "US-VB".
         /// </summary>
         public static string Format(Exchange exch)
         {
+            if (exch == Exchange.USVB)
+                return "US-VB";
             return exch.ToString();
         }
         /// <summary>
@@ -290,7 +292,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
                 case "TX":
                     return Exchange.TX;
                 // The text code contains a hyphen that an enum member name cannot hold, so it maps
-                // to USVB. This is the one case where Format output does not parse back.
+                // to USVB. Format writes this hyphenated code back for USVB.
                 case "US-VB":
                     return Exchange.USVB;
                 case "VN":
