@@ -111,12 +111,25 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.UsersInventory
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
             // Login is compared case-sensitively here, unlike in ImmutableTradingParameters.
-            // GetHashCode is not overridden alongside this Equals.
+            // GetHashCode is overridden below to match the fields compared here.
             return string.Equals(login, other.login)
                    && string.Equals(dataServer, other.dataServer)
                    && segmentId == other.segmentId
                    && level1Limit == other.level1Limit
                    && level2Limit == other.level2Limit;
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hash = login != null ? login.GetHashCode() : 0;
+                hash = (hash * 397) ^ (dataServer != null ? dataServer.GetHashCode() : 0);
+                hash = (hash * 397) ^ segmentId.GetHashCode();
+                hash = (hash * 397) ^ level1Limit;
+                hash = (hash * 397) ^ level2Limit;
+                return hash;
+            }
         }
 
 		public override string ToString()
