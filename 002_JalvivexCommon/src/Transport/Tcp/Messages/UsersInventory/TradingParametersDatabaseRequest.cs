@@ -82,9 +82,8 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.UsersInventory
 
         public override string ToString()
         {
-            // string.Join throws if Logins is null, so this fails on a request built with null
-            // logins.
-            return $"RequestId: {RequestId}, Logins: {string.Join(", ", Logins)}, Mode: {Mode}, ForcedInactiveParameters: {ForcedInactiveParameters}";
+            // A null Logins is written as an empty list.
+            return $"RequestId: {RequestId}, Logins: {string.Join(", ", Logins ?? Enumerable.Empty<string>())}, Mode: {Mode}, ForcedInactiveParameters: {ForcedInactiveParameters}";
         }
     }
 }
