@@ -54,7 +54,7 @@ namespace Jalvivex.Common.Utils
             var firstElementCounts = GetElementCounts(first, out firstNullCount);
             var secondElementCounts = GetElementCounts(second, out secondNullCount);
 
-            if (firstNullCount != secondNullCount)
+            if (firstNullCount != secondNullCount || firstElementCounts.Count != secondElementCounts.Count)
             {
                 return true;
             }
