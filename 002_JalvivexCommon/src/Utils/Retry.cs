@@ -99,9 +99,9 @@ namespace Jalvivex.Common.Utils
                     var result = operation.Invoke();
 
                     // While the condition holds, the result is dropped and the operation runs
-                    // again. This path does not count toward _maxTryCount, so a condition that
-                    // stays true loops forever.
-                    if (_retryCondition == null || !_retryCondition.Invoke())
+                    // again. This path counts toward _maxTryCount, and the last allowed attempt
+                    // returns its result.
+                    if (_retryCondition == null || !_retryCondition.Invoke() || attempts == _maxTryCount)
                         return result;
                 }
                 catch (Exception ex)
@@ -125,7 +125,7 @@ namespace Jalvivex.Common.Utils
                 {
                     var result = await operation.Invoke();
 
-                    if (_retryCondition == null || !_retryCondition.Invoke())
+                    if (_retryCondition == null || !_retryCondition.Invoke() || attempts == _maxTryCount)
                         return result;
                 }
                 catch (Exception ex)
@@ -152,7 +152,7 @@ namespace Jalvivex.Common.Utils
                     // async path.
                     await operation.Invoke().ConfigureAwait(false);
 
-                    if (_retryCondition == null || !_retryCondition.Invoke())
+                    if (_retryCondition == null || !_retryCondition.Invoke() || attempts == _maxTryCount)
                     {
                         Logger.Debug("Retry DoAsync NO RETRY CONDITION. STOP");
                         return;
