@@ -321,6 +321,8 @@ public class StoredDataInterval<TX, TDataPoint>
 
         // The relevant range is widened before the points are combined; disjoint intervals are
         // rejected, since their union would claim data for the gap.
+        var ourRelevantFrom = relevantFrom;
+        var ourRelevantTo = relevantTo;
         var intersection = Intersects(another);
         if (intersection is IntervalIntersectionType.Unknown)
         {
@@ -358,7 +360,10 @@ public class StoredDataInterval<TX, TDataPoint>
                 break;
 
             case DataIntervalUnionMode.OverrideRelevant:
-                unionWitherList = OverrideRelevantUnion(this, another, prioritizeAnother);
+                unionWitherList = OverrideRelevantUnion(
+                    new StoredDataInterval<TX, TDataPoint>(ourRelevantFrom, ourRelevantTo, points),
+                    another,
+                    prioritizeAnother);
                 break;
 
             default:
