@@ -107,10 +107,10 @@ namespace Jalvivex.Common.Data.History
 
       if (this == Week)
       {
-        // DayOfWeek counts from Sunday as 0, so this returns the Sunday of that week, and the time
-        // of day is kept.
-        var dayOfWeek = (int)dateTime.DayOfWeek;
-        var mondayAlignedTime = dateTime.AddDays(-dayOfWeek);
+        // DayOfWeek counts from Sunday as 0, so it is shifted to count from Monday; this returns
+        // the Monday of that week at midnight.
+        var dayOfWeek = ((int)dateTime.DayOfWeek + 6) % 7;
+        var mondayAlignedTime = dateTime.Date.AddDays(-dayOfWeek);
         return mondayAlignedTime;
       }
 
