@@ -513,6 +513,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			}
 			catch (Exception e)
 			{
+				request.SetResult(null, DataResultType.Error);
 				throw new AggregateException("After requesting ticker's " + settings.Ticker + ":" + settings.Interval +
 				" data interval [requested = " + request.MissingStart + ", " + request.MissingEnd + "; relevance = " + dataIntreval.GetBoundaries() +
 				", count = " + points.Length + "] and adding it to the cache, request for original interval [desired = " +
