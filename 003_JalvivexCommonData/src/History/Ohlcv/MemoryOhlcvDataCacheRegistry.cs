@@ -50,9 +50,9 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
         public static void ClearCaches()
         {
-            // Iterates the live lists without their locks or a snapshot.
-            foreach (List<RegisteringMemoryOhlcvDataCache> tickerCaches in registry.Values)
-                foreach (RegisteringMemoryOhlcvDataCache cache in tickerCaches)
+            // Iterates a snapshot of each ticker's list taken under its lock.
+            foreach (string ticker in registry.Keys)
+                foreach (RegisteringMemoryOhlcvDataCache cache in Get(ticker))
                     cache.Clear();
             logger.Info("Charts [MEM] cache has been purged for all tickers");
         }
