@@ -161,7 +161,9 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 		{
 			lock (nameToConnection)
 			{
-				nameToConnection.Remove(channel.Name);
+				// Found by channel, since a refused rename leaves it under its old name.
+				foreach (var entry in nameToConnection.Where(e => ReferenceEquals(e.Value, channel)).ToList())
+					nameToConnection.Remove(entry.Key);
 			}
 		}
 
@@ -177,9 +179,12 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 				if (!nameToConnection.TryGetValue(oldName, out channel))
 					return;
 
+				// A newName already taken by another channel throws before oldName is removed,
+				// so the entry stays in the map.
+				if (newName != oldName && nameToConnection.ContainsKey(newName))
+					throw new ArgumentException("Channel name is already in use: " + newName, "newName");
+
 				nameToConnection.Remove(oldName);
-				// Add throws if newName is already taken by another channel, after oldName has
-				// been removed.
 				nameToConnection.Add(newName, channel);
 			}
 		}
