@@ -74,7 +74,8 @@ namespace Jalvivex.Common.Utils
 		/// </summary>
 		public static bool IsEnumValueBrowsable(Enum value)
 		{
-			return SelectCustomAttribute(GetEnumMemberInfo(value), (BrowsableAttribute a) => a.Browsable, false, true);
+			var memInfo = GetEnumMemberInfo(value);
+			return memInfo == null || SelectCustomAttribute(memInfo, (BrowsableAttribute a) => a.Browsable, false, true);
 		}
 
 		private static MemberInfo GetEnumMemberInfo(Enum value)
