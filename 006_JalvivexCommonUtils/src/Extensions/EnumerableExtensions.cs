@@ -232,13 +232,12 @@ namespace Jalvivex.Common.Utils.Extensions
             this IEnumerable<TItemLeft> leftCollection, IEnumerable<TItemRight> rightCollection,
             Func<TItemLeft, object> getLeftKeyValue, Func<TItemRight, object> getRightKeyValue)
         {
-            // Keeps a left item only when it got no right partner, seen as a null or default right
-            // item. A real right item that equals default(TItemRight), such as 0 for an int, is
-            // read as no match, so its left item is kept too.
+            // Keeps a left item only when it got no right partner, seen as an empty group of
+            // joined right items. A real right item that equals default(TItemRight), such as 0 for
+            // an int, still counts as a match.
             return leftCollection.GroupJoin(rightCollection, leftItem => getLeftKeyValue(leftItem),
                     rightItem => getRightKeyValue(rightItem), (leftItem, joined) => new { leftItem, joined })
-                .SelectMany(a => a.joined.DefaultIfEmpty(), (a, rightItem) => new { a, rightItem })
-                .Where(a => a.rightItem == null || a.rightItem.Equals(default(TItemRight))).Select(a => a.a.leftItem);
+                .Where(a => !a.joined.Any()).Select(a => a.leftItem);
         }
 
         /// <summary>
