@@ -41,7 +41,9 @@ namespace Jalvivex.Common.Utils
 			{
 				try
 				{
-					await taskFactory().LogResult(logger, name, $"Attempt {i + 1} of {maxRetryAttempts}").ConfigureAwait(false);
+					var attempt = taskFactory();
+					await attempt.LogResult(logger, name, $"Attempt {i + 1} of {maxRetryAttempts}").ConfigureAwait(false);
+					await attempt.ConfigureAwait(false);
 					return;
 				}
 				catch (Exception ex)
@@ -56,7 +58,9 @@ namespace Jalvivex.Common.Utils
 			}
 
 			// The final attempt sits outside the try, so its exceptions reach the caller.
-			await taskFactory().LogResult(logger, name, $"Last attempt to execute task").ConfigureAwait(false);
+			var lastAttempt = taskFactory();
+			await lastAttempt.LogResult(logger, name, $"Last attempt to execute task").ConfigureAwait(false);
+			await lastAttempt.ConfigureAwait(false);
 		}
 
 		public class BackoffRetrySpec
