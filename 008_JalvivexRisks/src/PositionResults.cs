@@ -138,6 +138,7 @@ namespace Jalvivex.Risks
         {
             // Without a quote, LastPrice stays 0 and the stored position unrealized is used.
             double lastPrice = 0;
+            var hasQuote = false;
             var unrealized = position.Unrealized;
             try
             {
@@ -145,6 +146,7 @@ namespace Jalvivex.Risks
                     level1Quote != null)
                 {
                     lastPrice = GetLastPrice(position, level1Quote);
+                    hasQuote = true;
                     unrealized = GetUnrealized(position, level1Quote);
                 }
             }
@@ -156,7 +158,7 @@ namespace Jalvivex.Risks
             var totalNetDayPnL = grossDayPnL - position.Fees;
             // Signed per-unit move, rounded to 10 places to drop floating-point noise. Long, last
             // 10.5, avg 10.2 gives 0.3.
-            var unrealizedPnLinTicks = Math.Round(Math.Sign(position.Qnty) * (lastPrice - position.AvgPrice), 10);
+            var unrealizedPnLinTicks = hasQuote ? Math.Round(Math.Sign(position.Qnty) * (lastPrice - position.AvgPrice), 10) : 0;
             // Drawdown from the best gross PnL, never negative. Best 500 with gross 350 gives 150.
             var lossFromTop = Math.Max(0, position.Best - grossDayPnL);
 
