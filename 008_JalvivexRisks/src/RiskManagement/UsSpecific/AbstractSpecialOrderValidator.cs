@@ -39,9 +39,8 @@ namespace Jalvivex.Risks.RiskManagement.UsSpecific
 
             if (HasNoOtherSideOrders(order))
             {
-                // Add throws if an order with the same id is validated again after it was
-                // accepted.
-                registeredOrders.Add(order.Id, order);
+                // An order with the same id validated again replaces the stored instance.
+                registeredOrders[order.Id] = order;
                 return null;
             }
 
