@@ -15,8 +15,8 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
         private IDataGridSettingsFrontend parent;
 
         /// <summary>
-        /// A null column list leaves columnSettings null, and a later Parent assignment would then
-        /// throw.
+        /// A null column list leaves columnSettings null, and a later Parent assignment then leaves
+        /// the column list unlinked.
         /// </summary>
         public DataGridSettings(DataGridSettingsBackend backend) : base(backend)
         {
@@ -41,7 +41,8 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                 base.Parent = value;
                 parent = value as IDataGridSettingsFrontend;
                 // The column list inherits from the parent's list when its own has no value.
-                columnSettings.Parent = parent.ColumnSettings;
+                if (columnSettings != null)
+                    columnSettings.Parent = parent.ColumnSettings;
             }
         }
 
