@@ -124,9 +124,13 @@ namespace Jalvivex.ClientTerminal.CustomControl.TabControlHeader
             if (e.Source is TabControl)
             {
                 // A TabControl left with no selected item, for example after its last tab is
-                // removed, throws here.
+                // removed, leaves no header selected.
                 if (!(tabControl.SelectedItem is TabItem item))
-                    throw new InvalidOperationException("TabControl must have selected tab");
+                {
+                    foreach (var varHeader in tabItemHeaders)
+                        varHeader.IsSelected = false;
+                    return;
+                }
 
                 foreach (var varHeader in tabItemHeaders)
                 {
