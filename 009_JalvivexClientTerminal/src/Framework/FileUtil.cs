@@ -18,7 +18,7 @@ namespace Jalvivex.ClientTerminal.Framework {
 			int lpBytesReturned = 0;
 			short buffer = COMPRESSION_FORMAT_DEFAULT;
 			// The input is one 16-bit format value, so the buffer size is 2.
-			return DeviceIoControl(handle, FSCTL_SET_COMPRESSION, ref buffer, 2, System.IntPtr.Zero, 0, ref lpBytesReturned, System.IntPtr.Zero) == 0;
+			return DeviceIoControl(handle, FSCTL_SET_COMPRESSION, ref buffer, 2, System.IntPtr.Zero, 0, ref lpBytesReturned, System.IntPtr.Zero) != 0;
 		}
 	}
 
