@@ -11,8 +11,8 @@ namespace Jalvivex.ClientTerminal.Framework.Hotkeys {
         private readonly HotkeyManagerSettingsBackend backend;
 
         /// <summary>
-        /// When the backend has no binding list, bindings stays null, and setting Parent would then
-        /// throw a NullReferenceException.
+        /// When the backend has no binding list, bindings stays null, and setting Parent then
+        /// links no binding list.
         /// </summary>
         public HotkeyManagerSettings(HotkeyManagerSettingsBackend backend) : base(backend) {
             this.backend = backend;
@@ -33,7 +33,8 @@ namespace Jalvivex.ClientTerminal.Framework.Hotkeys {
 
                 base.Parent = value;
                 this.parent = value as IHotkeyManagerSettingsFrontend;
-                this.bindings.Parent = this.parent.Bindings;
+                if (this.bindings != null)
+                    this.bindings.Parent = this.parent.Bindings;
             }
         }
 
