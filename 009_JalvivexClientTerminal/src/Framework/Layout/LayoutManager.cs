@@ -197,6 +197,7 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 		{
 			// Restoring blocks while waiting for windows to load, so it runs on a long-running
 			// task and not on the thread that raised Shown.
+			mainForm.Shown -= OnMainFormShown;
 			Task.Factory.StartNew(HandleMainFormShown, System.Threading.Tasks.TaskCreationOptions.LongRunning);
 		}
 
