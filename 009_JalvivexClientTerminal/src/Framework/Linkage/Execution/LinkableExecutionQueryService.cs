@@ -181,7 +181,8 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
                 // Covers trader states that already exist. States created later arrive through
                 // OnStsCreated.
                 foreach (var login in Registry.ContainedUsers)
-                    SubscribeTraderSts(login);
+                    if (link == AllTraders || login?.ToLowerInvariant() == link.ToLowerInvariant())
+                        SubscribeTraderSts(login);
             }
             else
             {
