@@ -109,10 +109,9 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 			this.savedSettings = cast;
 
 			this.savedSettings.PropertyChanged += this.OnSettingsPropertyChanged;
-			this.groupSettingsSubscriptionHelper = new DelegateCollectionSubscriptionHelper<LinkGroupSettings>(this.savedSettings.LinkGroups, this.savedSettings.LinkGroups, this.OnLinkGroupSettingsCollectionAdd,
-			                                                                                                   this.OnLinkGroupSettingsCollectionRemove, null, true);
-
 			this.ResetGroupsCache();
+			this.groupSettingsSubscriptionHelper = new DelegateCollectionSubscriptionHelper<LinkGroupSettings>(this.savedSettings.LinkGroups, this.savedSettings.LinkGroups, this.OnLinkGroupSettingsCollectionAdd,
+			                                                                                                   this.OnLinkGroupSettingsCollectionRemove, null, false);
 
 			this.OnNewSettings(EventArgs.Empty);
 		}
@@ -525,7 +524,10 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 
 			window.LinkChanged -= this.OnWindowLinkChanged;
 			window.PersistIdChanged -= this.OnWindowPersistIdChanged;
-			window.GetSettings().PropertyChanged -= this.OnWindowSettingsChanged;
+			if (window.GetSettings() != null)
+			{
+				window.GetSettings().PropertyChanged -= this.OnWindowSettingsChanged;
+			}
 
 			// Membership is dropped before the window is unmapped, while DoIfWindowExists can
 			// still find it to update its settings.
@@ -806,7 +808,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 		/// </summary>
 		private void ResetGroupsCache()
 		{
-			foreach (var group in this.savedSettings.LinkGroups)
+			foreach (var group in this.groupSettings.OfType<LinkGroupSettings>().ToList())
 			{
 				this.RemoveGroup(group);
 			}
