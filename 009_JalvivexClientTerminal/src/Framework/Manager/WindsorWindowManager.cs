@@ -84,11 +84,22 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
                     this.multiples.TryGetValue(type, out existing);
                     if (existing == null)
                     {
+                        foreach (var pair in this.multiples)
+                        {
+                            if (type.IsAssignableFrom(pair.Key))
+                            {
+                                existing = pair.Value;
+                                break;
+                            }
+                        }
+                    }
+                    if (existing == null)
+                    {
                         var win = this.Create(type, parameters);
                         existing = new List<IManagedPresenter> { win };
                         // The key is the runtime type of the presenter, so a caller type that
-                        // resolves to a different concrete type will not find this entry on the
-                        // next check.
+                        // resolves to a different concrete type finds this entry through the
+                        // assignability scan above.
                         this.multiples.Add(win.GetType(), existing);
                         return win;
                     }
@@ -143,6 +154,17 @@ namespace Jalvivex.ClientTerminal.Framework.Manager
                 lock (this.singles)
                 {
                     this.singles.TryGetValue(type, out existing);
+                    if (existing == null)
+                    {
+                        foreach (var single in this.singles.Values)
+                        {
+                            if (type.IsInstanceOfType(single))
+                            {
+                                existing = single;
+                                break;
+                            }
+                        }
+                    }
                     if (existing == null)
                     {
                         existing = this.Create(type, parameters);
