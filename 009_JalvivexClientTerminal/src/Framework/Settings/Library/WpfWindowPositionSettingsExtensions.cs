@@ -179,7 +179,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Library
                     break;
                 case FormBorderStyle.SizableToolWindow:
                     form.WindowStyle = WindowStyle.ToolWindow;
-                    form.ResizeMode = ResizeMode.CanMinimize;
+                    form.ResizeMode = ResizeMode.CanResize;
                     break;
                 default:
                     throw new InvalidOperationException("Unknown FormBorderStyle " + borderStyle);
