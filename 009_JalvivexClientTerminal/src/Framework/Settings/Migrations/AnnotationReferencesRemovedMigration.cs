@@ -25,9 +25,16 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Migrations
         public override void Up(XmlReader input, XmlWriter output)
         {
             var sb = new StringBuilder();
-            while (input.Read())
+            while (!input.EOF)
             {
-                sb.Append(XElement.ReadFrom(input));
+                if (input.NodeType == XmlNodeType.None || input.NodeType == XmlNodeType.XmlDeclaration)
+                {
+                    input.Read();
+                }
+                else
+                {
+                    sb.Append(XElement.ReadFrom(input));
+                }
             }
             string xml = sb.ToString();
 
