@@ -93,7 +93,15 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework
                 // assemblies.
                 if (!assembly.IsDynamic)
                 {
-                    Type[] types = assembly.GetTypes();
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = Array.FindAll(e.Types, t => t != null);
+                    }
                     result.AddRange(GetInfos(types));
                 }
             }
