@@ -44,6 +44,7 @@ namespace Jalvivex.ClientTerminal.Framework {
 		protected override void RemoveSortCore() {
 			sortDirection = ListSortDirection.Ascending;
 			sortProperty = null;
+			isSorted = false;
 		}
 
 		protected override void ApplySortCore(PropertyDescriptor prop, ListSortDirection direction) {
@@ -51,8 +52,12 @@ namespace Jalvivex.ClientTerminal.Framework {
 			// changes the direction, and the first sort stores nothing.
 			if (sortProperty != null && sortProperty.Name != prop.Name) {
 				history.Push(new PropertyAndDirection(sortProperty, sortDirection));
-				while (history.Count > SortHistoryDepth) {
-					history.Pop();
+				if (history.Count > SortHistoryDepth) {
+					var kept = history.ToArray();
+					history.Clear();
+					for (int i = SortHistoryDepth - 1; i >= 0; i--) {
+						history.Push(kept[i]);
+					}
 				}
 			}
 			
@@ -153,7 +158,7 @@ namespace Jalvivex.ClientTerminal.Framework {
 						Items.RemoveAt(e.NewIndex);
 						Items.Insert(newIndex, value);
 						// Reported with the new index and the old index.
-						base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, newIndex, e.NewIndex));
+						base.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemMoved, newIndex, e.NewIndex));
 					}
 				}
 			}
