@@ -128,10 +128,11 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
 
 		/// <summary>
 		/// Memoized per type because every setup asks again. GetMethods on an interface type skips
-		/// the interfaces it inherits, so only methods declared on the interface itself count.
+		/// the interfaces it inherits, so those are checked as well.
 		/// </summary>
 		private static readonly Func<Type, bool> hasMethods =
-			Memoization.ThreadsafeMemoize<Type, bool>(type => type.GetMethods().Length != 0);
+			Memoization.ThreadsafeMemoize<Type, bool>(type => type.GetMethods().Length != 0
+				|| Array.Exists(type.GetInterfaces(), i => i.GetMethods().Length != 0));
 
 		private class DisposableWrapper : IDisposable
 		{
