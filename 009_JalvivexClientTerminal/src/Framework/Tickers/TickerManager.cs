@@ -62,6 +62,14 @@ namespace Jalvivex.ClientTerminal.Framework.Tickers
         {
             _symbolsService = symbolsService;
             _items = symbolsService.GetGlobalTickerList();
+            foreach (FinancialInstrument item in _items)
+            {
+                _itemsBySymbols.Add(item.Symbol.Trim().ToLower(), item);
+                if (!string.IsNullOrEmpty(item.Name))
+                {
+                    _itemsByNames.Add(item.Name.Trim().ToLower(), item);
+                }
+            }
             symbolsService.TickerListChanged += OnDataServiceTickerListChanged;
         }
 
