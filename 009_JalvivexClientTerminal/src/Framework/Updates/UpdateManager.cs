@@ -106,8 +106,8 @@ namespace Jalvivex.ClientTerminal.Framework.Updates
                 }
 
                 // If a planned version is newer than the installed one, the last install did not
-                // take effect, so the user is warned and no new update is offered. Otherwise the
-                // marker is cleared.
+                // take effect, so the user is warned and no new update is offered this time. The
+                // marker is cleared in either case.
                 string plannedUpdateVersion = GetPlannedUpdateVersion();
                 if (plannedUpdateVersion != null)
                 {
@@ -122,6 +122,7 @@ namespace Jalvivex.ClientTerminal.Framework.Updates
                             MessageBoxIcon.Exclamation, DialogResult.OK, DialogResult.OK,
                             new UpdateFailedMessageView());
                         RaiseEndInterrupt();
+                        SetPlannedUpdateVersion(null);
                         return NetSparkle.Sparkle.UpdateStatus.CouldNotDetermine;
                     }
                     else
