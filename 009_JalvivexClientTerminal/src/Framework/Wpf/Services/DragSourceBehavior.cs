@@ -205,6 +205,10 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
             lazyDraggedItem = new LazyCreator<FrameworkElement>(() => GetDraggedItem(e));
             lazyDraggedItemDataContext = new LazyCreator<object>(() => GetDraggedItemDataContext(e));
 
+            // The control may not have been in a window when the behavior was attached.
+            if (itemsControlWindow == null)
+                itemsControlWindow = Window.GetWindow(itemsControl);
+
             // Stored in window coordinates so that mouse-move positions, taken against the same
             // window, compare directly.
             initialMousePosition = e.GetPosition(itemsControlWindow);
@@ -254,6 +258,8 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
                 itemsControlWindow.DragEnter -= WindowDragEnterHandler;
                 itemsControlWindow.DragOver -= WindowDragOverHandler;
                 itemsControlWindow.DragLeave -= WindowDragLeaveHandler;
+
+                AssociatedObject.SetValue(IsDraggingProperty, false);
 
                 // Cleanup
                 lazyDraggedItemDataContext = null;
