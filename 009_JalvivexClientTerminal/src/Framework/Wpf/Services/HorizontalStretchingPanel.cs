@@ -22,7 +22,13 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
                 // uses to work out the scale.
                 child.Measure(anySize);
             }
-            return availableSize;
+            double width = double.IsInfinity(availableSize.Width)
+                ? Children.Cast<UIElement>().Sum(c => c.DesiredSize.Width)
+                : availableSize.Width;
+            double height = double.IsInfinity(availableSize.Height)
+                ? Children.Cast<UIElement>().Select(c => c.DesiredSize.Height).DefaultIfEmpty(0).Max()
+                : availableSize.Height;
+            return new Size(width, height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
