@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -13,7 +14,6 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
         private readonly AdornerLayer adornerLayer;
         private readonly Brush brush;
         private readonly Pen pen;
-        private readonly Rect rect;
 
         public RectangleAdorner(UIElement adornedElement, AdornerLayer adornerLayer, Brush brush, Pen pen) : base(adornedElement)
         {
@@ -22,15 +22,27 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
             this.adornerLayer = adornerLayer;
             this.brush = brush;
             this.pen = pen;
-            // The stroke is centred on the edge, so it is inset by half the pen thickness.
-            // Thickness 2 on 100x50 gives (1,1,98,48). The size is taken once, here.
-            this.rect = pen == null ? new Rect(AdornedElement.RenderSize) : new Rect(new Point(pen.Thickness / 2, pen.Thickness / 2), new Size(AdornedElement.RenderSize.Width - pen.Thickness, AdornedElement.RenderSize.Height - pen.Thickness));
             this.adornerLayer.Add(this);
         }
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            drawingContext.DrawRectangle(this.brush, this.pen, this.rect);
+            drawingContext.DrawRectangle(this.brush, this.pen, this.ComputeRect());
+        }
+
+        /// <summary>
+        /// The stroke is centred on the edge, so it is inset by half the pen thickness. Thickness 2
+        /// on 100x50 gives (1,1,98,48). The size is taken again at each render.
+        /// </summary>
+        private Rect ComputeRect()
+        {
+            if (this.pen == null)
+            {
+                return new Rect(AdornedElement.RenderSize);
+            }
+
+            double thickness = this.pen.Thickness;
+            return new Rect(new Point(thickness / 2, thickness / 2), new Size(Math.Max(0, AdornedElement.RenderSize.Width - thickness), Math.Max(0, AdornedElement.RenderSize.Height - thickness)));
         }
 
         public void Detach()
