@@ -61,7 +61,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
         base.Parent = value;
         this.parent = value as IAlertRulesStorageSettingsFrontend;
         // This must follow the assignment to this.parent, which it dereferences.
-        this.rules.Parent = this.parent.Rules;
+        if (this.rules != null)
+          this.rules.Parent = this.parent.Rules;
       }
     }
 
