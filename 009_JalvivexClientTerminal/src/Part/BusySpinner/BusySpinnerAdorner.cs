@@ -24,6 +24,7 @@ namespace Jalvivex.ClientTerminal.Part.BusySpinner
         {
             this.adornedElement = adornedElement;
             spinner = new BusySpinner();
+            AddVisualChild(spinner);
         }
 
 
