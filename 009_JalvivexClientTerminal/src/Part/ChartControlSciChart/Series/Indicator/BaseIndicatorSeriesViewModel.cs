@@ -212,11 +212,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Indicator
 
         public override void Dispose()
         {
-            // PropertyChanged on seriesInfoProvider is not removed here, so that handler stays
-            // attached after Dispose.
+            // Every handler attached in the constructor is removed here.
             Settings.PropertyChanged -= OnSettingsPropertyChanged;
             seriesInfoProvider.ChainChanged -= OnSeriesInfoProviderChainChanged;
             seriesInfoProvider.IndicatorParametersChanged -= OnSeriesInfoProviderIndicatorParametersChanged;
+            seriesInfoProvider.PropertyChanged -= OnSeriesInfoProviderPropertyChanged;
             base.Dispose();
         }
     }
