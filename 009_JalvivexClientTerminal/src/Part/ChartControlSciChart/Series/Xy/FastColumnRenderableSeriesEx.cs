@@ -108,6 +108,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy
                     // cannot draw columns as thin
                     DrawAsLines(renderContext, points, count, zeroY, renderPassData, strokePaletteProvider, penManager);
                 }
+
+                renderContext.SetPrimitvesCachingEnabled(false);
             }
         }
 
