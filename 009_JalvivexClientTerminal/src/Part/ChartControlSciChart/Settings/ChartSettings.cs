@@ -350,7 +350,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings
                 // panels.
                 base.Parent = value;
                 parent = value as IChartSettingsFrontend;
-                panels.Parent = parent.Panels;
+                if (panels != null)
+                    panels.Parent = parent.Panels;
             }
         }
 
