@@ -110,8 +110,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 				{
 					throw new InvalidOperationException(GetType().Name + " can't handle settings without the presenter, you should supply it first.");
 				}
-				// Only settings.PropertyChanged and the panel helper are released; per-panel
-				// series helpers in panelCache stay subscribed.
+				// settings.PropertyChanged, the panel helper and the per-panel series helpers
+				// in panelCache are released, and their series are no longer tracked.
 				UnsubscribeFromSettings();
 				settings = value;
 				panelSubscriptionHelper = new CollectionPropertySubscriptionHelper<PanelSettings>(
@@ -180,6 +180,15 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 				settings.PropertyChanged -= OnSettingsPropertyChanged;
 				panelSubscriptionHelper.Dispose();
 				panelSubscriptionHelper = null;
+				foreach (var entry in panelCache)
+				{
+					entry.Value.Dispose();
+					foreach (ISeriesSettings series in entry.Key.Series)
+					{
+						SeriesRemoved(series, 0);
+					}
+				}
+				panelCache.Clear();
 			}
 		}
 
