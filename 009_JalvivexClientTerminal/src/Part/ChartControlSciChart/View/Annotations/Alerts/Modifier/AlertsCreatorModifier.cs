@@ -248,7 +248,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
             }
 
             var series = ChartSeries.FirstOrDefault(x => x.DataSeries.DataSeriesType == DataSeriesType.Ohlc);
-            if (series != null)
+            if (series?.DataSeries.LatestYValue != null)
             {
                 var currentPrice = (double)series.DataSeries.LatestYValue;
                 // A level at or above the latest OHLC value gives an above-price (blue) alert and
