@@ -63,7 +63,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Mar
                 X2 = phaseEnd,
                 Y1 = 0,
                 Y2 = 1,
-                CoordinateMode = AnnotationCoordinateMode.RelativeX,
+                CoordinateMode = AnnotationCoordinateMode.RelativeY,
                 AnnotationCanvas = AnnotationCanvas.Background,
                 Background = GetBackground(),
                 BorderBrush = Brushes.Transparent,
