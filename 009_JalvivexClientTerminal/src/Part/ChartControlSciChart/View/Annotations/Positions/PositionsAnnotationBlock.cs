@@ -285,11 +285,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Pos
         }
 
         /// <summary>
-        /// The position is not matched against the chart's ticker or segment here.
+        /// Positions outside the chart's ticker and segment are ignored.
         /// </summary>
         private void OnExecutionServicePositionChanged(object sender, PositionChangedEventArgs e)
         {
             var position = e.Position;
+            var settings = _context.ChartSettings;
+            if (position.SegmentId != settings.SegmentId || position.Symbol != settings.Ticker)
+                return;
             // A flat position means there is nothing to draw, so any existing line is removed.
             if (position.PositionSide == Common.Transport.Tcp.Messages.Data.PositionSide.Flat)
             {
