@@ -98,6 +98,7 @@ namespace SciChart.Charting.Visuals.Annotations
         public AnnotationCanvas AnnotationCanvas { get => (AnnotationCanvas)GetValue(AnnotationCanvasProperty); set => SetValue(AnnotationCanvasProperty, value); }
         public AnnotationCoordinateMode CoordinateMode { get => (AnnotationCoordinateMode)GetValue(CoordinateModeProperty); set => SetValue(CoordinateModeProperty, value); }
 
+        public string XAxisId { get; set; } = "DefaultAxisId";
         public string YAxisId { get; set; } = "DefaultAxisId";
 
         /// <summary>Raised when the user starts and ends dragging the annotation; the stand-in routes no mouse input.</summary>

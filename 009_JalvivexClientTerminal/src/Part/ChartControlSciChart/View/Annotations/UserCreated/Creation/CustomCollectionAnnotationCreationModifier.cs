@@ -217,6 +217,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Use
             var annotation = (AnnotationBase)AnnotationCreator.AddAnnotation(annotationType);
 
             annotation.YAxisId = YAxisId;
+            annotation.XAxisId = XAxisId;
 
             // The style is used only when its TargetType exactly matches the annotation type. A
             // derived style is assigned instead of the shared instance.
