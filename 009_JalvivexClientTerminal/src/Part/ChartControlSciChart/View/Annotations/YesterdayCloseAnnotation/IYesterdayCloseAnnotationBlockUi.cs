@@ -5,7 +5,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
     /// </summary>
     public interface IYesterdayCloseAnnotationBlockUi
     {
-        void AddAnnotation(double closePrice);
+        void AddAnnotation(double closePrice, int request);
         void UpdateAnnotationLotSize();
         void ClearAnnotations();
     }

@@ -25,6 +25,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
 
 		private YesterdayCloseAnnotationViewModel closePriceAnnotation;
 		private double lotSize;
+		private volatile int closePriceRequest;
 
 		public YesterdayCloseAnnotationBlock(
 			IDispatcherProvider uiDispatcher,
@@ -120,10 +121,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
 			}
 
 			uiResolver.ClearAnnotations();
+			var request = ++closePriceRequest;
 
 			// The result comes back on another thread and is routed through uiResolver. A faulted
 			// task makes task.Result throw inside the continuation, so no line is drawn.
-			closePriceService.RequestYesterdayClosePriceAsync(ticker).ContinueWith(task => OnClosePriceArrived(task.Result));
+			closePriceService.RequestYesterdayClosePriceAsync(ticker).ContinueWith(task => OnClosePriceArrived(task.Result, request));
 		}
 
 		/// <summary>Check chart settings.</summary>
@@ -147,7 +149,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
 
 		#region UI-thread methods
 
-		private void OnClosePriceArrived(double? yesterdayClosePrice)
+		private void OnClosePriceArrived(double? yesterdayClosePrice, int request)
 		{
 			// Visibility is checked again because it may have been turned off while the request
 			// was pending.
@@ -156,9 +158,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
 				// A null price means no close is known, and no line is added.
 				if (yesterdayClosePrice != null)
 				{
-					// A reply for a previous ticker can still land here, since a late reply is not
-					// checked against the current ticker.
-					uiResolver.AddAnnotation(yesterdayClosePrice.Value);
+					// A reply to an earlier request, for this or a previous ticker, is dropped on the UI
+					// thread, where it is checked against the latest request.
+					uiResolver.AddAnnotation(yesterdayClosePrice.Value, request);
 				}
 			}
 		}
@@ -170,8 +172,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Yes
 				closePriceAnnotation.UpdateLotSize(lotSize);
 			}				
 		}
-		void IYesterdayCloseAnnotationBlockUi.AddAnnotation(double closePrice)
+		void IYesterdayCloseAnnotationBlockUi.AddAnnotation(double closePrice, int request)
 		{
+			if (request != closePriceRequest)
+				return;
 			// Only the newest view model is kept for lot-size updates. ClearAnnotations is
 			// expected to run before this.
 			closePriceAnnotation = new YesterdayCloseAnnotationViewModel(closePrice, lotSize);
