@@ -30,7 +30,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
         private static void MinorsPerMajorPropertyChangedCallback(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs) {
             var value = (int) dependencyPropertyChangedEventArgs.NewValue;
-            if (value != 2 && value != 3) ThrowNoMinorsSupported();
+            if (value != 2) ThrowNoMinorsSupported();
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
                 }
             }
 
-            // Default 2 matches the check in CalculateTicks; any value other than 2 or 3 throws as
+            // Default 2 matches the check in CalculateTicks; any value other than 2 throws as
             // soon as it is set.
             MinorsPerMajorProperty.OverrideMetadata(typeof(CustomLabelsCategoryDateTimeAxis),
                 new PropertyMetadata(2, MinorsPerMajorPropertyChangedCallback));
@@ -333,6 +333,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
         private int lastRangeMin;
         private int lastRangeMax;
         private double lastPointsPerPixel;
+        private ICategoryCoordinateCalculator<DateTime> lastCoordCalc;
 
         private void CalculateMajorTicks(IndexRange visibleRange, double majorDelta,
             ICollection<CalculateRatingDelegate> ruleRatingCalculators, ICategoryCoordinateCalculator<DateTime> coordCalc,
@@ -346,10 +347,11 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
             var majorTickValuesList = new List<DateTime>(maxMajors);
 
             PointData[] pointDataCache;
-            // The sampled points are rebuilt only when the index range or the sampling step
-            // changes. Otherwise the samples from the last call are reused for every rule set and
-            // every redraw.
-            if (lastPointDataCache == null || lastRangeMin != visibleRange.Min || lastRangeMax != visibleRange.Max ||
+            // The sampled points are rebuilt only when the coordinate calculator, the index range
+            // or the sampling step changes. Otherwise the samples from the last call are reused
+            // for every rule set.
+            if (lastPointDataCache == null || lastCoordCalc != coordCalc ||
+                lastRangeMin != visibleRange.Min || lastRangeMax != visibleRange.Max ||
                 Math.Abs(lastPointsPerPixel - pointsPerPixel) > 0.001) {
                 int maxCacheSize = (int) (Math.Floor((visibleRange.Max - visibleRange.Min)/pointsPerPixel) + 1);
                 pointDataCache = new PointData[maxCacheSize];
@@ -416,6 +418,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
             lastRangeMax = visibleRange.Max;
             lastPointsPerPixel = pointsPerPixel;
             lastPointDataCache = pointDataCache;
+            lastCoordCalc = coordCalc;
         }
 
         /// <summary>
