@@ -42,9 +42,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils
 		        // Past the end, the offset counts from the last bar plus one: with 10 points index
 		        // 12 gives the last time plus 3 bar lengths.
 		        var lastIndexOffset = (index - this.pointCoordinateManager.Count + 1);
-		        // This needs at least one point; with none, the index lookup here is reached for
-		        // any index of zero or more.
-		        var currentMaxValue = this.pointCoordinateManager[this.pointCoordinateManager.Count - 1];
+		        // With no points, the fixed default date serves as the base.
+		        var currentMaxValue = (this.pointCoordinateManager.Count > 0
+		                            ? this.pointCoordinateManager[this.pointCoordinateManager.Count - 1]
+		                            : defaultCoordinateValue);
 		        return currentMaxValue.AddSeconds(panelViewModel.BarTimeFrame * lastIndexOffset);
 		    }
 		}
