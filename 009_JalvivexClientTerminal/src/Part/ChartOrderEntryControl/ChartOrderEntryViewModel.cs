@@ -491,10 +491,18 @@ namespace Jalvivex.ClientTerminal.Part.ChartOrderEntryControl
             }
             Model.PriceFormat = "0." +
                                 new string('0',
-                                           (int)
-                                               Math.Abs(
-                                                   Math.Log10(
-                                                             (double) Model.PriceIncrement)));
+                                           CountDecimals(Model.PriceIncrement));
+        }
+
+        private static int CountDecimals(decimal value)
+        {
+            int decimals = 0;
+            while (value != decimal.Truncate(value))
+            {
+                value *= 10;
+                decimals++;
+            }
+            return decimals;
         }
 
         /// <summary>
