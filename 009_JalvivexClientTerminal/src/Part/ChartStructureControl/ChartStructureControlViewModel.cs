@@ -148,7 +148,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             // Each existing panel is torn down through the Reset path, then the old collection
             // subscription is replaced and the current panels are replayed as adds, so the view
             // mirrors the new settings exactly.
-            foreach (PanelSettingsViewModel panel in panels){ uiResolver.OnPanelRemoved(panel.Settings, -1); }
+            foreach (PanelSettingsViewModel panel in panels.ToList()){ uiResolver.OnPanelRemoved(panel.Settings, -1); }
             if (panelCollectionSubscription != null) { panelCollectionSubscription.Dispose(); }
             // The trailing false seems to stop the helper from replaying the existing items
             // itself, which is why the loop below adds them explicitly.
@@ -201,9 +201,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             if (annotationSubscriptions.ContainsKey(chartSettings.Ticker) &&
                 annotationSubscriptions[chartSettings.Ticker].ContainsKey(viewModel.Settings))
                 return;
-            // The indexer throws if this panel has no annotation collection for the current
-            // ticker. OnPanelAdded calls this without the TryGetValue check it uses above.
-            var collection = viewModel.Settings.Annotations[chartSettings.Ticker];
+            // A panel with no annotation collection for the current ticker gets no subscription.
+            if (!viewModel.Settings.Annotations.TryGetValue(chartSettings.Ticker, out ObservableCollection<IAnnotationSettings> collection))
+                return;
             DelegateCollectionSubscriptionHelper<IAnnotationSettings> annotationSubscription = new DelegateCollectionSubscriptionHelper<IAnnotationSettings>(collection,
                 collection,
                 (s, i) => uiResolver.OnAnnotationAdded(viewModel, s, i, chartSettings.Ticker),
@@ -220,8 +220,8 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
         private void AnnotationRemoval(PanelSettingsViewModel viewModel, string ticker)
         {
             // Remove item from collection subscriptions
-            var ss = annotationSubscriptions[ticker];
-            DelegateCollectionSubscriptionHelper<IAnnotationSettings> h = ss[viewModel.Settings];
+            if (!annotationSubscriptions.TryGetValue(ticker, out var ss) || !ss.TryGetValue(viewModel.Settings, out DelegateCollectionSubscriptionHelper<IAnnotationSettings> h))
+                return;
             // Remove collection subscription
             ss.Remove(viewModel.Settings);
             // Dispose subscription helper
@@ -355,7 +355,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             { //Collection Reset
                 if (panel.Series.Count > 0)
                 { //Collection Reset call. different time
-                    UnsubscribeAllChildSeries(panel.Settings);
+                    foreach (var s in panel.Series.ToList()) { UnsubscribeSeries(s.Settings); }
                     panel.Series.Clear();
                 }
             }
@@ -404,7 +404,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             panel.Annotations.Clear();
             // Annotations are per ticker, so a ticker change rebuilds the panel's annotation items
             // from the collection for the current chart ticker.
-            ObservableCollection<IAnnotationSettings> collection = panel.Settings.Annotations[chartSettings.Ticker];
+            ObservableCollection<IAnnotationSettings> collection = panel.Settings.Annotations.GetValueOrDefault(chartSettings.Ticker, () => new ObservableCollection<IAnnotationSettings>());
             for (int i=0;i<collection.Count;i++)
             {
                 uiResolver.OnAnnotationAdded(panel, collection[i], i, chartSettings.Ticker);
@@ -416,12 +416,12 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
 
             // Register subscription
             string ticker = chartSettings.Ticker;
-            // The panel's unsubscriber is replaced by one that covers only annotations and the
-            // property handler. The series subscription registered in OnPanelAdded is not part of
-            // it.
+            // The panel's unsubscriber is replaced by one that first runs the earlier unsubscriber
+            // and then drops this property handler and annotation subscription.
+            Action previousUnsubscriber = panelUnsubscribers[panel.Settings];
             panelUnsubscribers[panel.Settings] = () =>
             {
-                UnsubscribeAllChildAnnotations(panel.Settings);
+                previousUnsubscriber();
                 panel.Settings.PropertyChanged -= panelPropertyChanged;
                 AnnotationRemoval(panel, ticker);
                 panelUnsubscribers.Remove(panel.Settings);
