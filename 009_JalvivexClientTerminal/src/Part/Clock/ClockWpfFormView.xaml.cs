@@ -83,11 +83,14 @@ namespace Jalvivex.ClientTerminal.Part.Clock
 		private IClockObserver observer;
 
 		/// <summary>
-		/// Unlike OnLoaded, this handler does not check for a missing observer, so a key released
-		/// after Detach reaches a null reference.
+		/// Like OnLoaded, this handler ignores a key released while no observer is attached.
 		/// </summary>
 		private void OnClockWpfFormViewKeyUp(object sender, KeyEventArgs e)
 		{
+			if (observer == null)
+			{
+				return;
+			}
 			observer.SwitchTimeZone();
 		}
 	}
