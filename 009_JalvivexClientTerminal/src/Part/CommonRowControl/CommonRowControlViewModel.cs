@@ -111,6 +111,8 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl
         {
             // The UI collection is cleared before the id map is reset, so indexes from the new
             // settings start from an empty list.
+            settingsSubscription?.Dispose();
+
             uiResolver.ClearCellModelsCollection();
 
             lock (cellModelsByIdSync)
