@@ -43,10 +43,12 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl
                 return HighlightCategory.Zero;
 
             var positives = 0;
+            var negatives = 0;
 
             foreach (var kv in data)
             {
                 if (kv.Value > 0) positives++;
+                if (kv.Value < 0) negatives++;
             }
 
             // Positive only if every currency is above zero; entries exactly at zero count as not
@@ -54,7 +56,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl
             if (positives == data.Count)
                 return HighlightCategory.Positive;
 
-            if (positives == 0)
+            if (positives == 0 && negatives > 0)
                 return HighlightCategory.Negative;
 
             // Mixed signs fall back to the neutral category.
