@@ -771,6 +771,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
 
             UpdateImbalanceUpdate(new NYSEImbalanceUpdate());
 
+            PreviousSharesClose = 0;
             UpdateLastPrint(new MarketPrint());
 
             UpdateLevel1Quote(new Level1Quote());
