@@ -56,7 +56,7 @@ namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
         public const string CompositeOrdersPersistentId = "OrdersAndExecutionsForm";
 
         public const string FilterParameterKey = "Filter";
-        private readonly string preSettingsFilter;
+        private string preSettingsFilter;
 
         private Guid uniqueId = Guid.NewGuid();
 
@@ -118,6 +118,7 @@ namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
             if (preSettingsFilter != null)
             {
                 newSettings.Filter = preSettingsFilter;
+                preSettingsFilter = null;
                 ChangeParameters(null);
             }
 
