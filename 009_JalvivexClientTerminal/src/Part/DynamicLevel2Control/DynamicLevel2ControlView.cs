@@ -122,6 +122,9 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 		{
 			base.OnMouseDown(e);
 
+			if (stock == null)
+				return;
+
 			var pointInside = e.GetPosition(stock);
 			var quoteView = stock.GetQuoteLineViewByCoord(ref pointInside);
 
@@ -146,16 +149,17 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			// selector exists only after Initialize; mouse movement earlier would hit a null
-			// selector.
-			selector.Highlight(e.GetPosition);
+			// selector exists only after Initialize; mouse movement earlier is ignored.
+			if (selector != null)
+				selector.Highlight(e.GetPosition);
 
 			base.OnMouseMove(e);
 		}
 
 		protected override void OnMouseLeave(MouseEventArgs e)
 		{
-			selector.Hide();
+			if (selector != null)
+				selector.Hide();
 
 			base.OnMouseLeave(e);
 		}
@@ -168,10 +172,14 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 		{
 			UIControlMultithreadingUpdates.ExecuteInUIThread(this, delegate
 			{
-				// The first settings build the view tree; later applies only rebuild it.
+				// The first settings build the view tree; later applies update and rebuild it.
 				if (controlSettings == null)
 				{
 					Initialize(newSettings);
+				}
+				else
+				{
+					controlSettings.UpdateFromSettings(newSettings);
 				}
 
 				Rebuild();
