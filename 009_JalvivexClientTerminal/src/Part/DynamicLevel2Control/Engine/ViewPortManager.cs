@@ -91,11 +91,11 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 		{
 			var range = GetPositionByPrice(price);
 			// Visible if the row spans the top edge, spans the bottom edge, or lies fully inside;
-			// a row edge exactly on 0 or height falls in none of these.
+			// a row edge exactly on 0 or height still counts as lying inside.
 			if (range.PositionStart < 0 && range.PositionEnd > 0) return true;
 			if (range.PositionStart < height && range.PositionEnd > height) return true;
-			if (range.PositionStart > 0 && range.PositionStart < height && range.PositionEnd > 0 &&
-			    range.PositionEnd < height) return true;
+			if (range.PositionStart >= 0 && range.PositionStart < height && range.PositionEnd > 0 &&
+			    range.PositionEnd <= height) return true;
 
 			return false;
 		}
