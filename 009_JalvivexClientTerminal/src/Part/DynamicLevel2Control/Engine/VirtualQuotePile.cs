@@ -270,6 +270,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
                         result = new QuoteLine[concernedPrices.Length + 2];
                         result[0] = new QuoteLine(BestBidPrice, 0, QuoteType.Spread);
+                        lines.Remove(BestBidPrice);
                         var newQuote = new QuoteLine(price, message.HalfQuote.Size, QuoteType.BestBid);
                         lines[price] = newQuote;
                         result[1] = newQuote;
@@ -290,6 +291,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
                         result = new QuoteLine[concernedPrices.Length + 2];
                         result[0] = new QuoteLine(BestBidPrice, lines[BestBidPrice].Size, QuoteType.Bid);
+                        lines[BestBidPrice] = result[0];
                         var newQuote = new QuoteLine(price, message.HalfQuote.Size, QuoteType.BestBid);
                         lines[price] = newQuote;
                         result[1] = newQuote;
@@ -318,6 +320,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
                         result = new QuoteLine[concernedPrices.Length + 2];
                         result[0] = new QuoteLine(BestAskPrice, 0, QuoteType.Spread);
+                        lines.Remove(BestAskPrice);
                         var newQuote = new QuoteLine(price, message.HalfQuote.Size, QuoteType.BestAsk);
                         lines[price] = newQuote;
                         result[1] = newQuote;
@@ -336,6 +339,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
                         result = new QuoteLine[concernedPrices.Length + 2];
                         result[0] = new QuoteLine(BestAskPrice, lines[BestAskPrice].Size, QuoteType.Ask);
+                        lines[BestAskPrice] = result[0];
                         var newQuote = new QuoteLine(price, message.HalfQuote.Size, QuoteType.BestAsk);
                         lines[price] = newQuote;
                         result[1] = newQuote;
@@ -371,7 +375,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
             lock (lines)
             {
-                var quote = lines[price];
+                var quote = lines.ContainsKey(price) ? lines[price] : new QuoteLine(price, 0, QuoteType.Unknown);
                 quote.Size = lineUpdate.HalfQuote.Size;
                 quote.Type = lineUpdate.IsBid ? QuoteType.Bid : QuoteType.Ask;
                 lines[price] = quote;
