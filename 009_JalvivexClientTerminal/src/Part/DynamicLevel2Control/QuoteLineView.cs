@@ -127,6 +127,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 			var needRepaintPosition = previousUnderMouse != UnderMouse;
 			var needRepaintHasUnfilled = drawnModel.HasUnfilledOrders != newModel.HasUnfilledOrders;
 			var needRepaintUnderDrop = previousUnderDropPoint != UnderDropPoint;
+			var needRepaintMarked = drawnModel.IsMarkedPriceLevel != newModel.IsMarkedPriceLevel;
 
 			// No brush yet means the row has never been painted, so the text must be drawn at
 			// least once.
@@ -148,7 +149,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 				needRedrawVolume = true;
 			}
 
-			needRedrawBackground = needRepaintPosition || needRepaintHasUnfilled || needRepaintUnderDrop;
+			needRedrawBackground = needRepaintPosition || needRepaintHasUnfilled || needRepaintUnderDrop || needRepaintMarked;
 			if (drawnModel.Type != newModel.Type)
 			{
 				var brush = ChooseBackgroundBrush(newModel.Type);
@@ -159,6 +160,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 
 			needRedrawText =
 				needRedrawText ||
+				  needRepaintMarked ||
 				  drawnModel.UnrealizedValue != newModel.UnrealizedValue ||
 				  drawnModel.BuyOrderSize != newModel.BuyOrderSize ||
 				  drawnModel.SellOrderSize != newModel.SellOrderSize
