@@ -140,22 +140,25 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         private void AdjustBreakEvenLevel()
         {
             // A zero or negative average price means there is no position, so there is nothing to
-            // snap.
-            if (BreakEvenLevel <= 0)
+            // snap. Before Init the step is not known yet, and Init snaps the level then.
+            if (BreakEvenLevel <= 0 || PriceStep <= 0)
             {
                 return;
             }
 
-            var price = BreakEvenLevel;
+            var price = (decimal)BreakEvenLevel;
+            var step = (decimal)PriceStep;
             // Rounds down to the price step. For a long position, an off-grid price is then
             // rounded up one step. With a step of 0.05, a long at 10.12 becomes 10.15 and a short
             // becomes 10.10.
-            BreakEvenLevel -= BreakEvenLevel % PriceStep;
+            var level = price - price % step;
 
-            if (PositionSide == PositionSide.Long && Math.Abs(price - BreakEvenLevel) > double.Epsilon)
+            if (PositionSide == PositionSide.Long && level != price)
             {
-                BreakEvenLevel += PriceStep;
+                level += step;
             }
+
+            BreakEvenLevel = (double)level;
         }
 
         public void HandleL2QuoteSnapShot(L2QuoteSnapShot snapshot)
@@ -445,7 +448,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
             lock (quoteLinesLocker)
             {
                 QuoteLine quoteLine;
-                if (orderedQuotesList.TryGetLineAt(priceLevel.Value, out quoteLine))
+                if (orderedQuotesList != null && orderedQuotesList.TryGetLineAt(priceLevel.Value, out quoteLine))
                 {
                     quoteLine.UnrealizedValue = value;
                     return true;
@@ -490,6 +493,11 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         {
             lock (quoteLinesLocker)
             {
+                if (orderedQuotesList == null || tradingData == null)
+                {
+                    return;
+                }
+
                 var quoteLine = orderedQuotesList.GetLineAt(price);
                 if (quoteLine == null)
                 {
