@@ -36,14 +36,14 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Cancel
 
         public override bool Execute(ICommandParameters parameters, IEventContext context)
         {
-            // Direct cast: a context that is not an ILevel2WindowContext throws here, since
+            // Safe cast: a context that is not an ILevel2WindowContext yields null here, since
             // SupportsContext only checks for ILinkContext.
-            ILevel2WindowContext level2Context = (ILevel2WindowContext)context;
+            ILevel2WindowContext level2Context = context as ILevel2WindowContext;
 
             // A manager acts for the subordinate trader owning the window's account; any other
             // user cancels only their own orders.
             IExecutionService targetExecutionService = currentUserService.IsManagerSync()
-                ? executionServiceRouter.FindOrAddSubordinatedTraderExecutionService(level2Context.Account)
+                ? (level2Context != null ? executionServiceRouter.FindOrAddSubordinatedTraderExecutionService(level2Context.Account) : null)
                 : executionServiceRouter.FindOrAddCurrentTraderExecutionService();
             // With no service the command is logged and reported as failed instead of throwing.
             if (targetExecutionService == null)
