@@ -127,9 +127,13 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
             }
 
             this.destinationsProvider = destinationsProvider;
+            if (this.destinationsProvider == null)
+            {
+                return;
+            }
 
             // Fills the list right away instead of waiting for the first settings change. Passing
-            // null fails on the subscribe below, after the old handler has already been removed.
+            // null only removes the old handler.
             UpdateDestinations();
 
             this.destinationsProvider.TraderSettingsChanged += OnDestinationsProviderTraderSettingsChanged;
