@@ -390,6 +390,11 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
         /// </summary>
         private void OnParameterlessCommandsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            UIControlMultithreadingUpdates.ExecuteInUIThread(dispatcher, () => MirrorParameterlessChange(e));
+        }
+
+        private void MirrorParameterlessChange(NotifyCollectionChangedEventArgs e)
+        {
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
