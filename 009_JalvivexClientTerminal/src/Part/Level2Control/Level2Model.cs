@@ -314,14 +314,14 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
 
         /// <summary>
         /// Breaks price ties: order rows sort after feed rows, then feed rows go by descending
-        /// size, then by feed id. Two order rows compare as 1 both ways, so their relative order is
+        /// size, then by feed id. Two order rows compare as equal, so their relative order is
         /// not stable.
         /// </summary>
         private static int SizeFeedIdComparison(Level2Record x, Level2Record y)
         {
             if (x.IsOrderRecord)
             {
-                return 1;
+                return y.IsOrderRecord ? 0 : 1;
             }
             if (y.IsOrderRecord)
             {
