@@ -148,9 +148,14 @@ namespace Jalvivex.ClientTerminal.Part.LoginForm
 				return LoginResult.Succeded;
 			}
 	
-			// ServerPort is a string; a non-numeric value makes int.Parse throw here rather than
-			// returning LoginResult.Error.
-			int portParsed = int.Parse(model.ServerPort);
+			// ServerPort is a string; a non-numeric value shows an error and returns
+			// LoginResult.Error.
+			int portParsed;
+			if (!int.TryParse(model.ServerPort, out portParsed))
+			{
+				this.controlView.ShowErrors(Strings.T("Invalid port"));
+				return LoginResult.Error;
+			}
 			
 			// first, set correct servers
 			var errorDescription = this.serversMultiplexor.SetAuthenticationServer(this.model.ServerName, portParsed);
