@@ -402,11 +402,11 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
         }
 
         /// <summary>
-        /// Throws when only trader state is set.
+        /// Reads 0 when only trader state is set.
         /// </summary>
         public double BpNight
         {
-            get => _accountParametersModel.NightBuyingPower;
+            get => _accountParametersModel?.NightBuyingPower ?? 0;
         }
 
         public Jalvivex.Common.Transport.Tcp.Messages.Data.Currencies Currency
