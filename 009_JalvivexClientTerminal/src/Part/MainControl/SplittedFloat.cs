@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
             var split = new SplittedFloat
             {
                 beforePoint = Math.Sign(num) * Math.Abs((long)beforePointAsDouble),
-                afterPoint = Math.Abs((long)afterPointAsDouble)
+                afterPoint = Math.Abs((long)Math.Round(afterPointAsDouble))
             };
 
             // Unreachable after the clamp above, kept as a guard that logs and caps at 99.
