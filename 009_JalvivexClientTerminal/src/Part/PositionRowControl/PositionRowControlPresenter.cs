@@ -210,10 +210,10 @@ namespace Jalvivex.ClientTerminal.Part.PositionRowControl
 		private void OnResetExecutionServiceExecutionQueryReset(object sender, ExecutionResetEventArgs e)
 		{
 			// A reset only clears this row when it is for the same market and the linked trader is
-			// among the reset ids. Ids are compared in lower case. With no link the lookup key is
-			// null.
+			// among the reset ids. Ids are compared in lower case. With no link the current user's
+			// login is used.
 			if (e.Market != model.Market
-				|| !e.LoweredTraderIds.Contains(executionQueryService.Link?.ToLowerInvariant()))
+				|| !e.LoweredTraderIds.Contains((executionQueryService.Link ?? currentUserService.GetLoginOrFailSync())?.ToLowerInvariant()))
 			{
 				return;
 			}
