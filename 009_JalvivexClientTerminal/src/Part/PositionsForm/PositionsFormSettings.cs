@@ -27,8 +27,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
         /// <summary>
         /// Each child settings object is wrapped only when the backend holds the matching backend
-        /// type; otherwise the field stays null and the Parent setter below will throw when it
-        /// dereferences it.
+        /// type; otherwise the field stays null and the Parent setter below skips it.
         /// </summary>
         public PositionsFormSettings(PositionsFormSettingsBackend backend)
             : base(backend)
@@ -88,11 +87,11 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
                 base.Parent = value;
                 parent = value as IPositionsFormSettingsFrontend;
 
-                AllPositionsGridSettings.Parent = parent.AllPositionsGridSettings;
-                OpenPositionsGridSettings.Parent = parent.OpenPositionsGridSettings;
-                AllPositionsTotalsRowControlSettings.Parent = parent.AllPositionsTotalsRowControlSettings;
-                OpenPositionsTotalsRowControlSettings.Parent = parent.OpenPositionsTotalsRowControlSettings;
-                CoverPositionsPanelSettings.Parent = parent.CoverPositionsPanelSettings;
+                if (AllPositionsGridSettings != null) AllPositionsGridSettings.Parent = parent.AllPositionsGridSettings;
+                if (OpenPositionsGridSettings != null) OpenPositionsGridSettings.Parent = parent.OpenPositionsGridSettings;
+                if (AllPositionsTotalsRowControlSettings != null) AllPositionsTotalsRowControlSettings.Parent = parent.AllPositionsTotalsRowControlSettings;
+                if (OpenPositionsTotalsRowControlSettings != null) OpenPositionsTotalsRowControlSettings.Parent = parent.OpenPositionsTotalsRowControlSettings;
+                if (CoverPositionsPanelSettings != null) CoverPositionsPanelSettings.Parent = parent.CoverPositionsPanelSettings;
             }
         }
 
