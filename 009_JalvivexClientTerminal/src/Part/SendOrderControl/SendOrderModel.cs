@@ -314,8 +314,8 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl
 			}
 
 			// Math.Log10 of a zero lot size is negative infinity, and converting that to int gives
-			// an undefined value. This path does not check LotSize > 0 before using it.
-			lotQty = Math.Round(newQty, (int)Math.Log10((double)lotSize));
+			// an undefined value. A lot size of zero or less keeps the lot count unrounded.
+			lotQty = LotSize > 0 ? Math.Round(newQty, (int)Math.Log10((double)lotSize)) : newQty;
 			qty = (long)Math.Round(newQty * LotSize);
 			displayQty = qty;
 			lotDisplayQty = lotQty;
