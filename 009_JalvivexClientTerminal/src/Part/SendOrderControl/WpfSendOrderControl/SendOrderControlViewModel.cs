@@ -546,6 +546,8 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
 		{
 			ChangeHeaderDisplayType(newSettings.HeaderDisplayType);
 			UpdateShowLotPriceSetting(newSettings);
+			SetCurrentSizeUnit();
+			SetCurrentDefaultDestination(GetDestinations());
 		}
 
 		private void OnSettingsPropertyChanged(ISendOrderControlSettingsFrontend settings, string propertyName)
