@@ -90,6 +90,7 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Common
 
 		public virtual void Dispose()
 		{
+			Dispatcher.ShutdownFinished -= DispatcherOnShutdownFinished;
 			if (settings != null)
 				settings.PropertyChanged -= OnSettingsPropertyChanged;
 		}
