@@ -190,9 +190,11 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window.Models
 				case NotifyCollectionChangedAction.Replace:
 					throw new NotImplementedException("We can't handle Replace operation for SettingsManager.OpenWindows collection");
 				case NotifyCollectionChangedAction.Reset:
-					// Reset clears every item, including the default and named ones, and then adds
-					// the open windows back.
-					items.Clear();
+					// Reset removes only the open-window items, keeping the default and named ones,
+					// and then adds the open windows back.
+					for (int i = items.Count - 1; i >= 0; --i)
+						if (items[i].Tag is ISettingsAwareWindow)
+							items.RemoveAt(i);
 					AddOpenWindows();
 					break;
 			}
