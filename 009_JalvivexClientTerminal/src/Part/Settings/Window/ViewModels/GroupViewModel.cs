@@ -90,12 +90,14 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Window.ViewModels
 					break;
 
 				case NotifyCollectionChangedAction.Move:
-					// Moves the block one item at a time from its end. For example, with
-					// OldStartingIndex 2, a count of 2 and NewStartingIndex 0, the first step
-					// moves index 3 to 0, and the second step moves index 3 (the old index 2) to
-					// 0.
+					// Moves the block one item at a time. Moving up, its last item goes to the new
+					// start each step: with OldStartingIndex 2, a count of 2 and NewStartingIndex 0,
+					// index 3 moves to 0 twice. Moving down, its first item goes to the new end.
 					for (var i = 0; i < args.OldItems.Count; i++)
-						items.Move(args.OldStartingIndex + args.OldItems.Count - i - 1, args.NewStartingIndex);
+						if (args.NewStartingIndex < args.OldStartingIndex)
+							items.Move(args.OldStartingIndex + args.OldItems.Count - 1, args.NewStartingIndex);
+						else
+							items.Move(args.OldStartingIndex, args.NewStartingIndex + args.OldItems.Count - 1);
 					break;
 
 				default:
