@@ -147,6 +147,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 
         private void OnLoaded(Object sender, RoutedEventArgs routedEventArgs)
         {
+            Loaded -= OnLoaded;
             // The padding from XAML is captured before the binding replaces it. From then on the
             // padding comes from the view model's EditPadding.
             viewModel.BasePadding = Padding;
