@@ -46,6 +46,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             = new ObservableCollection<TimeSalesRecordViewModel>();
 
         private readonly BufferedQueue<TimeSalesRecordViewModel> updatesQueue;
+        private readonly object recordsLock = new object();
 
         protected TimeSalesControlViewModel(IContextCheckingInterceptor uiContextChecker,
             IContextCheckingInterceptor backgroundContextChecker, IDispatcherProvider uiDispatcher)
@@ -105,7 +106,11 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
 
             // Iterates a snapshot because redraws can be raised while the UI thread is inserting
             // into or trimming the live collection.
-            var items = new List<TimeSalesRecordViewModel>(current);
+            List<TimeSalesRecordViewModel> items;
+            lock (recordsLock)
+            {
+                items = new List<TimeSalesRecordViewModel>(current);
+            }
             foreach (var item in items)
             {
                 item?.Refresh();
@@ -298,21 +303,30 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             TimeSalesRecordViewModel record)
         {
             // The check runs before the insert, so each list settles at ShowingLinesCount + 1 rows
-            // (501), not 500; the evicted oldest row is disposed here.
-            if (collection.Count > ShowingLinesCount)
+            // (501), not 500; the evicted oldest row is disposed here once no list holds it.
+            lock (recordsLock)
             {
-                var item = collection[collection.Count - 1];
-                collection.RemoveAt(collection.Count - 1);
-                item.Dispose();
+                if (collection.Count > ShowingLinesCount)
+                {
+                    var item = collection[collection.Count - 1];
+                    collection.RemoveAt(collection.Count - 1);
+                    if (!allRecords.Contains(item) && !printRecords.Contains(item) && !bidaskRecords.Contains(item))
+                    {
+                        item.Dispose();
+                    }
+                }
+                collection.Insert(0, record);
             }
-            collection.Insert(0, record);
         }
 
         void ITimeSalesControlViewModelUI.ClearCollections()
         {
-            allRecords.Clear();
-            printRecords.Clear();
-            bidaskRecords.Clear();
+            lock (recordsLock)
+            {
+                allRecords.Clear();
+                printRecords.Clear();
+                bidaskRecords.Clear();
+            }
         }
 
         ISettingsApplier Framework.Settings.ISettingsAware.SettingsApplier => SettingsApplier;
