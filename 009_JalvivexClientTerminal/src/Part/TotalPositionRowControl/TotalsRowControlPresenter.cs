@@ -83,6 +83,7 @@ namespace Jalvivex.ClientTerminal.Part.TotalPositionRowControl
             ITotalPositionRowControlSettingsFrontend newSettings)
         {
             _view.ApplySettings(newSettings);
+            OnSizeUnitsSettingChanged(newSettings);
         }
 
         private void OnSettingsPropertyChanged(ITotalPositionRowControlSettingsFrontend settings, string propertyName)
