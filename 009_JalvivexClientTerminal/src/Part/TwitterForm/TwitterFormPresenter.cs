@@ -150,7 +150,7 @@ namespace Jalvivex.ClientTerminal.Part.TwitterForm {
         public override bool IsSame(Dictionary<string, object> parameters) {
             var potentialTicker = GetParameter<string>(TickerParameterKey, null, parameters);
             // Blank tickers never match, so opening without a ticker always creates a new window.
-            return !string.IsNullOrWhiteSpace(potentialTicker) && potentialTicker == settingsApplier.Settings.LinkInfo.Ticker;
+            return !string.IsNullOrWhiteSpace(potentialTicker) && potentialTicker == GetLink().Ticker;
         }
 
         public override object[] Additional { 
