@@ -33,8 +33,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
 				NotifyPropertyChanged(() => GridSettings);
 			}
 
-			// When backend.Items is null, items stays null and assigning Parent later throws
-			// NullReferenceException at the items.Parent line.
+			// When backend.Items is null, items stays null and is not chained to a parent.
 			if (backend.Items != null)
 			{
 				// The wrapper reads and writes ItemsHasValue through these delegates, so list
@@ -63,9 +62,12 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
 				// Kept as a typed reference so each getter can read the parent's value directly.
 				parent = value as IWatchListSettingsFrontend;
 
-				// The item list and grid settings are chained to the parent's as well; both must
-				// already be non-null here.
-				items.Parent = parent.Items;
+				// The item list (when present) and grid settings are chained to the parent's as
+				// well; the grid settings must already be non-null here.
+				if (items != null)
+				{
+					items.Parent = parent.Items;
+				}
 				GridSettings.Parent = parent.GridSettings;
 			}
 		}
