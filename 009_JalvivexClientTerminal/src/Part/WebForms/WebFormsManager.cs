@@ -61,14 +61,18 @@ namespace Jalvivex.ClientTerminal.Part.WebForms
             catch (Exception ex)
             {
                 logger.Warn(ex, "Got exception while checking {0}", url);
+                (ex as WebException)?.Response?.Dispose();
                 throw new WebFormInaccessibleException(url, ex);
             }
 
-            if (response.StatusCode != HttpStatusCode.OK)
+            using (response)
             {
-                logger.Warn("Got HTTP {0} ({1} : {2}) while checking {3}", (int) response.StatusCode,
-                    response.StatusCode, response.StatusDescription, url);
-                throw new WebFormInaccessibleException(url);
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    logger.Warn("Got HTTP {0} ({1} : {2}) while checking {3}", (int) response.StatusCode,
+                        response.StatusCode, response.StatusDescription, url);
+                    throw new WebFormInaccessibleException(url);
+                }
             }
         }
 
