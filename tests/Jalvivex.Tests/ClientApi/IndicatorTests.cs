@@ -232,5 +232,15 @@ namespace Jalvivex.Tests.ClientApi
 			Equal(new[] { 1, 16 / 6.0, 14 / 3.0 }, new[] { upper[0], upper[1], upper[5] });
 			Equal(new[] { 1, 1 / 6.0, 14 / 3.0 }, new[] { lower[0], lower[1], lower[5] });
 		}
+
+		[Fact]
+		public void VwapOfHalfMinuteBarsRestartsOnlyOnceInTheMarkMinute()
+		{
+			// Bars every 30 seconds from 10:00:00: only the first starts the five-minute block, so all six average together.
+			var halfMinuteBars = new BarsSettings<OhlcvDataPoint> { Points = bars.Points.Select((p, i) => new OhlcvDataPoint(T0.AddSeconds(30 * i), p.Open, p.High, p.Low, p.Close, 3)).ToArray() };
+			var middle = Split(typeof(VwapIndicatorDataProvider), new ParentDataProviderSettings(typeof(Bars<OhlcvDataPoint>), halfMinuteBars), typeof(VwapMiddleIndicatorDataProvider),
+				(VwapIndicatorMetadata.NumDevUpKey, 1), (VwapIndicatorMetadata.NumDevDownKey, 2), (VwapIndicatorMetadata.TimePeriodKey, VwapIntervals.Min5));
+			Equal(new[] { 1, 11 / 6.0, 16 / 9.0, 9 / 4.0, 3, 59 / 18.0 }, middle);
+		}
 	}
 }

@@ -76,6 +76,26 @@ namespace Jalvivex.Tests.ClientApi
 			Assert.Empty(received);
 		}
 
+		private class UncoveredSchedule : IMarketScheduleCache
+		{
+			public MajorMarkets Market => MajorMarkets.UTEX;
+			public TradeScheduleEvent? GetPhase(DateTime time) => null;
+			public TradeScheduleEvent? GetPhase(DateTimeOffset time) => null;
+			public TradeScheduleEvent? GetCurrentPhase() => null;
+			public TradeScheduleEvent[] GetPhases(DateTime from, DateTime to) => null;
+			public WaitHandle EnsureTimeInterval(DateTime from, DateTime? to) => null;
+			public event Action<IEnumerable<TradeScheduleEvent>> OnUpdate { add { } remove { } }
+		}
+
+		[Fact]
+		public void ScheduleSnapshotWithoutPhasesArrivesEmpty()
+		{
+			// The cache holds the interval but gives no phase collection for it.
+			var received = new List<MarketScheduleContainer>();
+			new MarketScheduleSubscriptionContext(new UncoveredSchedule(), MajorMarkets.UTEX, T0, null, received.Add);
+			Assert.Empty(Assert.Single(received).TradeScheduleEvents);
+		}
+
 		[Fact]
 		public void Level1CacheHoldsQuotesOfEnabledTickersAndTellsWhatChanged()
 		{
