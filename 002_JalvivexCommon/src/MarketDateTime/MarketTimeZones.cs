@@ -296,9 +296,8 @@ namespace Jalvivex.Common.MarketDateTime
             var currentMarketTime = Equals(timeZone, gmt) 
                 ? DateTime.SpecifyKind(currentUtcTime, DateTimeKind.Unspecified)
                 : TimeZoneInfo.ConvertTimeFromUtc(currentUtcTime, timeZone);
-            // For London the offset still comes from the system zone, so it can be one hour in
-            // summer, though conversions use zero.
-            return timeZone.GetUtcOffset(currentMarketTime);
+            // For London the offset is zero all year, matching the conversions.
+            return Equals(timeZone, gmt) ? TimeSpan.Zero : timeZone.GetUtcOffset(currentMarketTime);
         }
         #endregion
 
