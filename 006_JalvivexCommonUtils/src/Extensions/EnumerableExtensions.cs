@@ -254,12 +254,10 @@ namespace Jalvivex.Common.Utils.Extensions
             this IEnumerable<TItemLeft> leftCollection, IEnumerable<TItemRight> rightCollection,
             Func<TItemLeft, object> getLeftKeyValue)
         {
-            // The right items are keys themselves, and the no-match test compares them with null
-            // and default.
+            // The right items are keys themselves; a left item is kept when its group is empty.
             return leftCollection.GroupJoin(rightCollection, leftItem => getLeftKeyValue(leftItem),
                     rightItem => rightItem, (leftItem, joined) => new { leftItem, joined })
-                .SelectMany(a => a.joined.DefaultIfEmpty(), (a, rightItem) => new { a, rightItem })
-                .Where(a => a.rightItem == null || a.rightItem.Equals(default(TItemRight))).Select(a => a.a.leftItem);
+                .Where(a => !a.joined.Any()).Select(a => a.leftItem);
         }
 
         /// <summary>
@@ -279,8 +277,7 @@ namespace Jalvivex.Common.Utils.Extensions
             // The left items are keys themselves, and unmatched left items come through once each.
             return leftCollection.GroupJoin(rightCollection, leftItem => leftItem,
                     rightItem => getRightKeyValue(rightItem), (leftItem, joined) => new { leftItem, joined })
-                .SelectMany(a => a.joined.DefaultIfEmpty(), (a, rightItem) => new { a, rightItem })
-                .Where(a => a.rightItem == null || a.rightItem.Equals(default(TItemRight))).Select(a => a.a.leftItem);
+                .Where(a => !a.joined.Any()).Select(a => a.leftItem);
         }
         /// <summary>
         ///     Simpler string.Join which supports null collection and null string items.
