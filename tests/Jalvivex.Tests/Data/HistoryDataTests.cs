@@ -90,6 +90,17 @@ namespace Jalvivex.Tests.Data
 		}
 
 		[Fact]
+		public void OverridingUnionKeepsTheOtherIntervalsPointsBeyondOurRange()
+		{
+			var ours = new StoredDataInterval<DateTime, OhlcvDataPoint>(T0, T0.AddMinutes(10), new[] { Bar(0), Bar(5), Bar(10, 3) });
+			ours.Union(new StoredDataInterval<DateTime, OhlcvDataPoint>(T0.AddMinutes(8), T0.AddMinutes(20), new[] { Bar(10, 2), Bar(15), Bar(20) }),
+				DataIntervalUnionMode.OverrideRelevant, prioritizeAnother: false);
+
+			Assert.Equal(new[] { Bar(0), Bar(5), Bar(10, 3), Bar(15), Bar(20) }, ours.Points);
+			Assert.Equal(T0.AddMinutes(20), ours.RelevantTo);
+		}
+
+		[Fact]
 		public void AggregatingUplinkMergesBarsIntoLongerIntervals()
 		{
 			var provider = new MinuteBars(new OhlcvProviderSettings("AAPL", ChartIntervals.Min1))
