@@ -59,8 +59,8 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 			: base(backend)
 		{
 			this.backend = backend;
-			// The wrappers exist only when the backend lists are non-null; otherwise OpenWindows,
-			// BlockedWindows and the Parent setter would see null.
+			// The wrappers exist only when the backend lists are non-null; otherwise OpenWindows
+			// and BlockedWindows return null and the Parent setter skips them.
 			if (backend.OpenWindows != null)
 				openWindows = new SettingsBindingListCollectionWrapper<WindowListItem>(backend.OpenWindows, () => backend.OpenWindowsHasValue, b => backend.OpenWindowsHasValue = b, this);
 			if (backend.BlockedWindows != null)
@@ -78,8 +78,10 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 					throw new InvalidOperationException("Parent for " + GetType().Name + " must implement ILayoutManagerSettingsFrontend interface.");
 				base.Parent = value;
 				parent = value as ILayoutManagerSettingsFrontend;
-				openWindows.Parent = parent.OpenWindows;
-				blockedWindows.Parent = parent.BlockedWindows;
+				if (openWindows != null)
+					openWindows.Parent = parent.OpenWindows;
+				if (blockedWindows != null)
+					blockedWindows.Parent = parent.BlockedWindows;
 			}
 		}
 
