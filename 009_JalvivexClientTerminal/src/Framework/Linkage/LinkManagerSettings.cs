@@ -97,8 +97,8 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
         {
             this.backend = backend;
 
-            // With a null LinkGroups list no wrapper is built, and setting Parent later throws a
-            // NullReferenceException.
+            // With a null LinkGroups list no wrapper is built, and setting Parent later links no
+            // group list.
             if (backend.LinkGroups != null)
                 this.linkGroups = new SettingsBindingListCollectionWrapper<LinkGroupSettings>(
                     backend.LinkGroups, () => backend.LinkGroupsHasValue, b => backend.LinkGroupsHasValue = b, this);
@@ -120,7 +120,8 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 
                 // Chains this level's groups to the parent's groups so the wrapper can fall back
                 // to them when this level holds no value.
-                linkGroups.Parent = parent.LinkGroups;
+                if (linkGroups != null)
+                    linkGroups.Parent = parent.LinkGroups;
             }
         }
 
