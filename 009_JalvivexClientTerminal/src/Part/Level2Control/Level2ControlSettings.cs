@@ -340,8 +340,8 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
             #endregion
 
             #region AllowedMMs
-            // If AllowedMMs is null, allowedMMs stays null. Setting Parent then throws
-            // NullReferenceException.
+            // If AllowedMMs is null, allowedMMs stays null, and setting Parent then links no
+            // list for it.
             if (backend.AllowedMMs != null)
             {
                 allowedMMs = new SettingsBindingListCollectionWrapper<Level2MmSelectableItem>(
@@ -366,9 +366,11 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control
                 parent = value as ILevel2ControlSettingsFrontend;
                 // The parent's collections and grid settings become fallbacks for the local ones,
                 // so unset local lists resolve through the parent too.
-                priceLevelItems.Parent = parent.PriceLevelItems;
+                if (priceLevelItems != null)
+                    priceLevelItems.Parent = parent.PriceLevelItems;
                 GridSettings.Parent = parent.GridSettings;
-                allowedMMs.Parent = parent.AllowedMMs;
+                if (allowedMMs != null)
+                    allowedMMs.Parent = parent.AllowedMMs;
             }
         }
 
