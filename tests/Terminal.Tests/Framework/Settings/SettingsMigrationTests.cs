@@ -45,5 +45,12 @@ namespace Terminal.Tests.Framework.Settings
             Assert.Equal((long)SettingsMigrations.HostValue, fileVersion.CurrentVersion);
             Assert.Equal("Transform", Assert.Single(((ListSettingsBackend)settings["List"]).Items).Name);
         }
+
+        [Fact]
+        public void TheSharedManagerIsBuiltThoughSomeLoadedTypesDoNotLoad()
+        {
+            // the terminal's WPF types don't load here, so scanning its assembly meets them
+            Assert.Equal((long)SettingsMigrations.HostValue, SettingsMigrationManager.Instance.CurrentSettingVersion);
+        }
     }
 }
