@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Jalvivex.ClientApi.Auth;
 using Jalvivex.ClientApi.Exec;
+using Jalvivex.ClientApi.Exec.State;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
+using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
@@ -10,6 +12,10 @@ using Jalvivex.ClientTerminal.Part.Alerts.View.Rules;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts.Modifier;
 using Jalvivex.ClientTerminal.Part.CoverPositionsPanel;
 using Jalvivex.ClientTerminal.Part.PositionsControl;
+using Jalvivex.Common.Domain;
+using Jalvivex.Common.Transport.Tcp.Messages.Data;
+using Jalvivex.Config.Enums;
+using Jalvivex.Risks.TraderState;
 using Terminal.Tests.Shell;
 using Xunit;
 using static Terminal.Tests.Positions.AlertsServiceTests;
@@ -42,6 +48,27 @@ namespace Terminal.Tests.Positions
             viewModel.CoverSelectedPositions.Execute(null);
             calls.Add(viewModel.IsCoverSelectedButtonVisible + " " + viewModel.IsCoverAllButtonVisible);
             return calls.ToArray();
+        }
+
+        [Fact]
+        public void AManagerLinkedToOneTraderGetsOnlyThatTradersPositions()
+        {
+            var positions = new Dictionary<string, IReadonlyPosition> { { "alice", Fake<IReadonlyPosition>() }, { "bob", Fake<IReadonlyPosition>() } };
+            var states = new List<IClientTraderState>();
+            foreach (var login in positions.Keys)
+            {
+                var key = new SegmentMarketAndLogin(Segment, MajorMarkets.USMARKET, login);
+                states.Add(Fake<IClientTraderState>(i => i.Method.Name == "get_TraderName" ? login
+                    : i.Method.Name == "get_SegmentMarketAndLogin" ? key
+                    : i.Method.Name == "get_Positions" ? new[] { positions[login] } : (object)null));
+            }
+            var registry = Fake<IGenericTraderStateRegistry<IClientTraderState>>(i => i.Method.Name == "get_ContainedUsers" ? positions.Keys
+                : i.Method.Name == "GetAll" ? states : (object)null);
+            var service = new LinkableExecutionQueryService(Fake<ICurrentUserService>(i => true), Fake<IExecutionServiceRouter>(), registry);
+
+            service.Link = "bob";
+
+            Assert.Same(positions["bob"], Assert.Single(service.GetPositions()));
         }
 
         [Fact]
