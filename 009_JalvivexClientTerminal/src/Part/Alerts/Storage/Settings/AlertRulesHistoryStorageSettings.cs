@@ -219,7 +219,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
         this.parent = value as IAlertRulesHistoryStorageSettingsFrontend;
         // This reads this.parent, so it must stay after the assignment above. It links this list
         // to the parent's History list.
-        this.history.Parent = this.parent.History;
+        if (this.history != null)
+          this.history.Parent = this.parent.History;
       }
     }
 
