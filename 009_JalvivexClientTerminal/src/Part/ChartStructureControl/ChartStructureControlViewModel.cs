@@ -526,7 +526,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
                 // The guard tests panel.Series, not panel.Annotations.
                 if (panel.Series.Count > 0)
                 { //Collection Reset call. different time
-                    UnsubscribeAllChildAnnotations(panel.Settings);
+                    foreach (var a in panel.Annotations.ToList()) { UnsubscribeAnnotation(ticker, a.Settings); }
                     panel.Annotations.Clear();
                 }
             }
