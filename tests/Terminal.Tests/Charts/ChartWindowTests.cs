@@ -55,5 +55,15 @@ namespace Terminal.Tests.Charts
             ((IAggregatedMarketDataSeriesSettings)settings.Panels[1].Series.Single()).Interval = ChartIntervals.Hour;
             Assert.Equal(ChartIntervals.Hour, manager.Interval);
         }
+
+        [Fact]
+        public void SettingsAppliedAgainAreFollowedOnce()
+        {
+            manager.Settings = settings;
+            manager.Interval = ChartIntervals.Day;
+
+            Assert.Equal(ChartIntervals.Day, ((BarsSeriesSettings)settings.Panels[0].Series.Single()).Interval);
+            Assert.Equal(new[] { "AAA" }, manager.Tickers);
+        }
     }
 }
