@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
         private PositionsTableMode positionsTableMode;
 
-        private readonly string preSettingsFilter;
+        private string preSettingsFilter;
 
         public PositionsFormPresenter(IPositionsFormView view, ILevel1PushProvider level1Provider,
             IExecutionCommandService executionCommandService, ILinkableExecutionQueryService executionQueryService,
@@ -137,6 +137,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
             if (preSettingsFilter != null)
             {
                 newSettings.Filter = preSettingsFilter;
+                preSettingsFilter = null;
                 ChangeParameters(null);
             }
 
