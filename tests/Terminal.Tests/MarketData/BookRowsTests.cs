@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using Jalvivex.ClientTerminal.Framework.Formatting;
+using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
 using Jalvivex.ClientTerminal.Part.Level2Control;
+using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Xunit;
 
@@ -30,6 +33,17 @@ namespace Terminal.Tests.MarketData
             Assert.Equal(new DateTime(top.Ticks), deeperBid.Time);
             Assert.Equal(2, rows.Bids.First().SizeInLots);
             Assert.Single(rows.Asks);
+        }
+
+        [Fact]
+        public void ResetLevel1RowShowsNoNetChange()
+        {
+            var row = Level1Row.Create(new SizesPricesFormatter(true), Positions.AlertsServiceTests.Fake<ITickerInfoProvider>(), null, null, null);
+            row.UpdateLevel1Quote(new Level1Quote { PreviousClose = 50, LastPrint = new MarketPrint { Price = 49 } });
+            Assert.Equal(-1, row.NetSharesChange);
+
+            row.Reset();
+            Assert.Equal(0, row.NetSharesChange);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Terminal.Tests.MarketData
     {
         private class Ladder : QuotesPileModel
         {
-            public Ladder(IQuotesPileTradingData tradingData) { Init(tradingData, 0.25, 100); }
+            public Ladder(IQuotesPileTradingData tradingData, double step = 0.25) { Init(tradingData, step, 100); }
         }
 
         private class TradingData : IQuotesPileTradingData, IPositionInfo
@@ -87,6 +87,15 @@ namespace Terminal.Tests.MarketData
             Assert.True(ladder.GetLineAt(10.25).IsUnrealizedArea);
             Assert.False(ladder.GetLineAt(10.5).IsUnrealizedArea);
             Assert.Equal(-15, ladder.GetLineAt(10).UnrealizedValue);
+        }
+
+        [Fact]
+        public void ShortPositionOnACentGridKeepsItsAveragePriceAsBreakEven()
+        {
+            var ladder = new Ladder(new TradingData(), 0.01);
+            ladder.HandleRealizedPositionChanged(new TradingData { Side = PositionSide.Short, AvgPrice = 10.29 });
+
+            Assert.Equal(10.29, ladder.BreakEvenLevel);
         }
     }
 }
