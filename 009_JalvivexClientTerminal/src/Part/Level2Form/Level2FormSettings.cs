@@ -25,7 +25,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
         /// <summary>
         /// Wraps each nested backend in a rollback-aware proxy. A nested backend that is null, or
         /// of a type other than the concrete one tested, leaves its frontend property null. A later
-        /// Parent assignment would then throw a null reference.
+        /// Parent assignment then skips it.
         /// </summary>
         public Level2FormSettings(Level2FormSettingsBackend backend) : base(backend)
         {
@@ -113,14 +113,14 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
                 base.Parent = value;
                 this.parent = value as ILevel2FormSettingsFrontend;
                 // Each nested panel is chained to the matching panel of the parent, so unset panel
-                // values resolve through the parent window too. This requires the nested frontends
-                // on both this object and the parent to be non-null.
-                this.StaticLevel2Settings.Parent = parent.StaticLevel2Settings;
-                this.DynamicLevel2Settings.Parent = parent.DynamicLevel2Settings;
-                this.SendOrderControlSettings.Parent = parent.SendOrderControlSettings;
-                this.Level1ControlSettings.Parent = parent.Level1ControlSettings;
-                this.PositionRowControlSettings.Parent = parent.PositionRowControlSettings;
-                this.InfoPanelControlSettings.Parent = parent.InfoPanelControlSettings;
+                // values resolve through the parent window too. A nested frontend missing on this
+                // object is skipped.
+                if (this.StaticLevel2Settings != null) this.StaticLevel2Settings.Parent = parent.StaticLevel2Settings;
+                if (this.DynamicLevel2Settings != null) this.DynamicLevel2Settings.Parent = parent.DynamicLevel2Settings;
+                if (this.SendOrderControlSettings != null) this.SendOrderControlSettings.Parent = parent.SendOrderControlSettings;
+                if (this.Level1ControlSettings != null) this.Level1ControlSettings.Parent = parent.Level1ControlSettings;
+                if (this.PositionRowControlSettings != null) this.PositionRowControlSettings.Parent = parent.PositionRowControlSettings;
+                if (this.InfoPanelControlSettings != null) this.InfoPanelControlSettings.Parent = parent.InfoPanelControlSettings;
             }
         }
 
