@@ -201,11 +201,11 @@ namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
                 parent = value as ICompositeOrderTablesFormSettingsFrontend;
 
                 // Chains each grid's settings to the parent's matching grid settings, so column
-                // layouts inherit too. This throws if the grid settings failed to be created in
-                // the constructor.
-                AllOrdersGridsSettings.Parent = parent.AllOrdersGridsSettings;
-                OpenOrdersGridsSettings.Parent = parent.OpenOrdersGridsSettings;
-                ExecutionsGridSettings.Parent = parent.ExecutionsGridSettings;
+                // layouts inherit too. Grid settings that failed to be created in the constructor
+                // are skipped.
+                if (AllOrdersGridsSettings != null) AllOrdersGridsSettings.Parent = parent.AllOrdersGridsSettings;
+                if (OpenOrdersGridsSettings != null) OpenOrdersGridsSettings.Parent = parent.OpenOrdersGridsSettings;
+                if (ExecutionsGridSettings != null) ExecutionsGridSettings.Parent = parent.ExecutionsGridSettings;
             }
         }
 
