@@ -64,6 +64,16 @@ namespace Terminal.Tests.MarketData
         }
 
         [Fact]
+        public void LotsCanBeTypedBeforeTheLotSizeIsKnown()
+        {
+            var model = SendOrderModel.Create(null);
+
+            model.LotQty = 2.5m;
+            Assert.Equal(2.5m, model.LotQty);
+            Assert.Equal(0, model.Qty);
+        }
+
+        [Fact]
         public void LotPricesAreShownPerLot()
         {
             var model = SendOrderModel.Create(null);
