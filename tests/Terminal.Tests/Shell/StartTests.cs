@@ -65,5 +65,38 @@ namespace Terminal.Tests.Shell
             }
             return calls.ToArray();
         }
+
+        /// <summary>
+        /// A port typed with a letter in it is refused with an error before any server is asked.
+        /// </summary>
+        [Fact]
+        public void ANonNumericPortIsRefusedWithAnError()
+        {
+            Assert.Equal(new[] { "error Invalid port", "Error" }, (string[])DesktopContext.Run(typeof(StartTests), nameof(SignInWithALetterInThePort)));
+        }
+
+        public static string[] SignInWithALetterInThePort()
+        {
+            var calls = new List<string>();
+            ILoginControlView control = null;
+            control = Fake<ILoginControlView>(i =>
+            {
+                if (i.Method.Name == "ShowErrors")
+                    calls.Add("error " + i.Arguments[0]);
+                return i.Method.Name == "GetLoginControlView" ? control : null;
+            });
+            var view = new ProxyGenerator().CreateInterfaceProxyWithoutTarget(typeof(ILoginFormView), ((IProxyTargetAccessor)control).GetInterceptors());
+            var model = AutoNotifyPropertyChangedProxyCreator.Instance.Create<LoginModel>();
+            var presenter = Activator.CreateInstance(typeof(LoginPresenter), view, Fake<IAuthenticationService>(),
+                Fake<IServersMultiplexor>(i => { calls.Add("server " + i.Arguments[0] + ":" + i.Arguments[1]); return null; }),
+                Fake<ICurrentUserService>(i => "Trader"), model, Fake<IHotkeyManager>(), null);
+            ((ISettingsAware<LoginSettings>)presenter).SettingsApplier.ApplySettings((LoginSettings)new LoginSettingsInstaller().GetHardcodedDefaults(LoginSettingsStorage.PersistId, typeof(LoginPresenter)));
+            model.UserName = "trader";
+            model.ServerName = "localhost";
+            model.ServerPort = "50o1";
+
+            calls.Add(((ILoginObserver)presenter).ValidateData("secret", true).ToString());
+            return calls.ToArray();
+        }
     }
 }
