@@ -32,18 +32,17 @@ namespace Jalvivex.Common.Data.Subscription.InterfaceBased
       return RemoveDataHandler(key, handler, out noSub);
     }
 
-    public bool RemoveDataHandler(TKey key, IDataHandler<TData> handler, out bool anySubscribersLeft)
+    public bool RemoveDataHandler(TKey key, IDataHandler<TData> handler, out bool noSubscribersLeft)
     {
-      anySubscribersLeft = false;
+      noSubscribersLeft = false;
       lock (handlerHashSync)
       {
         List<IDataHandler<TData>> handlers;
         if (!handlerHash.TryGetValue(key, out handlers))
           return false;
         var removed = handlers.Remove(handler);
-        // Despite its name, the out value is true when no handlers are left for the key. The empty
-        // list stays in the map.
-        anySubscribersLeft = handlers.Count == 0;
+        // The empty list stays in the map.
+        noSubscribersLeft = handlers.Count == 0;
         return removed;
       }
     }
