@@ -116,10 +116,9 @@ namespace Jalvivex.Risks
 
         public double GetUnrealized(IReadonlyPosition pos, Level1Quote level1Quote)
         {
-            // Despite its name this holds a value, not a price: price times qty minus signed
-            // aggregated executions. Long 100 at 10.50 with 1000 aggregated gives 50. Short -100
-            // at 9.80 with 1000 gives 20.
-            var lastPrice = GetLastPrice(pos, level1Quote) * pos.Qnty - Math.Sign(pos.Qnty) * pos.AggregatedExecutions;
+            // Price times qty minus signed aggregated executions. Long 100 at 10.50 with 1000
+            // aggregated gives 50. Short -100 at 9.80 with 1000 gives 20.
+            var unrealizedInPriceUnits = GetLastPrice(pos, level1Quote) * pos.Qnty - Math.Sign(pos.Qnty) * pos.AggregatedExecutions;
 
             // Guards the division below. Zero or negative tick data logs an error and yields 0
             // rather than infinity or a flipped sign.
@@ -131,7 +130,7 @@ namespace Jalvivex.Risks
 
             // Converts price units to money with StepPrice per PriceIncrement. With step 0.01 and
             // increment 0.01, 50 stays 50.
-            return level1Quote.StepPrice * lastPrice / level1Quote.PriceIncrement;
+            return level1Quote.StepPrice * unrealizedInPriceUnits / level1Quote.PriceIncrement;
         }
 
         public PositionUnrealizedValues GetPositionUnrealizedValues(IReadonlyPosition position)
