@@ -54,7 +54,7 @@ namespace Jalvivex.ClientApi.Exec.State
             {
                 // With no previous position all previous values are zero, so the first deltas
                 // equal the new values.
-                var prevQypmtity = 0L;
+                var prevQuantity = 0L;
                 var prevTotalQty = 0L;
                 var prevGrossRealized = 0d;
                 var prevUnrealized = 0d;
@@ -62,7 +62,7 @@ namespace Jalvivex.ClientApi.Exec.State
 
                 if (InternalPosition != null)
                 {
-                    prevQypmtity = InternalPosition.Qnty;
+                    prevQuantity = InternalPosition.Qnty;
                     prevTotalQty = InternalPosition.TotalQty;
                     prevGrossRealized = InternalPosition.RealizedGross;
                     prevUnrealized = InternalPosition.Unrealized;
@@ -78,10 +78,10 @@ namespace Jalvivex.ClientApi.Exec.State
                     InternalPosition.Unrealized - prevUnrealized,
                     InternalPosition.RealizedGross - prevGrossRealized,
                     InternalPosition.Fees - prevFees,
-                    InternalPosition.Qnty - prevQypmtity,
+                    InternalPosition.Qnty - prevQuantity,
                     InternalPosition.TotalQty - prevTotalQty);
 
-                unrealizedUpdatedArgs = new PositionUnrealizedUpdatedEventArgs(prevUnrealized, InternalPosition, prevQypmtity);
+                unrealizedUpdatedArgs = new PositionUnrealizedUpdatedEventArgs(prevUnrealized, InternalPosition, prevQuantity);
             }
 
             // The update is raised outside the lock so handlers do not run while it is held.
