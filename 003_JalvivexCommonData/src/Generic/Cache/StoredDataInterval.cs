@@ -352,15 +352,15 @@ public class StoredDataInterval<TX, TDataPoint>
                 throw new InvalidOperationException("Unsupported intersection type " + intersection);
         }
 
-        List<TDataPoint> unionWitherList;
+        List<TDataPoint> unionPoints;
         switch (mode)
         {
             case DataIntervalUnionMode.Merge:
-                unionWitherList = MergeUnion(this, another, prioritizeAnother);
+                unionPoints = MergeUnion(this, another, prioritizeAnother);
                 break;
 
             case DataIntervalUnionMode.OverrideRelevant:
-                unionWitherList = OverrideRelevantUnion(
+                unionPoints = OverrideRelevantUnion(
                     new StoredDataInterval<TX, TDataPoint>(ourRelevantFrom, ourRelevantTo, points),
                     another,
                     prioritizeAnother);
@@ -370,7 +370,7 @@ public class StoredDataInterval<TX, TDataPoint>
                 throw new InvalidOperationException("Unsupported union mode " + mode);
         }
 
-        points = unionWitherList;
+        points = unionPoints;
     }
 
     /// <summary>
