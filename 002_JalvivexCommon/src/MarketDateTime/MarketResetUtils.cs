@@ -23,8 +23,8 @@ namespace Jalvivex.Common.MarketDateTime
 
 		public static Date GetLogicalDate(MajorMarkets market, DateTimeOffset dateTime)
 		{
-			var mothersDt = MarketTimeZones.ConvertToLocalMarketTime(dateTime, market);
-			return GetLogicalDate(market, mothersDt);
+			var marketDateTime = MarketTimeZones.ConvertToLocalMarketTime(dateTime, market);
+			return GetLogicalDate(market, marketDateTime);
 		}
 
 		/// <summary>
@@ -71,15 +71,15 @@ namespace Jalvivex.Common.MarketDateTime
 
 		public static DateTimeOffset GetNextMarketReset(MajorMarkets market, DateTimeOffset dateTime)
 		{
-			var mothersDt = MarketTimeZones.ConvertToLocalMarketTime(dateTime, market);
-			var mothersDate = mothersDt.Date;
+			var marketDateTime = MarketTimeZones.ConvertToLocalMarketTime(dateTime, market);
+			var marketDate = marketDateTime.Date;
 			// A time exactly at reset already moves to the next day's reset, so the result is
 			// always later than the input.
-			if (mothersDt.TimeOfDay >= GetResetTime(market))
+			if (marketDateTime.TimeOfDay >= GetResetTime(market))
 			{
-				mothersDate = mothersDate.AddDays(1.0);
+				marketDate = marketDate.AddDays(1.0);
 			}
-			return MarketTimeZones.AddMarketTimeOffset(mothersDate.Add(GetResetTime(market)), market);
+			return MarketTimeZones.AddMarketTimeOffset(marketDate.Add(GetResetTime(market)), market);
 		}
 	}
 
