@@ -382,10 +382,10 @@ namespace Jalvivex.ClientApi.Data
 
         private EventSource<T> AddLevel2Handler<T, T2>(
             ConcurrentDictionary<string, EventSource<T>> sourceDict,
-            ConcurrentDictionary<string, EventSource<T2>> sourceDict2,
+            ConcurrentDictionary<string, EventSource<T2>> updateSourceDict,
             string ticker,
             EventHandler<T> handler,
-            EventHandler<T2> handler2,
+            EventHandler<T2> updateHandler,
             out bool firstHandler) where T : EventArgs where T2 : EventArgs
         {
             if (string.IsNullOrEmpty(ticker))
@@ -396,11 +396,11 @@ namespace Jalvivex.ClientApi.Data
             // The snapshot and update dictionaries are always filled together, under the ticker.
             // RemoveLevel2Handler depends on this.
             var source = sourceDict.GetOrAdd(ticker, EventSourceFactory<T>);
-            var source2 = sourceDict2.GetOrAdd(ticker, EventSourceFactory<T2>);
+            var updateSource = updateSourceDict.GetOrAdd(ticker, EventSourceFactory<T2>);
             lock (source)
             {
                 firstHandler = source.AddHandler(handler);
-                source2.AddHandler(handler2);
+                updateSource.AddHandler(updateHandler);
                 logger.Debug("AddLevel2Handler<{3},{4}>. firstHandler={0}, count={1}, ticker={2}", firstHandler, source.Count, ticker, typeof(T).Name, typeof(T2).Name);
                 // As in AddLevel1Handler, a failed server subscription rolls back both handlers
                 // before the exception goes on.
@@ -413,7 +413,7 @@ namespace Jalvivex.ClientApi.Data
                     catch
                     {
                         source.RemoveHandler(handler);
-                        source2.RemoveHandler(handler2);
+                        updateSource.RemoveHandler(updateHandler);
                         throw;
                     }
                 }
@@ -453,10 +453,10 @@ namespace Jalvivex.ClientApi.Data
 
         private void RemoveLevel2Handler<T, T2>(
             ConcurrentDictionary<string, EventSource<T>> sourceDict,
-            ConcurrentDictionary<string, EventSource<T2>> sourceDict2,
+            ConcurrentDictionary<string, EventSource<T2>> updateSourceDict,
             string ticker,
             EventHandler<T> handler,
-            EventHandler<T2> handler2) where T : EventArgs where T2 : EventArgs
+            EventHandler<T2> updateHandler) where T : EventArgs where T2 : EventArgs
         {
             if (string.IsNullOrEmpty(ticker))
             {
@@ -469,8 +469,8 @@ namespace Jalvivex.ClientApi.Data
                 return;
             }
 
-            EventSource<T2> source2;
-            if (!sourceDict2.TryGetValue(ticker, out source2))
+            EventSource<T2> updateSource;
+            if (!updateSourceDict.TryGetValue(ticker, out updateSource))
             {
                 // Both dictionaries get an entry for a ticker in the same call to
                 // AddLevel2Handler, so one without the other breaks that rule.
@@ -481,7 +481,7 @@ namespace Jalvivex.ClientApi.Data
             lock (source)
             {
                 lastHandler = source.RemoveHandler(handler);
-                source2.RemoveHandler(handler2);
+                updateSource.RemoveHandler(updateHandler);
                 logger.Debug("RemoveLevel2Handler<{3},{4}>. lastHandler={0}, count={1}, ticker={2}", lastHandler, source.Count, ticker, typeof(T).Name, typeof(T2).Name);
                 // Unlike level 1, the level 2 unsubscribe runs while the snapshot source is still
                 // locked.
