@@ -23,10 +23,10 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
             container.Body = ms.ToArray();
             container.Type = (TMessageTypeEnum)((ProtoBufMessageAttribute)attributes[0]).Type;
 
-            return ConatinerPack(container);
+            return PackContainer(container);
         }
 
-        private static byte[] ConatinerPack(Container<TMessageTypeEnum> cont)
+        private static byte[] PackContainer(Container<TMessageTypeEnum> cont)
         {
             var ms2 = new MemoryStream();
             Serializer.SerializeWithLengthPrefix(ms2, cont, PrefixStyle.Fixed32);
@@ -34,9 +34,9 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
             return ms2.ToArray();
         }
 
-        public static Container<TMessageTypeEnum> UnpackMaessage(byte[] mes)
+        public static Container<TMessageTypeEnum> UnpackMessage(byte[] bytes)
         {
-            var ms1 = new MemoryStream(mes);
+            var ms1 = new MemoryStream(bytes);
             return Serializer.DeserializeWithLengthPrefix<Container<TMessageTypeEnum>>(ms1, PrefixStyle.Fixed32);
         }
     }
