@@ -54,7 +54,7 @@ namespace Jalvivex.Tests.Data
 		{
 			var cache = new MemoryOhlcvDataCache(TimeSpan.FromMinutes(1));
 			var bar = default(OhlcvDataPoint);
-			// Like HandlePrindData: a print is a one-trade bar keyed by its aligned time.
+			// Like HandlePrintData: a print is a one-trade bar keyed by its aligned time.
 			PointChangeAction Print(int second, double price, double size, PrintDataPart part = PrintDataPart.Both)
 			{
 				var time = T0.AddSeconds(second);

@@ -80,7 +80,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
     private void OnDataUplinkReceivedPointUpdate(object sender, PrintPointArgs<DateTime, OhlcvDataPoint> printPointArgs)
     {
-      HandlePrindData(printPointArgs.PointUpdate.DataPoint, printPointArgs.DataPart);
+      HandlePrintData(printPointArgs.PointUpdate.DataPoint, printPointArgs.DataPart);
     }
   }
 }

@@ -390,7 +390,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			}
 		}
 
-		protected virtual void HandlePrindData(OhlcvDataPoint point, PrintDataPart dataPart)
+		protected virtual void HandlePrintData(OhlcvDataPoint point, PrintDataPart dataPart)
 		{
 			var rawPoint = point.X;
 			// The bar is keyed by the aligned time, while the raw print time still goes to the
