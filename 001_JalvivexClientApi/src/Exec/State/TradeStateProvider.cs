@@ -38,16 +38,16 @@ namespace Jalvivex.ClientApi.Exec.State
             // state was created for.
             var market = SymbolUtils.GetMarket(symbol);
 
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
 
             return sts?.FindPosition(symbol);
         }
 
         public IEnumerable<IReadonlyPosition> GetNonflatPositions(string traderId, Jalvivex.Config.Enums.MajorMarkets market, Guid segmentId)
         {
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
 
             if (sts == null)
             {
@@ -66,15 +66,15 @@ namespace Jalvivex.ClientApi.Exec.State
 
         public IEnumerable<IReadonlyPosition> GetAllPositions(string traderId, Jalvivex.Config.Enums.MajorMarkets market, Guid segmentId)
         {
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
             return sts?.Positions ?? Enumerable.Empty<Position>();
         }
 
         public IEnumerable<IReadonlyExecution> GetAllExecutions(string traderId, Jalvivex.Config.Enums.MajorMarkets market, Guid segmentId)
         {
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
             return sts?.Executions ?? Enumerable.Empty<Execution>();
         }
 
@@ -87,8 +87,8 @@ namespace Jalvivex.ClientApi.Exec.State
         {
             var market = SymbolUtils.GetMarket(ticker);
 
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
 
             if (sts == null)
             {
@@ -116,8 +116,8 @@ namespace Jalvivex.ClientApi.Exec.State
         {
             var market = SymbolUtils.GetMarket(ticker);
 
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
 
             if (sts == null)
             {
@@ -132,8 +132,8 @@ namespace Jalvivex.ClientApi.Exec.State
 
         public IEnumerable<IReadonlyOrder> GetActiveOrders(string traderId, Jalvivex.Config.Enums.MajorMarkets market, Guid segmentId)
         {
-            var msml = new SegmentMarketAndLogin(segmentId, market, traderId);
-            var sts = _stsProvider.Find(msml);
+            var segmentMarketAndLogin = new SegmentMarketAndLogin(segmentId, market, traderId);
+            var sts = _stsProvider.Find(segmentMarketAndLogin);
             return sts?.Orders.Where(order => order.IsActive) ?? Enumerable.Empty<Order>();
         }
 
