@@ -70,9 +70,9 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 						}
 					}
 					Interlocked.Add(ref rcvQueueSize, msg.Length);
-					var rqsz = incomingMessages.Count;
-					if (rqsz > peakQueueLength)
-						peakQueueLength = rqsz;
+					var queueLength = incomingMessages.Count;
+					if (queueLength > peakQueueLength)
+						peakQueueLength = queueLength;
 				}
 			}
 			catch (InvalidDataException e)
