@@ -134,8 +134,7 @@ namespace Jalvivex.ClientApi.Users
 
 		public ImmutableTradingParameters FindParameters(string traderName, Guid segmentId)
 		{
-			// This lookup uses the login as given, with no case folding. Unlike GetAllParameters,
-			// it can miss an entry whose stored login differs only in case.
+			// Ignores case: MarketAndLogin lower-cases the login.
 			_tradingParameters.TryGetValue(new MarketAndLogin(segmentId.ToMajorMarket(), traderName),
 			                               out var result);
 			return result;

@@ -85,7 +85,7 @@ namespace Jalvivex.ClientApi.Users
         public ImmutableDataParameters FindParameters(string userName, Guid segmentId)
         {
             var majorMarket = segmentId.ToMajorMarket();
-            // Case-sensitive lookup with the login as given.
+            // Ignores case: MarketAndLogin lower-cases the login.
             dataParameters.TryGetValue(new MarketAndLogin(majorMarket, userName), out var result);
             return result;
         }

@@ -185,8 +185,7 @@ namespace Jalvivex.ClientApi.Users
 		public List<NativeAccountIdParameters> GetAllParameters(string traderName)
 		{
 			traderName = traderName.ToLowerInvariant();
-			// Case-insensitive match, whereas FindParameters uses the exact login as part of the
-			// dictionary key.
+			// Case-insensitive match, as in FindParameters.
 			return nativeAccountIds.Values.Where(p => p.TraderId?.ToLowerInvariant() == traderName).ToList();
 		}
 
