@@ -171,8 +171,8 @@ namespace Jalvivex.ClientApi.Data
                 allSymbolsHashes[message.Market] = hash;
                 // Copy-on-write: the new symbols are merged into a copy and the reference is
                 // swapped, so readers outside the lock never see a set being modified. The first
-                // load pre-sizes the set for 50000 entries.
-                var copyHashSet = globalTickerList.Count == 0 ? CapacityHelper.CreateHashSetHack<FinancialInstrument>(50000) : globalTickerList.CloneHack();
+                // load pre-sizes the set for GuaranteedTickerCount entries.
+                var copyHashSet = globalTickerList.Count == 0 ? CapacityHelper.CreateHashSetHack<FinancialInstrument>(CapacityHelper.GuaranteedTickerCount) : globalTickerList.CloneHack();
                 // Symbols are only ever added; none are removed from the global set.
                 copyHashSet.UnionWith(message.Symbols);
                 globalTickerList = copyHashSet;
