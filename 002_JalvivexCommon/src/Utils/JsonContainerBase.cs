@@ -15,8 +15,7 @@ namespace Jalvivex.Common.Utils
 
         public virtual string Serialize()
         {
-            var json = JsonConvert.SerializeObject(this, Formatting.None, jsonSettings);
-            return json;
+            return JsonConvert.SerializeObject(this, Formatting.None, jsonSettings);
         }
 
         public virtual void Deserialize(string serialized)

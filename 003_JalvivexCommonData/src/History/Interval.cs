@@ -110,8 +110,7 @@ namespace Jalvivex.Common.Data.History
         // DayOfWeek counts from Sunday as 0, so it is shifted to count from Monday; this returns
         // the Monday of that week at midnight.
         var dayOfWeek = ((int)dateTime.DayOfWeek + 6) % 7;
-        var mondayAlignedTime = dateTime.Date.AddDays(-dayOfWeek);
-        return mondayAlignedTime;
+        return dateTime.Date.AddDays(-dayOfWeek);
       }
 
       if (this == Month)

@@ -105,8 +105,7 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule
 					return null;
 				}
 
-				var results = events[market].Where(e => e.Time >= start && e.Time <= end).ToList();
-				return results;
+				return events[market].Where(e => e.Time >= start && e.Time <= end).ToList();
 			}
 		}
 

@@ -66,8 +66,7 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
             var from = DateTime.SpecifyKind(DateTime.Today.AddDays(-10), DateTimeKind.Unspecified);
             var till = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
 
-            var cancelableTask = ohlcDataProvider.GetData(from, till);
-            return cancelableTask;
+            return ohlcDataProvider.GetData(from, till);
         }
 
         private void CalculateYesterdayCloseFromOhlc(Task<IDataResult> task, TaskCompletionSource<double?> tcs)

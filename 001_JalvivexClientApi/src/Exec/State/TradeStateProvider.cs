@@ -28,8 +28,7 @@ namespace Jalvivex.ClientApi.Exec.State
         {
             // When the order id appears in several segments, the first state that contains it
             // wins. Order depends on GetAllByUserId.
-            var order = GetAllExistingSts(traderId).Select(state => state.FindOrder(orderId)).FirstOrDefault(ord => ord != null);
-            return order;
+            return GetAllExistingSts(traderId).Select(state => state.FindOrder(orderId)).FirstOrDefault(ord => ord != null);
         }
 
         public IReadonlyPosition FindPosition(string traderId, string symbol, Guid segmentId)
@@ -126,8 +125,7 @@ namespace Jalvivex.ClientApi.Exec.State
 
             // Orders are filtered by exact, case-sensitive ticker, because a state holds a whole
             // market's orders.
-            var result = sts.Orders.Where(order => order.IsActive && order.Symbol.Equals(ticker));
-            return result;
+            return sts.Orders.Where(order => order.IsActive && order.Symbol.Equals(ticker));
         }
 
         public IEnumerable<IReadonlyOrder> GetActiveOrders(string traderId, Jalvivex.Config.Enums.MajorMarkets market, Guid segmentId)

@@ -77,8 +77,7 @@ namespace Jalvivex.Common.Transport.Bus
 		{
 			// Single values print bare and multiple values print bracketed, e.g. "to:a, toList:[b,
 			// c]".
-			var headerString = string.Join(", ", headers.Keys.Select(hdr => hdr + ":" + (headers[hdr].Length == 1 ? headers[hdr][0] : "[" + string.Join(", ", headers[hdr]) + "]")).ToArray());
-			return headerString;
+			return string.Join(", ", headers.Keys.Select(hdr => hdr + ":" + (headers[hdr].Length == 1 ? headers[hdr][0] : "[" + string.Join(", ", headers[hdr]) + "]")).ToArray());
 		}
 		
 		private bool CheckNullMessage(object message, IDictionary<string, string[]> headers)

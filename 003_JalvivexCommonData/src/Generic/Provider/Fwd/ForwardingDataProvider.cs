@@ -80,19 +80,16 @@ namespace Jalvivex.Common.Data.Generic.Provider.Fwd
 		{
 			// Range bounds are converted separately, so ConvertX must keep their order for the
 			// parent range to stay valid.
-			var parentTask = this.parentDataProvider.Component.GetData(ConvertX(from), ConvertX(to));
-			return parentTask;
+			return this.parentDataProvider.Component.GetData(ConvertX(from), ConvertX(to));
 		}
 
 		protected virtual CancelableTask<IDataResult<TX, TDataPoint>> GetConvertingTask(CancelableTask<IDataResult<TParentX, TParentDataPoint>> retrievalTask)
 		{
 			// Conversion runs only after the parent completes; a faulted or canceled parent does
 			// not reach ConvertResult.
-			var convertingTask = retrievalTask.ContinueWith(
+			return retrievalTask.ContinueWith(
 				(Task<IDataResult<TParentX, TParentDataPoint>> t, CancellationToken ct) => ConvertResult(t.Result, ct),
 				TaskContinuationOptions.OnlyOnRanToCompletion);
-
-			return convertingTask;
 		}
 
 		protected virtual IDataResult<TX, TDataPoint> ConvertResult(IDataResult<TParentX, TParentDataPoint> parentResult, CancellationToken cancellationToken)
@@ -108,9 +105,8 @@ namespace Jalvivex.Common.Data.Generic.Provider.Fwd
 		{
 			// Disposing the returned handle ends the parent subscription directly; no own state is
 			// kept.
-			var parentSubscriptionHandle = this.parentDataProvider.Component.SubscribeForUpdates(
+			return this.parentDataProvider.Component.SubscribeForUpdates(
 				(IPointUpdateData<TParentX, TParentDataPoint> pointData) => ForwardPointUpdate(pointData, pointHandler));
-			return parentSubscriptionHandle;
 		}
 
 		protected virtual void ForwardPointUpdate(IPointUpdateData<TParentX, TParentDataPoint> pointData, Action<IPointUpdateData<TX, TDataPoint>> pointHandler)
