@@ -13,8 +13,7 @@ namespace Jalvivex.ClientApi.Auth
         ImmutableUserInfo FindCurrentUserSync();
         ImmutableUserInfo GetCurrentUserSync();
         /// <summary>
-        /// Name suggests it fails rather than returning false when the user is unknown; callers
-        /// treat false as not allowed.
+        /// Throws when the user is unknown; callers treat false as not allowed.
         /// </summary>
         bool IsManagerOrFailSync();
         bool IsManagerSync();
