@@ -655,47 +655,47 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 			}
             // Tracks whether any field was updated, so Refresh is called once per event rather
             // than once per field.
-            var wascat = false;
+            var anyFieldUpdated = false;
 						
 			// Null arguments mean "unknown, keep the current value", not "clear". Many callers
 			// pass a null risk status, and a null role when the user service has no entry.
 			if (role != null)
 			{
 				row.Role = role;
-                wascat = true;
+                anyFieldUpdated = true;
 			}
 			
 			if (parameters != null)
 			{
 				row.UpdateTradingParameters(parameters);
-                wascat = true;
+                anyFieldUpdated = true;
             }
 
             if (nativeAccountIdParameters != null)
             {
                 row.UpdateNativeAccountIdParameters(nativeAccountIdParameters);
-                wascat = true;
+                anyFieldUpdated = true;
             }
 
 			if (balance != null)
 			{
 				row.UpdateBalance(balance.Value);
-				wascat = true;
+				anyFieldUpdated = true;
 			}
 
 			if (sts != null)
 			{
 				row.UpdatePnl(sts);
-                wascat = true;
+                anyFieldUpdated = true;
             }
 
             if (riskStatus != null)
 			{
 				row.UpdateRiskStatus(riskStatus.Value);
-                wascat = true;
+                anyFieldUpdated = true;
             }
 			// no any update with row (that could happen now)
-            if (!wascat) return;
+            if (!anyFieldUpdated) return;
 
             row.Refresh();
 		}
