@@ -579,58 +579,58 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
         {
             // Only reorders within one panel. A drop onto an annotation in another panel is
             // ignored.
-            PanelSettings split = annotationToPanelDict[chartSettings.Ticker][annotation.Settings];
-            PanelSettings tsplit = annotationToPanelDict[chartSettings.Ticker][target.Settings];
+            PanelSettings sourcePanel = annotationToPanelDict[chartSettings.Ticker][annotation.Settings];
+            PanelSettings targetPanel = annotationToPanelDict[chartSettings.Ticker][target.Settings];
 
-            if (split != tsplit)
+            if (sourcePanel != targetPanel)
             {
                 return;
             }
 
-            var col = split.Annotations[chartSettings.Ticker];
-            int tindex = col.IndexOf(target.Settings);
-            int sindex = col.IndexOf(annotation.Settings);
+            var col = sourcePanel.Annotations[chartSettings.Ticker];
+            int targetIndex = col.IndexOf(target.Settings);
+            int sourceIndex = col.IndexOf(annotation.Settings);
             // Index adjustment for a move within one collection: ObservableCollection.Move takes
             // the final index after removal. Dropping before a target that sits later shifts it
             // back by one, and dropping after a target that sits earlier shifts it forward by one.
             // Example: the source is at 1 and the target at 4 with before=true, so the item moves
             // to 3 and lands just ahead of the target.
-            if (before == true && tindex > sindex)
+            if (before == true && targetIndex > sourceIndex)
             {
-                tindex--;
+                targetIndex--;
             }
-            else if (before == false && tindex < sindex)
+            else if (before == false && targetIndex < sourceIndex)
             {
-                tindex++;
+                targetIndex++;
             }
-            col.Move(sindex, tindex);
+            col.Move(sourceIndex, targetIndex);
         }
 
         public void MoveSeriesToSeries(SeriesSettingsViewModel series, SeriesSettingsViewModel target, bool before)
         {
-            PanelSettings split = seriesToPanelDict[series.Settings];
-            PanelSettings tsplit = seriesToPanelDict[target.Settings];
+            PanelSettings sourcePanel = seriesToPanelDict[series.Settings];
+            PanelSettings targetPanel = seriesToPanelDict[target.Settings];
 
-            if (split == tsplit)
+            if (sourcePanel == targetPanel)
             {
-                int tindex = split.Series.IndexOf(target.Settings);
-                int sindex = split.Series.IndexOf(series.Settings);
+                int targetIndex = sourcePanel.Series.IndexOf(target.Settings);
+                int sourceIndex = sourcePanel.Series.IndexOf(series.Settings);
                 // Same index rule as for annotations: with the series at 0 and the target at 2,
                 // dropping before it moves the series to 1 and dropping after it moves it to 2.
-                if (before == true && tindex > sindex)
+                if (before == true && targetIndex > sourceIndex)
                 {
-                    tindex--;
+                    targetIndex--;
                 }
-                else if (before == false && tindex < sindex)
+                else if (before == false && targetIndex < sourceIndex)
                 {
-                    tindex++;
+                    targetIndex++;
                 }
-                split.Series.Move(sindex, tindex);
+                sourcePanel.Series.Move(sourceIndex, targetIndex);
                 return;
             }
 
             // Move series to another panel
-            int index = tsplit.Series.IndexOf(target.Settings);
+            int index = targetPanel.Series.IndexOf(target.Settings);
             if (before == false)
             {
                 ++index;
@@ -638,28 +638,28 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             // The series is removed first, so its unsubscriber clears its seriesToPanelDict entry
             // before it is added to the new panel. Doing it in the other order would make
             // OnSeriesAdded fail on a duplicate key.
-            split.Series.Remove(series.Settings);
+            sourcePanel.Series.Remove(series.Settings);
             // A source panel left with no series is dropped from the chart settings, which removes
             // its view model and subscriptions through OnPanelRemoved.
-            RemovePanelIfEmpty(split);
+            RemovePanelIfEmpty(sourcePanel);
 
             // After the last item (before == false on the final series), the index equals Count,
             // so Add appends instead.
-            if (index < tsplit.Series.Count)
+            if (index < targetPanel.Series.Count)
             {
-                tsplit.Series.Insert(index, series.Settings);
+                targetPanel.Series.Insert(index, series.Settings);
             }
             else
             {
-                tsplit.Series.Add(series.Settings);
+                targetPanel.Series.Add(series.Settings);
             }
         }
 
         public void MoveSeriesToNewPanel(SeriesSettingsViewModel series)
         {
-            PanelSettings split = seriesToPanelDict[series.Settings];
-            split.Series.Remove(series.Settings);
-            RemovePanelIfEmpty(split);
+            PanelSettings sourcePanel = seriesToPanelDict[series.Settings];
+            sourcePanel.Series.Remove(series.Settings);
+            RemovePanelIfEmpty(sourcePanel);
 
             var settings = new PanelSettings
             {
@@ -715,20 +715,20 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
 
         public void MovePanelToPanel(PanelSettingsViewModel panel, PanelSettingsViewModel target, bool before)
         {
-            int splitIndex = chartSettings.Panels.IndexOf(panel.Settings);
+            int sourceIndex = chartSettings.Panels.IndexOf(panel.Settings);
             int targetIndex = chartSettings.Panels.IndexOf(target.Settings);
 
             // Same before/after correction as for series and annotations, applied to the chart's
             // panel list. The resulting Move is then mirrored into Panels through OnPanelMoved.
-            if (before == true && targetIndex > splitIndex)
+            if (before == true && targetIndex > sourceIndex)
             {
                 targetIndex--;
             }
-            else if (before == false && targetIndex < splitIndex)
+            else if (before == false && targetIndex < sourceIndex)
             {
                 targetIndex++;
             }
-            chartSettings.Panels.Move(splitIndex, targetIndex);
+            chartSettings.Panels.Move(sourceIndex, targetIndex);
         }
 
         public PanelSettings GetPanelByAnnotation(AnnotationSettingsViewModel annotation)
