@@ -99,10 +99,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series
 			// Update requests are raised on the task pool and throttled, so a burst arriving
 			// within 50 ms collapses into one UpdateDataProvider call run after the burst goes
 			// quiet.
-			var dpurQuery = Observable.FromEventPattern<EventHandler, EventArgs>(h => UpdateDataProviderRequest += h, h => UpdateDataProviderRequest -= h, TaskPoolScheduler.Default)
+			var throttledUpdateRequests = Observable.FromEventPattern<EventHandler, EventArgs>(h => UpdateDataProviderRequest += h, h => UpdateDataProviderRequest -= h, TaskPoolScheduler.Default)
 				.Throttle(TimeSpan.FromMilliseconds(50));
 
-			dataProviderUpdateRequestSubscriptionHandle = dpurQuery.Subscribe(OnUpdateDataProviderAggregatedRequest);
+			dataProviderUpdateRequestSubscriptionHandle = throttledUpdateRequests.Subscribe(OnUpdateDataProviderAggregatedRequest);
 			settings.PropertyChanged += OnSettingsPropertyChanged;
 			context.PropertyChanged += OnContextPropertyChanged;
 			oldPanelSettings.PropertyChanged += OnPanelSettingsPropertyChanged;
