@@ -24,10 +24,10 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Pane.Editors
             {
                 throw new InvalidOperationException("There's no " + propertyName + " property in " + type.FullName);
             }
-            var proppType = prop.PropertyType;
-            if (!typeof (Enum).IsAssignableFrom(proppType))
+            var propertyType = prop.PropertyType;
+            if (!typeof (Enum).IsAssignableFrom(propertyType))
             {
-                throw new InvalidOperationException("The type's " + proppType.FullName + " property " + propertyName + " is not an enum.");
+                throw new InvalidOperationException("The type's " + propertyType.FullName + " property " + propertyName + " is not an enum.");
             }
             var editor = new EnumEditor(label, availableItems);
             editor.SetValueBinding(obj, propertyName);
