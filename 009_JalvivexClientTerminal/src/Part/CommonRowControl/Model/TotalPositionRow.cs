@@ -194,7 +194,7 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
         /// Formattable change on every call, so the quantity cells refresh per row, unlike the
         /// dictionaries.
         /// </summary>
-        public void AddData(Currencies currency, long qty, double unreal, double realizedGross, double gross, double fees, double net, double best, double lft, long totalQty, double ubp, double git)
+        public void AddData(Currencies currency, long qty, double unreal, double realizedGross, double gross, double fees, double net, double best, double lossFromTop, long totalQty, double usedBuyingPower, double grossInTicks)
         {
             Qnty += qty;
             TotalQnty += totalQty;
@@ -205,9 +205,9 @@ namespace Jalvivex.ClientTerminal.Part.CommonRowControl.Model
             AddToCurrencyDictionary(currency, Fees, fees);
             AddToCurrencyDictionary(currency, Net, net);
             AddToCurrencyDictionary(currency, Best, best);
-            AddToCurrencyDictionary(currency, LossFromTop, lft);
-            AddToCurrencyDictionary(currency, UsedBuyingPower, ubp);
-            AddToCurrencyDictionary(currency, GrossInTicks, git);
+            AddToCurrencyDictionary(currency, LossFromTop, lossFromTop);
+            AddToCurrencyDictionary(currency, UsedBuyingPower, usedBuyingPower);
+            AddToCurrencyDictionary(currency, GrossInTicks, grossInTicks);
         }
 
         /// <summary>
