@@ -210,26 +210,26 @@ namespace Jalvivex.ClientTerminal.Part.LoginControl
             // Validate uses whatever CType was set last. Moving a line changes which content type
             // applies to a field.
             var loginVal = new LoginValidationRule {CType = ContentType.NumbersAndLetters};
-            ValidationResult result1 = loginVal.Validate(TxtAccount.Text, null);
+            ValidationResult accountResult = loginVal.Validate(TxtAccount.Text, null);
 
             loginVal.CType = ContentType.Anything;
-            ValidationResult result2 = loginVal.Validate(TxtPass.Password, null);
-            ValidationResult result3 = loginVal.Validate(TxtServerName.Text, null);
+            ValidationResult passwordResult = loginVal.Validate(TxtPass.Password, null);
+            ValidationResult serverNameResult = loginVal.Validate(TxtServerName.Text, null);
             // OnlyNumbers stays in effect below, so both the port and the two-step code are
             // checked as numbers only.
             loginVal.CType = ContentType.OnlyNumbers;
 
-            ValidationResult result4 = loginVal.Validate(TxtServerPort.Text, null);
-            var result5 = new ValidationResult(true, null);
+            ValidationResult portResult = loginVal.Validate(TxtServerPort.Text, null);
+            var codeResult = new ValidationResult(true, null);
 
-            // The code field counts only when the model asks for a second step. Otherwise result5
+            // The code field counts only when the model asks for a second step. Otherwise codeResult
             // stays valid and an empty hidden code never disables OK.
             if (model != null && model.IsTwoSteps)
             {
-                result5 = loginVal.Validate(TxtCode.Text, null);
+                codeResult = loginVal.Validate(TxtCode.Text, null);
             }
 
-            if (result1.IsValid && result2.IsValid && result3.IsValid && result4.IsValid && result5.IsValid)
+            if (accountResult.IsValid && passwordResult.IsValid && serverNameResult.IsValid && portResult.IsValid && codeResult.IsValid)
                 OkButton.IsEnabled = true;
             else
                 OkButton.IsEnabled = false;
