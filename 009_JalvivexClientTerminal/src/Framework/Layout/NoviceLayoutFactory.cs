@@ -52,17 +52,17 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
             ProduceMainSettings();
             ProduceOrderAndExecutionsSettings();
             ProducePositionsSettings();
-            var wlfs = ProduceWatchListSettings();
-            var cfss = ProduceChartSettings();
-            var nhnls = ProduceNewHighNewLowSettings();
+            var watchListSettings = ProduceWatchListSettings();
+            var chartFormSettings = ProduceChartSettings();
+            var newHighNewLowSettings = ProduceNewHighNewLowSettings();
             ProduceClockSettings();
             // Only the first link group is used; all linked windows share it, so the chart, watch
             // list and new-high/new-low window follow one symbol. An empty Groups list throws
             // here.
             var linkGroup = linkManager.Groups[0];
-            Link(wlfs, linkGroup);
-            Link(cfss, linkGroup);
-            Link(nhnls, linkGroup);
+            Link(watchListSettings, linkGroup);
+            Link(chartFormSettings, linkGroup);
+            Link(newHighNewLowSettings, linkGroup);
             // Set after the windows are linked, so the group starts on DefaultTicker routed
             // through the US market.
             linkGroup.LinkInfo = (LinkInfoWrapper)ProduceLinkInfo();
@@ -103,47 +103,47 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 
         private void ProduceMainSettings()
         {
-            var ms = ProduceDefaultMainFormSettings();
+            var mainSettings = ProduceDefaultMainFormSettings();
             // Arguments are top, left, height, width in percent of the primary work area; main
             // window takes the top 25% of the left 70%.
-            SetWindowDimensions(ms.WindowSettings, 0, 0, 70, 25);
+            SetWindowDimensions(mainSettings.WindowSettings, 0, 0, 70, 25);
         }
 
         private void ProduceOrderAndExecutionsSettings()
         {
-            var oaes = ProduceDefaultOrdersAndExecutionsSettings();
+            var orderSettings = ProduceDefaultOrdersAndExecutionsSettings();
             // Orders sit below positions in the right 30% column, 40% to 80% of the height.
-            SetWindowDimensions(oaes.WindowSettings, 70, 40, 30, 40);
-            oaes.OpenTab = CompositeOrdersType.OpenOrders;
+            SetWindowDimensions(orderSettings.WindowSettings, 70, 40, 30, 40);
+            orderSettings.OpenTab = CompositeOrdersType.OpenOrders;
         }
 
         private void ProducePositionsSettings()
         {
-            var ops = ProduceDefaultPositionsFormSettings();
-            SetWindowDimensions(ops.WindowSettings, 70, 0, 30, 40);
-            ops.OpenTab = PositionsTabType.OpenPositions;
+            var positionSettings = ProduceDefaultPositionsFormSettings();
+            SetWindowDimensions(positionSettings.WindowSettings, 70, 0, 30, 40);
+            positionSettings.OpenTab = PositionsTabType.OpenPositions;
         }
 
         private WatchListFormSettings ProduceWatchListSettings()
         {
-            var wlfs = ProduceDefaultWatchListFormSettings();
+            var watchListSettings = ProduceDefaultWatchListFormSettings();
             // The bottom 20% strip is split: clock 0-11%, watch list 11-63%, new-high/new-low
             // 63-100% of the width.
-            SetWindowDimensions(wlfs.WindowSettings, 11, 80, 52, 20);
+            SetWindowDimensions(watchListSettings.WindowSettings, 11, 80, 52, 20);
             // The list begins with DefaultTicker second, the same symbol the link group starts on.
             foreach (var watch in ProduceWatches())
-                wlfs.DisplaySettings.Items.Add(watch);
-            return wlfs;
+                watchListSettings.DisplaySettings.Items.Add(watch);
+            return watchListSettings;
         }
 
         private ChartFormSettings ProduceChartSettings()
         {
-            var cfss = ProduceDefaultChartFormSettings();
+            var chartFormSettings = ProduceDefaultChartFormSettings();
             // Chart fills the left 70% between the main window (top 25%) and the bottom 20% strip.
-            SetWindowDimensions(cfss.WindowSettings, 0, 25, 70, 55);
-            var chartSettings = cfss.ChartSettings;
+            SetWindowDimensions(chartFormSettings.WindowSettings, 0, 25, 70, 55);
+            var chartSettings = chartFormSettings.ChartSettings;
             chartSettings.DefaultInterval = ChartIntervals.Min1;
-            cfss.OrderPanelVisible = true;
+            chartFormSettings.OrderPanelVisible = true;
             // The panels are built for the same ticker and interval as DefaultInterval so the
             // chart opens on one-minute bars of DefaultTicker.
             var panelSettings = ChartControlSettingsManager.ProducePanels(DefaultTicker, ChartIntervals.Min1,
@@ -191,20 +191,20 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
                 }
                 chartSettings.Panels.Add(panelSetting);
             }
-            return cfss;
+            return chartFormSettings;
         }
 
         private NewHighNewLowFormSettings ProduceNewHighNewLowSettings()
         {
-            var nhnlfs = ProduceDefaultNewHighNewLowFormSettings();
-            SetWindowDimensions(nhnlfs.WindowSettings, 63, 80, 37, 20);
-            return nhnlfs;
+            var newHighNewLowSettings = ProduceDefaultNewHighNewLowFormSettings();
+            SetWindowDimensions(newHighNewLowSettings.WindowSettings, 63, 80, 37, 20);
+            return newHighNewLowSettings;
         }
 
         private void ProduceClockSettings()
         {
-            var cs = ProduceDefaultClockFormSettings();
-            SetWindowDimensions(cs.WindowSettings, 0, 80, 11, 20);
+            var clockSettings = ProduceDefaultClockFormSettings();
+            SetWindowDimensions(clockSettings.WindowSettings, 0, 80, 11, 20);
         }
 
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
