@@ -74,7 +74,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
          segmentTraderState.PositionChanged += OnMarketTraderStatePositionChanged;
          segmentTraderState.RiskStatusChanged += OnMarketTraderStateRiskStatusChanged;
 
-         // mts events are subscribed on a background thread
+         // These segmentTraderState events are subscribed on a background thread
          segmentTraderState.PositionUpdated += backgroundResolver.OnPositionUnrealizedChanged;
          segmentTraderState.ResetOccurred += backgroundResolver.OnStsResetOccured;
 
@@ -172,7 +172,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
          NotifyPositionPropertiesChanged();
       }
 
-      private void OnMarketTraderStateRiskStatusChanged(IReadonlyTraderState mts)
+      private void OnMarketTraderStateRiskStatusChanged(IReadonlyTraderState traderState)
       {
          NotifyAccountStatusPropertyChanged();
       }
