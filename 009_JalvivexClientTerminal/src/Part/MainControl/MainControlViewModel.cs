@@ -212,9 +212,9 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 
         void IMainControlViewModelUI.ClearViewModels()
         {
-            foreach (var summ in marketSummaries)
+            foreach (var summary in marketSummaries)
             {
-                summ.Dispose();
+                summary.Dispose();
             }
         }
 
