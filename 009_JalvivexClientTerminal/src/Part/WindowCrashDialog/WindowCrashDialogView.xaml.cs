@@ -67,16 +67,16 @@ namespace Jalvivex.ClientTerminal.Part.WindowCrashDialog
         /// </summary>
         private static void ShowDetailsPropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
-            var wcd = (WindowCrashDialogView)dependencyObject;
+            var dialog = (WindowCrashDialogView)dependencyObject;
             if ((bool)dependencyPropertyChangedEventArgs.NewValue)
             {
-                wcd.Width = 640;
-                wcd.Height = 480;
+                dialog.Width = 640;
+                dialog.Height = 480;
             }
             else
             {
-                wcd.Width = 522;
-                wcd.Height = 174;
+                dialog.Width = 522;
+                dialog.Height = 174;
             }
         }
         public static readonly DependencyProperty ShowDetailsProperty =
