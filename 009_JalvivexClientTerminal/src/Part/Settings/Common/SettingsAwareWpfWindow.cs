@@ -117,11 +117,11 @@ namespace Jalvivex.ClientTerminal.Part.Settings.Common
 		{
 			if(d == null)
 				throw new ArgumentNullException("d");
-			SettingsAwareWpfWindow sawWindow = d as SettingsAwareWpfWindow;
+			SettingsAwareWpfWindow window = d as SettingsAwareWpfWindow;
 			if (!(d is SettingsAwareWpfWindow))
 				throw new InvalidOperationException("Window state change handler for " + typeof(SettingsAwareWpfWindow).Name +
 				                                    " doesn't accept object of type " + d.GetType().Name);
-			sawWindow.StoreSettings();
+			window.StoreSettings();
 		}
 	}
 }
