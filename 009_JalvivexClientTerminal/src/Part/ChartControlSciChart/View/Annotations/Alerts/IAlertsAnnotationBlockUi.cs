@@ -12,7 +12,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
         /// <summary>
         /// The view model is the marker already shown; the rule supplies its new values.
         /// </summary>
-        void UpdateAnnotation(AlertAnnotationViewModel vieModel, AlertRule rule);
+        void UpdateAnnotation(AlertAnnotationViewModel viewModel, AlertRule rule);
 
         void RemoveAnnotation(AlertAnnotationViewModel viewModel);
 
