@@ -43,10 +43,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage
 		private readonly IObservable<EventPattern<GroupLinkChangedEventArgs>> groupLinkChangedAggregator;
 		private readonly IObservable<EventPattern<GroupLinkChangedEventArgs>> windowLinkChangedAggregator;
 		private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
-		/// <summary>
-		/// Same delay as ThrottleDelayMs, in milliseconds.
-		/// </summary>
-		static readonly TimeSpan throttleTimeSpan = TimeSpan.FromMilliseconds(150);
+		static readonly TimeSpan throttleTimeSpan = TimeSpan.FromMilliseconds(ThrottleDelayMs);
 		public const string LinkManagerPersistId = "Linkage";
 		public const double ThrottleDelayMs = 150;
 		
