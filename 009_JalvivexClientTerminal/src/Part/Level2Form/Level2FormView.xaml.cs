@@ -146,9 +146,9 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 			if(curSettings.IsNumpadEditsQty && !observer.IsQtyFocused)
 			{
 				if(modifiers == System.Windows.Forms.Keys.None &&
-				   ((int)keyCode >= 96 && (int)keyCode <= 105))
+				   (keyCode >= System.Windows.Forms.Keys.NumPad0 && keyCode <= System.Windows.Forms.Keys.NumPad9))
 				{
-					int qty = (int)keyCode - (int)96;
+					int qty = keyCode - System.Windows.Forms.Keys.NumPad0;
 					
 					observer.SetQty(qty, curSettings.SizeUnits, true, false);
 					e.Handled = true;
