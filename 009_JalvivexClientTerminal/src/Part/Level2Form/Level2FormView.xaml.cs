@@ -129,9 +129,9 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
 				{
 					// Keys A to Z are codes 65 to 90. 'A' (65) gives 'a' and 'Z' (90) gives 'z';
 					// with Shift held the character is raised to upper case, so Shift+Q gives 'Q'.
-					if((int)keyCode >= 65 && (int)keyCode <= 90)
+					if(keyCode >= System.Windows.Forms.Keys.A && keyCode <= System.Windows.Forms.Keys.Z)
 					{
-						char @char = (char)('a' + ((int)keyCode - 65));
+						char @char = (char)('a' + (keyCode - System.Windows.Forms.Keys.A));
 
 						if(modifiers == System.Windows.Forms.Keys.Shift)
 							@char = (char)((@char - 'a') + 'A');
