@@ -114,7 +114,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
             get => base.Parent;
             set
             {
-                // The getters cast parent to IExecutionsControlSettings, so only a parent of this
+                // The getters read their fallbacks from parent, so only a parent of this
                 // settings type is accepted.
                 if (!(value is IExecutionsControlSettingsFrontend))
                 {
@@ -133,7 +133,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         {
             // With no local value and no parent, the result is the same default the backend starts
             // with. If one default changes, the other should change too.
-            get => backend.DefaultColorHasValue ? backend.DefaultColor : (parent != null ? ((IExecutionsControlSettings) parent).DefaultColor : Color.White);
+            get => backend.DefaultColorHasValue ? backend.DefaultColor : (parent != null ? parent.DefaultColor : Color.White);
             set
             {
                 // Setting a value marks it as local, so later changes in the parent no longer
@@ -144,7 +144,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         }
         public virtual StorableColor BackgroundColor
         {
-            get => backend.BackgroundColorHasValue ? backend.BackgroundColor : (parent != null ? ((IExecutionsControlSettings) parent).BackgroundColor : Color.Black);
+            get => backend.BackgroundColorHasValue ? backend.BackgroundColor : (parent != null ? parent.BackgroundColor : Color.Black);
             set
             {
                 backend.BackgroundColor = value;
@@ -153,7 +153,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         }
         public virtual StorableColor SelectionColor
         {
-            get => backend.SelectionColorHasValue ? backend.SelectionColor : (parent != null ? ((IExecutionsControlSettings) parent).SelectionColor : Color.FromArgb(0x40, 0x40, 0x40));
+            get => backend.SelectionColorHasValue ? backend.SelectionColor : (parent != null ? parent.SelectionColor : Color.FromArgb(0x40, 0x40, 0x40));
             set
             {
                 backend.SelectionColor = value;
@@ -163,7 +163,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         public virtual StorableFont Font
         {
             // Without a parent, each read creates a new Font.
-            get => backend.FontHasValue ? backend.Font : (parent != null ? ((IExecutionsControlSettings) parent).Font : new Font("Tahoma", 10));
+            get => backend.FontHasValue ? backend.Font : (parent != null ? parent.Font : new Font("Tahoma", 10));
             set
             {
                 backend.Font = value;
@@ -172,7 +172,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         }
         public virtual StorableColor BuySideColor
         {
-            get => backend.BuySideColorHasValue ? backend.BuySideColor : (parent != null ? ((IExecutionsControlSettings) parent).BuySideColor : Color.YellowGreen);
+            get => backend.BuySideColorHasValue ? backend.BuySideColor : (parent != null ? parent.BuySideColor : Color.YellowGreen);
             set
             {
                 backend.BuySideColor = value;
@@ -181,7 +181,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         }
         public virtual StorableColor ShortSideColor
         {
-            get => backend.ShortSideColorHasValue ? backend.ShortSideColor : (parent != null ? ((IExecutionsControlSettings) parent).ShortSideColor : Color.Red);
+            get => backend.ShortSideColorHasValue ? backend.ShortSideColor : (parent != null ? parent.ShortSideColor : Color.Red);
             set
             {
                 backend.ShortSideColor = value;
@@ -190,7 +190,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionsControl
         }
         public virtual StorableColor SellSideColor
         {
-            get => backend.SellSideColorHasValue ? backend.SellSideColor : (parent != null ? ((IExecutionsControlSettings) parent).SellSideColor : Color.OrangeRed);
+            get => backend.SellSideColorHasValue ? backend.SellSideColor : (parent != null ? parent.SellSideColor : Color.OrangeRed);
             set
             {
                 backend.SellSideColor = value;
