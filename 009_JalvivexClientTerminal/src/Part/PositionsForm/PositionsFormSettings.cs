@@ -140,7 +140,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
                 if (parent != null)
                 {
-                    return ((IPositionsFormSettings)parent).OpenTab;
+                    return parent.OpenTab;
                 }
 
                 return PositionsTabType.AllPositions;
@@ -165,7 +165,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
                 if (parent != null)
                 {
-                    return ((IPositionsFormSettings)parent).SizeUnits;
+                    return parent.SizeUnits;
                 }
 
                 return SizeUnits.Shares;
@@ -188,7 +188,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
                 if (parent != null)
                 {
-                    return ((IPositionsFormSettings)parent).Filter;
+                    return parent.Filter;
                 }
 
                 // An empty filter shows all positions and makes the caption read "All".
@@ -211,7 +211,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
                 }
 
                 // With no local value and no parent, the filter row is hidden.
-                return parent != null ? ((IPositionsFormSettings)parent).ShowFilter : false;
+                return parent != null ? parent.ShowFilter : false;
             }
             set
             {
