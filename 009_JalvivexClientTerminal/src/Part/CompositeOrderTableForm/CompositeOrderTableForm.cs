@@ -216,7 +216,7 @@ namespace Jalvivex.ClientTerminal.Part.CompositeOrderTableForm
 
         private void RaiseCaptionChanged()
         {
-            EventUtil.Raise(CaptionChanged, (object) this, new EventArgs());
+            EventUtil.Raise(CaptionChanged, this, new EventArgs());
         }
 
         public override string WindowType
