@@ -254,8 +254,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
 
         public static PositionsFormViewModel Create(IDispatcherProvider uiDispatcher)
         {
-            var proxy = ContextCheckingProxyCreator.Instance.Create<PositionsFormViewModel, IPositionsFormViewModelUI, IPositionsFormViewModelBackground>(uiDispatcher);
-            return proxy;
+            return ContextCheckingProxyCreator.Instance.Create<PositionsFormViewModel, IPositionsFormViewModelUI, IPositionsFormViewModelBackground>(uiDispatcher);
         }
 
         #endregion
