@@ -67,8 +67,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings
         IncludePublicKeyTokenInTypeName = false,
         Encoding = Encoding.UTF8
       };
-      var serializer = new SharpSerializer(settings);
-      return serializer;
+      return new SharpSerializer(settings);
     }
 
     protected void LoadSettings()
