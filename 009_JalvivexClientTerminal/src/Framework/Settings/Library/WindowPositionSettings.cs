@@ -293,8 +293,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Library
   {
     public static WindowPositionSettingsBackend CreateDefault()
     {
-      var backend = new WindowPositionSettingsBackend();
-      return backend;
+      return new WindowPositionSettingsBackend();
     }
   }
 }
