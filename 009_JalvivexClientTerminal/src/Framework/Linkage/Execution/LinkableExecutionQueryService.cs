@@ -436,8 +436,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
 
                 // Filters on exact symbol match and active status. The list is a snapshot, taken
                 // under the lock.
-                var result = state.Orders.Where(x => x.IsActive && x.Symbol == ticker).ToList();
-                return result; // immutable objects, no need to clone
+                return state.Orders.Where(x => x.IsActive && x.Symbol == ticker).ToList(); // immutable objects, no need to clone
             }
         }
 
