@@ -65,8 +65,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
     /// Both nested backends are created non-null and of the concrete type, so the frontend
     /// constructor builds a proxy for each.
     /// </summary>
-    protected IAlertsTabControlSettingsBackend rulesGridSettings = (IAlertsTabControlSettingsBackend) new AlertsTabControlSettingsBackend();
-    protected IAlertsTabControlSettingsBackend historyGridSettings = (IAlertsTabControlSettingsBackend) new AlertsTabControlSettingsBackend();
+    protected IAlertsTabControlSettingsBackend rulesGridSettings = new AlertsTabControlSettingsBackend();
+    protected IAlertsTabControlSettingsBackend historyGridSettings = new AlertsTabControlSettingsBackend();
   }
 
   [Castle.Core.Interceptor(typeof (InpcRollbackInterceptor))]
@@ -81,16 +81,16 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
       AlertsTabControlSettingsBackend settingsBackend1 = backend.RulesGridSettings as AlertsTabControlSettingsBackend;
       if (settingsBackend1 != null)
       {
-        this.rulesGridSettings = (IAlertsTabControlSettingsFrontend) InpcRollbackProxyCreator.Instance.Create<AlertsTabControlSettings>((object) settingsBackend1);
-        this.NotifyPropertyChanged<IAlertsTabControlSettingsFrontend>((System.Linq.Expressions.Expression<System.Func<IAlertsTabControlSettingsFrontend>>) (() => RulesGridSettings));
+        this.rulesGridSettings = InpcRollbackProxyCreator.Instance.Create<AlertsTabControlSettings>(settingsBackend1);
+        this.NotifyPropertyChanged<IAlertsTabControlSettingsFrontend>(() => RulesGridSettings);
       }
       AlertsTabControlSettingsBackend settingsBackend2 = backend.HistoryGridSettings as AlertsTabControlSettingsBackend;
       // This early return skips the rest of the constructor, so any new setup step must go above
       // it.
       if (settingsBackend2 == null)
         return;
-      this.historyGridSettings = (IAlertsTabControlSettingsFrontend) InpcRollbackProxyCreator.Instance.Create<AlertsTabControlSettings>((object) settingsBackend2);
-      this.NotifyPropertyChanged<IAlertsTabControlSettingsFrontend>((System.Linq.Expressions.Expression<System.Func<IAlertsTabControlSettingsFrontend>>) (() => HistoryGridSettings));
+      this.historyGridSettings = InpcRollbackProxyCreator.Instance.Create<AlertsTabControlSettings>(settingsBackend2);
+      this.NotifyPropertyChanged<IAlertsTabControlSettingsFrontend>(() => HistoryGridSettings);
     }
 
     public override ISettings Parent
@@ -107,8 +107,8 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
         this.parent = value as IAlertTablesFormSettingsFrontend;
         // Each grid frontend is linked to the parent's matching grid, so a null grid frontend
         // throws NullReferenceException here.
-        this.RulesGridSettings.Parent = (ISettings) this.parent.RulesGridSettings;
-        this.HistoryGridSettings.Parent = (ISettings) this.parent.HistoryGridSettings;
+        this.RulesGridSettings.Parent = this.parent.RulesGridSettings;
+        this.HistoryGridSettings.Parent = this.parent.HistoryGridSettings;
       }
     }
 
