@@ -52,8 +52,8 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 
 		public int AccceptorCount
 		{
-			get { return accceptorCount; }
-			set { accceptorCount = value; }
+			get { return acceptorCount; }
+			set { acceptorCount = value; }
 		}
 
 		public void Dispose()
@@ -176,7 +176,7 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 		private int maxPendingConnections = 128;
 		private int extraWorkers = ExtraWorkersDefault;
 		private int socketBufferLength = 8192;
-		private int accceptorCount = 128;
+		private int acceptorCount = 128;
 		private long maxIncomingMessageLength = 16 * 1024 * 1024;
 		private string listenIp;
 

@@ -92,7 +92,7 @@ namespace Jalvivex.Common.Utils
 			return members.Length > 0 ? members[0] : null;
 		}
 
-		public static string GetEnumValueDisplayName(this Enum value, Func<MemberInfo, string> getPreferedAlternativeDisplayName = null)
+		public static string GetEnumValueDisplayName(this Enum value, Func<MemberInfo, string> getPreferredAlternativeDisplayName = null)
 		{
 			var memInfo = GetEnumMemberInfo(value);
 			if (memInfo == null)
@@ -101,7 +101,7 @@ namespace Jalvivex.Common.Utils
 			}
 			// Precedence is the caller's alternative name, then the attribute text, then the plain
 			// member name.
-			var altDn = getPreferedAlternativeDisplayName != null ? getPreferedAlternativeDisplayName(memInfo) : null;
+			var altDn = getPreferredAlternativeDisplayName != null ? getPreferredAlternativeDisplayName(memInfo) : null;
 			return altDn ?? ComplementDisplayName(memInfo, GetMemberDisplayNameOrNull(memInfo, false));
 		}
 	}

@@ -4,7 +4,7 @@ namespace Jalvivex.Common.Utils
 {
 	public class ThreadSafeSetOnceBool
 	{
-		const int Notcalled = 0;
+		const int NotCalled = 0;
 		const int Called = 1;
 		private int state;
 
@@ -13,7 +13,7 @@ namespace Jalvivex.Common.Utils
 		/// concurrent access.
 		/// </summary>
 		public bool IsFirstCall =>
-			Interlocked.Exchange(ref state, 1) == Notcalled;
+			Interlocked.Exchange(ref state, 1) == NotCalled;
 
 		public bool WasCalled => state == Called;
 	}

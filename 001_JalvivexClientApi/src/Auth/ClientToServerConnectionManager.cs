@@ -67,7 +67,7 @@ namespace Jalvivex.ClientApi.Auth
 				Permit(AuthenticationTriggers.HandleConnectionEstablished, ServerConnectionStatus.Connected).
 				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
 				Permit(AuthenticationTriggers.Stop, ServerConnectionStatus.Stopping);
-			stateMachine.Configure(ServerConnectionStatus.Connected).OnEntry(() => StartAuthServerSequense()).
+			stateMachine.Configure(ServerConnectionStatus.Connected).OnEntry(() => StartAuthServerSequence()).
 				Permit(AuthenticationTriggers.HandleAuthServerAddress, ServerConnectionStatus.AuthServerAddressRecieved).
 				Permit(AuthenticationTriggers.HandleAuthServerAddressFail, ServerConnectionStatus.AuthServerAddressRequestFailed).
 				Permit(AuthenticationTriggers.HandleDisconnected, ServerConnectionStatus.WaitingBeforeReconnect).
@@ -171,7 +171,7 @@ namespace Jalvivex.ClientApi.Auth
 			return userLoginMessage;
 		}
 
-		private void StartAuthServerSequense()
+		private void StartAuthServerSequence()
 		{
 			logger.Info("Request auth server address because of status Connected");
 			addressSequenceEnded.Reset();
@@ -180,12 +180,12 @@ namespace Jalvivex.ClientApi.Auth
 			// The thread is started before it is stored, so a thread that finishes very quickly
 			// can clear the field before the exchange puts it back; the exchange then interrupts only
 			// the previous watcher.
-			var newLoginTimeoutReconnectorThread = new Thread(AuthServerSequenseOperation) { Name = "Auth server address timeout rerequester" };
+			var newLoginTimeoutReconnectorThread = new Thread(AuthServerSequenceOperation) { Name = "Auth server address timeout rerequester" };
 			newLoginTimeoutReconnectorThread.Start();
 			ReplaceLoginTimeoutReconnectorThread(newLoginTimeoutReconnectorThread);
 		}
 
-		private void AuthServerSequenseOperation()
+		private void AuthServerSequenceOperation()
 		{
 			try
 			{

@@ -67,7 +67,7 @@ namespace Jalvivex.ClientApi.Auth
         /// <summary>
         /// 20000 ms is 20 seconds per batch subscription request.
         /// </summary>
-        private const int ResponseTimeoutMiliseconds = 20000;
+        private const int ResponseTimeoutMilliseconds = 20000;
         private readonly IProtoBufLittleEndianSerializer littleEndianSerializer;
         private readonly IProtoBufBigEndianSerializer bigEndianSerializer;
         private readonly IResponseService responseService;
@@ -316,7 +316,7 @@ namespace Jalvivex.ClientApi.Auth
         private void PrepareWaitForResponse<T>(Guid requestId) where T : class, IResponseMessage
         {
             responseService
-                .GetResponseHandle(requestId, ResponseTimeoutMiliseconds)
+                .GetResponseHandle(requestId, ResponseTimeoutMilliseconds)
                 .ContinueWith(r =>
                 {
                     LogResult(r, requestId);

@@ -35,7 +35,7 @@ namespace Jalvivex.ClientApi.Data
         /// 20000 ms, that is 20 seconds per request before the response is logged as timed out or
         /// lost.
         /// </summary>
-        private const int ResponseTimeoutMiliseconds = 20000;
+        private const int ResponseTimeoutMilliseconds = 20000;
 
         private readonly IBus bus;
         private readonly ICurrentUserService currentUserService;
@@ -885,13 +885,13 @@ namespace Jalvivex.ClientApi.Data
         }
 
         /// <summary>
-        /// Waits up to ResponseTimeoutMiliseconds for the reply to requestId. The task result is
+        /// Waits up to ResponseTimeoutMilliseconds for the reply to requestId. The task result is
         /// null on a timeout or when the reply is not of type T.
         /// </summary>
         private Task<T> PrepareWaitForResponse<T>(Guid requestId) where T : class, IResponseMessage
         {
             return responseService
-                .GetResponseHandle(requestId, ResponseTimeoutMiliseconds)
+                .GetResponseHandle(requestId, ResponseTimeoutMilliseconds)
                 .ContinueWith(r =>
                 {
                     this.LogResult(r, requestId);

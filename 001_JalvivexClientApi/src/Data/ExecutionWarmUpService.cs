@@ -17,7 +17,7 @@ namespace Jalvivex.ClientApi.Data
     /// </summary>
     public class ExecutionWarmUpService : IDisposable
     {
-        private const int ResponseTimeoutMiliseconds = 20000;
+        private const int ResponseTimeoutMilliseconds = 20000;
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
@@ -151,7 +151,7 @@ namespace Jalvivex.ClientApi.Data
         {
             // Responses are only logged, never acted on. A null result after 20000 ms counts as a
             // timeout.
-            _responseService.GetResponseHandle(requestId, ResponseTimeoutMiliseconds)
+            _responseService.GetResponseHandle(requestId, ResponseTimeoutMilliseconds)
                 .ContinueWith(r =>
                 {
                     LogResult(r, requestId);

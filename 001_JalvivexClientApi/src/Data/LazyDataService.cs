@@ -91,10 +91,10 @@ namespace Jalvivex.ClientApi.Data
             {
                 // Pending subscribes are retried before pending unsubscribes for the same kind of
                 // data, so a subscribe and unsubscribe queued for one handler end up unsubscribed.
-                TryFullfill(_bidaskDelayedSubscriptionSymbols, (t, handle) => _dataService.SubscribeBidAskQuote(t, handle));
-                TryFullfill(_bidaskDelayedUnSubscriptionSymbols, (t, handle) => _dataService.UnsubscribeBidAskQuote(t, handle));
-                TryFullfill(_printDelayedSubscriptionSymbols, (t, handle) => _dataService.SubscribeMarketPrint(t, handle));
-                TryFullfill(_printDelayedUnSubscriptionSymbols, (t, handle) => _dataService.UnsubscribeMarketPrint(t, handle));
+                TryFulfill(_bidaskDelayedSubscriptionSymbols, (t, handle) => _dataService.SubscribeBidAskQuote(t, handle));
+                TryFulfill(_bidaskDelayedUnSubscriptionSymbols, (t, handle) => _dataService.UnsubscribeBidAskQuote(t, handle));
+                TryFulfill(_printDelayedSubscriptionSymbols, (t, handle) => _dataService.SubscribeMarketPrint(t, handle));
+                TryFulfill(_printDelayedUnSubscriptionSymbols, (t, handle) => _dataService.UnsubscribeMarketPrint(t, handle));
             }
         }
 
@@ -103,12 +103,12 @@ namespace Jalvivex.ClientApi.Data
         /// is removed before its call, so a failed retry completes its task with the error and is
         /// not queued again.
         /// </summary>
-        private void TryFullfill<T>(ICollection<DelayedSubscription<T>> collection, Action<string, EventHandler<T>> action) where T : EventArgs
+        private void TryFulfill<T>(ICollection<DelayedSubscription<T>> collection, Action<string, EventHandler<T>> action) where T : EventArgs
         {
             // ToArray takes a snapshot so that removing from the collection does not break the
             // enumeration.
-            var toFullfill = collection.Where(s => _parametersArrived.Contains(s.Symbol.GetMarket())).ToArray();
-            foreach (var subscription in toFullfill)
+            var toFulfill = collection.Where(s => _parametersArrived.Contains(s.Symbol.GetMarket())).ToArray();
+            foreach (var subscription in toFulfill)
             {
                 collection.Remove(subscription);
                 try

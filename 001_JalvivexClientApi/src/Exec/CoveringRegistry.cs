@@ -13,11 +13,11 @@ namespace Jalvivex.ClientApi.Exec
         /// <summary>
         /// Returns the tickers this call blocked, leaving out those already blocked.
         /// </summary>
-        public TickerInSegment[] Block(params TickerInSegment[] tickersNeedToBeCoverd)
+        public TickerInSegment[] Block(params TickerInSegment[] tickersNeedToBeCovered)
         {
             lock (sync)
             {
-                return tickersNeedToBeCoverd.Where(blocked.Add).ToArray();
+                return tickersNeedToBeCovered.Where(blocked.Add).ToArray();
             }
         }
 

@@ -137,16 +137,16 @@ namespace Jalvivex.ClientApi.Exec
         /// </summary>
         private List<Action> Dequeue(SegmentMarketAndLogin key)
         {
-            List<Action> dequeud = null;
+            List<Action> dequeued = null;
             _actionsQueue.AddOrUpdate(key,
                 newKey => null,
                 (oldKey, oldActions) =>
                 {
-                    dequeud = oldActions;
+                    dequeued = oldActions;
                     return null;
                 });
 
-            return dequeud;
+            return dequeued;
         }
 
         private List<SegmentMarketAndLogin> GetAllOrphanSml()

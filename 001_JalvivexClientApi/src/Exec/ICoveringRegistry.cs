@@ -8,7 +8,7 @@ namespace Jalvivex.ClientApi.Exec
     /// </summary>
     public interface ICoveringRegistry
     {
-        TickerInSegment[] Block(params TickerInSegment[] tickersNeedToBeCoverd);
+        TickerInSegment[] Block(params TickerInSegment[] tickersNeedToBeCovered);
         void Unblock(TickerInSegment ticker);
         bool IsBlocked(string ticker, Guid segmentId);
         void RegisterOrder(string ticker, Guid segmentId, string coveringOrderId, string traderId);

@@ -32,13 +32,13 @@ namespace Jalvivex.ClientApi.Exec
             sts.OrderActivated += OnSegmentTraderStateOrderStatusChanged;
             sts.OrderDeactivated += OnSegmentTraderStateOrderStatusChanged;
             sts.PositionChanged += OnSegmentTraderStatePositionChanged;
-            sts.ResetOccurred += OnSegmentTraderStateResetOccured;
+            sts.ResetOccurred += OnSegmentTraderStateResetOccurred;
 
             this.traderParametersProvider = traderParametersProvider;
             traderParametersProvider.ParametersChanged += OnTraderParametersProviderTraderParametersChanged;
         }
 
-        private void OnSegmentTraderStateResetOccured(object sender, EventArgs e)
+        private void OnSegmentTraderStateResetOccurred(object sender, EventArgs e)
         {
             RaiseBpChanged();
         }
@@ -48,7 +48,7 @@ namespace Jalvivex.ClientApi.Exec
             sts.OrderActivated -= OnSegmentTraderStateOrderStatusChanged;
             sts.OrderDeactivated -= OnSegmentTraderStateOrderStatusChanged;
             sts.PositionChanged -= OnSegmentTraderStatePositionChanged;
-            sts.ResetOccurred -= OnSegmentTraderStateResetOccured;
+            sts.ResetOccurred -= OnSegmentTraderStateResetOccurred;
 
             traderParametersProvider.ParametersChanged -= OnTraderParametersProviderTraderParametersChanged;
         }

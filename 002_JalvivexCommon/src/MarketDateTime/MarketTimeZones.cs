@@ -20,7 +20,7 @@ namespace Jalvivex.Common.MarketDateTime
         private static readonly TimeZoneInfo eastern;
         private static readonly TimeZoneInfo gmt;
         private static readonly TimeZoneInfo russianZoneProvidedByOs;
-        private static readonly TimeZoneInfo russianZoneLastFalbackForChina;
+        private static readonly TimeZoneInfo russianZoneLastFallbackForChina;
 
         public const string RussianTimeZoneWindowsId = "Russian Standard Time";
         private const string EasternTimeZoneWindowsId = "Eastern Standard Time";
@@ -72,7 +72,7 @@ namespace Jalvivex.Common.MarketDateTime
 
             // Loaded on every platform as the last choice when a Moscow local time is invalid in
             // both other definitions.
-            russianZoneLastFalbackForChina = TimeZoneInfo.FromSerializedString(Resources.russianTimeZoneInfoLastFallback);
+            russianZoneLastFallbackForChina = TimeZoneInfo.FromSerializedString(Resources.russianTimeZoneInfoLastFallback);
 
         }
 
@@ -231,7 +231,7 @@ namespace Jalvivex.Common.MarketDateTime
 
                 if (localTimeZone == null || localTimeZone.IsInvalidTime(dateTime))
                 {
-                    localTimeZone = russianZoneLastFalbackForChina;
+                    localTimeZone = russianZoneLastFallbackForChina;
                 }
             }
 

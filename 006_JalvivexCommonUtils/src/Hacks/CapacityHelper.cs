@@ -52,25 +52,25 @@ namespace Jalvivex.Common.Utils.Hacks
     }
 
     /// <summary>
-    /// Reports overridenCount as Count while enumerating the wrapped collection. The base list
+    /// Reports overriddenCount as Count while enumerating the wrapped collection. The base list
     /// itself stays empty.
     /// </summary>
     class HackCountList<T> : List<T>, ICollection<T>, IEnumerable<T>, IEnumerable, ICollection
     {
         private readonly IEnumerable<T> collection;
-        private readonly int overridenCount;
+        private readonly int overriddenCount;
 
-        public HackCountList(IEnumerable<T> collection, int overridenCount)
+        public HackCountList(IEnumerable<T> collection, int overriddenCount)
         {
             this.collection = collection;
-            this.overridenCount = overridenCount;
+            this.overriddenCount = overriddenCount;
         }
 
         public new IEnumerator<T> GetEnumerator() => collection.GetEnumerator();
         IEnumerator<T> IEnumerable<T>.GetEnumerator() => GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        public new int Count => overridenCount;
+        public new int Count => overriddenCount;
         /// <summary>
         /// The explicit interface members are needed because "new" hides List&lt;T&gt;.Count only
         /// for callers typed as HackCountList.

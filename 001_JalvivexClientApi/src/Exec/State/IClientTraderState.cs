@@ -17,7 +17,7 @@ namespace Jalvivex.ClientApi.Exec.State
         /// Buying power in effect once the given order is taken into account.
         /// </summary>
         double CalculateBuyingPower(Order order);
-        void AddExecution(Execution executuion);
+        void AddExecution(Execution execution);
         int GetOpenOrdersCount();
         void AddOrUpdatePosition(Position position);
         PositionUnrealized GetPositionUnrealizedValues(string symbol);

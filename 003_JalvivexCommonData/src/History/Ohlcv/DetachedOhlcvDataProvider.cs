@@ -86,7 +86,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 		}
 
 		private readonly object requestSync = new object();
-		private readonly object printSubsciptionSync = new object();
+		private readonly object printSubscriptionSync = new object();
 
 		private readonly List<DataRequest<DateTime, OhlcvDataPoint>> ongoingRequests = new List<DataRequest<DateTime, OhlcvDataPoint>>();
 		private readonly Dictionary<Guid, DataRequest<DateTime, OhlcvDataPoint>> requestHash = new Dictionary<Guid, DataRequest<DateTime, OhlcvDataPoint>>();
@@ -283,7 +283,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 		protected bool SubscribedForPrints { get { return this.subscribedForPrints; } }
 
-		private void DoSubscirbeForPrints()
+		private void DoSubscribeForPrints()
 		{
 			if (subscribedForPrints) {
 				throw new InvalidOperationException("Yo dawg, can't subscribe while subscribed.");
@@ -293,9 +293,9 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 		}
 
 		protected bool SubscribeForPrintsIfNeeded() {
-			lock (this.printSubsciptionSync) {
+			lock (this.printSubscriptionSync) {
 				if (!SubscribedForPrints) {
-					DoSubscirbeForPrints();
+					DoSubscribeForPrints();
 					return true;
 				}
 			}
@@ -312,7 +312,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 		protected abstract PointChangeAction UpdatePointInCache(ref OhlcvDataPoint point, DateTime updateTime,
 			PrintDataPart dataPart);
 
-		private void DoUnsubscirbeFromPrints()
+		private void DoUnsubscribeFromPrints()
 		{
 			if (!subscribedForPrints) {
 				throw new InvalidOperationException("Yo dawg, can't unsubscribe while unsubscribed.");
@@ -335,7 +335,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 		{
 			var handlerRecord = new PointHandlerRecord<DateTime, OhlcvDataPoint>(pointHandler);
 			PointHandlerRecord<DateTime, OhlcvDataPoint>[] curHandlers;
-			lock (printSubsciptionSync)
+			lock (printSubscriptionSync)
 			{
 				curHandlers = this.pointHandlers;
 				var newHandlers = new PointHandlerRecord<DateTime, OhlcvDataPoint>[curHandlers.Length + 1];
@@ -363,7 +363,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			}
 			PointHandlerRecord<DateTime, OhlcvDataPoint>[] newHandlers;
 
-			lock(printSubsciptionSync) {
+			lock(printSubscriptionSync) {
 				var curHandlers = this.pointHandlers;
 				int indexToRemove = -1;
 				for (int i = 0; i < curHandlers.Length; i++) {
@@ -504,18 +504,18 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			// Relevance is measured from the time the request was made, not from the time the
 			// answer arrived.
 			var marketNow = GetMarketTime(timeService.GetTimeFromLocalTime(request.UtcRequestTime));
-			var dataIntreval = BuildDataIntervalFromPoints(points, request, marketNow);
+			var dataInterval = BuildDataIntervalFromPoints(points, request, marketNow);
 
 			try
 			{
-				points = AddPointsIntoCacheAndRequest(dataIntreval, request.RequestedStart, request.RequestedEnd,
+				points = AddPointsIntoCacheAndRequest(dataInterval, request.RequestedStart, request.RequestedEnd,
 					request.RequestedStart - dataOverlapInterval, request.RequestedEnd + dataOverlapInterval);
 			}
 			catch (Exception e)
 			{
 				request.SetResult(null, DataResultType.Error);
 				throw new AggregateException("After requesting ticker's " + settings.Ticker + ":" + settings.Interval +
-				" data interval [requested = " + request.MissingStart + ", " + request.MissingEnd + "; relevance = " + dataIntreval.GetBoundaries() +
+				" data interval [requested = " + request.MissingStart + ", " + request.MissingEnd + "; relevance = " + dataInterval.GetBoundaries() +
 				", count = " + points.Length + "] and adding it to the cache, request for original interval [desired = " +
 				(request.RequestedStart - dataOverlapInterval) + ", " + (request.RequestedEnd + dataOverlapInterval) + "; lookup = " + request.RequestedStart + ", " + request.RequestedEnd + "] returned error", e);
 			}
@@ -523,7 +523,7 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			bool shouldCallNoMoreSubscribers = false;
 			// Received history starts the print feed. If nobody is subscribed, NoMoreSubscribers
 			// is raised at once, so the delayed unsubscription can later stop the feed.
-			lock (this.printSubsciptionSync) {
+			lock (this.printSubscriptionSync) {
 				if (SubscribeForPrintsIfNeeded()) {
 					shouldCallNoMoreSubscribers = !HasSubscribers;
 				}
@@ -578,8 +578,8 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 			}
 
 			var marketNow = GetMarketTime(timeService.GetTimeFromLocalTime(request.UtcRequestTime));
-			var dataIntreval = BuildDataIntervalFromPoints(points, request, marketNow);
-			AddPointsIntoCache(dataIntreval);
+			var dataInterval = BuildDataIntervalFromPoints(points, request, marketNow);
+			AddPointsIntoCache(dataInterval);
 		}
 
 		protected abstract void UnsubscribeFromResponse();
@@ -646,13 +646,13 @@ namespace Jalvivex.Common.Data.History.Ohlcv
 
 		/// <summary>
 		/// This is called by the unsubscription manager after the delay. The flag check stops
-		/// DoUnsubscirbeFromPrints from throwing.
+		/// DoUnsubscribeFromPrints from throwing.
 		/// </summary>
 		public void DelayedUnsubscribe()
 		{
-			lock (this.printSubsciptionSync) {
+			lock (this.printSubscriptionSync) {
 				if (this.SubscribedForPrints) {
-					DoUnsubscirbeFromPrints();
+					DoUnsubscribeFromPrints();
 				}
 			}
 		}

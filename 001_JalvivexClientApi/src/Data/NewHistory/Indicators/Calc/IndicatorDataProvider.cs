@@ -324,14 +324,14 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode() * 397 ^ GetSettigsHashCode();
+            return base.GetHashCode() * 397 ^ GetSettingsHashCode();
         }
 
         /// <summary>
         /// Hashes values only, skipping nulls, so keys do not affect the hash; equal settings still
         /// give equal hashes.
         /// </summary>
-        private int GetSettigsHashCode() {
+        private int GetSettingsHashCode() {
             return settings.Values
                 .Where(value => value != null)
                 .Select(value => value.GetHashCode())

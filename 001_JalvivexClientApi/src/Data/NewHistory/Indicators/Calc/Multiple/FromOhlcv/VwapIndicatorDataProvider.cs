@@ -57,7 +57,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc.Multiple.FromOhlcv
         /// </summary>
         protected override Core.RetCode Indicator(int startIdx, int endIdx, OhlcvIndicatorInPoints srcDataPoints, out int begIdx, out int nbElement, VwapIndicatorOutPoints dstDataPoints)
         {
-            CalulateVwapIndicatorPoints(srcDataPoints, dstDataPoints, 0, dstDataPoints.Length);
+            CalculateVwapIndicatorPoints(srcDataPoints, dstDataPoints, 0, dstDataPoints.Length);
 
             begIdx = startIdx;
             nbElement = endIdx + 1;
@@ -68,7 +68,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc.Multiple.FromOhlcv
         /// Running sums reset at each interval boundary. E.g. volumes 100 and 300 at typical prices
         /// 10 and 20 give VWAP (1000 + 6000) / 400 = 17.5.
         /// </summary>
-        private void CalulateVwapIndicatorPoints(OhlcvIndicatorInPoints srcDataPoints, VwapIndicatorOutPoints dstDataPoints, int fromIndex, int toIndex)
+        private void CalculateVwapIndicatorPoints(OhlcvIndicatorInPoints srcDataPoints, VwapIndicatorOutPoints dstDataPoints, int fromIndex, int toIndex)
         {
             double accumulationVolume = 0;
             double accumulationCumVol = 0;

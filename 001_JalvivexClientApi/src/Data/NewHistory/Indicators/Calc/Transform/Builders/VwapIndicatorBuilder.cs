@@ -35,14 +35,14 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc.Transform.Builders
             var upperStandardDeviations = outPoints.UpperStandardDeviations.Take(outPoints.ValidPoints);
 
             using (var enumeratorParentPoints = parentPoints.Skip(outPoints.InvalidPoints).GetEnumerator())
-            using (var enumeratorLowerStartandardDeviations = lowerStandardDeviations.GetEnumerator())
+            using (var enumeratorLowerStandardDeviations = lowerStandardDeviations.GetEnumerator())
             using (var enumeratorIndicatorDatapoint = indicatorDatapoint.GetEnumerator())
             using (var enumeratorUpperStandardDeviations = upperStandardDeviations.GetEnumerator())
             {
                 // The enumerators advance in lockstep; the first one to finish ends the output, so
                 // the lengths never need to match exactly.
                 while (enumeratorParentPoints.MoveNext() &&
-                       enumeratorLowerStartandardDeviations.MoveNext() &&
+                       enumeratorLowerStandardDeviations.MoveNext() &&
                        enumeratorIndicatorDatapoint.MoveNext() &&
                        enumeratorUpperStandardDeviations.MoveNext())
                 {
@@ -52,7 +52,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Indicators.Calc.Transform.Builders
                         enumeratorParentPoints.Current.X,
                         enumeratorIndicatorDatapoint.Current,
                         enumeratorUpperStandardDeviations.Current,
-                        enumeratorLowerStartandardDeviations.Current);
+                        enumeratorLowerStandardDeviations.Current);
                 }
             }
         }
