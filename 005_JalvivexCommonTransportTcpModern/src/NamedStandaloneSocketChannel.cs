@@ -69,10 +69,10 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 
 		protected override void OnSocketChannelError(object sender, ExceptionEventArgs e)
 		{
-			var innEx = e.Exception as SocketErrorException;
+			var socketException = e.Exception as SocketErrorException;
 			// OperationAborted after Close is the expected result of cancelling pending I/O and is
 			// not logged.
-			if (closeStarted && innEx != null && innEx.SocketError == SocketError.OperationAborted)
+			if (closeStarted && socketException != null && socketException.SocketError == SocketError.OperationAborted)
 				return;
 
 			logger.Debug(e.Exception, "Error in standalone channel {0}", Name);

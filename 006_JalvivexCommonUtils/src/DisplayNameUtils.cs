@@ -101,8 +101,8 @@ namespace Jalvivex.Common.Utils
 			}
 			// Precedence is the caller's alternative name, then the attribute text, then the plain
 			// member name.
-			var altDn = getPreferredAlternativeDisplayName != null ? getPreferredAlternativeDisplayName(memInfo) : null;
-			return altDn ?? ComplementDisplayName(memInfo, GetMemberDisplayNameOrNull(memInfo, false));
+			var alternativeDisplayName = getPreferredAlternativeDisplayName != null ? getPreferredAlternativeDisplayName(memInfo) : null;
+			return alternativeDisplayName ?? ComplementDisplayName(memInfo, GetMemberDisplayNameOrNull(memInfo, false));
 		}
 	}
 }

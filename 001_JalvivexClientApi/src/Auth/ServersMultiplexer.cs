@@ -514,8 +514,8 @@ namespace Jalvivex.ClientApi.Auth
 		{
 			lock (servers)
 			{
-				var liList = servers.Select(s => new ServerStatusInfo(s.ServerInfo, s.ConnectionManager.Status));
-				return new ReadOnlyCollection<ServerStatusInfo>(new List<ServerStatusInfo>(liList));
+				var statusInfos = servers.Select(s => new ServerStatusInfo(s.ServerInfo, s.ConnectionManager.Status));
+				return new ReadOnlyCollection<ServerStatusInfo>(new List<ServerStatusInfo>(statusInfos));
 			}
 		}
 

@@ -76,10 +76,10 @@ namespace Jalvivex.ClientApi.Exec
             // A null ticker list is stored as an empty set. FindBorrowState reads an empty set as
             // every ticker being free.
             var list = new HashSet<string>(message.EasyToBorrow ?? Enumerable.Empty<string>());
-            var eToBL = new ImmutableEasyToBorrowListData(list, message.UploadDateTime);
+            var easyToBorrowList = new ImmutableEasyToBorrowListData(list, message.UploadDateTime);
             // The name is worked out from the sending channel, so this entry and
             // RequestEasyToBorrows use the same key.
-            _easyToBorrowByServer.AddOrUpdate(_channelToNameConverter.Convert(headers.From()), eToBL);
+            _easyToBorrowByServer.AddOrUpdate(_channelToNameConverter.Convert(headers.From()), easyToBorrowList);
             var handler = EasyToBorrowChanged;
             if (handler != null)
             {

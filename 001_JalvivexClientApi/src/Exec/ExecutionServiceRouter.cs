@@ -251,16 +251,16 @@ namespace Jalvivex.ClientApi.Exec
         {
             // The single "trader" header wins over the id carried in the snapshot; with neither
             // the snapshot is dropped.
-            var tempLoweredUserId = FindTraderId(headers) ?? message?.FindTraderId();
+            var traderId = FindTraderId(headers) ?? message?.FindTraderId();
 
-            if (tempLoweredUserId == null)
+            if (traderId == null)
             {
                 logger.Warn("Unable to extract TraderId from TradingSnapshot. Ignoring.");
 
                 return;
             }
 
-            var loweredUserId = tempLoweredUserId.ToLowerInvariant();
+            var loweredUserId = traderId.ToLowerInvariant();
             RedirectMessage(message, headers, loweredUserId);
 
             // Only snapshots with positions trigger loading an unknown managed user.

@@ -88,8 +88,8 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2.Util
 			if (!dropMessage)
 			{
 				queue.Enqueue(message);
-				var ql = queue.Count;
-				if (ql > peakLength) peakLength = ql;
+				var queueLength = queue.Count;
+				if (queueLength > peakLength) peakLength = queueLength;
 			}
 			return acceptedMessage;
 		}

@@ -110,12 +110,12 @@ namespace Jalvivex.Risks.MarketState
 
         public Dictionary<MajorMarkets, string[]> GetDestinationsForAllMarkets()
         {
-            var levelinfo = new Dictionary<MajorMarkets, string[]>();
+            var destinations = new Dictionary<MajorMarkets, string[]>();
             foreach (var market in MarketsUtils.ActiveMarkets)
             {
-                levelinfo.Add(market, _states[(int)market].DestinationList);
+                destinations.Add(market, _states[(int)market].DestinationList);
             }
-            return levelinfo;
+            return destinations;
         }
 
         public void SetAutoflatState(bool autoflatState, MajorMarkets market)

@@ -34,8 +34,8 @@ namespace Jalvivex.Common.Transport.Bus
 
 			// hasSubscribers is true whenever a super handler exists for the type, even after all
 			// its handlers have unsubscribed.
-			var hasSubscribers = superHandlers.TryGetValue(baseMessageType, out var val2);
-			var busSuperHandler = baseMessageType == typeof(object) ? null : (BusSuperHandler<T>) val2;
+			var hasSubscribers = superHandlers.TryGetValue(baseMessageType, out var superHandler);
+			var busSuperHandler = baseMessageType == typeof(object) ? null : (BusSuperHandler<T>) superHandler;
 			var hadHandler = busSuperHandler != null && busSuperHandler.HandleMessage(message, headers);
 
 			BroadcastAndCheckHandled(messageType, message, headers, hasSubscribers, hadHandler);
@@ -49,8 +49,8 @@ namespace Jalvivex.Common.Transport.Bus
 
 			// Unlike Send, lookup here uses the runtime type, so subscribers of a base type are
 			// not reached.
-			var hasSubscribers = superHandlers.TryGetValue(messageType, out var val2);
-			var busSuperHandler = messageType == typeof(object) ? null : (IBusSuperHandler) val2;
+			var hasSubscribers = superHandlers.TryGetValue(messageType, out var superHandler);
+			var busSuperHandler = messageType == typeof(object) ? null : (IBusSuperHandler) superHandler;
 			var hadHandler = busSuperHandler != null && busSuperHandler.HandleMessageObject(message, headers);
 
 			BroadcastAndCheckHandled(messageType, message, headers, hasSubscribers, hadHandler);

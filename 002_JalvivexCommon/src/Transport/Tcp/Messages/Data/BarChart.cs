@@ -58,9 +58,9 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         /// </summary>
         public BarChart CloneWithSymbol(string symbol)
         {
-            BarChart tmp = (BarChart) MemberwiseClone();
-            tmp.Symbol = symbol;
-            return tmp;
+            BarChart copy = (BarChart) MemberwiseClone();
+            copy.Symbol = symbol;
+            return copy;
         }
     }
 }

@@ -164,10 +164,10 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
             }
 
             var container = new Container<TMessageType> { Body = ms.ToArray(), Type = this.type2Id[messageType] };
-            var ms2 = new MemoryStream();
-            Serializer.Serialize(ms2, container);
+            var containerStream = new MemoryStream();
+            Serializer.Serialize(containerStream, container);
 
-            return ms2.ToArray();
+            return containerStream.ToArray();
         }
 
         private static short SwapBytes(short value)
@@ -233,10 +233,10 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
             }
         }
 
-        private static Container<TMessageType> UnpackContainer(byte[] mes)
+        private static Container<TMessageType> UnpackContainer(byte[] bytes)
         {
-            var ms1 = new MemoryStream(mes);
-            return Serializer.Deserialize<Container<TMessageType>>(ms1);
+            var stream = new MemoryStream(bytes);
+            return Serializer.Deserialize<Container<TMessageType>>(stream);
         }
 
         public object Deserialize(byte[] message)

@@ -28,16 +28,16 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy.Serializers.Protobuf
 
         private static byte[] PackContainer(Container<TMessageTypeEnum> cont)
         {
-            var ms2 = new MemoryStream();
-            Serializer.SerializeWithLengthPrefix(ms2, cont, PrefixStyle.Fixed32);
+            var stream = new MemoryStream();
+            Serializer.SerializeWithLengthPrefix(stream, cont, PrefixStyle.Fixed32);
 
-            return ms2.ToArray();
+            return stream.ToArray();
         }
 
         public static Container<TMessageTypeEnum> UnpackMessage(byte[] bytes)
         {
-            var ms1 = new MemoryStream(bytes);
-            return Serializer.DeserializeWithLengthPrefix<Container<TMessageTypeEnum>>(ms1, PrefixStyle.Fixed32);
+            var stream = new MemoryStream(bytes);
+            return Serializer.DeserializeWithLengthPrefix<Container<TMessageTypeEnum>>(stream, PrefixStyle.Fixed32);
         }
     }
 }
