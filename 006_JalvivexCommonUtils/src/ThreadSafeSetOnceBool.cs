@@ -13,7 +13,7 @@ namespace Jalvivex.Common.Utils
 		/// concurrent access.
 		/// </summary>
 		public bool IsFirstCall =>
-			Interlocked.Exchange(ref state, 1) == NotCalled;
+			Interlocked.Exchange(ref state, Called) == NotCalled;
 
 		public bool WasCalled => state == Called;
 	}
