@@ -29,9 +29,7 @@ namespace Jalvivex.Common.Time
                 /// return the original time because there's no other data available.
                 return localTime;
             }
-            var locTime = localTime.AddTicks(diffInTicks);
-
-            return locTime;
+            return localTime.AddTicks(diffInTicks);
         }
 
         /// <summary>
@@ -46,9 +44,7 @@ namespace Jalvivex.Common.Time
                 /// return the original time because there's no other data available.
                 return localTime;
             }
-            var locTime = localTime.AddTicks(diffInTicks);
-
-            return locTime;
+            return localTime.AddTicks(diffInTicks);
         }
 
         /// <summary>

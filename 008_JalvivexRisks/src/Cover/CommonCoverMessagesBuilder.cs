@@ -100,7 +100,7 @@ namespace Jalvivex.Risks.Cover
 
             // This is a market order for the whole unsigned quantity on the opposite side: a long
             // position sells and a short position buys.
-            var covOrder = new Order
+            return new Order
             {
                 Id = id,
                 TraderId = position.TraderId,
@@ -117,7 +117,6 @@ namespace Jalvivex.Risks.Cover
                 UserId = userId,
                 OrderDependencies = Array.Empty<OrderDependency>()
             };
-            return covOrder;
         }
 
         /// <summary>

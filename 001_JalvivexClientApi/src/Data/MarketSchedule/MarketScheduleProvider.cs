@@ -224,9 +224,7 @@ namespace Jalvivex.ClientApi.Data.MarketSchedule
 				var now = DateTime.UtcNow;
 				// The latest event strictly before now; returns null when every event is at or
 				// after now.
-				var lastTimeScheduleEvent = events[market].Where(e => e.Time < now).OrderBy(e => e.Time).LastOrDefault();
-
-				return lastTimeScheduleEvent;
+				return events[market].Where(e => e.Time < now).OrderBy(e => e.Time).LastOrDefault();
 			}
 		}
 

@@ -169,10 +169,8 @@ namespace Jalvivex.ClientApi.Exec.State
 
             var values = PositionResults.GetPositionUnrealizedValues(position);
 
-            var result = PositionUnrealized.Create(SegmentMarketAndLogin.Login, symbol, SegmentMarketAndLogin.SegmentId, values, 
+            return PositionUnrealized.Create(SegmentMarketAndLogin.Login, symbol, SegmentMarketAndLogin.SegmentId, values, 
                 position.UsedBuyingPower, position.Best);
-
-            return result;
         }
 
         public event Action<IReadonlyPosition> PositionChanged;

@@ -79,7 +79,7 @@ namespace Jalvivex.ClientApi.Service.Cover
             var id = (_timeService != null
                      ? _orderIdsGenerator.CreateNewId(position.TraderId, position.Market, _timeService)
                      : _orderIdsGenerator.CreateNewId(position.TraderId, position.Market, DateTime.UtcNow));
-            var order = new Order
+            return new Order
             {
                 Id = id,
                 TraderId = position.TraderId,
@@ -96,7 +96,6 @@ namespace Jalvivex.ClientApi.Service.Cover
                 UserId = userId,
                 OrderDependencies = new OrderDependency[0]
             };
-            return order;
         }
 
         public CancelOrder CreateCancelOrder(IReadonlyOrder order)
@@ -107,7 +106,7 @@ namespace Jalvivex.ClientApi.Service.Cover
                 return null;
             }
 
-            var cancelOrder = new CancelOrder
+            return new CancelOrder
             {
                 Id = order.Id,
                 Symbol = order.Symbol,
@@ -115,7 +114,6 @@ namespace Jalvivex.ClientApi.Service.Cover
                 Who = WhoCancel.User,
                 SegmentId = order.SegmentId
             };
-            return cancelOrder;
         }
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -271,12 +271,10 @@ public class DataIntervalCollection<TX, TDataPoint> :
             }
         }
 
-        var boundaries = new DataIntervalBoundaries<TX>(
+        return new DataIntervalBoundaries<TX>(
             relevantFrom: relevantFrom,
             relevantTo: relevantTo,
             dataFrom: dataFrom,
             dataTo: dataTo);
-
-        return boundaries;
     }
 }

@@ -56,8 +56,7 @@ namespace Jalvivex.ClientApi.Data.NewHistory.Ohlcv
         {
             // X digits are reported as -1; Y digits come from the level 1 quote, and the handler
             // fires whenever the quote is found.
-            var result = level1Provider.FindLevel1Quote(settings.Ticker, delegate(string ticker, Level1Quote quote) { dataHandler(this, -1, quote.GetDecimals()); });
-            return result;
+            return level1Provider.FindLevel1Quote(settings.Ticker, delegate(string ticker, Level1Quote quote) { dataHandler(this, -1, quote.GetDecimals()); });
         }
 
         /// <summary>

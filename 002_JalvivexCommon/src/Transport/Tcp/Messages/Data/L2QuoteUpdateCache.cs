@@ -48,15 +48,13 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
 
             var now = marketTimeService.GetLocalTime(Market);
 
-            var dateTime = Updates
+            return Updates
                 .Where(u => u.HalfQuote != null)
                 .Select(u => u.HalfQuote.Time.NormalizeTimeSpan(now))
-                .Aggregate(default(DateTime?), (max, dateTime1) =>
+                .Aggregate(default(DateTime?), (max, time) =>
                     max.HasValue
-                        ? (max.Value.CompareTo(dateTime1) >= 0 ? max : new DateTime?(dateTime1))
-                        : new DateTime?(dateTime1));
-
-            return dateTime;
+                        ? (max.Value.CompareTo(time) >= 0 ? max : new DateTime?(time))
+                        : new DateTime?(time));
         }
 
         
