@@ -340,7 +340,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
             SaveHeaders();
 
             settings.PropertyChanged += OnSettingsPropertyChanged;
-            ((INotifyCollectionChanged)settings.ColumnSettings).CollectionChanged += OnColumnSettingsCollectionChanged;
+            settings.ColumnSettings.CollectionChanged += OnColumnSettingsCollectionChanged;
         }
 
         private void SortColumn(int columnId, ListSortDirection sortDirection)
@@ -386,7 +386,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
         {
             ClearSettingsState();
             settings.PropertyChanged -= OnSettingsPropertyChanged;
-            ((INotifyCollectionChanged)settings.ColumnSettings).CollectionChanged -= OnColumnSettingsCollectionChanged;
+            settings.ColumnSettings.CollectionChanged -= OnColumnSettingsCollectionChanged;
         }
   
         private void SettingsAwareWpfDataGridLoaded(object sender, RoutedEventArgs e)
@@ -551,7 +551,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                     column.DisplayIndex = displayIndex;
                 }
                 columnSettingHash.Add(currentSettings.Id, currentSettings);
-                ((INotifyPropertyChanged)currentSettings).PropertyChanged += OnColumnSettingsPropertyChanged;
+                currentSettings.PropertyChanged += OnColumnSettingsPropertyChanged;
             });
         }
 
@@ -622,7 +622,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
                         }
 
                         columnSettingHash.Remove(columnSettings.Id);
-                        ((INotifyPropertyChanged)columnSettings).PropertyChanged -= OnColumnSettingsPropertyChanged;
+                        columnSettings.PropertyChanged -= OnColumnSettingsPropertyChanged;
                     }
 
                     // Set only for Replace. Replace first detaches the old entries and then jumps
@@ -808,7 +808,7 @@ namespace Jalvivex.ClientTerminal.CustomControl.Grid
         {
             foreach (var currentSettings in columnSettingHash)
             {
-                ((INotifyPropertyChanged)currentSettings.Value).PropertyChanged -= OnColumnSettingsPropertyChanged;
+                currentSettings.Value.PropertyChanged -= OnColumnSettingsPropertyChanged;
             }
 
             columnSettingHash.Clear();
