@@ -139,46 +139,46 @@ namespace Jalvivex.ClientTerminal.Framework.BindingHelpers {
 		public event ListChangedEventHandler ListChanged;
 
 		public void CopyTo(Array array, int index) {
-			((ICollection)bindingSource).CopyTo(array, index);
+			bindingSource.CopyTo(array, index);
 		}
 
 		public object SyncRoot {
-			get { return ((ICollection)bindingSource).SyncRoot; }
+			get { return bindingSource.SyncRoot; }
 		}
 
 		public bool IsSynchronized {
-			get { return ((ICollection)bindingSource).IsSynchronized; }
+			get { return bindingSource.IsSynchronized; }
 		}
 
 		/// <summary>
 		/// Non-generic writes go to the source directly, so its change events still fire.
 		/// </summary>
 		public int Add(object value) {
-			return ((IList)bindingSource).Add(value);
+			return bindingSource.Add(value);
 		}
 
 		public bool Contains(object value) {
-			return ((IList)bindingSource).Contains(value);
+			return bindingSource.Contains(value);
 		}
 
 		public int IndexOf(object value) {
-			return ((IList)bindingSource).IndexOf(value);
+			return bindingSource.IndexOf(value);
 		}
 
 		public void Insert(int index, object value) {
-			((IList)bindingSource).Insert(index, value);
+			bindingSource.Insert(index, value);
 		}
 
 		public void Remove(object value) {
-			((IList)bindingSource).Remove(value);
+			bindingSource.Remove(value);
 		}
 
 		public bool IsReadOnly {
-			get { return ((IList)bindingSource).IsReadOnly; }
+			get { return bindingSource.IsReadOnly; }
 		}
 
 		public bool IsFixedSize {
-			get { return ((IList)bindingSource).IsFixedSize; }
+			get { return bindingSource.IsFixedSize; }
 		}
 	}
 }
