@@ -80,32 +80,32 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Sticky
 				                                mousePoint.X - RelativeMousePoint.X + InitialWindowRect.Width, mousePoint.Y - RelativeMousePoint.Y + InitialWindowRect.Height);
 
 				//get screens to know the working area
-				var currentCenterScreenLeft = Screen.FromPoint(new Point((int)currentRect.Left, (int)(currentRect.Top + currentRect.Bottom) / 2));
-				var currentCenterScreenRight = Screen.FromPoint(new Point((int)currentRect.Right, (int)(currentRect.Top + currentRect.Bottom) / 2));
-				var currentCenterScreenTop = Screen.FromPoint(new Point((int)(currentRect.Left + currentRect.Right) / 2, (int)currentRect.Top));
-				var currentCenterScreenBottom = Screen.FromPoint(new Point((int)(currentRect.Left + currentRect.Right) / 2, (int)currentRect.Bottom));
+				var currentCenterScreenLeft = Screen.FromPoint(new Point(currentRect.Left, (currentRect.Top + currentRect.Bottom) / 2));
+				var currentCenterScreenRight = Screen.FromPoint(new Point(currentRect.Right, (currentRect.Top + currentRect.Bottom) / 2));
+				var currentCenterScreenTop = Screen.FromPoint(new Point((currentRect.Left + currentRect.Right) / 2, currentRect.Top));
+				var currentCenterScreenBottom = Screen.FromPoint(new Point((currentRect.Left + currentRect.Right) / 2, currentRect.Bottom));
 
 				//changing coords according to step
 				int currentHStep;
 
-				currentRect.Left = MakeSteppedCoordinateX(currentCenterScreenLeft, (int)currentRect.Left, out currentHStep);
+				currentRect.Left = MakeSteppedCoordinateX(currentCenterScreenLeft, currentRect.Left, out currentHStep);
 				if (FixedLengths)
 				{
 					currentRect.Width = InitialWindowRect.Width - (InitialWindowRect.Width % currentHStep) +
 					                    (int)(Math.Round((InitialWindowRect.Width % currentHStep) * 1.0 / currentHStep) * currentHStep);
 				}
 
-				currentRect.Right = MakeSteppedCoordinateX(currentCenterScreenRight, (int)currentRect.Right, out currentHStep);
+				currentRect.Right = MakeSteppedCoordinateX(currentCenterScreenRight, currentRect.Right, out currentHStep);
 		
 				int currentVStep;
-				currentRect.Top = MakeSteppedCoordinateY(currentCenterScreenTop, (int)currentRect.Top, out currentVStep);
+				currentRect.Top = MakeSteppedCoordinateY(currentCenterScreenTop, currentRect.Top, out currentVStep);
 				if (FixedLengths)
 				{
 					currentRect.Height = InitialWindowRect.Height - (InitialWindowRect.Height % currentVStep) +
 					                     (int)(Math.Round((InitialWindowRect.Height % currentVStep) * 1.0 / currentVStep) * currentVStep);
 				}
 
-				currentRect.Bottom = MakeSteppedCoordinateY(currentCenterScreenBottom, (int)currentRect.Bottom, out currentVStep);
+				currentRect.Bottom = MakeSteppedCoordinateY(currentCenterScreenBottom, currentRect.Bottom, out currentVStep);
 
 				return currentRect;
 			}
@@ -118,18 +118,18 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views.Sticky
 				return windowRectInPixels;
 			}
 
-			var currentCenterScreenLeft = Screen.FromPoint(new Point((int)windowRectInPixels.Left, (int)(windowRectInPixels.Top + windowRectInPixels.Bottom) / 2));
-			var currentCenterScreenRight = Screen.FromPoint(new Point((int)windowRectInPixels.Right, (int)(windowRectInPixels.Top + windowRectInPixels.Bottom) / 2));
-			var currentCenterScreenTop = Screen.FromPoint(new Point((int)(windowRectInPixels.Left + windowRectInPixels.Right) / 2, (int)windowRectInPixels.Top));
-			var currentCenterScreenBottom = Screen.FromPoint(new Point((int)(windowRectInPixels.Left + windowRectInPixels.Right) / 2, (int)windowRectInPixels.Bottom));
+			var currentCenterScreenLeft = Screen.FromPoint(new Point(windowRectInPixels.Left, (windowRectInPixels.Top + windowRectInPixels.Bottom) / 2));
+			var currentCenterScreenRight = Screen.FromPoint(new Point(windowRectInPixels.Right, (windowRectInPixels.Top + windowRectInPixels.Bottom) / 2));
+			var currentCenterScreenTop = Screen.FromPoint(new Point((windowRectInPixels.Left + windowRectInPixels.Right) / 2, windowRectInPixels.Top));
+			var currentCenterScreenBottom = Screen.FromPoint(new Point((windowRectInPixels.Left + windowRectInPixels.Right) / 2, windowRectInPixels.Bottom));
 
 			//changing coords according to step
 			int currentHStep;
-			windowRectInPixels.Left = MakeSteppedCoordinateX(currentCenterScreenLeft, (int)windowRectInPixels.Left, out currentHStep);
+			windowRectInPixels.Left = MakeSteppedCoordinateX(currentCenterScreenLeft, windowRectInPixels.Left, out currentHStep);
 			int currentVStep;
-			windowRectInPixels.Right = MakeSteppedCoordinateX(currentCenterScreenRight, (int)windowRectInPixels.Right, out currentHStep);
-			windowRectInPixels.Top = MakeSteppedCoordinateY(currentCenterScreenTop, (int)windowRectInPixels.Top, out currentVStep);
-			windowRectInPixels.Bottom = MakeSteppedCoordinateY(currentCenterScreenBottom, (int)windowRectInPixels.Bottom, out currentVStep);
+			windowRectInPixels.Right = MakeSteppedCoordinateX(currentCenterScreenRight, windowRectInPixels.Right, out currentHStep);
+			windowRectInPixels.Top = MakeSteppedCoordinateY(currentCenterScreenTop, windowRectInPixels.Top, out currentVStep);
+			windowRectInPixels.Bottom = MakeSteppedCoordinateY(currentCenterScreenBottom, windowRectInPixels.Bottom, out currentVStep);
 			return windowRectInPixels;
 		}
 
