@@ -20,13 +20,9 @@ namespace Jalvivex.ClientTerminal.Framework.Menu.Preset
 
         public System.Type PresenterType { get; set; }
 
-        /// <summary>
-        /// The presenter resolved from PresenterType must implement IActivatableView, otherwise the
-        /// cast throws.
-        /// </summary>
         public override void Execute()
         {
-            ((IActivatableView)windowManager.Get(PresenterType, Parameters)).ActivateView();
+            windowManager.Get(PresenterType, Parameters).ActivateView();
         }
     }
 }
