@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Migrations.Framework
                 }
                 if (parent != null)
                 {
-                    return ((ISettingsVersion)parent).CurrentVersion;
+                    return parent.CurrentVersion;
                 }
                 return 1;
             }
