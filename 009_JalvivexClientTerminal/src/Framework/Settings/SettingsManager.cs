@@ -133,7 +133,7 @@ namespace Jalvivex.ClientTerminal.Framework.Settings
             // The object is hooked into storage before Save, so the save callback runs on this
             // same instance.
             storage.HookIntoSettings(result);
-            ((ISavable)result).Save();
+            result.Save();
             return result;
         }
 
