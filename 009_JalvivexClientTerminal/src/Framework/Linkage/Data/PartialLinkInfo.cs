@@ -8,7 +8,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Data {
 		private readonly string ticker;
 		private readonly SegmentOrMarket? segmentOrMarket;
 
-		public static readonly PartialLinkInfo Empty = new PartialLinkInfo((string)null, null);
+		public static readonly PartialLinkInfo Empty = new PartialLinkInfo(null, null);
 
 		public PartialLinkInfo(string ticker = null, SegmentOrMarket? segmentOrMarket = null) {
 			this.ticker = ticker;
