@@ -132,27 +132,27 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 
         private Level2FormSettings ProduceLevel2Settings()
         {
-            var l2DockablePanel = ProduceDefaultLevel2FormSettings();
-            SetWindowDimensions(l2DockablePanel.WindowSettings,
+            var level2Settings = ProduceDefaultLevel2FormSettings();
+            SetWindowDimensions(level2Settings.WindowSettings,
                 11.00, 0.00, 59.00, 20.00);
 
             // Set as well as the group link so the depth window is filled even before group
             // linking takes effect.
-            l2DockablePanel.LinkInfo = ProduceLinkInfo();
-            l2DockablePanel.StaticLevel2Settings.FontColor = new StorableColor(0, 0, 0);
-            l2DockablePanel.StaticLevel2Settings.ColorScheme = ColorScheme.PriceLevels;
+            level2Settings.LinkInfo = ProduceLinkInfo();
+            level2Settings.StaticLevel2Settings.FontColor = new StorableColor(0, 0, 0);
+            level2Settings.StaticLevel2Settings.ColorScheme = ColorScheme.PriceLevels;
             // The defaults are cleared so only these four shades, lightest first, mark successive
             // price levels.
-            l2DockablePanel.StaticLevel2Settings.PriceLevelItems.Clear();
-            l2DockablePanel.StaticLevel2Settings.PriceLevelItems.Add(
+            level2Settings.StaticLevel2Settings.PriceLevelItems.Clear();
+            level2Settings.StaticLevel2Settings.PriceLevelItems.Add(
                 new Level2BackColorItem {BackColor = new StorableColor(225, 239, 250)});
-            l2DockablePanel.StaticLevel2Settings.PriceLevelItems.Add(
+            level2Settings.StaticLevel2Settings.PriceLevelItems.Add(
                 new Level2BackColorItem {BackColor = new StorableColor(195, 223, 244)});
-            l2DockablePanel.StaticLevel2Settings.PriceLevelItems.Add(
+            level2Settings.StaticLevel2Settings.PriceLevelItems.Add(
                 new Level2BackColorItem {BackColor = new StorableColor(173, 212, 241)});
-            l2DockablePanel.StaticLevel2Settings.PriceLevelItems.Add(
+            level2Settings.StaticLevel2Settings.PriceLevelItems.Add(
                 new Level2BackColorItem {BackColor = new StorableColor(153, 201, 237)});
-            return l2DockablePanel;
+            return level2Settings;
         }
 
         #endregion
@@ -218,7 +218,7 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
                 if (bars != null)
                 {
                     var indicatorType = typeof(EmaIndicatorDataProvider<>);
-                    var indicatormetadata = IndicatorMetadata.GetMetadata(indicatorType);
+                    var indicatorMetadata = IndicatorMetadata.GetMetadata(indicatorType);
 
                     // The EMA is computed from close prices extracted from the bars series, so its
                     // parent is a close-price provider over the bars.
@@ -226,12 +226,12 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
                                           {
                                               DisplayStyle = XyDisplayStyle.Line,
                                               AntiAliasing = true,
-                                              LineColor = indicatormetadata.LineColor,
-                                              FillColor =  indicatormetadata.FillColor,
+                                              LineColor = indicatorMetadata.LineColor,
+                                              FillColor =  indicatorMetadata.FillColor,
                                               LineThickness = 2,
-                                              Name = indicatormetadata.DisplayName,
+                                              Name = indicatorMetadata.DisplayName,
                                               IndicatorType = indicatorType.MakeGenericType(typeof(DateTime)),
-                                              IndicatorParameters = (Dictionary<string, object>)indicatormetadata.GetDefaultParameters(),
+                                              IndicatorParameters = indicatorMetadata.GetDefaultParameters(),
                                               ParentSettings = 
                                               new IndicatorSeriesSettings
                                                   {
