@@ -210,8 +210,8 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 			{
 				// Only panels that hold a bar series get the EMA. Other panels are added
 				// unchanged.
-				var candles1 = panel.Series.OfType<BarsSeriesSettings>().FirstOrDefault();
-				if (candles1 != null)
+				var candles = panel.Series.OfType<BarsSeriesSettings>().FirstOrDefault();
+				if (candles != null)
 				{
 					// The provider type is an open generic. MakeGenericType below closes it over
 					// DateTime.
@@ -230,11 +230,11 @@ namespace Jalvivex.ClientTerminal.Framework.Layout
 						Name = meta.DisplayName,
 
 						IndicatorType = type.MakeGenericType(typeof(DateTime)),
-						IndicatorParameters = (Dictionary<string, object>)meta.GetDefaultParameters(),
+						IndicatorParameters = meta.GetDefaultParameters(),
 						ParentSettings = new IndicatorSeriesSettings
 						{
 							IndicatorType = typeof (ClosePriceDataProvider),
-							ParentSettings = candles1
+							ParentSettings = candles
 						}
 					});
 				}
