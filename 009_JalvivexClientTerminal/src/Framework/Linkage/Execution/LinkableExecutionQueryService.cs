@@ -34,11 +34,11 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
         /// Keys are lower-cased logins, and the subscribe and unsubscribe checks compare against
         /// them lower-cased.
         /// </summary>
-        private readonly ConcurrentDictionary<string, IExecutionService> subscribedTradersExe = new ConcurrentDictionary<string, IExecutionService>();
+        private readonly ConcurrentDictionary<string, IExecutionService> subscribedExecutionServices = new ConcurrentDictionary<string, IExecutionService>();
         /// <summary>
         /// A plain Dictionary, so every access has to hold dataSync.
         /// </summary>
-        private readonly Dictionary<SegmentMarketAndLogin, IClientTraderState> subscribedSts = new Dictionary<SegmentMarketAndLogin, IClientTraderState>();
+        private readonly Dictionary<SegmentMarketAndLogin, IClientTraderState> subscribedTraderStates = new Dictionary<SegmentMarketAndLogin, IClientTraderState>();
 
         private readonly ICurrentUserService currentUserService;
         private readonly IExecutionServiceRouter executionServiceRouter;
@@ -220,16 +220,16 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             // Drains by taking the first key each time, because UnsubscribeTraderExe removes the
             // entry. A login the link check skips would never be removed and the loop would not
             // end.
-            while (subscribedTradersExe.Count > 0)
+            while (subscribedExecutionServices.Count > 0)
             {
-                var login = subscribedTradersExe.Keys.First();
+                var login = subscribedExecutionServices.Keys.First();
                 logger.Info("Unsubscribing exe service for {0}...", login);
                 UnsubscribeTraderExe(login);
             }
 
-            while (subscribedSts.Count > 0)
+            while (subscribedTraderStates.Count > 0)
             {
-                var state = subscribedSts.Values.First();
+                var state = subscribedTraderStates.Values.First();
                 logger.Info("Unsubscribing STS {0}", state.SegmentMarketAndLogin);
                 UnsubscribeSts(state);
             }
@@ -249,7 +249,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             bool isCreated;
             // GetOrAdd reports whether this call added the entry, so handlers attach only once per
             // login even when the router repeats a login.
-            subscribedTradersExe.GetOrAdd(loweredLogin, l => service, out isCreated);
+            subscribedExecutionServices.GetOrAdd(loweredLogin, l => service, out isCreated);
 
             if (!isCreated)
             {
@@ -274,7 +274,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             IExecutionService service;
             // TryRemove makes a second unsubscribe harmless and stops handlers from being detached
             // twice.
-            if (!subscribedTradersExe.TryRemove(loweredLogin, out service))
+            if (!subscribedExecutionServices.TryRemove(loweredLogin, out service))
             {
                 logger.Info("Already unsubscribed from exeservice {0}", loweredLogin);
                 return;
@@ -289,26 +289,26 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
         {
             // Keyed by segment, market and login, so one trader can hold several subscribed
             // states.
-            if (subscribedSts.ContainsKey(state.SegmentMarketAndLogin))
+            if (subscribedTraderStates.ContainsKey(state.SegmentMarketAndLogin))
             {
                 logger.Info("Already subscribed on STS {0}", state.SegmentMarketAndLogin);
                 return;
             }
 
-            subscribedSts.Add(state.SegmentMarketAndLogin, state);
+            subscribedTraderStates.Add(state.SegmentMarketAndLogin, state);
             state.PositionUpdated += OnSegmentTraderStatePositionUnrealizedUpdated;
             logger.Info("Subscribed on STS {0}", state.SegmentMarketAndLogin);
         }
 
         private void UnsubscribeSts(IClientTraderState state)
         {
-            if (!subscribedSts.ContainsKey(state.SegmentMarketAndLogin))
+            if (!subscribedTraderStates.ContainsKey(state.SegmentMarketAndLogin))
             {
                 logger.Info("Already unsubscribed from STS {0}", state.SegmentMarketAndLogin);
                 return;
             }
 
-            subscribedSts.Remove(state.SegmentMarketAndLogin);
+            subscribedTraderStates.Remove(state.SegmentMarketAndLogin);
             state.PositionUpdated -= OnSegmentTraderStatePositionUnrealizedUpdated;
         }
 
@@ -351,7 +351,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 var result = new List<IReadonlyPosition>();
-                foreach (var state in subscribedSts.Values)
+                foreach (var state in subscribedTraderStates.Values)
                     result.AddRange(state.Positions);
                 // A new list each call, built under the lock, so callers can enumerate it while
                 // subscriptions change.
@@ -373,7 +373,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 IClientTraderState state;
-                if (!subscribedSts.TryGetValue(segmentMarketAndLogin, out state))
+                if (!subscribedTraderStates.TryGetValue(segmentMarketAndLogin, out state))
                 {
                     logger.Info("No STS found for query {0} {1} {2}", link, segmentId, ticker);
                     return null;
@@ -395,7 +395,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 IClientTraderState state;
-                if (!subscribedSts.TryGetValue(segmentMarketAndLogin, out state))
+                if (!subscribedTraderStates.TryGetValue(segmentMarketAndLogin, out state))
                 {
                     logger.Warn("No STS found for query {0} {1} {2}", traderId, segmentId, ticker);
                     return null;
@@ -410,7 +410,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 var result = new List<IReadonlyOrder>();
-                foreach (var state in subscribedSts.Values)
+                foreach (var state in subscribedTraderStates.Values)
                     result.AddRange(state.Orders);
                 return result; // immutable objects, no need to clone
             }
@@ -428,7 +428,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 IClientTraderState state;
-                if (!subscribedSts.TryGetValue(segmentMarketAndLogin, out state))
+                if (!subscribedTraderStates.TryGetValue(segmentMarketAndLogin, out state))
                 {
                     logger.Trace("No STS found for query {0} {1} {2}", link, segmentId, market);
                     return new List<IReadonlyOrder>();
@@ -445,7 +445,7 @@ namespace Jalvivex.ClientTerminal.Framework.Linkage.Execution
             lock (dataSync)
             {
                 var result = new List<IReadonlyExecution>();
-                foreach (var state in subscribedSts.Values)
+                foreach (var state in subscribedTraderStates.Values)
                     result.AddRange(state.Executions);
                 return result; // immutable objects, no need to clone
             }
