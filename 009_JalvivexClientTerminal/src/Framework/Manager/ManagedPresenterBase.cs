@@ -456,14 +456,14 @@ namespace Jalvivex.ClientTerminal.Framework.Manager {
 			// Resend an unhandled double click as a single one
 			if (clickEvent.DoubleClick && !ret && ResendUnhandledDoubleClicksAsSingle) {
 				// Resent as a single click keeping the same buttons and modifiers.
-				var clickEvent2 = new MouseClickEvent(clickEvent.Buttons, false, clickEvent.ModifierKeys);
-				ret = OnEventRaised(clickEvent2, context);
+				var singleClickEvent = new MouseClickEvent(clickEvent.Buttons, false, clickEvent.ModifierKeys);
+				ret = OnEventRaised(singleClickEvent, context);
 			}
 
 			// Allow to bypass last button click
 			if (lastButton != clickEvent.Buttons && !ret && AlwaysSendLastSingleButtonClicks) {
-				var clickEvent2 = new MouseClickEvent(lastButton, clickEvent.DoubleClick, clickEvent.ModifierKeys);
-				ret = OnViewMouseClicked(clickEvent2, lastButton, context);
+				var lastButtonEvent = new MouseClickEvent(lastButton, clickEvent.DoubleClick, clickEvent.ModifierKeys);
+				ret = OnViewMouseClicked(lastButtonEvent, lastButton, context);
 			}
 			
 			return ret;
