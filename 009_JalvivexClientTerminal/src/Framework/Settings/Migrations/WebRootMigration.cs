@@ -26,9 +26,8 @@ namespace Jalvivex.ClientTerminal.Framework.Settings.Migrations
                 xslt = s.ReadToEnd(); 
             }
             // Each placeholder is replaced as plain text wherever it occurs in the stylesheet.
-            var xslt2 = xslt.Replace(ReplaceWhatKeyword, OldWebRoot).Replace(ReplaceByKeyword, ServerManagerUrls.InitialWebRoot);
-            var mStream = new MemoryStream(Encoding.Default.GetBytes(xslt2));
-            return mStream;
+            var filledXslt = xslt.Replace(ReplaceWhatKeyword, OldWebRoot).Replace(ReplaceByKeyword, ServerManagerUrls.InitialWebRoot);
+            return new MemoryStream(Encoding.Default.GetBytes(filledXslt));
         }
 
     }
