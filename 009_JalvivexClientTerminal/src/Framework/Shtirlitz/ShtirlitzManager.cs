@@ -204,15 +204,15 @@ namespace Jalvivex.ClientTerminal.Framework.Shtirlitz
             if (serversMultiplexor.ServerManagerInfo == null)
                 return;
             var desc = Path.GetFileNameWithoutExtension(file);
-            Guid desc1;
+            Guid reportGuid;
             // Files whose names are not GUIDs are never uploaded or deleted, so they stay in the
             // directory for good.
-            if (!Guid.TryParse(desc, out desc1)) {
+            if (!Guid.TryParse(desc, out reportGuid)) {
                 logger.Warn("Cannot parse Shtirlitz GUID {0}", desc);
                 return;
             }
             logger.Debug("Sending report {0}", desc);
-            string url = serverManagerUrls.ShtirlitzUploadSite + "/" + desc1;
+            string url = serverManagerUrls.ShtirlitzUploadSite + "/" + reportGuid;
             try {
                 using (var client = new WebClient()) {
                     byte[] buf = client.UploadFile(url, file);
