@@ -90,12 +90,12 @@ namespace Jalvivex.ClientTerminal.Framework {
 			if (result == 0) {
 				// A stack enumerates from the most recently pushed property down.
 				foreach (var item in history) {
-					int result2 = OnComparison(item.Property, lhs, rhs);
+					int historyResult = OnComparison(item.Property, lhs, rhs);
 					if (item.Direction == ListSortDirection.Descending) {
-						result2 = -result2;
+						historyResult = -historyResult;
 					}
-					if (result2 != 0) {
-						result = result2;
+					if (historyResult != 0) {
+						result = historyResult;
 						break;
 					}
 				}
