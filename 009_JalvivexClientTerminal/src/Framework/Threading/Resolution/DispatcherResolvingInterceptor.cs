@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
 		private const int DefaultDispatcherTimeout = -1;
 		private static readonly Type asyncAttribute = typeof(IsAsyncAttribute);
 		private static readonly Type asyncWhenRequiredAttribute = typeof(AsyncWhenRequiredAttribute);
-		private static readonly Type prorityAttribute = typeof(PriorityAttribute);
+		private static readonly Type priorityAttribute = typeof(PriorityAttribute);
 		private static readonly Action<AbstractInvocation> invokeOnTargetDelegate;
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace Jalvivex.ClientTerminal.Framework.Threading.Resolution
 					miAsync = AsyncInvocationType.AsyncIfRequired;
 				}
 				// Only the first Priority attribute counts; without one the priority is Normal.
-				var priorityAttributes = mi.GetCustomAttributes(prorityAttribute, true);
+				var priorityAttributes = mi.GetCustomAttributes(priorityAttribute, true);
 				if (priorityAttributes.Length != 0)
 					miPriority = ((PriorityAttribute) priorityAttributes[0]).Priority;
 
