@@ -98,7 +98,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.App
 
             // The stream must report the component's own assembly, so one assembly's BAML cannot
             // be loaded into another assembly's type.
-            if (!StreamInfoWrapper.IsIStreamInfo(stream) || StreamInfoWrapper.GetAssebmly(stream) != component.GetType().Assembly)
+            if (!StreamInfoWrapper.IsIStreamInfo(stream) || StreamInfoWrapper.GetAssembly(stream) != component.GetType().Assembly)
             {
                 throw new Exception(string.Format("UriNotMatchWithRootType {0} {1}", component.GetType(), resourceLocator));
             }
@@ -143,7 +143,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.App
                 return type.IsInstanceOfType(obj);
             }
 
-            public static Assembly GetAssebmly(object streamInfo)
+            public static Assembly GetAssembly(object streamInfo)
             {
                 return (Assembly)getAssembly(streamInfo);
             }
