@@ -50,7 +50,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf {
             INotifyCollectionChanged notifier, TimeSpan bufferTime, params string[] updateHints)
             : base(typedCollection, untypedCollection, notifier, updateHints) {
             var observable = Observable.FromEventPattern<PropertyChangedEventArgs>(h => ItemPropertyChanged += h,
-                h1 => ItemPropertyChanged -= h1);
+                h => ItemPropertyChanged -= h);
             // Buffer emits on a timer thread even when empty; empty or irrelevant batches are
             // dropped before the dispatcher is touched.
             subscriptionHandle = observable.Buffer(bufferTime).Subscribe(HandleEventBuffer);
