@@ -168,9 +168,9 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Controls.RangeSelector
         /// proceeds.
         /// </summary>
         protected override void OnToggle() {
-            var mscancel = new CancelEventArgs();
-            RaiseToggling(mscancel);
-            if (!mscancel.Cancel) {
+            var cancelArgs = new CancelEventArgs();
+            RaiseToggling(cancelArgs);
+            if (!cancelArgs.Cancel) {
                 // Skipping the base call is what leaves the state as it was; the base call is what
                 // flips IsChecked and raises Checked or Unchecked.
                 base.OnToggle();
