@@ -44,7 +44,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters
         /// <summary>
         /// Used only when no culture is given.
         /// </summary>
-        private const char DefaulSeparator = ',';
+        private const char DefaultSeparator = ',';
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
             return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
@@ -70,7 +70,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters
 
             // Only the first character of the culture's list separator is used, so a
             // multi-character separator is cut to its first character.
-            char separator = DefaulSeparator;
+            char separator = DefaultSeparator;
             if (culture != null) {
                 separator = culture.TextInfo.ListSeparator[0];
             }
@@ -94,26 +94,26 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Converters
                 throw new ArgumentNullException(nameof(destinationType));
             }
      
-            var colleciton = value as StringCollection;
+            var collection = value as StringCollection;
             // Anything other than a StringCollection going to string is left to the base
             // converter.
-            if ((colleciton == null) || !(destinationType == typeof(string))) {
+            if ((collection == null) || !(destinationType == typeof(string))) {
                 return base.ConvertTo(context, culture, value, destinationType);
             }
 
-            char separator = DefaulSeparator;
+            char separator = DefaultSeparator;
             if (culture != null) {
                 separator = culture.TextInfo.ListSeparator[0];
             }
             var result = new System.Text.StringBuilder();
-            int num = colleciton.Count;
+            int num = collection.Count;
             // Items are joined without quoting, so an item containing the separator does not split
             // back into the same items.
             for (int i = 0; i < num; i++) {
                 if (i != 0) {
                     result.Append(separator);
                 }
-                result.Append(colleciton[i]);
+                result.Append(collection[i]);
             }
             return result.ToString();
         }
