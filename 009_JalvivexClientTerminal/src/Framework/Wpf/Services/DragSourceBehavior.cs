@@ -218,7 +218,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
         {
             // The threshold is tested before DraggedItem is read, so the lazy tree walk does not
             // run for small movements.
-            if (IsDragTresholdExceeded(initialMousePosition, e.GetPosition(itemsControlWindow))
+            if (IsDragThresholdExceeded(initialMousePosition, e.GetPosition(itemsControlWindow))
                 && DraggedItem != null
                 && DraggedItemDataContext != null
                 && IsDragAllowed()
@@ -403,7 +403,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
             }
         }
 
-        private static bool IsDragTresholdExceeded(Point initialMousePosition, Point currentPosition)
+        private static bool IsDragThresholdExceeded(Point initialMousePosition, Point currentPosition)
         {
             // Reaching the system minimum distance on either axis is enough to start the drag.
             return Math.Abs(currentPosition.X - initialMousePosition.X) >= SystemParameters.MinimumHorizontalDragDistance ||
