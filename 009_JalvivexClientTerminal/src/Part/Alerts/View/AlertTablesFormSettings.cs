@@ -147,7 +147,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
         if (this.backend.OpenTabHasValue)
           return this.backend.OpenTab;
         if (this.parent != null)
-          return ((IAlertTablesFormSettings) this.parent).OpenTab;
+          return this.parent.OpenTab;
         return AlertTablesTab.Active;
       }
       set
@@ -173,7 +173,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
     public ISettings GetHardcodedDefaults(string persistId, System.Type windowType)
     {
       // OpenTabHasValue stays false, so OpenTab comes from the parent or falls back to Active.
-      return SettingsWrapper.WrapBackend((ISettingsBackend) new AlertTablesFormSettingsBackend()
+      return SettingsWrapper.WrapBackend(new AlertTablesFormSettingsBackend()
       {
         PersistId = persistId,
         WindowSettings = WindowPositionSettingsExtensions.CreateDefault()
@@ -194,7 +194,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.View
       // The column editors find properties by the names "Header" and "Visible", so renaming those
       // column properties breaks these editors without a compile error.
       editorPane.AddBoolEditor(Strings.T("Always on top"), casted.WindowSettings, () => casted.WindowSettings.TopMost)
-        .AddEnumEditor(Strings.T("Default Opened Tab"), casted, () => casted.OpenTab, (System.Collections.IList) null)
+        .AddEnumEditor(Strings.T("Default Opened Tab"), casted, () => casted.OpenTab, null)
         .AddColumnsCollectionEditor(Strings.T("Order and Visibility of the Columns") + ": " + Strings.T("Active"), casted.RulesGridSettings.GridSettings.ColumnSettings, "Header", "Visible")
         .AddColumnsCollectionEditor(Strings.T("Order and Visibility of the Columns") + ": " + Strings.T("History"), casted.HistoryGridSettings.GridSettings.ColumnSettings, "Header", "Visible");
     }

@@ -32,7 +32,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.id = value;
-        this.NotifyPropertyChanged<Guid>((System.Linq.Expressions.Expression<Func<Guid>>) (() => Id));
+        this.NotifyPropertyChanged<Guid>(() => Id);
       }
     }
 
@@ -49,7 +49,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.ticker = value;
-        this.NotifyPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => Ticker));
+        this.NotifyPropertyChanged<string>(() => Ticker);
       }
     }
 
@@ -62,7 +62,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.trigger = value;
-        this.NotifyPropertyChanged<AlertTrigger>((System.Linq.Expressions.Expression<Func<AlertTrigger>>) (() => Trigger));
+        this.NotifyPropertyChanged<AlertTrigger>(() => Trigger);
       }
     }
 
@@ -75,7 +75,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.condition = value;
-        this.NotifyPropertyChanged<AlertCondition>((System.Linq.Expressions.Expression<Func<AlertCondition>>) (() => Condition));
+        this.NotifyPropertyChanged<AlertCondition>(() => Condition);
       }
     }
 
@@ -88,7 +88,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.targetValue = value;
-        this.NotifyPropertyChanged<double>((System.Linq.Expressions.Expression<Func<double>>) (() => TargetValue));
+        this.NotifyPropertyChanged<double>(() => TargetValue);
       }
     }
 
@@ -101,7 +101,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.category = value;
-        this.NotifyPropertyChanged<AlertCategory>((System.Linq.Expressions.Expression<Func<AlertCategory>>) (() => Category));
+        this.NotifyPropertyChanged<AlertCategory>(() => Category);
       }
     }
 
@@ -114,7 +114,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.notificationType = value;
-        this.NotifyPropertyChanged<AlertNotificationType>((System.Linq.Expressions.Expression<Func<AlertNotificationType>>) (() => NotificationType));
+        this.NotifyPropertyChanged<AlertNotificationType>(() => NotificationType);
       }
     }
 
@@ -127,7 +127,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.description = value;
-        this.NotifyPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => Description));
+        this.NotifyPropertyChanged<string>(() => Description);
       }
     }
   }

@@ -33,7 +33,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.time = value;
-        this.NotifyPropertyChanged<DateTime>((System.Linq.Expressions.Expression<Func<DateTime>>) (() => Time));
+        this.NotifyPropertyChanged<DateTime>(() => Time);
       }
     }
 
@@ -46,7 +46,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.id = value;
-        this.NotifyPropertyChanged<Guid>((System.Linq.Expressions.Expression<Func<Guid>>) (() => Id));
+        this.NotifyPropertyChanged<Guid>(() => Id);
       }
     }
 
@@ -59,7 +59,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.symbol = value;
-        this.NotifyPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => Symbol));
+        this.NotifyPropertyChanged<string>(() => Symbol);
       }
     }
 
@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.trigger = value;
-        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertTrigger>((System.Linq.Expressions.Expression<Func<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertTrigger>>) (() => Trigger));
+        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertTrigger>(() => Trigger);
       }
     }
 
@@ -85,7 +85,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.condition = value;
-        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCondition>((System.Linq.Expressions.Expression<Func<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCondition>>) (() => Condition));
+        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCondition>(() => Condition);
       }
     }
 
@@ -98,7 +98,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.targetValue = value;
-        this.NotifyPropertyChanged<double>((System.Linq.Expressions.Expression<Func<double>>) (() => TargetValue));
+        this.NotifyPropertyChanged<double>(() => TargetValue);
       }
     }
 
@@ -111,7 +111,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.category = value;
-        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCategory>((System.Linq.Expressions.Expression<Func<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCategory>>) (() => Category));
+        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertCategory>(() => Category);
       }
     }
 
@@ -124,7 +124,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.notificationType = value;
-        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertNotificationType>((System.Linq.Expressions.Expression<Func<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertNotificationType>>) (() => NotificationType));
+        this.NotifyPropertyChanged<global::Jalvivex.ClientTerminal.Part.Alerts.Models.AlertNotificationType>(() => NotificationType);
       }
     }
 
@@ -137,7 +137,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.description = value;
-        this.NotifyPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => Description));
+        this.NotifyPropertyChanged<string>(() => Description);
       }
     }
 
@@ -150,7 +150,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
       set
       {
         this.acknowledged = value;
-        this.NotifyPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => Acknowledged));
+        this.NotifyPropertyChanged<bool>(() => Acknowledged);
       }
     }
   }
@@ -191,7 +191,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
   public abstract class AlertRulesHistoryStorageSettings : AbstractSettings, IAlertRulesHistoryStorageSettingsFrontend, IAlertRulesHistoryStorageSettings
   {
     public AlertRulesHistoryStorageSettings(AlertRulesHistoryStorageSettingsBackend backend)
-      : base((ISettingsBackend) backend)
+      : base(backend)
     {
       this.backend = backend;
       // A backend whose History was set to null leaves the wrapper unset, and History then returns
@@ -200,7 +200,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
         return;
       // The flag is read and written through these lambdas, so it lives on the persisted backend
       // and not on the wrapper.
-      this.history = new SettingsBindingListCollectionWrapper<AlertHistorySettingsRow>((IList<AlertHistorySettingsRow>) backend.History, (Func<bool>) (() => backend.HistoryHasValue), (Action<bool>) (b => backend.HistoryHasValue = b), (ISettings) this);
+      this.history = new SettingsBindingListCollectionWrapper<AlertHistorySettingsRow>(backend.History, () => backend.HistoryHasValue, b => backend.HistoryHasValue = b, this);
     }
 
     public override ISettings Parent
@@ -228,7 +228,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
     {
       get
       {
-        return (ISettingsBindingList<AlertHistorySettingsRow>) this.history;
+        return this.history;
       }
     }
 

@@ -7,7 +7,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
     public ISettings GetHardcodedDefaults(string persistId, System.Type windowType)
     {
       // HistoryHasValue is left false here, while the rules installer marks its empty list as set.
-      return SettingsWrapper.WrapBackend((ISettingsBackend) new AlertRulesHistoryStorageSettingsBackend()
+      return SettingsWrapper.WrapBackend(new AlertRulesHistoryStorageSettingsBackend()
       {
         PersistId = persistId
       });

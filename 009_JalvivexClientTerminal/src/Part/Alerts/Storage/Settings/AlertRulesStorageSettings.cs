@@ -39,13 +39,13 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
   public abstract class AlertRulesStorageSettings : AbstractSettings, IAlertRulesStorageSettingsFrontend, IAlertRulesStorageSettings
   {
     public AlertRulesStorageSettings(AlertRulesStorageSettingsBackend backend)
-      : base((ISettingsBackend) backend)
+      : base(backend)
     {
       this.backend = backend;
       // If Rules was set to null, no wrapper is built and Rules returns null.
       if (backend.Rules == null)
         return;
-      this.rules = new SettingsBindingListCollectionWrapper<AlertRuleSettingsRow>((IList<AlertRuleSettingsRow>) backend.Rules, (Func<bool>) (() => backend.RulesHasValue), (Action<bool>) (b => backend.RulesHasValue = b), (ISettings) this);
+      this.rules = new SettingsBindingListCollectionWrapper<AlertRuleSettingsRow>(backend.Rules, () => backend.RulesHasValue, b => backend.RulesHasValue = b, this);
     }
 
     public override ISettings Parent
@@ -70,7 +70,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
     {
       get
       {
-        return (ISettingsBindingList<AlertRuleSettingsRow>) this.rules;
+        return this.rules;
       }
     }
 

@@ -6,7 +6,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings
   {
     public ISettings GetHardcodedDefaults(string persistId, System.Type windowType)
     {
-      return SettingsWrapper.WrapBackend((ISettingsBackend) new AlertRulesStorageSettingsBackend()
+      return SettingsWrapper.WrapBackend(new AlertRulesStorageSettingsBackend()
       {
         // The empty default list is marked as this level's own value.
         RulesHasValue = true,
