@@ -666,13 +666,13 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
                 Height = 30.0,
                 Series = new ObservableCollection<ISeriesSettings> { series.Settings },
             };
-            ((ICollection<PanelSettings>)chartSettings.Panels).Add(settings);
+            chartSettings.Panels.Add(settings);
         }
 
         private void RemovePanelIfEmpty(PanelSettings panel)
         {
             if(panel.Series.Count == 0)
-                ((ICollection<PanelSettings>)chartSettings.Panels).Remove(panel);
+                chartSettings.Panels.Remove(panel);
         }
 
         void IChartSettingsManager.DeleteSeries(SeriesSettingsViewModel series)
@@ -683,10 +683,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             if (list.Count > 0)
             {
                 string text = Strings.T("There are indicators dependent on {0}:\r\n{1}.\r\n\r\nDo you want to remove {0} with all dependent indicators?", series.Text, String.Join("\r\n", list.Select(x => x.Text)));
-                if (WpfMessageBox.Show((IWin32Window)ThreadPresenterService.GetCurrentThreadPresenter(), text, Strings.T("Removal"),
+                if (WpfMessageBox.Show(ThreadPresenterService.GetCurrentThreadPresenter(), text, Strings.T("Removal"),
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.None,
-                    MessageBoxDefaultButton.Button1, (WpfMessageBoxMessageViewBase)null) != DialogResult.Yes)
+                    MessageBoxDefaultButton.Button1, null) != DialogResult.Yes)
                 {
                     return;
                 }

@@ -21,7 +21,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         /// <summary>
         /// 1000 / 60 rounds down to 16 ms, so frames arrive slightly faster than 60 per second.
         /// </summary>
-        private const int IntervalBetweenFramesInMilleseconds = 1000 / FramesPerSecond;
+        private const int IntervalBetweenFramesInMilliseconds = 1000 / FramesPerSecond;
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly IDynamicLevel2ControlView view;
 
@@ -29,7 +29,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         /// System.Timers.Timer raises Elapsed on thread-pool threads. Ticks can overlap when a
         /// refresh takes longer than one interval.
         /// </summary>
-        private readonly System.Timers.Timer snapshotsTimer = new System.Timers.Timer(IntervalBetweenFramesInMilleseconds);
+        private readonly System.Timers.Timer snapshotsTimer = new System.Timers.Timer(IntervalBetweenFramesInMilliseconds);
         /// <summary>
         /// The event starts signaled, so the first tick may refresh immediately.
         /// </summary>
@@ -58,7 +58,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
 
         public void ApplySettings(IDynamicLevel2ControlSettingsFrontend settings)
         {
-            ((ISettingsAware<IDynamicLevel2ControlSettingsFrontend>)view).ApplySettings(settings);
+            view.ApplySettings(settings);
         }
 
         public void HandleViewDestroyed()

@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
 
             additionalColumns = GetAdditionalColumns(categoryCommands);
 
-            ((INotifyCollectionChanged)settings.Bindings).CollectionChanged += OnBindingsCollectionChanged;
+            settings.Bindings.CollectionChanged += OnBindingsCollectionChanged;
         }
 
         /// <summary>
@@ -568,7 +568,7 @@ namespace Jalvivex.ClientTerminal.Part.Hotkeys
         /// </summary>
         public virtual void Dispose()
         {
-            ((INotifyCollectionChanged)settings.Bindings).CollectionChanged -= OnBindingsCollectionChanged;
+            settings.Bindings.CollectionChanged -= OnBindingsCollectionChanged;
             foreach (ICommandViewModel commandViewModel in genericCommands)
             {
                 commandViewModel.Dispose();

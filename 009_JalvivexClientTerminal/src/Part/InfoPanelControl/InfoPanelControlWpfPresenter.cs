@@ -50,7 +50,7 @@ namespace Jalvivex.ClientTerminal.Part.InfoPanelControl
         /// </summary>
         public void ApplySettings(IInfoPanelControlSettingsFrontend settings)
         {
-            ((ISettingsAware) view.ViewModel).ApplySettings(settings);
+            view.ViewModel.ApplySettings(settings);
         }
     }
 }

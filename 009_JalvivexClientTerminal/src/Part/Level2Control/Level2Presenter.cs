@@ -41,8 +41,8 @@ namespace Jalvivex.ClientTerminal.Part.Level2Control {
     /// recoloured.
     /// </summary>
     public void ApplySettings(ILevel2ControlSettingsFrontend settings) {
-      ((ISettingsAware<ILevel2ControlSettingsFrontend>)view.ViewModel).ApplySettings(settings);
-      ((ISettingsAware<ILevel2ControlSettingsFrontend>)view).ApplySettings(settings);
+      view.ViewModel.ApplySettings(settings);
+      view.ApplySettings(settings);
     }
 
     protected virtual void RaisePriceLevelClicked(PriceLevelClickedEventArgs args) {

@@ -54,7 +54,7 @@ namespace Jalvivex.ClientTerminal.Part.LoginControl
             }
             catch (WebFormInaccessibleException)
             {
-                WpfMessageBox.Show((System.Windows.Forms.IWin32Window)ThreadPresenterService.GetCurrentThreadPresenter(), Strings.T("{0} is not a valid server address!", serverName), Strings.T("Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                WpfMessageBox.Show(ThreadPresenterService.GetCurrentThreadPresenter(), Strings.T("{0} is not a valid server address!", serverName), Strings.T("Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             }
         }
 

@@ -104,7 +104,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
         /// <param name="newSettings">New settings</param>
         protected virtual void ApplySettings(MainFormSettings oldSettings, MainFormSettings newSettings)
         {
-            ((ISettingsAwareForm)this.view).ApplySettings(newSettings.WindowSettings);
+            this.view.ApplySettings(newSettings.WindowSettings);
             // Window-level settings are applied first through ISettingsAwareForm, then the
             // remaining main form settings through the view.
             this.view.ApplySettings(newSettings);
@@ -250,7 +250,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
         {
             if (this.view.InvokeRequired)
             {
-                ((IWindowOperations)this.view).BeginInvoke(new Action(() => this.InvokeIfRequired(action)));
+                this.view.BeginInvoke(new Action(() => this.InvokeIfRequired(action)));
                 return;
             }
             action();

@@ -159,7 +159,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionRowControl
 				return;
 			}
 
-			IReadonlyPosition position = ((IBuyingPowerParts)traderState).FindPosition(model.Ticker);
+			IReadonlyPosition position = traderState.FindPosition(model.Ticker);
 
 			// No open position for this ticker leaves the row as it is.
 			if (position == null)

@@ -224,8 +224,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
         /// </summary>
         private ObservableCollectionAsyncProxy<DataGridColumnSettings> GetGridSettings(IDataGridSettingsFrontend frontend)
         {
-            var columnSettings = (ISettingsBindingList<DataGridColumnSettings>) 
-                ((DataGridSettings)frontend).ColumnSettings;
+            var columnSettings = ((DataGridSettings)frontend).ColumnSettings;
             return new ObservableCollectionAsyncProxy<DataGridColumnSettings>(
                     columnSettings, columnSettings, dispatcherProvider);
         }

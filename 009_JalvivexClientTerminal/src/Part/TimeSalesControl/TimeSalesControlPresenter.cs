@@ -46,7 +46,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
 		/// </summary>
 		public void ApplySettings(ITimeSalesControlSettingsFrontend newSettings)
 		{
-			((ISettingsAware<ITimeSalesControlSettingsFrontend>)view).ApplySettings(newSettings);
+			view.ApplySettings(newSettings);
 		}
 
 		#endregion

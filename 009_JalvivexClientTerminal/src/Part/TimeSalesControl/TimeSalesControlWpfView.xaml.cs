@@ -83,7 +83,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
         private void ApplySettings(ITimeSalesControlSettingsFrontend oldSettings,
             ITimeSalesControlSettingsFrontend newSettings)
         {
-            ((ISettingsAware<ITimeSalesControlSettingsFrontend>)viewModel).ApplySettings(newSettings);
+            viewModel.ApplySettings(newSettings);
             // The view model receives the new settings before the grid does.
             TimeSalesDataGrid.ApplySettings(newSettings.GridSettings);
         }

@@ -42,7 +42,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
 		/// </summary>
 		private void ApplySettings(IWatchListSettingsFrontend oldSettings, IWatchListSettingsFrontend newSettings)
 		{
-			((ISettingsAware<IWatchListSettingsFrontend>)view.ViewModel).ApplySettings(newSettings);
+			view.ViewModel.ApplySettings(newSettings);
 		}
 
 		public void HandleViewDestroyed()

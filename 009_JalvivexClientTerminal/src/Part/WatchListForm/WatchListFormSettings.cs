@@ -50,7 +50,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListForm {
                     return backend.Caption;
                 // With no own value and no parent the caption is empty, which callers replace with
                 // their fallback text.
-                return parent != null ? ((IWatchListFormSettings)parent).Caption : "";
+                return parent != null ? parent.Caption : "";
             }
             // Setting any value, even an empty one, stops inheritance from the parent.
             set { backend.Caption = value; backend.CaptionHasValue = true; }

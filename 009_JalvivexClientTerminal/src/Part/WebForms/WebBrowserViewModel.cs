@@ -68,7 +68,7 @@ namespace Jalvivex.ClientTerminal.Part.WebForms
             this.IsLoading = false;
             this.IsLoadedSuccessfully = false;
             this.OnError("Navigating error", ex);
-            this.LoadError.Raise(this, (NavigationEventArgs) null);
+            this.LoadError.Raise(this, null);
         }
 
         private bool HandleLoadCompleted(object sender, NavigationEventArgs e)

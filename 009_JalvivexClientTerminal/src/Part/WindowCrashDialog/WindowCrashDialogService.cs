@@ -147,7 +147,7 @@ namespace Jalvivex.ClientTerminal.Part.WindowCrashDialog {
             // Settings are applied before activation so the window first appears in its restored
             // state.
             settingsAware.ApplySettings(settings);
-            ((IActivatableView)settingsAware).ActivateView();
+            settingsAware.ActivateView();
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy
 				case nameof(IXySeriesSettings.DisplayStyle):
 					// A new display style needs a different renderer type, so the renderer is
 					// replaced rather than edited.
-					ChartSeriesViewModel.RenderSeries = (IRenderableSeries) GetRenderer();
+					ChartSeriesViewModel.RenderSeries = GetRenderer();
 					break;
 				case nameof(ISeriesSettings.LineColor):
 					{
@@ -283,7 +283,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Xy
         /// </summary>
         protected override bool IsEmpty(int pointIndex)
 		{
-			return double.IsNaN(((DataSeries<DateTime, double>) dataSeries).YValues[pointIndex]);
+			return double.IsNaN(dataSeries.YValues[pointIndex]);
 		}
 
 		public override void Dispose()

@@ -999,7 +999,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 					LineThickness = 2,
 					Name = metadata.DisplayName,
 					IndicatorType = item.IndicatorType.IsGenericTypeDefinition ? item.IndicatorType.MakeGenericType(typeof(DateTime)) : item.IndicatorType,
-					IndicatorParameters = (Dictionary<string, object>)metadata.GetDefaultParameters(),
+					IndicatorParameters = metadata.GetDefaultParameters(),
 					ParentSettings = inputSeries,
 					IsSelected = true,
 				};
@@ -1029,7 +1029,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings.Mgmt
 				var baseSeries = new Series.Indicator.IndicatorSeriesSettings
 				{
 					IndicatorType = item.IndicatorType.IsGenericTypeDefinition ? item.IndicatorType.MakeGenericType(typeof(DateTime)) : item.IndicatorType,
-					IndicatorParameters = (Dictionary<string, object>)metadata.GetDefaultParameters(),
+					IndicatorParameters = metadata.GetDefaultParameters(),
 					ParentSettings = inputSeries,
 				};
 				// Only the first output series starts selected. Each New transformer opens a panel

@@ -87,7 +87,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Exe
     {
       // The proxy creator builds the subclass and passes these arguments to the protected
       // constructor. The context checkers are supplied by the creator.
-      return (ExecutionsAnnotationBlock) ContextCheckingProxyCreator.Instance.Create<ExecutionsAnnotationBlock,
+      return ContextCheckingProxyCreator.Instance.Create<ExecutionsAnnotationBlock,
         IExecutionsAnnotationBlockUI, IExecutionsAnnotationBlockBg>
         (uiDispatcher, chartSettings, zIndexOffset, parentSeries, level1Provider, executionServiceRouter,
           segmentInfoProvider, tradeStateProvider, currentUserService, resetExecutionService);
