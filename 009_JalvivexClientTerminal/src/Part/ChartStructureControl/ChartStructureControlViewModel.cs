@@ -194,7 +194,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
             foreach(var annotation in panel.Annotations.GetValueOrDefault(chartSettings.Ticker, ()=> new ObservableCollection<IAnnotationSettings>())){ UnsubscribeAnnotation(chartSettings.Ticker, annotation); }
         }
 
-        private void AnnotationSubsctiption(PanelSettingsViewModel viewModel)
+        private void AnnotationSubscription(PanelSettingsViewModel viewModel)
         {
             // Only one annotation subscription is kept per ticker and panel, so a repeated call,
             // for example from UpdateAnnotations, adds no duplicate handlers.
@@ -262,7 +262,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
                                                                                                (s, i1, i2) => uiResolver.OnSeriesMoved(wrapper, s, i1, i2),
                                                                                                false);
 
-            AnnotationSubsctiption(wrapper);
+            AnnotationSubscription(wrapper);
             // Subscribe on panel properties change
             PropertyChangedEventHandler panelPropertyChanged = (sender, e) => uiResolver.OnPanelChanged((PanelSettings) sender, e.PropertyName);
             item.PropertyChanged += panelPropertyChanged;
@@ -412,7 +412,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
 
             PropertyChangedEventHandler panelPropertyChanged = (sender, e) => uiResolver.OnPanelChanged((PanelSettings)sender, e.PropertyName);
             panel.Settings.PropertyChanged += panelPropertyChanged;
-            AnnotationSubsctiption(panel);
+            AnnotationSubscription(panel);
 
             // Register subscription
             string ticker = chartSettings.Ticker;

@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
             dataService.SubscribeLevel1Quote(backgroundResolver.OnDataServiceLevel1Quote);
             dataService.SubscribeLevel2Quotes(OnDataServiceL2QuoteSnapShot, OnDataServiceL2QuoteUpdate);
             executionQueryService.OrderUpdated += backgroundResolver.OnExecutionServiceOrderUpdated;
-            executionQueryService.PositionChanged += backgroundResolver.OnExecitionServicePositionChanged;
+            executionQueryService.PositionChanged += backgroundResolver.OnExecutionServicePositionChanged;
             executionQueryService.PositionUnrealizedChanged += backgroundResolver.OnExecutionQueryServicePositionUnrealizedChanged;
             executionQueryService.LinkChanged += backgroundResolver.OnExecutionQueryServiceLinkChanged;
         }
@@ -86,7 +86,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
                 dataService.UnsubscribeLevel1Quote(backgroundResolver.OnDataServiceLevel1Quote);
                 dataService.UnsubscribeLevel2Quotes(OnDataServiceL2QuoteSnapShot, OnDataServiceL2QuoteUpdate);
                 executionQueryService.OrderUpdated -= backgroundResolver.OnExecutionServiceOrderUpdated;
-                executionQueryService.PositionChanged -= backgroundResolver.OnExecitionServicePositionChanged;
+                executionQueryService.PositionChanged -= backgroundResolver.OnExecutionServicePositionChanged;
                 executionQueryService.PositionUnrealizedChanged -= backgroundResolver.OnExecutionQueryServicePositionUnrealizedChanged;
                 executionQueryService.LinkChanged -= backgroundResolver.OnExecutionQueryServiceLinkChanged;
             }
@@ -166,7 +166,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
             HandleOrderUpdated(order.Price);
         }
 
-        void IDynamicLevel2ControlViewModelBg.OnExecitionServicePositionChanged(object sender, PositionChangedEventArgs e)
+        void IDynamicLevel2ControlViewModelBg.OnExecutionServicePositionChanged(object sender, PositionChangedEventArgs e)
         {
             if (IsLinkedPosition(e.Position.Symbol, e.Position.SegmentId))
             {

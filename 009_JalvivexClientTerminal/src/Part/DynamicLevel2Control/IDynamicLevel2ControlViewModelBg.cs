@@ -22,7 +22,7 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control
         void OnExecutionServiceOrderUpdated(object sender, OrderUpdatedEventArgs e);
 
         [IsAsync]
-        void OnExecitionServicePositionChanged(object sender, PositionChangedEventArgs e);
+        void OnExecutionServicePositionChanged(object sender, PositionChangedEventArgs e);
 
         /// <summary>
         /// Rebuilds the whole model. It is not marked IsAsync, so it returns only when done.

@@ -94,12 +94,12 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 					if (executionServers.ContainsKey(serverLogin))
 					{
 						// One server can appear once for each market that names it.
-						Model.ExectionServers.Add(new ServerWithMarket(executionServers[serverLogin], market));
+						Model.ExecutionServers.Add(new ServerWithMarket(executionServers[serverLogin], market));
 					}
 				}
 			}
 			// Selects the first server, or null when none matched; uploads then report an error.
-			Model.ExecutionServer = Model.ExectionServers.FirstOrDefault();
+			Model.ExecutionServer = Model.ExecutionServers.FirstOrDefault();
 		}
 
 		public virtual ExecutionServerSettingsModel Model { get; protected set; }
@@ -158,7 +158,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 			// never show.
 			fileModel.ErrorMessage = null;
 			fileModel.HasErrors = false;
-			fileModel.IsSuccessfull = false;
+			fileModel.IsSuccessful = false;
 			if (Model.ExecutionServer == null)
 			{
 				fileModel.ErrorMessage = Strings.T("Wrong execution server name");
@@ -180,7 +180,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 				fileModel.HasErrors = true;
 				return;
 			}
-			fileModel.IsSuccessfull = true;
+			fileModel.IsSuccessful = true;
 		}
 
 		private HttpWebRequest CreateWebRequest(ServerFileModel fileModel, string url)

@@ -13,7 +13,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 		protected ExecutionServerSettingsModel()
 		{
 			// One file model per upload type; UploadFile picks the model that matches the type.
-			this.ExectionServers = new ObservableCollection<ServerWithMarket>();
+			this.ExecutionServers = new ObservableCollection<ServerWithMarket>();
 			this.Locates = ServerFileModel.Create(FileTypeParameter.Locates);
 			this.LowADV = ServerFileModel.Create(FileTypeParameter.LowADV);
 			this.EasyToBorrow = ServerFileModel.Create(FileTypeParameter.ETB);
@@ -23,7 +23,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 			return AutoNotifyPropertyChangedProxyCreator.Instance.Create<ExecutionServerSettingsModel>();
 		}
 
-		public virtual ObservableCollection<ServerWithMarket> ExectionServers { get; set; }
+		public virtual ObservableCollection<ServerWithMarket> ExecutionServers { get; set; }
 
 		public virtual ServerWithMarket ExecutionServer { get; set; }
 

@@ -18,7 +18,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 			this.FilePath = null;
 			this.ErrorMessage = null;
 			this.HasErrors = false;
-			this.IsSuccessfull = false;
+			this.IsSuccessful = false;
 		}
 		public static ServerFileModel Create(FileTypeParameter parameter)
 		{
@@ -28,7 +28,7 @@ namespace Jalvivex.ClientTerminal.Part.ExecutionServerSettingsControl
 		public virtual string FilePath { get; set; }
 		public virtual string ErrorMessage { get; set; }
 		public virtual bool HasErrors { get; set; }
-		public virtual bool IsSuccessfull { get; set; }
+		public virtual bool IsSuccessful { get; set; }
 		public virtual FileTypeParameter FileType { get; set; }
 	}
 }

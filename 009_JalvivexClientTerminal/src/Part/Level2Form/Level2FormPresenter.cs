@@ -194,20 +194,20 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
         private void OnTickerPanelPresenterTickerChanged(string newTicker)
         {
             view.ViewModel.ShowL1InsteadOfLevel2 = false;
-            ConvertToComlementaryLinkAndRaiseLinkChanged(newTicker);
+            ConvertToComplementaryLinkAndRaiseLinkChanged(newTicker);
         }
 
-        private void ConvertToComlementaryLinkAndRaiseLinkChanged(string ticker)
+        private void ConvertToComplementaryLinkAndRaiseLinkChanged(string ticker)
         {
-            ConvertToComlementaryLinkAndRaiseLinkChanged(new PartialLinkInfo(ticker));
+            ConvertToComplementaryLinkAndRaiseLinkChanged(new PartialLinkInfo(ticker));
         }
 
-        private void ConvertToComlementaryLinkAndRaiseLinkChanged(Guid segmentId)
+        private void ConvertToComplementaryLinkAndRaiseLinkChanged(Guid segmentId)
         {
-            ConvertToComlementaryLinkAndRaiseLinkChanged(PartialLinkInfo.CreateFromSegment(segmentId));
+            ConvertToComplementaryLinkAndRaiseLinkChanged(PartialLinkInfo.CreateFromSegment(segmentId));
         }
 
-        private void ConvertToComlementaryLinkAndRaiseLinkChanged(PartialLinkInfo changedLinkInfo)
+        private void ConvertToComplementaryLinkAndRaiseLinkChanged(PartialLinkInfo changedLinkInfo)
         {
             PartialLinkInfo fullChangedLinkInfo = changedLinkInfo;
 
@@ -344,7 +344,7 @@ namespace Jalvivex.ClientTerminal.Part.Level2Form
         {
             model.LinkInfo = newLinkInfo;
             RaiseCaptionChanged();
-            ConvertToComlementaryLinkAndRaiseLinkChanged(newLinkInfo);
+            ConvertToComplementaryLinkAndRaiseLinkChanged(newLinkInfo);
 
             tickerPanelPresenter.SetTicker(newLinkInfo.Ticker);
 

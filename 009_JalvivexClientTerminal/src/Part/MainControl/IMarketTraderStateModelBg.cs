@@ -16,7 +16,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
         void OnExecutionServicePositionChanged(object sender, PositionChangedEventArgs e);
         
         [IsAsync]
-        void OnStsResetOccured(object sender, EventArgs e);
+        void OnStsResetOccurred(object sender, EventArgs e);
         
         [IsAsync]
         void OnBuyingPowerProviderBpChanged(object sender, EventArgs e);

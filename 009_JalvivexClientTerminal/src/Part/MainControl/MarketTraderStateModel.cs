@@ -76,7 +76,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 
          // These segmentTraderState events are subscribed on a background thread
          segmentTraderState.PositionUpdated += backgroundResolver.OnPositionUnrealizedChanged;
-         segmentTraderState.ResetOccurred += backgroundResolver.OnStsResetOccured;
+         segmentTraderState.ResetOccurred += backgroundResolver.OnStsResetOccurred;
 
          // Owned by this model and disposed in Dispose, after its events have been detached.
          buyingPowerProvider = new UserSegmentBuyingPowerProvider(segmentTraderState, traderParametersProvider);
@@ -94,7 +94,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
          segmentTraderState.PositionChanged -= OnMarketTraderStatePositionChanged;
          segmentTraderState.RiskStatusChanged -= OnMarketTraderStateRiskStatusChanged;
          segmentTraderState.PositionUpdated -= backgroundResolver.OnPositionUnrealizedChanged;
-         segmentTraderState.ResetOccurred -= backgroundResolver.OnStsResetOccured;
+         segmentTraderState.ResetOccurred -= backgroundResolver.OnStsResetOccurred;
          buyingPowerProvider.OnBpChanged -= backgroundResolver.OnBuyingPowerProviderBpChanged;
          buyingPowerProvider.OnBpSettingsChanged -= backgroundResolver.OnBuyingPowerProviderBpSettingsChanged;
 
@@ -119,7 +119,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
       /// After a reset every position figure may have changed, so the full set of properties is
       /// refreshed.
       /// </summary>
-      void IMarketTraderStateModelBg.OnStsResetOccured(object sender, EventArgs e)
+      void IMarketTraderStateModelBg.OnStsResetOccurred(object sender, EventArgs e)
       {
          NotifyPositionPropertiesChanged();
       }

@@ -84,7 +84,7 @@ namespace Jalvivex.ClientTerminal.Part.MainForm
 
 		public virtual MainFormModel Model => model;
 
-		public virtual ICommand TooggleCollapsedCommand => toggleCollapsedCommand;
+		public virtual ICommand ToggleCollapsedCommand => toggleCollapsedCommand;
 
 		public bool IsCollapsed => isCollapsed;
 

@@ -18,7 +18,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 		/// <summary>
 		/// When true, symbols that SetTickerInternal rejects raise no events.
 		/// </summary>
-		readonly bool doNotPropogateInvalidSymbols;
+		readonly bool doNotPropagateInvalidSymbols;
 
 		/// <summary>
 		/// Flag used to avoid ticker changed event be raised.
@@ -29,11 +29,11 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 		/// Constructs a new <see cref="TickerPanelPresenter"/> with a provided view instance.
 		/// </summary>
 		/// <param name="view">View to be used with the presenter.</param>
-		/// <param name="doNotPropogateInvalidSymbols">Skip event raising for invalid symbols.</param>
-		public TickerPanelPresenter(ITickerPanelView view, bool doNotPropogateInvalidSymbols = false)
+		/// <param name="doNotPropagateInvalidSymbols">Skip event raising for invalid symbols.</param>
+		public TickerPanelPresenter(ITickerPanelView view, bool doNotPropagateInvalidSymbols = false)
 		{
 			this.view = view;
-			this.doNotPropogateInvalidSymbols = doNotPropogateInvalidSymbols;
+			this.doNotPropagateInvalidSymbols = doNotPropagateInvalidSymbols;
 
 			view.Init(this);
 		}
@@ -94,7 +94,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 			if (newTicker == view.ViewModel.Ticker)
 				return;
 			
-			if (SetTickerInternal(newTicker) != TickerRejectReason.None && doNotPropogateInvalidSymbols)
+			if (SetTickerInternal(newTicker) != TickerRejectReason.None && doNotPropagateInvalidSymbols)
 				return;
 			
 			// Copy taken so a listener unsubscribing during the call cannot null the event between
@@ -117,7 +117,7 @@ namespace Jalvivex.ClientTerminal.Part.TickerPanel
 		{
 			// Enter passes ignoreDuplicate, so an unchanged symbol is still validated and raised
 			// again.
-			if (SetTickerInternal(newTicker, true) != TickerRejectReason.None && doNotPropogateInvalidSymbols)
+			if (SetTickerInternal(newTicker, true) != TickerRejectReason.None && doNotPropagateInvalidSymbols)
 				return;
 
 			var copy = TickerChangedOnEnter;

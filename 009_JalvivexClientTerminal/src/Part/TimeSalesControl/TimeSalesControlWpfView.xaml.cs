@@ -68,7 +68,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
                                          && PrintPrice.Visibility == Visibility.Collapsed
                                          && PrintSize.Visibility == Visibility.Collapsed
                                          && PrintTime.Visibility == Visibility.Collapsed;
-            bool quoteCollumnsCollapsed = BidPrice.Visibility == Visibility.Collapsed
+            bool quoteColumnsCollapsed = BidPrice.Visibility == Visibility.Collapsed
                                           && BidSize.Visibility == Visibility.Collapsed
                                           && BidTime.Visibility == Visibility.Collapsed
                                           && AskPrice.Visibility == Visibility.Collapsed
@@ -77,7 +77,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
             // This runs again on every single visibility change, so the filter always reflects the
             // current column state. It can therefore switch back on as soon as any one listed
             // column becomes visible.
-            viewModel.SetFilter(printColumnsCollapsed, quoteCollumnsCollapsed);
+            viewModel.SetFilter(printColumnsCollapsed, quoteColumnsCollapsed);
         }
 
         private void ApplySettings(ITimeSalesControlSettingsFrontend oldSettings,

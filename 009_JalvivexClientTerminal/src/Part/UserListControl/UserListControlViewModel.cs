@@ -139,7 +139,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 			_usersProvider = usersProvider;
 			
 			// Subscribed last, after every field the batch handler reads has been assigned.
-			_stsUpateDictionary.Dequeued += CheckUpdatesLoop;
+			_stsUpdateQueue.Dequeued += CheckUpdatesLoop;
 		}
 
 		private Guid SelectedSegmentId
@@ -155,7 +155,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 		/// CheckUpdatesLoop in batches so bursts of execution events do not rebuild rows one by
 		/// one.
 		/// </summary>
-		private readonly BufferedQueue<string> _stsUpateDictionary =
+		private readonly BufferedQueue<string> _stsUpdateQueue =
 			new BufferedQueue<string>(500);
 
 		private void CheckUpdatesLoop(object sender, DequeuedEventArgs<string> dequeuedEventArgs)
@@ -189,7 +189,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 		{
 			// The queue is disposed first so no batch runs while the handlers below are being
 			// detached.
-			_stsUpateDictionary.Dispose();
+			_stsUpdateQueue.Dispose();
 			_userService.UserAdded -= _backgroundResolver.OnUserServiceUserAdded;
 			_userService.UserChanged -= _backgroundResolver.OnUserServiceUserChanged;
 			_linkableExecutionQueryService.OrderUpdated -= _backgroundResolver.OnLinkableExecutionQueryServiceOrderUpdated;
@@ -509,7 +509,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 	    /// </summary>
 	    void IUserListControlViewModelBg.RebuildRows()
 		{
-			_stsUpateDictionary.Clear();
+			_stsUpdateQueue.Clear();
 
 			if (_userService == null) return;
 		
@@ -576,7 +576,7 @@ namespace Jalvivex.ClientTerminal.Part.UserListControl
 
 		private void UpdatePnlRelatedFields(string traderId)
 		{
-			_stsUpateDictionary.Enqueue(traderId);
+			_stsUpdateQueue.Enqueue(traderId);
 		}
 
 		void IUserListControlViewModelBg.OnLinkableExecutionQueryServicePositionUnrealizedChanged(object sender,

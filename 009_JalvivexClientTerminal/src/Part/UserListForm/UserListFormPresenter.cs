@@ -48,15 +48,15 @@ namespace Jalvivex.ClientTerminal.Part.UserListForm {
         // Called by the applier with null oldSettings on first apply; the unique id is then
         // treated as the previous persist id.
         private void ApplySettings(UserListFormSettings oldSettings, UserListFormSettings newSettings) {
-            var oldPeristId = oldSettings != null ? oldSettings.PersistId : uniqueId.ToString();
+            var oldPersistId = oldSettings != null ? oldSettings.PersistId : uniqueId.ToString();
 
             view.ApplySettings(newSettings);
 
             userListControlPresenter.ApplySettings(newSettings.DisplaySettings);
 
             //To reload positions save and restore positions
-            if (newSettings.PersistId != oldPeristId) {
-                RaisePersistIdChanged(oldPeristId, newSettings.PersistId, PersistIdChangeResponse.None);
+            if (newSettings.PersistId != oldPersistId) {
+                RaisePersistIdChanged(oldPersistId, newSettings.PersistId, PersistIdChangeResponse.None);
             }
 
             // Unsubscribe from the old settings before subscribing to the new so a replaced

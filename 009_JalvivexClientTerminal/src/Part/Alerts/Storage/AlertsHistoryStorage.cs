@@ -37,7 +37,7 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage
 
         #endregion
 
-        #region Fileds
+        #region Fields
 
         private readonly AlertRulesHistoryStorageSettings _settings;
         private readonly IAlertEventsProvider _eventsProvider;

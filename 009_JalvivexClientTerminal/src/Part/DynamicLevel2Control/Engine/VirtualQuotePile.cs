@@ -90,8 +90,8 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
 
         private void FirePileChanged(QuoteLine[] lines)
         {
-            var freezedHandler = PileChanged;
-            freezedHandler?.Invoke(this, new PileEventArgs(lines));
+            var handler = PileChanged;
+            handler?.Invoke(this, new PileEventArgs(lines));
         }
 
         /// <summary>

@@ -43,10 +43,10 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
         /// </summary>
         private void OnKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            int numpudMultiplier = ViewModel.SettingsApplier.Settings.NumPudMultiplier;
+            int numpadMultiplier = ViewModel.SettingsApplier.Settings.NumPudMultiplier;
             // A multiplier of zero turns the shortcut off. The key is left unhandled so it reaches
             // the focused editor as ordinary input.
-            if (numpudMultiplier == 0)
+            if (numpadMultiplier == 0)
             {
                 return;
             }
@@ -60,31 +60,31 @@ namespace Jalvivex.ClientTerminal.Part.SendOrderControl.WpfSendOrderControl
                     ViewModel.Model.Qty = 0;
                     break;
                 case Key.NumPad1:
-                    ViewModel.Model.Qty = 1*numpudMultiplier;
+                    ViewModel.Model.Qty = 1*numpadMultiplier;
                     break;
                 case Key.NumPad2:
-                    ViewModel.Model.Qty = 2 * numpudMultiplier;
+                    ViewModel.Model.Qty = 2 * numpadMultiplier;
                     break;
                 case Key.NumPad3:
-                    ViewModel.Model.Qty = 3 * numpudMultiplier;
+                    ViewModel.Model.Qty = 3 * numpadMultiplier;
                     break;
                 case Key.NumPad4:
-                    ViewModel.Model.Qty = 4 * numpudMultiplier;
+                    ViewModel.Model.Qty = 4 * numpadMultiplier;
                     break;
                 case Key.NumPad5:
-                    ViewModel.Model.Qty = 5 * numpudMultiplier;
+                    ViewModel.Model.Qty = 5 * numpadMultiplier;
                     break;
                 case Key.NumPad6:
-                    ViewModel.Model.Qty = 6 * numpudMultiplier;
+                    ViewModel.Model.Qty = 6 * numpadMultiplier;
                     break;
                 case Key.NumPad7:
-                    ViewModel.Model.Qty = 7 * numpudMultiplier;
+                    ViewModel.Model.Qty = 7 * numpadMultiplier;
                     break;
                 case Key.NumPad8:
-                    ViewModel.Model.Qty = 8 * numpudMultiplier;
+                    ViewModel.Model.Qty = 8 * numpadMultiplier;
                     break;
                 case Key.NumPad9:
-                    ViewModel.Model.Qty = 9 * numpudMultiplier;
+                    ViewModel.Model.Qty = 9 * numpadMultiplier;
                     break;
                 default:
                     e.Handled = false;

@@ -145,16 +145,16 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.CoordinateMgm
                     return;
                 }
 
-                var newCoodinates = new List<CoordinateValueRecord>(coordinates.Count -
+                var newCoordinates = new List<CoordinateValueRecord>(coordinates.Count -
                                                                     removedCoordinatesInfo.Count + 128);
                 foreach (var record in coordinates)
                 {
                     if (!record.HasNoOwners)
                     {
-                        newCoodinates.Add(record);
+                        newCoordinates.Add(record);
                     }
                 }
-                coordinates = newCoodinates;
+                coordinates = newCoordinates;
                 lock (collectionSync)
                 {
                     foreach (var managedCollection in collections)

@@ -343,7 +343,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
             // Capacity estimate at 1.5 times the expected tick count; the lists grow past it if
             // needed.
             int maxMajors = (int)(visibleRange.Diff / Math.Max(majorDelta, 1.0) * 1.5);
-            var majorTickIndecies = new List<int>(maxMajors);
+            var majorTickIndices = new List<int>(maxMajors);
             var majorTickValuesList = new List<DateTime>(maxMajors);
 
             PointData[] pointDataCache;
@@ -388,14 +388,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
                 // then, a later point on a rounder boundary replaces the tick just placed, which
                 // moves the label onto the best boundary in that stretch.
                 if (lastMajorIndex == -1 || (nextPoint.Index - lastMajorIndex) >= majorDelta) {
-                    majorTickIndecies.Add(nextPoint.Index);
+                    majorTickIndices.Add(nextPoint.Index);
                     majorTickValuesList.Add(RoundNextValue(nextPoint, newRating));
                     bestMajorIndex++;
                     bestRating = newRating;
                     lastMajorIndex = nextPoint.Index;
                 }
                 else if (bestRating < newRating) {
-                    majorTickIndecies[bestMajorIndex] = nextPoint.Index;
+                    majorTickIndices[bestMajorIndex] = nextPoint.Index;
                     majorTickValuesList[bestMajorIndex] = RoundNextValue(nextPoint, newRating);
                     bestRating = newRating;
                     // Moving lastMajorIndex to the replacement measures the next spacing from the
@@ -405,10 +405,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
                 prevPoint = nextPoint;
             }
 
-            majorTickCoords = new float[majorTickIndecies.Count];
+            majorTickCoords = new float[majorTickIndices.Count];
             var vali = 0;
-            for (int i = 0; i < majorTickIndecies.Count; i++)
-                majorTickCoords[vali++] = (float) coordCalc.GetCoordinate(majorTickIndecies[i]);
+            for (int i = 0; i < majorTickIndices.Count; i++)
+                majorTickCoords[vali++] = (float) coordCalc.GetCoordinate(majorTickIndices[i]);
 
             majorTickValues = new double[majorTickValuesList.Count];
             for (int i = 0; i < majorTickValuesList.Count; i++)

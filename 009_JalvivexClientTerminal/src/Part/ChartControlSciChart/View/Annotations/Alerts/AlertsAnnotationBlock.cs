@@ -163,7 +163,7 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ale
             Unsubscribe();
         }
 
-        #region Subscribtions
+        #region Subscriptions
 
         #region Context Subscription
 
