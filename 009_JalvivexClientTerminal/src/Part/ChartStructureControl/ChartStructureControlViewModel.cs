@@ -220,14 +220,14 @@ namespace Jalvivex.ClientTerminal.Part.ChartStructureControl
         private void AnnotationRemoval(PanelSettingsViewModel viewModel, string ticker)
         {
             // Remove item from collection subscriptions
-            if (!annotationSubscriptions.TryGetValue(ticker, out var ss) || !ss.TryGetValue(viewModel.Settings, out DelegateCollectionSubscriptionHelper<IAnnotationSettings> h))
+            if (!annotationSubscriptions.TryGetValue(ticker, out var panelSubscriptions) || !panelSubscriptions.TryGetValue(viewModel.Settings, out DelegateCollectionSubscriptionHelper<IAnnotationSettings> subscription))
                 return;
             // Remove collection subscription
-            ss.Remove(viewModel.Settings);
+            panelSubscriptions.Remove(viewModel.Settings);
             // Dispose subscription helper
-            h.Dispose();
+            subscription.Dispose();
             // Remove ticker
-            if (ss.Count == 0)
+            if (panelSubscriptions.Count == 0)
             {
                 annotationSubscriptions.Remove(ticker);
             }

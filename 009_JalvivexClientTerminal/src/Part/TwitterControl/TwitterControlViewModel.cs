@@ -112,9 +112,9 @@ namespace Jalvivex.ClientTerminal.Part.TwitterControl
 
 			UnsubscribeFrom(innerSymbolUpcase);
 
-			string k;
+			string innerSymbol;
 			// An unresolvable ticker subscribes with an empty symbol rather than none.
-			innerSymbolUpcase = SymbolUtils.TryGetInnerSymbol(newTicker, out k) ? k.ToUpper() : string.Empty;
+			innerSymbolUpcase = SymbolUtils.TryGetInnerSymbol(newTicker, out innerSymbol) ? innerSymbol.ToUpper() : string.Empty;
 
 			ticker = newTicker;
 			RaisePropertyChanged(() => Ticker);

@@ -182,10 +182,10 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
                 // Whole minutes since DateTime.MinValue (10,000 ticks per ms); minute and hour
                 // come from this count, not from source.Minute, so they match the tick value
                 // exactly.
-                long num1 = source.Ticks / 10000L / 1000L / 60L;
-                Minute = (byte) (num1 % 60L);
-                long num2 = num1 / 60L;
-                Hour = (byte) (num2 % 24L);
+                long totalMinutes = source.Ticks / 10000L / 1000L / 60L;
+                Minute = (byte) (totalMinutes % 60L);
+                long totalHours = totalMinutes / 60L;
+                Hour = (byte) (totalHours % 24L);
                 Year = (ushort) source.Year;
                 Month = (byte) source.Month;
                 WeekOfYear = (byte) calendar.GetWeekOfYear(source, CalendarWeekRule.FirstDay,
@@ -406,9 +406,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Utils {
             }
 
             majorTickCoords = new float[majorTickIndices.Count];
-            var vali = 0;
+            var coordIndex = 0;
             for (int i = 0; i < majorTickIndices.Count; i++)
-                majorTickCoords[vali++] = (float) coordCalc.GetCoordinate(majorTickIndices[i]);
+                majorTickCoords[coordIndex++] = (float) coordCalc.GetCoordinate(majorTickIndices[i]);
 
             majorTickValues = new double[majorTickValuesList.Count];
             for (int i = 0; i < majorTickValuesList.Count; i++)
