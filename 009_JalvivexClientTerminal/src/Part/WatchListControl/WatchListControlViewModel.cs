@@ -415,8 +415,7 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
                     {
                         // NewIndex is used both to read the settings item and to place the row,
                         // keeping both lists aligned.
-                        var tmp = Settings.Items[e.NewIndex];
-                        uiResolver.InsertTickerIntoModel(e.NewIndex, tmp.Ticker);
+                        uiResolver.InsertTickerIntoModel(e.NewIndex, Settings.Items[e.NewIndex].Ticker);
                         break;
                     }
                 case ListChangedType.ItemDeleted:
