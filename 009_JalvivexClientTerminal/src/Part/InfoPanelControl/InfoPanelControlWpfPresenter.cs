@@ -45,8 +45,7 @@ namespace Jalvivex.ClientTerminal.Part.InfoPanelControl
         }
 
         /// <summary>
-        /// Settings are passed to the view model through its ISettingsAware interface; the cast
-        /// throws if it does not implement it.
+        /// Settings are passed to the view model through its ISettingsAware interface.
         /// </summary>
         public void ApplySettings(IInfoPanelControlSettingsFrontend settings)
         {

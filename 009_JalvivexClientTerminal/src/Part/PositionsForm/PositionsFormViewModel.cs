@@ -219,8 +219,7 @@ namespace Jalvivex.ClientTerminal.Part.PositionsForm
         }
 
         /// <summary>
-        /// Assumes the frontend is a DataGridSettings whose columns implement ISettingsBindingList;
-        /// any other type fails the cast.
+        /// Assumes the frontend is a DataGridSettings; any other type fails the cast.
         /// </summary>
         private ObservableCollectionAsyncProxy<DataGridColumnSettings> GetGridSettings(IDataGridSettingsFrontend frontend)
         {

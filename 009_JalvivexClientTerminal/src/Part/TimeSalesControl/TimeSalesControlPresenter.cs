@@ -42,7 +42,7 @@ namespace Jalvivex.ClientTerminal.Part.TimeSalesControl
 		#region Settings
 
 		/// <summary>
-		/// The view must implement ISettingsAware for this settings type, or the cast throws.
+		/// Forwards the settings to the view.
 		/// </summary>
 		public void ApplySettings(ITimeSalesControlSettingsFrontend newSettings)
 		{
