@@ -53,12 +53,13 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 					lock (incomingMessages)
 					{
 						// When the queue is full, the message is dropped unless the behavior says
-						// to close the connection.
+						// to close the connection. After closing, the messages already queued are
+						// still drained below, which also clears processingIncomingMessages.
 						if (!incomingMessages.Enqueue(msg))
 							if (ReceiveQueueOverflowBehavior == ReceiveQueueOverflowBehavior.CloseSocket)
 							{
 								Close();
-								return;
+								break;
 							}
 
 						// Only the thread that sets processingIncomingMessages drains the queue,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -7,11 +8,13 @@ using System.Text;
 using System.Threading.Tasks;
 using Jalvivex.Common.Transport.Channels;
 using Jalvivex.Common.Transport.Interface;
+using Jalvivex.Common.Transport.Interface.Util;
 using Jalvivex.Common.Transport.Tcp.Modern2;
 using Jalvivex.Common.Transport.Tcp.Modern2.Util;
 using Jalvivex.Config.Reader.Dummy;
 using Jalvivex.Config.Reader.Impl.Inpc;
 using SocketSlim.ChannelWrapper;
+using SocketSlim.Client;
 using Xunit;
 
 namespace Jalvivex.Tests.Transport
@@ -117,6 +120,43 @@ namespace Jalvivex.Tests.Transport
 				client.Close();
 				server.StopListening();
 			}
+		}
+
+		/// <summary>A socket whose received bytes the test supplies, framed as the peer would send them.</summary>
+		private class FedSocket : ISocketChannel
+		{
+			public EndPoint RemoteEndPoint => null;
+			public ChannelSettingsAndStats SettingsAndStats { get; } = new ChannelSettingsAndStats();
+			public void Send(byte[] data) { }
+			public void Close() { }
+			public event BytesReceivedHandler BytesReceived;
+			public event EventHandler Closed;
+			public event EventHandler<ExceptionEventArgs> Error;
+			public void Receive(params string[] texts) =>
+				BytesReceived(this, texts.SelectMany(t => BitConverter.GetBytes(t.Length).Concat(Encoding.UTF8.GetBytes(t))).ToArray());
+		}
+
+		private class ReattachedChannel : NamedSocketChannel
+		{
+			public ReattachedChannel(ISocketChannel socketChannel) : base(socketChannel) { }
+			public void Attach(ISocketChannel socketChannel) => SetSocketChannel(socketChannel);
+		}
+
+		[Fact]
+		public void AChannelClosedOnReceiveQueueOverflowDeliversOnItsNextSocket()
+		{
+			var first = new FedSocket();
+			var channel = new ReattachedChannel(first) { MaxReceiveQueueLength = 1, ReceiveQueueOverflowBehavior = ReceiveQueueOverflowBehavior.CloseSocket };
+			var received = new List<string>();
+			channel.MessageReceived += (c, m) => received.Add(Encoding.UTF8.GetString(m));
+
+			// The second packet of one read overflows the queue, which closes the socket.
+			first.Receive("a", "b");
+			var second = new FedSocket();
+			channel.Attach(second);
+			second.Receive("c");
+
+			Assert.Contains("c", received);
 		}
 
 		private class TokenizerSettings : IStreamTokenizerSettingsProvider
