@@ -110,6 +110,7 @@ namespace Jalvivex.Risks.BuyingPower
 
             switch (order.OrderType)
             {
+                case OrderType.Limit:
                 case OrderType.PegMidPoint:
                 case OrderType.MidPrime:
                 case OrderType.Pegged:

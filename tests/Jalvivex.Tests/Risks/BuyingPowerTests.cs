@@ -68,5 +68,17 @@ namespace Jalvivex.Tests.Risks
 			level1.Quote = null;
 			Assert.Throws<Level1QuoteUndefinedException>(() => state.NewOrderBuyingPower(Order("b2", Side.Buy, 1)));
 		}
+
+		[Fact]
+		public void ALimitOrderCountsAtItsOwnPrice()
+		{
+			var level1 = new Level1 { Quote = new Level1Quote { Quote = new BidAskQuote { Symbol = "AAA~US",
+				Bid = new PriceSizeTime { Price = 9.9 }, Ask = new PriceSizeTime { Price = 10 } } } };
+			var buy = Order("b1", Side.Buy, 100);
+			buy.OrderType = OrderType.Limit;
+			buy.Price = 9.5;
+
+			Assert.Equal(950, new SpotMarketCalculator(level1, MajorMarkets.USMARKET).GetOrderBuyingPower(buy), 9);
+		}
 	}
 }
