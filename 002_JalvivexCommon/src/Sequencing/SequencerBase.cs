@@ -45,10 +45,10 @@ namespace Jalvivex.Common.Sequencing
 		private void Run()
 		{
 			state = SequencerState.Waiting;
-			// WaitAll is limited to 64 handles, and it throws on an STA thread.
-			WaitHandle.WaitAll(events);
 			try
 			{
+				// WaitAll is limited to 64 handles, and it throws on an STA thread.
+				WaitHandle.WaitAll(events);
 				state = SequencerState.Executing;
 				action.Invoke();
 				state = SequencerState.Completed;

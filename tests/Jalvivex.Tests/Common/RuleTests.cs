@@ -131,5 +131,15 @@ namespace Jalvivex.Tests.Common
 			Assert.Equal(SequencerState.Completed, sequencer.State);
 			Assert.Throws<ArgumentException>(() => new NamedSequencer("s", ran.Set, other));
 		}
+
+		[Fact]
+		public void ASequenceOfMoreStepsThanOneWaitCanTakeEndsFailed()
+		{
+			var steps = Enumerable.Range(0, 65).Select(_ => new Step()).ToArray();
+			var sequencer = new NamedSequencer("s", () => { }, steps);
+
+			Assert.True(sequencer.Join(20000));
+			Assert.Equal(SequencerState.Failed, sequencer.State);
+		}
 	}
 }
