@@ -96,6 +96,9 @@ namespace Jalvivex.ClientTerminal.Framework.Settings
 
             var cloned = (ISettingsBackend)this.MemberwiseClone();
             cloned.ClearEventHandlers();
+            // Registered before the properties are cloned, so a cycle back to this backend finds
+            // the unfinished clone instead of cloning again.
+            cloningContext.RegisterClonedReference(this, cloned);
             var backendTypeProps = cloned.GetType().GetProperties();
             foreach (var pi in backendTypeProps)
             {
@@ -139,9 +142,6 @@ namespace Jalvivex.ClientTerminal.Framework.Settings
                 }
             }
 
-            // Registered only after the properties are cloned, so a cycle back to this backend is
-            // not found in the context and gets cloned again.
-            cloningContext.RegisterClonedReference(this, cloned);
             return cloned;
         }
 

@@ -31,5 +31,23 @@ namespace Terminal.Tests.Framework.Settings
             Assert.Equal(MajorMarkets.USMARKET, (MajorMarkets)link.SegmentOrMarket);
             Assert.True(link.IsValid());
         }
+
+        private class NodeBackend : AbstractSettingsBackend
+        {
+            public NodeBackend Parent { get; set; }
+            public NodeBackend Child { get; set; }
+        }
+
+        [Fact]
+        public void ACloneOfABackendWhoseChildPointsBackKeepsThatLinkInTheClone()
+        {
+            var parent = new NodeBackend();
+            parent.Child = new NodeBackend { Parent = parent };
+
+            var clone = (NodeBackend)parent.Clone();
+
+            Assert.NotSame(parent, clone);
+            Assert.Same(clone, clone.Child.Parent);
+        }
     }
 }
