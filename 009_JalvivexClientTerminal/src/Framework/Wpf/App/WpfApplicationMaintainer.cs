@@ -187,10 +187,12 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.App
 
             // WPF requires an STA thread, and the apartment must be set before Start.
             _applicationThread.SetApartmentState(ApartmentState.STA);
-            _applicationThread.Start();
 
+            // The thread starts under the lock, so its pulse can only run once Wait has released
+            // the lock and cannot be lost.
             lock (_initSync)
             {
+                _applicationThread.Start();
                 Monitor.Wait(_initSync);
             }
         }
