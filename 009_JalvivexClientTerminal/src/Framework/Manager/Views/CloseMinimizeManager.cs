@@ -153,13 +153,14 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
     /// </summary>
     private void OnCloseWindowCalled(Message message)
     {
+      var closingToken = oneWindowClosingTaskToken.Token;
       var closingTask = Task.Factory.StartNew(() =>
                                               {
                                                 Thread.Sleep(150);
                                                 // A cancelled token means a burst of requests was
                                                 // already handled by the caller below, so this
                                                 // delayed close does nothing.
-                                                if (oneWindowClosingTaskToken.Token.IsCancellationRequested) return;
+                                                if (closingToken.IsCancellationRequested) return;
                                                 var closingWindow = stickers.Keys.FirstOrDefault(sticker => sticker.Handle == message.HWnd);
                                                 if (closingWindow != null)
                                                 {
@@ -184,6 +185,13 @@ namespace Jalvivex.ClientTerminal.Framework.Manager.Views
           var closingWindow = stickers.Keys.FirstOrDefault(sticker => sticker.Handle == message.HWnd);
           if (closingWindow != null && message.HWnd == mainWindow.Handle)
             CloseMainWindowWithQuestion(mainWindow);
+          else
+          {
+            // The burst's tasks keep the cancelled token they started with; a fresh token and an
+            // empty list let the next single request close its window again.
+            oneWindowClosingTaskToken = new CancellationTokenSource();
+            closingRequests.Clear();
+          }
         }
       }
     }
