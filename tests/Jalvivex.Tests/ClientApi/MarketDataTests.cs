@@ -199,9 +199,10 @@ namespace Jalvivex.Tests.ClientApi
 			public DailyBars(OhlcProviderSettings settings) : base(settings) { }
 
 			public OhlcDataPoint[] Bars;
+			public Exception Failure;
 
 			public override CancelableTask<IDataResult<DateTime, OhlcDataPoint>> GetData(DateTime from, DateTime to) =>
-				new CancelableTask<IDataResult<DateTime, OhlcDataPoint>>(
+				new CancelableTask<IDataResult<DateTime, OhlcDataPoint>>(Failure != null ? Task.FromException<IDataResult<DateTime, OhlcDataPoint>>(Failure) :
 					Task.FromResult<IDataResult<DateTime, OhlcDataPoint>>(new DataResult<DateTime, OhlcDataPoint>(DataResultType.Success, Bars)), new CancellationTokenSource());
 
 			public override IDisposable SubscribeForUpdates(Action<IPointUpdateData<DateTime, OhlcDataPoint>> pointHandler) => throw new NotSupportedException();
@@ -228,6 +229,15 @@ namespace Jalvivex.Tests.ClientApi
 			bars.Bars = bars.Bars.Take(2).ToArray();
 			Assert.Equal(6, service.RequestYesterdayClosePriceAsync("AAPL~US").Result);
 			Assert.Null(service.RequestYesterdayClosePriceAsync("AAPL").Result);
+		}
+
+		[Fact]
+		public void YesterdaysCloseOfAFailedHistoryRequestIsNull()
+		{
+			var service = new YesterdayClosePriceService(new Manager { Provider = new DailyBars(default) { Failure = new TimeoutException() } });
+			var close = service.RequestYesterdayClosePriceAsync("AAPL~US");
+			Assert.True(close.Wait(20000));
+			Assert.Null(close.Result);
 		}
 	}
 }

@@ -71,10 +71,11 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
 
         private void CalculateYesterdayCloseFromOhlc(Task<IDataResult> task, TaskCompletionSource<double?> tcs)
         {
-            var history = task.Result.Data.ToList();
+            var history = task.Status == TaskStatus.RanToCompletion ? task.Result.Data?.ToList() : null;
 
-            // No bars in the range gives null rather than a price.
-            if (history.Count == 0)
+            // A failed, cancelled or timed-out request, like no bars in the range, gives null
+            // rather than a price.
+            if (history == null || history.Count == 0)
             {
                 tcs.TrySetResult(null);
             }
