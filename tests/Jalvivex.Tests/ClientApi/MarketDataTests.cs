@@ -239,5 +239,14 @@ namespace Jalvivex.Tests.ClientApi
 			Assert.True(close.Wait(20000));
 			Assert.Null(close.Result);
 		}
+
+		[Fact]
+		public void YesterdaysCloseIsNullWhenOnlyTodayHasABar()
+		{
+			var bars = new DailyBars(default) { Bars = new[] { new OhlcDataPoint(DateTime.Today, 8, 8, 8, 8) } };
+			var close = new YesterdayClosePriceService(new Manager { Provider = bars }).RequestYesterdayClosePriceAsync("AAPL~US");
+			Assert.True(close.Wait(20000));
+			Assert.Null(close.Result);
+		}
 	}
 }

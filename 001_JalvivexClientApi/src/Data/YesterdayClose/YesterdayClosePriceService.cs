@@ -73,9 +73,9 @@ namespace Jalvivex.ClientApi.Data.YesterdayClose
         {
             var history = task.Status == TaskStatus.RanToCompletion ? task.Result.Data?.ToList() : null;
 
-            // A failed, cancelled or timed-out request, like no bars in the range, gives null
-            // rather than a price.
-            if (history == null || history.Count == 0)
+            // A failed, cancelled or timed-out request, like no bars before today in the range,
+            // gives null rather than a price.
+            if (history == null || history.Count == 0 || history.Count == 1 && history[0].X.Date == DateTime.Today)
             {
                 tcs.TrySetResult(null);
             }
