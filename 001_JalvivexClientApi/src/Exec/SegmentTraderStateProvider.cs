@@ -139,10 +139,10 @@ namespace Jalvivex.ClientApi.Exec
 
                     return sts;
                 }
-            }
 
-            // Created is raised outside the lock, after the state is visible to Find.
-            RaiseCreated(sts);
+                // Created is raised under the lock, after the state is visible to Find.
+                RaiseCreated(sts);
+            }
 
             return sts;
         }

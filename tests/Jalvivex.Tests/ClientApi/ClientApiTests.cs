@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Castle.MicroKernel;
 using Castle.Windsor;
@@ -38,12 +39,40 @@ namespace Jalvivex.Tests.ClientApi
 			public IWindsorContainer Windsor => Container;
 		}
 
-		private class CurrentUserParameters : ICurrentUserParametersProvider<ImmutableTradingParameters>
+		private class CurrentUserParameters : ICurrentUserParametersProvider<ImmutableTradingParameters>, IParametersProvider<ImmutableTradingParameters>
 		{
 			public ImmutableTradingParameters Parameters;
 			public event EventHandler<ParametersChangedEventArgs<ImmutableTradingParameters>> ParametersChanged;
 			public List<ImmutableTradingParameters> GetAllParameters() => new List<ImmutableTradingParameters> { Parameters };
 			public ImmutableTradingParameters FindParameters(Guid segmentId) => Parameters;
+			public List<ImmutableTradingParameters> GetAllParameters(string login) => GetAllParameters();
+			public ImmutableTradingParameters FindParameters(string login, Guid segmentId) => Parameters;
+		}
+
+		// A trader state that runs Announcing when its key is first read, as the registry does while it announces the state.
+		public class AnnouncedSts : DispatchProxy
+		{
+			public SegmentMarketAndLogin Key;
+			public Action Announcing;
+
+			protected override object Invoke(MethodInfo method, object[] args)
+			{
+				if (method.Name == "get_SegmentMarketAndLogin") Interlocked.Exchange(ref Announcing, null)?.Invoke();
+				return method.Name == "get_TraderName" ? Key.Login : (object)Key;
+			}
+		}
+
+		private class AnnouncedStsFactory : IGenericTraderStateFactory<IClientTraderState>
+		{
+			public Action Announcing;
+
+			public IClientTraderState CreateInstance(SegmentMarketAndLogin key, ITradingParameters parameters)
+			{
+				var sts = DispatchProxy.Create<IClientTraderState, AnnouncedSts>();
+				((AnnouncedSts)(object)sts).Key = key;
+				((AnnouncedSts)(object)sts).Announcing = Announcing;
+				return sts;
+			}
 		}
 
 		private class Metrics : List<(string Name, double Value)>, IMetricsSender
@@ -103,6 +132,23 @@ namespace Jalvivex.Tests.ClientApi
 
 			var order = new Order { Id = "o1", TraderId = "t1", Symbol = "AAA~US", SegmentId = segment, Side = Side.Buy, Qty = 100, OrderType = OrderType.Market };
 			Assert.Equal(RejectReasons.OrderNotAllowedForTrader, risk.Validate(order).Reason);
+		}
+
+		[Fact]
+		public void TraderStateSubscribedToWhileItIsAnnouncedReachesTheSubscriberOnce()
+		{
+			var segment = TradingMarkets.RealUSMARKET.ToGuid();
+			var parameters = new CurrentUserParameters { Parameters = new ImmutableTradingParameters("t1", "1", "es", segment, 1000, 500, 100, 300, 200, 3, 1.5, RiskManagementStyle.Intraday, 0, true, 0) };
+			var factory = new AnnouncedStsFactory();
+			var registry = new SegmentTraderStateProvider(factory, new SegmentInfoProvider(), parameters);
+			var seen = 0;
+			var subscriber = new Thread(() => registry.SubscribeOnSts(sts => Interlocked.Increment(ref seen), "t1"));
+			// Another thread subscribes for the trader just as the new state is announced.
+			factory.Announcing = () => { subscriber.Start(); subscriber.Join(1000); };
+
+			Assert.NotNull(registry.FindOrCreate(new SegmentMarketAndLogin(segment, MajorMarkets.USMARKET, "t1")));
+			Assert.True(subscriber.Join(20000));
+			Assert.Equal(1, seen);
 		}
 
 		[Fact]
