@@ -149,6 +149,7 @@ namespace Jalvivex.ClientApi.Data
         public void HandleMarketPrint(MarketPrint message)
         {
             var symbol = message.Symbol;
+            Level1Quote quote;
             lock (_level1Cache)
             {
                 // Prints for tickers that are not enabled are ignored.
@@ -161,13 +162,14 @@ namespace Jalvivex.ClientApi.Data
                     return;
                 }
 
-                _level1Cache[symbol].LastPrint = message;
+                quote = _level1Cache[symbol];
+                quote.LastPrint = message;
             }
 
-            // The cache entry is read again after the lock is released, so a concurrent Disable or
-            // new snapshot can change which quote is passed.
+            // The quote updated under the lock is the one passed, even if a concurrent Disable or
+            // new snapshot has changed the cache entry since.
             HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.MarketPrint, PricesChangeType.MarketPrintChanged,
-                                                             _level1Cache[symbol], symbol.GetMarket()));
+                                                             quote, symbol.GetMarket()));
         }
 
         public void HandleLevel1Quote(Level1Quote message)
@@ -203,6 +205,7 @@ namespace Jalvivex.ClientApi.Data
         public void HandleBidAskQuote(BidAskQuote message, BidAskDirection direction)
         {
             var symbol = message.Symbol;
+            Level1Quote quote;
             lock (_level1Cache)
             {
                 {
@@ -214,12 +217,13 @@ namespace Jalvivex.ClientApi.Data
                         return;
                     }
 
-                    _level1Cache[symbol].Quote = message;
+                    quote = _level1Cache[symbol];
+                    quote.Quote = message;
                 }
             }
 
             HandleQuoteUpdateEvent(new QuoteUpdatedEventArgs(message.Symbol, QuoteUpdateType.BidAsk, PricesChangeType.BidAskChanged,
-                                                             _level1Cache[symbol], symbol.GetMarket()));
+                                                             quote, symbol.GetMarket()));
         }
 
         public void HandleImbalanceUpdate(NYSEImbalanceUpdate message)

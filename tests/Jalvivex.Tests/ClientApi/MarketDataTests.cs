@@ -132,6 +132,23 @@ namespace Jalvivex.Tests.ClientApi
 			Assert.Equal(3, changes.Count);
 		}
 
+		[Fact]
+		public void Level1CacheSendsPrintsOnWhileAnotherThreadDisablesTheTicker()
+		{
+			var cache = new BasicLevel1Cache();
+			cache.Subscribe("AAPL~US", (s, e) => { });
+			var print = new MarketPrint { Symbol = "AAPL~US", Price = 10 };
+			using var stop = new CancellationTokenSource(2000);
+			var prints = Task.Run(() => { while (!stop.IsCancellationRequested) cache.HandleMarketPrint(print); });
+			while (!stop.IsCancellationRequested)
+			{
+				cache.Enable("AAPL~US");
+				cache.HandleLevel1Quote(new Level1Quote { Quote = new BidAskQuote { Symbol = "AAPL~US" } });
+				cache.Disable("AAPL~US");
+			}
+			prints.Wait();
+		}
+
 		private static PriceSizeTime Half(double price, long size) => new PriceSizeTime { Price = price, Size = size };
 
 		private static L2QuoteUpdatePart Part(bool bid, double price, long size, int index = 0) =>
