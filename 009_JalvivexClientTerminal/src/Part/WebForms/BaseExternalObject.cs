@@ -1,6 +1,7 @@
 namespace Jalvivex.ClientTerminal.Part.WebForms
 {
     using Jalvivex.ClientTerminal.Framework.Manager.Views;
+    using System;
     using System.Diagnostics;
     using System.Runtime.InteropServices;
 
@@ -14,9 +15,16 @@ namespace Jalvivex.ClientTerminal.Part.WebForms
             this.Window.Close();
         }
 
+        /// <summary>
+        /// Page script calls this, so only an absolute http or https address is handed to the
+        /// shell; anything else is refused.
+        /// </summary>
         public void OpenExternalBrowser(string url)
         {
-            Process.Start(url);
+            if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            {
+                Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
+            }
         }
     }
 }
