@@ -5,7 +5,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
 {
     /// <summary>
     /// Turns edges of Source into one-way writes. A rising edge sets SetSignal to true and a
-    /// falling edge writes false to ResetSignal. Neither signal is set back to its other value
+    /// falling edge sets ResetSignal to true. Neither signal is set back to its other value
     /// here.
     /// </summary>
     public class SignalingControlBehavior : Behavior<FrameworkElement>
@@ -72,7 +72,7 @@ namespace Jalvivex.ClientTerminal.Framework.Wpf.Services
             // Neg edge
             if ((bool)e.OldValue
                 && !(bool)e.NewValue)
-                sender.SetValue(ResetSignalProperty, false);
+                sender.SetValue(ResetSignalProperty, true);
         }
     }
 }
