@@ -43,11 +43,11 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order.DesignOrderCommandPa
             }
         }
 
-        public OrderCommandParameters Parameters
+        public HotkeyBindingItemViewModel Parameters
         {
             get
             {
-                return (OrderCommandParameters)this.GetValue(ParametersProperty);
+                return (HotkeyBindingItemViewModel)this.GetValue(ParametersProperty);
             }
 
             set
