@@ -90,5 +90,52 @@ namespace Terminal.Tests.Framework
             return Run(new CancelAllBestsCommand(router, user, mode)) + " | "
                 + Run(new CancelBestBuysCommand(router, user, mode), new CancelBestSellsCommand(router, user, mode));
         }
+
+        /// <summary>
+        /// A market order hotkey with best-price sources sends its order although the ticker has no level 1 quote yet,
+        /// since a market order takes no price.
+        /// </summary>
+        [Fact]
+        public void AMarketHotkeySendsWithoutALevelOneQuote()
+        {
+            Assert.Equal("True Market Buy 100", DesktopContext.Run(typeof(HotkeysTests), nameof(MarketSentWithoutQuote)));
+        }
+
+        public static string MarketSentWithoutQuote()
+        {
+            OrderRequest sent = null;
+            var execution = Fake<IExecutionService>(i =>
+            {
+                if (i.Method.Name == nameof(IExecutionService.CreateOrderRequest))
+                    return new OrderRequest("o1", (string)i.Arguments[0], MajorMarkets.USMARKET, (System.Guid)i.Arguments[1]);
+                if (i.Method.Name == nameof(IExecutionService.SendOrder))
+                    sent = (OrderRequest)i.Arguments[0];
+                return null;
+            });
+            var level1 = Fake<Jalvivex.Risks.ILevel1Provider>(i =>
+            {
+                i.Arguments[2] = new Level1Quote { LotSize = 1 };
+                return true;
+            });
+            var command = new SendOrderCommand(level1, Fake<IExecutionServiceRouter>(i => execution), Fake<ICurrentUserService>(i => false),
+                Fake<ITradingModeIdentity>(i => TradingMode.Simulation), new Jalvivex.ClientApi.Service.SendOrderMetricsSender(Fake<Jalvivex.ClientApi.Service.IMetricsSender>()));
+            var parameters = new OrderCommandParameters
+            {
+                Mode = OrderCommandMode.Place,
+                Side = OrderCommandSide.Buy,
+                OrderType = OrderCommandType.Market,
+                QuantitySource = QuantitySource.FixedQuantity,
+                FixedQuantity = 100,
+                DisplayQuantitySource = QuantitySource.FixedQuantity,
+                FixedDisplayQuantity = 100,
+                DestinationSource = DestinationSource.Fixed,
+                FixedDestination = "NSDQ",
+                LimitPriceSource = PriceSource.BestAsk,
+                StopPriceSource = PriceSource.BestAsk
+            };
+            var chart = new GenericLinkContext(null, () => new LinkInfo("AAPL~US", MajorMarkets.USMARKET.ToSegmentOrMarket()));
+            var handled = command.SupportsContext(parameters, chart) && command.Execute(parameters, chart);
+            return handled + " " + sent?.OrderType + " " + sent?.Side + " " + sent?.Qty;
+        }
     }
 }

@@ -192,9 +192,9 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 					return false;
 				}
 
-				// Best-price sources dereference Quote in FillOrderInfoFromParams; this guard
-				// covers an explicit order type, and the one below covers the type inherited from
-				// the form.
+				// Order types that use a best-price source need Quote, while FillOrderInfoFromParams
+				// leaves such a price as it is without one; this guard covers an explicit order
+				// type, and the one below covers the type inherited from the form.
 				if (level1WithExtra.Quote == null &&
 				    (((parameters.OrderType == OrderCommandType.Limit || parameters.OrderType == OrderCommandType.LimitOnClose || parameters.OrderType == OrderCommandType.LimitOnOpen || parameters.OrderType == OrderCommandType.StopLimit)
 				     && (parameters.LimitPriceSource == PriceSource.BestAsk || parameters.LimitPriceSource == PriceSource.BestBid)) ||
@@ -296,14 +296,15 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 
 		/// <summary>
 		/// Overwrites only the fields whose source is not Default; all others keep the form's
-		/// values, or the fresh buffer's values when there is no form.
+		/// values, or the fresh buffer's values when there is no form. A best-price source is
+		/// skipped while there is no quote, as the order types that use it were refused before.
 		/// </summary>
 		private void FillOrderInfoFromParams(OrderCommandParameters parameters, Level1Quote level1Quote, IOrderParametersInfo orderParameters, IPriceLevelContext priceLevelContext, ILevel2WindowContext level2WindowContext)
 		{
 			if (parameters.DestinationSource == DestinationSource.Fixed)
 				orderParameters.Destination = parameters.FixedDestination;
 
-			if (parameters.LimitPriceSource != PriceSource.Current)
+			if (parameters.LimitPriceSource != PriceSource.Current && (level1Quote.Quote != null || parameters.LimitPriceSource == PriceSource.ClickedLevel))
 			{
 				switch (parameters.LimitPriceSource) {
 					case PriceSource.BestAsk:
@@ -322,7 +323,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
 				orderParameters.SharePrice += (decimal) parameters.LimitPriceIncrement;
 			}
 
-			if (parameters.StopPriceSource != PriceSource.Current)
+			if (parameters.StopPriceSource != PriceSource.Current && (level1Quote.Quote != null || parameters.StopPriceSource == PriceSource.ClickedLevel))
 			{
 				switch (parameters.StopPriceSource) {
 					case PriceSource.BestAsk:
