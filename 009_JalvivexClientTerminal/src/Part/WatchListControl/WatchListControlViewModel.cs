@@ -545,9 +545,9 @@ namespace Jalvivex.ClientTerminal.Part.WatchListControl
                 Level1Row row;
                 if (tickersToRows.TryGetValue(update.Symbol, out row))
                 {
-                    double price = (double)update.Values[FilterParameter.LOW];
+                    double price = (double)update.Values[FilterParameter.Price];
 
-                    // Both checks use the LOW filter value; a new high lights first, then a new
+                    // Both checks use the price filter value; a new high lights first, then a new
                     // low after a further second.
                     if (row.SharesHigh < price)
                     {
