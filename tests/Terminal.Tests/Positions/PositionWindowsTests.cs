@@ -1,8 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Castle.DynamicProxy;
 using Jalvivex.ClientApi.Auth;
+using Jalvivex.ClientApi.Data;
 using Jalvivex.ClientApi.Exec;
+using Jalvivex.ClientApi.Exec.Events;
 using Jalvivex.ClientApi.Exec.State;
+using Jalvivex.ClientApi.Users;
 using Jalvivex.ClientTerminal.Framework.AutoNotify;
 using Jalvivex.ClientTerminal.Framework.Linkage.Execution;
 using Jalvivex.ClientTerminal.Framework.Settings;
@@ -10,11 +18,15 @@ using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
 using Jalvivex.ClientTerminal.Part.Alerts.View.Rules;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Alerts.Modifier;
+using Jalvivex.ClientTerminal.Part.CommonRowControl.Model;
 using Jalvivex.ClientTerminal.Part.CoverPositionsPanel;
 using Jalvivex.ClientTerminal.Part.PositionsControl;
+using Jalvivex.Common.Data.Generic;
 using Jalvivex.Common.Domain;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
+using Jalvivex.Common.Transport.Tcp.Messages.UsersInventory;
 using Jalvivex.Config.Enums;
+using Jalvivex.Risks;
 using Jalvivex.Risks.TraderState;
 using Terminal.Tests.Shell;
 using Xunit;
@@ -48,6 +60,34 @@ namespace Terminal.Tests.Positions
             viewModel.CoverSelectedPositions.Execute(null);
             calls.Add(viewModel.IsCoverSelectedButtonVisible + " " + viewModel.IsCoverAllButtonVisible);
             return calls.ToArray();
+        }
+
+        [Fact]
+        public void APositionOpenedWhileTheTableLoadsItsPositionsGetsARow()
+        {
+            Assert.Equal(new[] { "AAA~US" }, (string[])DesktopContext.Run(typeof(PositionWindowsTests), nameof(RowsAfterAChangeDuringTheLoad)));
+        }
+
+        public static string[] RowsAfterAChangeDuringTheLoad()
+        {
+            // the table's view model makes a WPF collection view when constructed: it is taken unconstructed, and its
+            // background and UI calls run at once on the test's thread
+            var table = (PositionsControlWpfViewModel)RuntimeHelpers.GetUninitializedObject(new ProxyGenerator().ProxyBuilder.CreateClassProxyType(typeof(PositionsControlWpfViewModel), Type.EmptyTypes, ProxyGenerationOptions.Default));
+            var rows = new ObservableCollection<PositionRow>();
+            foreach (var (field, value) in new (string, object)[] { ("uiResolver", table), ("backgroundResolver", table), ("positions", rows),
+                ("rowsDictionary", new Dictionary<UserIdSegmentIdAndSymbol, PositionRow>()) })
+                typeof(PositionsControlWpfViewModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, value);
+            EventHandler<PositionChangedEventArgs> changed = null;
+            var unrealized = PositionUnrealized.Create("t1", "AAA~US", Segment, new PositionUnrealizedValues(10, 0, 0, 0, 0, 0), 0, 0);
+            // a position opens while the existing ones (none) are read
+            var query = Fake<ILinkableExecutionQueryService>(i => i.Method.Name == "add_PositionChanged" ? changed = (EventHandler<PositionChangedEventArgs>)i.Arguments[0]
+                : i.Method.Name != "GetPositions" ? null
+                : new Func<object>(() => { changed?.Invoke(null, new PositionChangedEventArgs(new Position { TraderId = "t1", SegmentId = Segment, Symbol = "AAA~US", Qnty = 100 }, unrealized)); return new List<IReadonlyPosition>(); })());
+            var parameters = new ImmutableTradingParameters("t1", "1", "es1", Segment, 0, 0, 0, 0, 0, 0, 0, RiskManagementStyle.Intraday, 0, false, 0);
+            table.ApplyServices(Fake<ILevel1PushProvider>(), query, PositionsTableMode.AllPositions, Fake<IResetExecutionService>(), Fake<IParametersProvider<ImmutableTradingParameters>>(i => parameters),
+                Fake<ICurrentUserService>(), Fake<INativeAccountIdProvider>(i => true), Fake<ITickerInfoProvider>(),
+                new ExecutionWarmUpService(null, Fake<IExecutionServerNameProvider>(i => false), Fake<IServersMultiplexor>(), null));
+            return rows.Select(r => r.Ticker).ToArray();
         }
 
         [Fact]

@@ -189,13 +189,13 @@ namespace Jalvivex.ClientTerminal.Part.PositionsControl
             // must re-read it.
             this.RaisePropertyChanged(() => this.IsManager);
 
-            // Existing positions are loaded before subscribing to change events; a change that
-            // arrives during the load is applied afterwards by the handler and overwrites the
-            // loaded values.
-            backgroundResolver.LoadExistingPosition();
+            // Change events are subscribed before the existing positions are loaded; both run in
+            // order on the background thread, so a change that arrives during the load is applied
+            // afterwards by the handler and overwrites the loaded values.
             executionQueryService.PositionChanged += backgroundResolver.OnExecutionQueryServicePositionChanged;
             executionQueryService.PositionUnrealizedChanged += backgroundResolver.OnExecutionQueryServicePositionUnrealizedChanged;
             resetExecutionService.ExecutionReset += backgroundResolver.OnResetExecutionServiceExecutionQueryReset;
+            backgroundResolver.LoadExistingPosition();
         }
 
         public override void Dispose()
