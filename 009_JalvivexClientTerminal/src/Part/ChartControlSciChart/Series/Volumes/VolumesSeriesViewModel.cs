@@ -154,8 +154,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
         {
             lock (volumesLock)
             {
-                // Cleared first, so volumesList holds only the points passed in here.
-                volumesList.Clear();
+                // A series emptied for a new snapshot still leaves the old bar types here, so they
+                // are cleared first; into a series that holds points the batch goes in at its index.
+                if (PointCount == 0) volumesList.Clear();
                 volumesList.InsertRange(index, list);
             }
             return base.InsertPoints(index, list, notify);
@@ -182,14 +183,16 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series.Volumes
 
         protected override void RemovePoint(VolumeDataPoint dataPoint)
         {
-            lock (volumesLock) volumesList.Remove(dataPoint);
+            // The base removes through RemovePointAt, which drops the bar type as well.
             base.RemovePoint(dataPoint);
         }
 
         protected override void RemovePointAt(int pointIndex)
         {
-            lock (volumesLock) volumesList.RemoveAt(pointIndex);
+            // The base reads the point, bar type included, before removing it, so the bar type
+            // goes after.
             base.RemovePointAt(pointIndex);
+            lock (volumesLock) volumesList.RemoveAt(pointIndex);
         }
 
         protected override VolumeDataPoint CreateEmptyPoint(System.DateTime x)
