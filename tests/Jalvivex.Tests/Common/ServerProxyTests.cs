@@ -112,5 +112,19 @@ namespace Jalvivex.Tests.Common
 			channel.Receive(big.Serialize(new MarketPrint { Symbol = "AAPL~US", Price = 1.5 }));
 			Assert.Equal(1.5, Assert.IsType<MarketPrint>(Assert.Single(published).Message).Price);
 		}
+
+		[Fact]
+		public void ProxyFollowsTheByteOrderSetByChangeChannelParameters()
+		{
+			var channel = new Channel();
+			new ServerProxy(channel, bus, little, big).Register<HeartBeatMessage>();
+			Record<MarketPrint>();
+
+			bus.SendTo(new ChangeChannelParametersMessage("host", 5000, true), "srv");
+			bus.SendTo(new HeartBeatMessage(), "srv");
+			Assert.Equal(new byte[] { 0, (byte)MessageType.HeartBeat }, ((byte[])channel.Log[0])[..2]);
+			channel.Receive(big.Serialize(new MarketPrint { Symbol = "AAPL~US", Price = 1.5 }));
+			Assert.Equal(1.5, Assert.IsType<MarketPrint>(Assert.Single(published).Message).Price);
+		}
 	}
 }

@@ -30,13 +30,14 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
         IMessageHandler<IgnoreDataMessage>
     {
         /// <summary>
-        /// The serializer is fixed here. A later byte-order change through
-        /// ChangeChannelParametersMessage does not replace it.
+        /// Both serializers are kept, and Serializer picks the one matching the connector's current
+        /// byte order, so a later change through ChangeChannelParametersMessage is followed.
         /// </summary>
-        protected BaseServerProxy(INamedStandaloneChannel connector, IBus bus, IProtoBufSerializer serializer)
+        protected BaseServerProxy(INamedStandaloneChannel connector, IBus bus, IProtoBufLittleEndianSerializer littleEndianSerializer, IProtoBufBigEndianSerializer bigEndianSerializer)
         {
             this.bus = bus;
-            this.serializer = serializer;
+            this.littleEndianSerializer = littleEndianSerializer;
+            this.bigEndianSerializer = bigEndianSerializer;
             this.connector = connector;
 
             // Reconnects stay off until an EnableChannelReconnectMessage arrives for this channel.
@@ -58,7 +59,8 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
 
         private readonly INamedStandaloneChannel connector;
         private readonly IBus bus;
-        private readonly IProtoBufSerializer serializer;
+        private readonly IProtoBufLittleEndianSerializer littleEndianSerializer;
+        private readonly IProtoBufBigEndianSerializer bigEndianSerializer;
 
         public abstract BaseServerProxy Register<T>() where T : class;
 
@@ -121,7 +123,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
 
         protected INamedStandaloneChannel Connector => connector;
         protected IBus Bus => bus;
-        protected IProtoBufSerializer Serializer => serializer;
+        protected IProtoBufSerializer Serializer => GetSerializerForConnector(connector, littleEndianSerializer, bigEndianSerializer);
 
         protected void AddHandler(IDisposable handler)
         {

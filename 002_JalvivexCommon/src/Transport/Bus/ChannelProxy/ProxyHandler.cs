@@ -10,11 +10,11 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
 
     class ProxyHandler<T> : BaseProxyHandler<T> where T : class
     {
-        private readonly IProtoBufSerializer serializer;
+        private readonly Func<IProtoBufSerializer> serializer;
         private readonly INamedClientChannel channel;
         private readonly Logger logger;
 
-        public ProxyHandler(IProtoBufSerializer serializer, INamedClientChannel channel, IBus bus, Predicate<IDictionary<string, string[]>> condition)
+        public ProxyHandler(Func<IProtoBufSerializer> serializer, INamedClientChannel channel, IBus bus, Predicate<IDictionary<string, string[]>> condition)
             : base(bus, condition)
         {
             this.serializer = serializer;
@@ -27,7 +27,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
         /// </summary>
         public override void Handle(T message, IDictionary<string, string[]> headers)
         {
-            var bytes = serializer.Serialize(message);
+            var bytes = serializer().Serialize(message);
             try
             {
                 channel.Send(bytes);

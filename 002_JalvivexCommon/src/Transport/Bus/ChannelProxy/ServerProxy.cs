@@ -15,7 +15,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
             IBus bus,
             IProtoBufLittleEndianSerializer littleEndianSerializer,
             IProtoBufBigEndianSerializer bigEndianSerializer)
-            : base(connector, bus, GetSerializerForConnector(connector, littleEndianSerializer, bigEndianSerializer))
+            : base(connector, bus, littleEndianSerializer, bigEndianSerializer)
         {
             headersCache = new HeadersCache();
         }
@@ -29,7 +29,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
         public override BaseServerProxy Register<T>()
         {
             AddHandler(new ProxyHandler<T>(
-                Serializer,
+                () => Serializer,
                 Connector,
                 Bus,
                 IsToChannel));
@@ -41,8 +41,7 @@ namespace Jalvivex.Common.Transport.Bus.ChannelProxy
         {
             try
             {
-                // Uses the single serializer chosen at construction, whatever byte order the
-                // channel reports now.
+                // Uses the serializer for the byte order the connector has now.
                 object result = Serializer.Deserialize(message);
                 // The cached headers are shared across messages with the same channel, market and
                 // trader, and are not copied.
