@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Jalvivex.ClientTerminal.Framework.Settings;
 using Jalvivex.ClientTerminal.Part.Alerts.Models;
 using Jalvivex.ClientTerminal.Part.Alerts.Service;
 using Jalvivex.ClientTerminal.Part.Alerts.Storage;
+using Jalvivex.ClientTerminal.Part.Alerts.Storage.Settings;
 using Xunit;
 
 namespace Terminal.Tests.Positions
@@ -59,6 +61,37 @@ namespace Terminal.Tests.Positions
             history.AcknowledgeAlertRecord(Assert.Single(last));
             Assert.Equal(499, history.GetUnseenHistory().Count);
             Assert.True(Assert.Single(history.GetHistory(start.AddSeconds(500))).Acknowledged);
+        }
+
+        [Fact]
+        public void UpdatingARuleWhileAnotherIsAddedDoesNotDeadlock()
+        {
+            AlertRulesStorage storage = null;
+            var id = Guid.Empty;
+            Thread updater = null;
+            // Runs inside AddRule's settings lock, before the storage caches the added rule; the
+            // update is started there and let reach its first blocking lock.
+            var settings = new SettingsManager(AlertsServiceTests.Fake<ISettingsStorage>(i =>
+            {
+                if (i.Method.Name == "HookIntoSettings" && i.Arguments[0] is AlertRulesStorageSettings s)
+                    s.Rules.CollectionChanged += (o, e) =>
+                    {
+                        if (id == Guid.Empty || updater != null) return;
+                        updater = new Thread(() => storage.UpdateRule(new AlertRule(id, "BBB~US", AlertTrigger.Ask, AlertCondition.Less, 12, AlertCategory.Red, AlertNotificationType.Sound, null))) { IsBackground = true };
+                        updater.Start();
+                        while ((updater.ThreadState & ThreadState.WaitSleepJoin) == 0) Thread.Sleep(1);
+                        Thread.Sleep(50);
+                    };
+                return null;
+            }));
+            storage = new AlertRulesStorage(settings);
+            id = storage.AddRule(Rule("AAA~US", 10));
+
+            var adder = new Thread(() => storage.AddRule(Rule("CCC~US", 5))) { IsBackground = true };
+            adder.Start();
+
+            Assert.True(adder.Join(5000) && updater.Join(5000));
+            Assert.Equal(("BBB~US", 2), (storage.FindAlertRule(id).Ticker, storage.AlertRulesCount));
         }
     }
 }

@@ -149,11 +149,12 @@ namespace Jalvivex.ClientTerminal.Part.Alerts.Storage
         public void UpdateRule(AlertRule rule)
         {
             var id = rule.Id;
-            // Takes the cache lock first, then the settings lock. The order stops readers from
-            // seeing the rule between its removal from the cache and its re-caching.
-            lock (_cacheChangeLocker)
+            // Takes the settings lock first, then the cache lock, the same order as add and remove
+            // (whose observer callbacks take the cache lock inside the settings lock), so no other
+            // cache change runs between the rule's removal from the cache and its re-caching.
+            lock (_settingsLocker)
             {
-                lock (_settingsLocker)
+                lock (_cacheChangeLocker)
                 {
                     var item = _settings.Rules.FirstOrDefault(r => r.Id == id);
                     if (item == null)
