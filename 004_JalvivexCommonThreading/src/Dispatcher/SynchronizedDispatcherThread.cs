@@ -224,18 +224,21 @@ namespace Jalvivex.Common.Threading.Dispatcher
 		{
 			// The non-strict callers get null back instead of an exception after shutdown, and
 			// RunOnDispatcher turns that into Refused.
-			if (this.shutdownRequested)
+			lock (this.taskQueue)
 			{
-				if (strict)
+				if (this.shutdownRequested)
 				{
-					throw new InvalidOperationException(InternalName + " is shutting down, you can't post any more tasks.");
+					if (strict)
+					{
+						throw new InvalidOperationException(InternalName + " is shutting down, you can't post any more tasks.");
+					}
+					return null;
 				}
-				return null;
-			}
 
-			var task = new DispatcherTask(method, args);
-			this.taskQueue.Add(task);
-			return task.Task;
+				var task = new DispatcherTask(method, args);
+				this.taskQueue.Add(task);
+				return task.Task;
+			}
 		}
 
 		IAsyncResult ISynchronizeInvoke.BeginInvoke(Delegate method, object[] args)
@@ -259,10 +262,13 @@ namespace Jalvivex.Common.Threading.Dispatcher
 		public void PushShutdownTask()
 		{
 			var task = new ShutdownTask();
-			this.taskQueue.Add(task);
-			// The shutdown marker is queued first, so work added before this flag flips still runs
-			// ahead of the marker.
-			this.shutdownRequested = true;
+			// The marker and the flag change under the same lock that BeginInvoke takes, so work is
+			// either queued ahead of the marker or refused.
+			lock (this.taskQueue)
+			{
+				this.taskQueue.Add(task);
+				this.shutdownRequested = true;
+			}
 		}
 
 		public bool InvokeRequired
@@ -293,13 +299,13 @@ namespace Jalvivex.Common.Threading.Dispatcher
 		{
 			this.terminationRequested = true;
 			this.tokenSource.Cancel();
-			// Queued items are cancelled so that callers waiting on them stop blocking once the
-			// worker quits taking from the queue.
-			foreach (var task in this.taskQueue)
-				task.TrySetCanceled();
-
 			if (!this.shutdownRequested)
 				this.PushShutdownTask();
+
+			// Queued items are cancelled so that callers waiting on them stop blocking once the
+			// worker quits taking from the queue; no more can be posted once shutdown is pushed.
+			foreach (var task in this.taskQueue)
+				task.TrySetCanceled();
 		}
 
 		public void AbortCurrentTask()
