@@ -1,5 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Jalvivex.ClientApi.Exec;
+using Jalvivex.ClientApi.Exec.Events;
+using Jalvivex.ClientApi.Service;
 using Jalvivex.ClientTerminal.Framework.Settings.Utils.Segmenting;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
+using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Orders;
+using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Xunit;
+using static Terminal.Tests.Positions.AlertsServiceTests;
 
 namespace Terminal.Tests.Charts
 {
@@ -32,6 +44,39 @@ namespace Terminal.Tests.Charts
             second.ItemCollection.Clear();
             first.ItemCollection.Add(5);
             Assert.Empty(manager.Collection);
+        }
+
+        private static object Call(OrdersAnnotationBlock block, string method, params object[] args) =>
+            typeof(OrdersAnnotationBlock).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(block, args);
+
+        private static void Set(OrdersAnnotationBlock block, string field, object value) =>
+            typeof(OrdersAnnotationBlock).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(block, value);
+
+        private static IReadonlyOrder Order(string id, Side side = Side.Buy) => Fake<IReadonlyOrder>(i => i.Method.Name switch
+        {
+            "get_Id" => id, "get_Symbol" => "AAA", "get_Side" => side, "get_IsActive" => false, "get_SegmentId" => Guid.Empty, _ => null
+        });
+
+        [Fact]
+        public void AHeldBackReplacementIsSentWhenItsOrderTurnsInactiveAfterAnotherTrackedOrderDid()
+        {
+            var sent = new List<OrderRequest>();
+            var block = (OrdersAnnotationBlock)RuntimeHelpers.GetUninitializedObject(typeof(OrdersAnnotationBlock));
+            Set(block, "_context", PanelLayerContext.Create(null, null, Fake<IChartSettingsFrontend>(i => i.Method.Name == "get_Ticker" ? "AAA" : null)));
+            Set(block, "_uiResolver", Fake<IOrdersAnnotationBlockUi>());
+            Set(block, "_ordersAnnotationDictionary", new Dictionary<string, OrderAnnotationViewModel> { ["X"] = null, ["Y"] = null });
+            Set(block, "_currentTraderExecutionService", Fake<IExecutionService>(i => { if (i.Method.Name == "SendOrder") sent.Add((OrderRequest)i.Arguments[0]); return null; }));
+            Set(block, "_metricsSender", new SendOrderMetricsSender(Fake<IMetricsSender>()));
+            var request = new OrderRequest("R", "AAA", default, Guid.Empty);
+            // the line was dropped while the cancel of X, a hard-to-borrow short sell, is pending
+            Set(block, "_draggedRequest", request);
+            Set(block, "_htbSellShortOrderId", "X");
+
+            Call(block, "OnExecutionServiceOrderUpdated", null, new OrderUpdatedEventArgs(Order("Y")));
+            Assert.Empty(sent);
+            Call(block, "OnExecutionServiceOrderUpdated", null, new OrderUpdatedEventArgs(Order("X")));
+
+            Assert.Equal(new[] { request }, sent);
         }
     }
 }

@@ -262,9 +262,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 						if (!_isDraggingInProgress) {
 							SendDraggedRequest();
 						}
+						// Cleared only when the held-back order itself turns inactive.
+						_htbSellShortOrderId = null;
 					}
-					// Cleared on any inactive tracked order, not only the held-back one.
-					_htbSellShortOrderId = null;
 					_uiResolver.RemoveAnnotation(viewModel);
 				}
 			} else {
