@@ -58,6 +58,20 @@ namespace Terminal.Tests.Charts
         });
 
         [Fact]
+        public void OnlyAHardToBorrowShortSellHoldsBackTheDraggedReplacement()
+        {
+            // the check needs only the borrow service, so the block is taken unconstructed
+            var block = (OrdersAnnotationBlock)RuntimeHelpers.GetUninitializedObject(typeof(OrdersAnnotationBlock));
+            var state = BorrowState.HTB;
+            Set(block, "_easyToBorrowService", Fake<IEasyToBorrowService>(i => (BorrowState?)state));
+
+            Assert.True((bool)Call(block, "IsHtbSellShort", Order("X", Side.SellShort)));
+            Assert.False((bool)Call(block, "IsHtbSellShort", Order("X", Side.Buy)));
+            state = BorrowState.ETB;
+            Assert.False((bool)Call(block, "IsHtbSellShort", Order("X", Side.Sell)));
+        }
+
+        [Fact]
         public void AHeldBackReplacementIsSentWhenItsOrderTurnsInactiveAfterAnotherTrackedOrderDid()
         {
             var sent = new List<OrderRequest>();

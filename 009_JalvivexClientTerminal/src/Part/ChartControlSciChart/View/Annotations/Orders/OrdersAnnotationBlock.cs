@@ -294,9 +294,9 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 				_logger.Error("Ticker {0} has no borrow state", order.Symbol);
 				return false;
 			}
-			// Both sides count, together with an ETB borrow state. A missing state
+			// Only a short sell counts, together with an HTB borrow state. A missing state
 			// yields false, so the replacement is sent without waiting.
-			return ((order.Side == Side.Buy) || (order.Side == Side.Sell)) && (state == BorrowState.ETB);
+			return (order.Side == Side.SellShort) && (state == BorrowState.HTB);
 		}
 		private void IsDraggingChanged(OrderAnnotationViewModel draggingViewModel) {
 			if (CurrentTraderExecutionService == null) {
