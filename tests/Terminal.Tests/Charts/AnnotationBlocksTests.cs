@@ -10,6 +10,9 @@ using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Series;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.Settings;
 using Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Orders;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
 using Xunit;
 using static Terminal.Tests.Positions.AlertsServiceTests;
 
@@ -91,6 +94,23 @@ namespace Terminal.Tests.Charts
             Call(block, "OnExecutionServiceOrderUpdated", null, new OrderUpdatedEventArgs(Order("X")));
 
             Assert.Equal(new[] { request }, sent);
+        }
+
+        [Fact]
+        public void AFailedSendOfTheDraggedReplacementIsLogged()
+        {
+            var log = new MemoryTarget();
+            var config = new LoggingConfiguration();
+            config.AddRuleForAllLevels(log);
+            var block = (OrdersAnnotationBlock)RuntimeHelpers.GetUninitializedObject(typeof(OrdersAnnotationBlock));
+            Set(block, "_logger", new LogFactory(config).GetLogger("orders"));
+            Set(block, "_currentTraderExecutionService", Fake<IExecutionService>(i => throw new InvalidOperationException("rejected")));
+            Set(block, "_metricsSender", new SendOrderMetricsSender(Fake<IMetricsSender>()));
+            Set(block, "_draggedRequest", new OrderRequest("R", "AAA", default, Guid.Empty));
+
+            Call(block, "SendDraggedRequest");
+
+            Assert.Single(log.Logs);
         }
     }
 }

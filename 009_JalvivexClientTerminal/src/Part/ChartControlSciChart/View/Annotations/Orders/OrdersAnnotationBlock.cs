@@ -329,13 +329,13 @@ namespace Jalvivex.ClientTerminal.Part.ChartControlSciChart.View.Annotations.Ord
 		}
 		private void SendDraggedRequest() {
 			var metricsValue = false;
-			// Any send failure is swallowed. The metric then reports false and the request is
+			// Any send failure is logged. The metric then reports false and the request is
 			// still dropped.
 			try {
 				CurrentTraderExecutionService.SendOrder(_draggedRequest);
 				metricsValue = true;
-			} catch (Exception) {
-				// ok;
+			} catch (Exception e) {
+				_logger.Error(e, "Can't send dragged order {0} for ticker {1}", _draggedRequest.OrderId, _draggedRequest.Symbol);
 			} finally {
 				_metricsSender.SendMetric(SendOrderMetricsSender.OrderProducingWay.ChartDragged, metricsValue);
 			}
