@@ -111,9 +111,8 @@ namespace Jalvivex.Common.Transport.Tcp.Modern2
 				catch (Exception e)
 				{
 					logger.Error(e, "Failed when received message of {0} bytes length", request.Length);
-					// The flag is cleared while the loop keeps draining, so another receiver may
-					// start a second concurrent drain.
-					processingIncomingMessages = false;
+					// The loop keeps draining, so the flag stays set and no other receiver starts
+					// a second drain.
 				}
 			}
 		}

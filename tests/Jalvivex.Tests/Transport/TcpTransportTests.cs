@@ -159,6 +159,33 @@ namespace Jalvivex.Tests.Transport
 			Assert.Contains("c", received);
 		}
 
+		[Fact]
+		public void AMessageFromTheNextSocketWaitsForTheDrainThatCaughtAHandlerException()
+		{
+			var first = new FedSocket();
+			var second = new FedSocket();
+			var channel = new ReattachedChannel(first);
+			var delivered = new List<string>();
+			channel.MessageReceived += (c, m) =>
+			{
+				var text = Encoding.UTF8.GetString(m);
+				delivered.Add(text);
+				if (text == "a")
+					throw new InvalidOperationException();
+				// While "b" is being handled, the channel reconnects and the new socket receives "c".
+				if (text == "b")
+				{
+					channel.Attach(second);
+					second.Receive("c");
+					delivered.Add("b done");
+				}
+			};
+
+			first.Receive("a", "b");
+
+			Assert.Equal(new[] { "a", "b", "b done", "c" }, delivered);
+		}
+
 		private class TokenizerSettings : IStreamTokenizerSettingsProvider
 		{
 			public long MaxMessageSize => 16;
