@@ -80,6 +80,18 @@ namespace Jalvivex.Tests.Common
 		}
 
 		[Fact]
+		public void PrintsFromAibAndBarclaysComeBackWithTheirOwnExchange()
+		{
+			foreach (var (exchange, code) in new[] { (Exchange.AIBK, "AIBK"), (Exchange.BARC, "BARC") })
+			{
+				var print = Print(1);
+				print.Exchange = exchange;
+				var back = Assert.IsType<MarketPrint>(little.Deserialize(little.Serialize(print)));
+				Assert.Equal(code, ExchangeMapper.Format(back.Exchange));
+			}
+		}
+
+		[Fact]
 		public void LocalizedStringTravelsThroughItsSurrogate()
 		{
 			var message = Strings.T("Order {0} for {1} shares rejected: {2}", "o1", 100, Side.SellShort);

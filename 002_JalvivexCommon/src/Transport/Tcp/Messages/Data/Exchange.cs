@@ -167,7 +167,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         FOREX = 151,
         ABBA = 152,
         AIBK = 153,
-        BARC = 153,
+        BARC = 194,
         BDBI = 154,
         BLLI = 155,
         BLTA = 156,
@@ -209,7 +209,7 @@ namespace Jalvivex.Common.Transport.Tcp.Messages.Data
         DDBK = 192,
         BNPF = 193,
         /// <summary>
-        /// Values jump from 193 to 300 here. New codes in this group continue after 302, while
+        /// Values jump from 194 (BARC) to 300 here. New codes in this group continue after 302, while
         /// codes below 300 stay in the older range.
         /// </summary>
         HITBTC = 300,
