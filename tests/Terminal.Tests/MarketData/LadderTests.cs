@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Jalvivex.ClientTerminal.Part.DynamicLevel2Control;
+using VirtualQuotePile = Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine.VirtualQuotePile;
 using Jalvivex.ClientTerminal.Part.Level2Control;
 using Jalvivex.Common.Transport.Tcp.Messages.Data;
 using Xunit;
@@ -96,6 +97,19 @@ namespace Terminal.Tests.MarketData
             ladder.HandleRealizedPositionChanged(new TradingData { Side = PositionSide.Short, AvgPrice = 10.29 });
 
             Assert.Equal(10.29, ladder.BreakEvenLevel);
+        }
+
+        [Fact]
+        public void BestBidUpdateBeforeTheFirstSnapshotIsDroppedUntilTheSnapshotSetsTheBook()
+        {
+            var pile = new VirtualQuotePile { Ticker = "ABC~US" };
+            pile.HandleL2QuoteUpdateCache(new L2QuoteUpdateCache { Symbol = "ABC~US", Updates = new List<L2QuoteUpdatePart>
+                { new L2QuoteUpdatePart { IsBid = true, HalfQuote = new PriceSizeTime { Price = 10, Size = 100 }, Index = 0 } } });
+
+            var book = Book();
+            book.Symbol = "ABC~US";
+            pile.HandleL2QuoteSnapShot(book);
+            Assert.Equal((10m, 10.5m), (pile.BestBidPrice, pile.BestAskPrice));
         }
     }
 }

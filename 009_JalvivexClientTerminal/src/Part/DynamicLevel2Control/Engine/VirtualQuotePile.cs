@@ -242,6 +242,13 @@ namespace Jalvivex.ClientTerminal.Part.DynamicLevel2Control.Engine
         {
             var price = (decimal) Math.Round(message.HalfQuote.Price, 10);
 
+            // Before a snapshot the side's best price is unknown (-1) and has no row to move; the
+            // snapshot sets it, so the update is dropped.
+            if ((message.IsBid ? BestBidPrice : BestAskPrice) == -1.0M)
+            {
+                return new QuoteLine[0];
+            }
+
             // If the best price is unchanged, only its size changes.
             if ((message.IsBid && price == BestBidPrice) ||
                     (!message.IsBid && price == BestAskPrice))
