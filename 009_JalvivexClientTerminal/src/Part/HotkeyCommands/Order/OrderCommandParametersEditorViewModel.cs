@@ -153,7 +153,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
             if (Parameters != null)
                 Parameters.PropertyChanged -= OnParametersPropertyChanged;
 
-            Parameters = newParameters.CommandParameters as OrderCommandParameters;
+            Parameters = newParameters?.CommandParameters as OrderCommandParameters;
             BindingItem = newParameters;
             // Runs after Parameters is set, because availability is read from the new OrderType.
             SetPriceFieldsAvailability();
