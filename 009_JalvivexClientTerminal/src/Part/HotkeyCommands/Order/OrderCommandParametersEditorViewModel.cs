@@ -126,7 +126,7 @@ namespace Jalvivex.ClientTerminal.Part.HotkeyCommands.Order
             }
         }
 
-        public string MouseClickUserFriendlyName => MouseClickEvent.UserFriendlyName;
+        public string MouseClickUserFriendlyName => MouseClickEvent?.UserFriendlyName;
 
         public virtual string ErrorDescription { get; set; }
 
