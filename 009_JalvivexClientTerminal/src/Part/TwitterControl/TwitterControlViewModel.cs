@@ -88,6 +88,8 @@ namespace Jalvivex.ClientTerminal.Part.TwitterControl
 		{
 			// Nothing to unsubscribe if no ticker was ever set, since the symbol is still null.
 			UnsubscribeFrom(innerSymbolUpcase);
+			// The timer exists only once a ticker was set; stopping it lets the dispatcher drop it.
+			timeUpdateTimer?.Stop();
 			contextResolverHandle.Dispose();
 		}
 
