@@ -125,5 +125,12 @@ namespace Terminal.Tests.Shell
                 return new[] { shown, model.DataServerStatus.ToString() };
             }
         }
+
+        [Fact]
+        public void SplittedFloatKeepsTheSignOfAValueBetweenMinusOneAndZero()
+        {
+            var split = Jalvivex.ClientTerminal.Part.MainControl.SplittedFloat.Get(-0.5);
+            Assert.Equal((0L, -50L), (split.BeforePoint, split.AfterPoint));
+        }
     }
 }

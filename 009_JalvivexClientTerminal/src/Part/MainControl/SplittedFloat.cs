@@ -8,7 +8,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
 {
     /// <summary>
     /// Splits a number into a whole part and two decimal digits for display; the sign is carried
-    /// only by BeforePoint.
+    /// by BeforePoint, or by AfterPoint when the whole part is zero (e.g. -0.5 gives 0 and -50).
     /// </summary>
     public class SplittedFloat
     {
@@ -45,7 +45,7 @@ namespace Jalvivex.ClientTerminal.Part.MainControl
             var split = new SplittedFloat
             {
                 beforePoint = Math.Sign(num) * Math.Abs((long)beforePointAsDouble),
-                afterPoint = Math.Abs((long)Math.Round(afterPointAsDouble))
+                afterPoint = beforePointAsDouble == 0 ? (long)Math.Round(afterPointAsDouble) : Math.Abs((long)Math.Round(afterPointAsDouble))
             };
 
             // Unreachable after the clamp above, kept as a guard that logs and caps at 99.
